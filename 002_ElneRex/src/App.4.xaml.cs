@@ -1,0 +1,205 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using System.Windows;
+using Core;
+using Fenberia.Controls;
+using Fenberia.Data;
+using AldeNo;
+
+namespace ElneRex
+{
+	/// <summary>
+	/// Interaction logic for App.xaml
+	/// </summary>
+	public partial class App : Application
+	{
+		#region static
+
+		/// <summary>
+		/// API for getting process id for window handle according
+		/// </summary>
+		/// <param name="hWnd"></param>
+		/// <param name="lpdwProcessId"></param>
+		/// <returns></returns>
+		[DllImport("user32.dll", SetLastError = true)]
+		static extern uint GetWindowThreadProcessId(IntPtr hWnd, out UInt32 lpdwProcessId);
+
+
+		/// <summary>
+		/// Sets the foreground window.
+		/// </summary>
+		/// <param name="hWnd">The window handle.</param>
+		/// <returns>
+		/// If the window was brought to the foreground, the return value is true.
+		/// If the window was not brought to the foreground, the return value is false.
+		/// </returns>
+		[DllImport("user32.dll")]
+		private static extern bool SetForegroundWindow(IntPtr hWnd);
+
+		/// <summary>
+		/// Shows the window.
+		/// </summary>
+		/// <param name="hWnd">The window handle.</param>
+		/// <param name="nCmdShow">
+		/// Controls how the window is to be shown. This parameter is ignored the first time an application calls ShowWindow,
+		/// if the program that launched the application provides a STARTUPINFO structure.
+		/// Otherwise, the first time ShowWindow is called, the value should be the value obtained by the
+		/// WinMain function in its nCmdShow parameter. In subsequent calls, this parameter can be one of the following values:
+		/// </param>
+		/// <returns>
+		/// If the window was previously visible, the return value is true.
+		/// If the window was previously hidden, the return value is false.
+		/// </returns>
+		[DllImport("user32.dll")]
+		private static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
+
+		/// <summary>
+		/// Sends a message to the window.
+		/// </summary>
+		[DllImport("user32.dll")]
+		private static extern int SendMessage(IntPtr hWnd, int msg, int wParam, IntPtr lParam);
+
+		#endregion
+
+		protected override async void OnStartup(StartupEventArgs e)
+		{
+			ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+			LaunchOptions.Instance.Load(e);
+			ServiceRegion region = RegionConverter.ToServiceRegion(LaunchOptions.Instance.RegionName);
+			ShowSplash(region);
+			BrowserHost.Initialize();
+			LauncherService.Instance.ServiceRegion = region;
+			LauncherService.Instance.ServerMode = LaunchOptions.Instance.ServerMode;
+			WriteLauncherSettings();
+
+			string version = AppInfo.GetVersion(Assembly.GetExecutingAssembly());
+			Log.Instance.Info(EmbeddedStrings.Lookup(39917) + version);
+			string platform = Environment.Is64BitOperatingSystem
+				? EmbeddedStrings.Lookup(39944)
+				: EmbeddedStrings.Lookup(5419);
+			Log.Instance.Info(EmbeddedStrings.Lookup(39951) + platform);
+			Log.Instance.Info(EmbeddedStrings.Lookup(39988) + AppInfo.GetOsName());
+
+			if (!CheckStartupPrerequisites())
+			{
+				MessageBox.Show(EmbeddedStrings.Lookup(40017));
+				Current.Shutdown();
+				return;
+			}
+
+			DeviceMonitor.Instance.Start();
+			if (LauncherService.Instance.Environment != ServiceEnvironment.Live)
+				WebLog.SetLogger(Log.Instance.Debug);
+
+			var backgroundImage = Resources[EmbeddedStrings.Lookup(40062)] as DynamicImageResource;
+			if (backgroundImage != null)
+				backgroundImage.Load(ImageSourceFactory.FromUrl(LauncherService.Instance.ImageBaseUrl), ResourceKind.Text);
+
+			var mainFont = Resources[EmbeddedStrings.Lookup(40077)] as DynamicResource;
+			if (mainFont != null)
+				mainFont.Value = FontLoader.Load(FontSettings.Current);
+
+			if (!LaunchOptions.Instance.IsRelaunch)
+			{
+				if (SingleInstance.IsAlreadyRunning())
+				{
+					ShowUpdateAlert();
+					Process current = Process.GetCurrentProcess();
+					Process existing = Process.GetProcesses()
+						.Where(p => p.Id != current.Id && string.Equals(p.ProcessName, current.ProcessName, StringComparison.OrdinalIgnoreCase))
+						.FirstOrDefault();
+					if (existing != null)
+					{
+						ShowWindow(existing.MainWindowHandle, 9);
+						SetForegroundWindow(existing.MainWindowHandle);
+						IntPtr hWnd = WindowFinder.FindWindows(EmbeddedStrings.Lookup(7432)).FirstOrDefault(h =>
+						{
+							uint processId;
+							GetWindowThreadProcessId(h, out processId);
+							return processId != 0u && existing.Id == processId;
+						});
+						SendMessage(hWnd, 0x0112, 0xF120, IntPtr.Zero);
+						Log.Instance.Info(EmbeddedStrings.Lookup(40086));
+						MessageBox.Show(EmbeddedStrings.Lookup(40086));
+						Current.Shutdown();
+						return;
+					}
+				}
+				else if (UpdateState.IsUpdating())
+				{
+					ShowUpdateAlert();
+					Log.Instance.Info(EmbeddedStrings.Lookup(40127));
+					MessageBox.Show(EmbeddedStrings.Lookup(40127));
+					Current.Shutdown();
+					return;
+				}
+				else if (!SingleInstance.TryAcquire())
+				{
+					Log.Instance.Error(EmbeddedStrings.Lookup(40172));
+					MessageBox.Show(EmbeddedStrings.Lookup(40243));
+					Current.Shutdown();
+					return;
+				}
+			}
+
+			LauncherService.Instance.SessionChanged += ReportExceptionOnDispatcher;
+			Log.Instance.IsDebugEnabled = LauncherService.Instance.Environment != ServiceEnvironment.Live;
+			Log.Instance.Info(EmbeddedStrings.Lookup(40264));
+			InitializeAsync();
+		}
+
+		private void ChooseAndRunUpdate()
+		{
+			string updaterName = UpdateSettings.UpdaterName;
+			string updater = EmbeddedStrings.Lookup(6233);
+			if (!string.IsNullOrEmpty(updaterName))
+			{
+				if (string.Equals(updaterName, EmbeddedStrings.Lookup(6429)))
+					updater = EmbeddedStrings.Lookup(6436);
+				else if (string.Equals(updaterName, EmbeddedStrings.Lookup(6537)))
+					updater = EmbeddedStrings.Lookup(6546);
+			}
+			Task updateTask = UpdateRunner.RunAsync(updater);
+		}
+
+		///<summary>
+		///InitializeComponent
+		///</summary>
+		[System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		[System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+		public void InitializeComponent()
+		{
+			if (initialized)
+			{
+				return;
+			}
+			initialized = true;
+			Activated += App_Activated;
+			Deactivated += App_Deactivated;
+			System.Uri resourceLocater = new System.Uri("MainWindow.xaml", System.UriKind.Relative);
+
+			#line 1 "..\..\..\App.xaml"
+			System.Windows.Application.LoadComponent(this, resourceLocater);
+			#line default
+			#line hidden
+		}
+
+		/// <summary>
+		/// program entry
+		/// </summary>
+		[System.STAThreadAttribute()]
+		[System.Diagnostics.DebuggerNonUserCodeAttribute()]
+		[System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+		public static void Main()
+		{
+			App app = new App();
+			app.InitializeComponent();
+			app.Run();
+		}
+	}
+}

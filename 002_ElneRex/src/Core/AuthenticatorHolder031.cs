@@ -1,0 +1,10 @@
+namespace Core
+{
+    internal sealed class AuthenticatorHolder031
+    {
+        /// <summary>
+        /// Static field shared process-wide; null until assigned, so readers must check before use.
+        /// </summary>
+        internal static ElneRex.Services.IAuthenticator Authenticator;
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Core
+{
+    internal sealed class UriHolder035
+    {
+        /// <summary>
+        /// Static and unset until assigned; every reader sees the same instance.
+        /// </summary>
+        internal static Uri ServiceUri;
+    }
+}

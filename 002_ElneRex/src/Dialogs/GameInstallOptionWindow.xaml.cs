@@ -1,0 +1,32 @@
+using Fenberia.Extension;
+using Fenberia.Infrastructure;
+using L1UpdaterLib;
+using Microsoft.Win32;
+using ElneRex.Constants;
+using ElneRex.UserSettings;
+using ElneRex.Utilities;
+using ElneRex.ViewModels;
+using AldeNo;
+using System.Windows;
+
+namespace ElneRex.Dialogs
+{
+    /// <summary>
+    /// GameInstallOptionWindow.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class GameInstallOptionWindow : Window
+    {
+        public GameInstallOptionWindow()
+        {
+            InitializeComponent();
+        }
+
+        public GameInstallOptionViewModel ViewModel
+        {
+            // Reads through DataContext, so it returns whatever was last assigned, including a
+            // DataContext set in XAML or inherited from a parent.
+            get => DataContext.As<GameInstallOptionViewModel>();
+            set => DataContext = value;
+        }
+    }
+}

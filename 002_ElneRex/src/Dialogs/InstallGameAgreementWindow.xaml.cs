@@ -1,0 +1,37 @@
+using Fenberia.Extension;
+using ElneRex.Constants;
+using ElneRex.ViewModels;
+using System.Windows;
+using System.Windows.Controls;
+using ElneRex.Utilities;
+using GameUpdateService;
+using L1UpdaterLib;
+using Fenberia.Utils;
+using Fenberia.Infrastructure;
+using AldeNo;
+
+namespace ElneRex.Dialogs
+{
+    /// <summary>
+    /// InstallGameAgreementWindow.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class InstallGameAgreementWindow : Window
+    {
+        public InstallGameAgreementWindow()
+        {
+            // InitializeComponent must run first, so named elements such as AgreeButton exist
+            // before anything touches them.
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The view model lives only in DataContext, so bindings and this property always see the
+        /// same instance.
+        /// </summary>
+        public InstallGameAgreementViewModel ViewModel
+        {
+            get => DataContext.As<InstallGameAgreementViewModel>();
+            set => DataContext = value;
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using Fenberia.Data;
+using System.Windows.Forms;
+using ElneRex.ViewModels;
+
+namespace ElneRex.Dialogs
+{
+    /// <summary>
+    /// ThirdPartyAuthWaitingWindow.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class ThirdPartyAuthWaitingWindow : Window, IParams
+    {
+        #region Member Varialbe
+        public ThirdPartyAuthWaitingWindow()
+        {
+            InitializeComponent();
+        }
+
+        #endregion
+
+        public ThirdPartyAuthWaitingWindowViewModel ViewModel
+        {
+            get { return DataContext as ThirdPartyAuthWaitingWindowViewModel; }
+            set { DataContext = value; }
+        }
+
+
+        /// <summary>
+        /// Forwards the parameter to the view model; a null parameter or missing DataContext is
+        /// silently ignored.
+        /// </summary>
+        public void SetParam(object parameter)
+        {
+            if (this.DataContext == null || parameter == null)
+                return;
+
+            ((ThirdPartyAuthWaitingWindowViewModel)this.DataContext).SetParam(parameter);
+        }
+    }
+}

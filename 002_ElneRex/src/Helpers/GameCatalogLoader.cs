@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Resources;
+
+namespace ElneRex.Helpers
+{
+    using System.Reflection;
+
+    public static class GameCatalogLoader
+    {
+        public static Stream GetStream()
+        {
+            // The resource URI is built from the executing assembly's name and version, so
+            // renaming or re-versioning the assembly changes the path looked up.
+            string[] uriParts = new string[5];
+            uriParts[0] = "[uri-prefix]";
+            uriParts[1] = Assembly.GetExecutingAssembly().GetName().Name;
+            uriParts[2] = "[version-separator]";
+            uriParts[3] = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            uriParts[4] = "[catalog-path]";
+
+            var streamResourceInfo = Application.GetResourceStream(new Uri(string.Concat(uriParts), UriKind.RelativeOrAbsolute));
+            // Returns null when the resource is not found; callers must check before reading.
+            if (null == streamResourceInfo)
+            {
+                return null;
+            }
+
+            return streamResourceInfo.Stream;
+        }
+    }
+}

@@ -1,0 +1,128 @@
+using Core;
+using GalaSoft.MvvmLight;
+using Fenberia.Controls;
+using Fenberia.Data;
+using Fenberia.Data.Models.Games;
+using Microsoft.CSharp.RuntimeBinder;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+namespace ElneRex.Helpers
+{
+    public partial class GameWorkManager : ObservableObject, IGameWorkManager
+    {
+        /// <summary>
+        /// Async void: exceptions other than the caught cancellation reach the caller's
+        /// synchronization context instead of a task.
+        /// </summary>
+        public async void AddGameWork(GameWork game, bool isConfirmed, bool forceRefresh)
+        {
+            var nameClosure = new GameNameClosure2 { TargetGame = game };
+            IEnumerable<UpdaterStatus> statuses = InstanceHolder0897.Call(nameClosure.TargetGame);
+            // When a matching updater status exists and either check holds, the user only sees a
+            // message and the job is never queued.
+            if (statuses.Any(CachedDelegates.Instance3.IsStatusMatch)
+                && (InstanceHolder382.Invoke(HollowDune.Call(SingletonHolder083.Call(StaticHolder097.Call(nameClosure.TargetGame))))
+                    || InstanceHolder992.Call(SingletonHolder083.Call(StaticHolder097.Call(nameClosure.TargetGame)))))
+            {
+                var messageSite = CallSite<Func<CallSite, object, object>>.Create(
+                    Binder.GetMember(CSharpBinderFlags.None, EmbeddedStrings.ReadString(56268), typeof(GameWorkManager),
+                        new[] { CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, null) }));
+                var textSite = CallSite<Func<CallSite, object, string>>.Create(
+                    Binder.Convert(CSharpBinderFlags.None, typeof(string), typeof(GameWorkManager)));
+                string message = textSite.Target(textSite, messageSite.Target(messageSite, InstanceHolder058.Invoke()));
+
+                await InstanceHolder352.Invoke(message, "", "", "");
+                return;
+            }
+
+            if (!isConfirmed)
+            {
+                // Without confirmation, a job already in the queue is reported and not added a
+                // second time.
+                if (((IEnumerable<GameWork>)SingletonHolder20.Invoke(this)).Any(nameClosure.MatchesGame))
+                {
+                    InstanceHolder129.Call(DuskyFerry.Invoke(), EmbeddedStrings.ReadString(56329));
+                    return;
+                }
+            }
+            else
+            {
+                Holder81.Invoke(this, SingletonHolder1142.Call(nameClosure.TargetGame));
+            }
+
+            LogWorkState(null);
+
+            if (forceRefresh)
+            {
+                if (SingletonHolder0094.Invoke(this) == null)
+                {
+                    if (Holder302.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame))
+                    {
+                        bool removed = SingletonHolder1122.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame);
+                    }
+                    // Puts the job at the front, after removing any earlier copy, so that First()
+                    // selects it as the current job.
+                    SingletonHolder0742.Call(SingletonHolder20.Invoke(this), 0, nameClosure.TargetGame);
+                    SingletonHolder060.Invoke(this, ((IEnumerable<GameWork>)SingletonHolder20.Invoke(this)).First());
+                    try
+                    {
+                        // Cancelling the started job is an expected outcome and is swallowed here.
+                        await StartGameWorkAsync(SingletonHolder0094.Invoke(this));
+                    }
+                    catch (OperationCanceledException)
+                    {
+                    }
+                }
+                else
+                {
+                    // A job already running elsewhere gets this one appended only if it is absent,
+                    // and then runs by the other path.
+                    if (!Holder302.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame))
+                    {
+                        InstanceHolder82.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame);
+                    }
+                    await RunGameWorkAsync2(nameClosure.TargetGame);
+                }
+            }
+            else
+            {
+                await RunGameWorkAsync(nameClosure.TargetGame);
+            }
+        }
+
+        /// <summary>
+        /// Cancels and removes every queued job except the one whose name matches workName; an
+        /// empty or null workName clears them all.
+        /// </summary>
+        public async void ClearAll(string workName)
+        {
+            bool hasUnfinished = false;
+            // Iterates over a snapshot so that removing jobs inside the loop does not modify the
+            // collection being enumerated.
+            foreach (GameWork work in ((IEnumerable<GameWork>)SingletonHolder20.Invoke(this)).ToList())
+            {
+                if (!InstanceHolder0734.Invoke(workName) && InstanceHolder046.Invoke(SingletonHolder1142.Call(work), workName))
+                {
+                    // A kept job leaves the queue non-empty, so messaging must not be reset at the
+                    // end.
+                    hasUnfinished = true;
+                    continue;
+                }
+
+                InstanceHolder129.Call(DuskyFerry.Invoke(), InstanceHolder1073.Invoke(EmbeddedStrings.ReadString(56394), SingletonHolder1142.Call(work)));
+                await StaticHolder006.Invoke(this, SingletonHolder1142.Call(work), ResourceReader.ReadInt32(22900) != 0);
+                // Removal comes only after the awaited cancel step, so each job is still queued
+                // while it is being cancelled.
+                Holder81.Invoke(this, SingletonHolder1142.Call(work));
+            }
+
+            if (!hasUnfinished)
+            {
+                InitializeMessaging();
+            }
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using ElneRex;
+using Fenberia.Data;
+using Fenberia.Data.Models.Games;
+using GalaSoft.MvvmLight;
+using GameUpdateService;
+using Fenberia.Data.GameLaunch;
+using Fenberia.Data.Repositories.Interfaces;
+using Fenberia.Data.Servers;
+using Microsoft.ApplicationInsights;
+using ElneRex.Models.GameIntegration;
+using AldeNo;
+using ElneRex.Modules.Support;
+using ElneRex.Services;
+using ElneRex.Services.Common;
+using ElneRex.Services.GameClient;
+using ElneRex.Services.UserAct;
+using ElneRex.Helpers;
+using ElneRex.Services.RedChase;
+using ElneRex.ViewModel.Modals;
+using Fenberia.Data.Models.Games.Configuration;
+
+
+namespace ElneRex.Helpers
+{
+    public partial class GameWorkManager : ObservableObject, IGameWorkManager
+    {
+        #region GAME WORK CONTROL
+
+        public async Task PauseGameWorkAsync(string gameId, bool skipNotify)
+        {
+            var work = GameWorkList.FirstOrDefault(d => d.GameId == gameId);
+
+            if (work == null)
+            {
+                return;
+            }
+
+            // Pausing also discards the job's progress, so the next report has no stale figures.
+            LogWorkState("");
+            await work.Updater.PauseAsync();
+            work.ClearProgress();
+
+            if (!skipNotify)
+            {
+                ProcessMessageAsync(gameId);
+            }
+        }
+
+        public async Task CancelGameWorkAsync(string gameId, bool skipNotify)
+        {
+            var work = GameWorkList.FirstOrDefault(d => d.GameId == gameId);
+
+            if (work == null)
+            {
+                return;
+            }
+
+            await work.Updater.CancelAsync();
+
+            if (!skipNotify)
+            {
+                ProcessMessageAsync(gameId);
+            }
+        }
+
+        private async void OnUpdaterStatusChanged(object sender)
+        {
+            // Jobs are matched by updater instance, so a status change from an updater no longer
+            // in the list is ignored.
+            var work = GameWorkList.FirstOrDefault(d => object.Equals(d.Updater, sender));
+
+            if (work == null)
+            {
+                return;
+            }
+
+            // The job is finished once the current step is the last in the list, or the updater
+            // has failed or been canceled; in each case the outcome is reported instead of
+            // starting another step.
+            if (work.CurrentStatus == work.UpdaterStatusList.Last()
+                || work.Updater.State == UpdaterState.Failed
+                || work.Updater.State == UpdaterState.Canceled)
+            {
+                ProcessMessageAsync(work.GameId);
+                return;
+            }
+
+            // The step list is rebuilt without the current step, so the list always begins with
+            // the next one. With steps A, B, C and current A, the list becomes B, C and B is the
+            // new current step.
+            var statusList = work.UpdaterStatusList.ToList();
+            statusList.Remove(work.CurrentStatus);
+            work.UpdaterStatusList = statusList;
+            work.CurrentStatus = work.UpdaterStatusList.FirstOrDefault();
+
+            await StartGameWorkAsync(work);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,176 @@
+using CefSharp;
+using Fenberia.Controls;
+using Fenberia.Data;
+using Fenberia.Data.GameSupports;
+using Fenberia.Data.GameSupports.Models;
+using Fenberia.Data.Models.Games;
+using Fenberia.DataService.Games;
+using GalaSoft.MvvmLight;
+using CysaNo;
+using CysaNo.Extensions;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+
+
+
+namespace ElneRex.Helpers
+{
+    public partial class GameWorkManager : ObservableObject, IGameWorkManager
+    {
+        /// <summary>
+        /// Handles a group's start timer running out; e is the server group whose wait ended. It is
+        /// async void, so only OperationCanceledException from the start is absorbed here.
+        /// </summary>
+        private async void Current_Elapsed(object sender, string e)
+        {
+            if (_workingItem == null) return;
+            var finish = _currentGameWorks
+                .FirstOrDefault(work => work.ServerGroup == e);
+            if (finish == null) return;
+            LogWorkState("Current_Elapsed");
+            LogManager.Logger.Error("workingItemGroup:" + _workingItem.ServerGroup + ", finishGroup:" +
+                                    finish.ServerGroup + ".");
+            // The elapsed group is the one in progress. It is dropped only once it has finished
+            // checking or updating, and no other work is started on this tick.
+            if (_workingItem.ServerGroup == finish.ServerGroup)
+            {
+                if (finish.CurrentUpdater.Status == UpdaterSubStatus.Checked ||
+                    finish.CurrentUpdater.Status == UpdaterSubStatus.FileUpdatedFinish)
+                    RemoveGameWork(finish.ServerGroup);
+                return;
+            }
+
+            // An elapsed timer for a different group preempts the current work. Finished work is
+            // left as it is, while work still downloading or speed-testing is paused.
+            switch (_workingItem.CurrentUpdater.Status)
+            {
+                case UpdaterSubStatus.Checked:
+                case UpdaterSubStatus.FileUpdatedFinish:
+                    // Another group is only announced when more than one work is queued; a lone
+                    // finished work has no other group to start.
+                    if (_currentGameWorks?.Count > 1)
+                    {
+                        LogManager.Logger.Error(
+                            Constants.Constants.Message_StartGameTimer_Elapsed_OtherGroupGameStarting);
+                        Dispatcher.CurrentDispatcher.Invoke(
+                            this.OtherGroupGameStarting);
+                    }
+
+                    break;
+                case UpdaterSubStatus.DataUpdating:
+                case UpdaterSubStatus.DataUpdatingStarted:
+                case UpdaterSubStatus.SpeedTestStarted:
+                case UpdaterSubStatus.SpeedTestFinished:
+                    // Subscribes before pausing so the status change raised by Pause reaches
+                    // OnWorkStatusChanged.
+                    _workingItem.CurrentUpdater.StatusChanged +=
+                        OnWorkStatusChanged;
+                    _workingItem.CurrentUpdater.Pause();
+
+                    if (_currentGameWorks.Contains(_workingItem))
+                    {
+                        Dispatcher.CurrentDispatcher.Invoke(
+                            this.OtherGroupGameStarting);
+                    }
+
+                    break;
+            }
+
+            // When every queued work has already run, there is nothing to start next, so messaging
+            // is reinitialized and the rotation below is skipped.
+            if (!_currentGameWorks.Any() || !_currentGameWorks.Any(work => work.IsNotRun()))
+            {
+                LogManager.Logger.Error(
+                    Constants.Constants.Message_StartGameTimer_Elapsed_StartedAllGames);
+                InitializeMessaging();
+                return;
+            }
+
+            // Rotates run or running works to the back until an unrun one leads. The check above
+            // guarantees one exists, so this ends within one pass. For example [A run, B run, C
+            // not run] becomes [C, A, B].
+            while (!_currentGameWorks.First().IsNotRun())
+            {
+                var item = _currentGameWorks.First();
+                _currentGameWorks.Remove(item);
+                _currentGameWorks.Add(item);
+            }
+
+            _workingItem = _currentGameWorks.FirstOrDefault();
+            if (_workingItem == null) return;
+
+            LogManager.Logger.Error("workingItemGroup:" + _workingItem.ServerGroup + " started.");
+
+            try
+            {
+                await StartGameWorkAsync(_workingItem);
+            }
+            catch (OperationCanceledException)
+            {
+            }
+        }
+
+        private async Task RunWork(GameWork item)
+        {
+            LogWorkState("RunWork start");
+            await item.CurrentUpdater.Run();
+
+            // A NotPatchable result leaves the work marked as not running, and every other status
+            // marks it running.
+            if (item.CurrentUpdater.Status == UpdaterSubStatus.NotPatchable)
+                item.IsRunning = false;
+            else
+                item.IsRunning = true;
+            LogWorkState("RunWork end");
+        }
+
+        /// <summary>
+        /// Returns true only when file paths are valid and the blocking-software prompt was not
+        /// declined. Any exception signals a kill, reports an error and returns false.
+        /// </summary>
+        private async Task<bool> Precheck()
+        {
+            try
+            {
+                if (this.IsMultiRunning) return false;
+                if (_currentGameWorks?.Count == 0) return false;
+                if (NotCompleteWorks.Count == 0 || CurrentGameWork == null) return false;
+                var groups = await GroupsByExcutableGameWorks();
+
+                LogManager.Logger.Error(
+                    Constants.Constants.Message_RunGame_Precheck_CheckFilePath);
+                var (isPass, inValidPath) = this.CheckGameFilePath(groups);
+                if (isPass == false)
+                {
+                    LogManager.Logger.ErrorF(
+                        Constants.Constants.Message_RunGame_Precheck_Invalid_FilePath,
+                        inValidPath);
+                    return false;
+                }
+
+                var result = await CheckInBlockingSoftware(groups);
+
+                switch (result)
+                {
+                    // None means no prompt was shown, so it passes just like OK.
+                    case ConfirmWindowResult.OK:
+                    case ConfirmWindowResult.None:
+                        break;
+                    case ConfirmWindowResult.No:
+                        return false;
+                }
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Dispatcher.CurrentDispatcher.Invoke(this.OnKillingSignalled);
+                ErrorReportHelper.SendError("NCGAME_087", ex);
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
+using ElneRex.Language;
+using QuavaVel.Utility;
+using ElneRex.Models.ThirdPartySignIn;
+using AldeNo;
+using System.Net.Http;
+using System.Web;
+using System.Windows;
+using System.Windows.Threading;
+using System.Windows.Controls.Primitives;
+using Fenberia.Data;
+using System.Windows.Controls;
+using Newtonsoft.Json;
+using Formula.Services.SGA;
+using CefSharp;
+using Fenberia.Infrastructure;
+using NPSecurity;
+using TestModule;
+using Microsoft.ApplicationInsights;
+using Microsoft.ApplicationInsights.DataContracts;
+
+namespace ElneRex.Models
+{
+    /// <summary>
+    /// Outcome of registering a device; IsSuccess stays false unless set, so an untouched instance
+    /// reads as a failure.
+    /// </summary>
+    public class DeviceSignupResult
+    {
+        public DeviceSignupResult()
+        {
+
+        }
+
+        public bool IsSuccess { get; set; } = false;
+
+        public string DeviceName { get; set; }
+
+        public string ErrorCode { get; set; }
+
+        /// <summary>
+        /// Read together with ErrorCode when IsSuccess is false.
+        /// </summary>
+        public string UriToResolveError { get; set; }
+    }
+}

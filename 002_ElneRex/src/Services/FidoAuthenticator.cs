@@ -1,0 +1,70 @@
+namespace ElneRex.Services
+{
+    #region Using Directives
+
+    using System;
+    using System.Threading.Tasks;
+    using System.Windows;
+
+    using Core;
+
+    using Fenberia.Data.Annotations;
+    using Fenberia.Data.Enums;
+    using Fenberia.Data.Interfaces;
+
+    using GalaSoft.MvvmLight.Messaging;
+
+    using Microsoft.Practices.ServiceLocation;
+
+    using ElneRex.Common;
+    using ElneRex.Common.Extensions;
+    using ElneRex.Dialogs.SecondaryAuthentication;
+
+    #endregion
+
+    /// <summary>
+    /// Security-key step. The outcome comes from the dialog's result, not from a call to the
+    /// injected service.
+    /// </summary>
+    public class FidoAuthenticator : AuthenticatorBase<IFidoService>
+    {
+        public FidoAuthenticator([NotNull] IFidoService fidoService) : base(fidoService)
+        {
+        }
+
+        public override SecondaryAuthType AuthType => SecondaryAuthType.Fido;
+
+        public override bool CanNext => false;
+
+        public override async Task<bool> AuthenticateAsync(SecondaryAuthContext context)
+        {
+            try
+            {
+                MessageBoxWindow.ShowDialog(LocalizeHelper.Instance.GetApi(ErrorCodes.GUEST_USER_CORRECTT));
+                // A fresh key is requested on every call. If no window is resolved, the step fails
+                // without showing anything.
+                var fidoControl = ServiceLocator.Current.GetInstance<FidoWindow>(Guid.NewGuid().ToString());
+
+                if (fidoControl == null)
+                {
+                    return false;
+                }
+
+                fidoControl.DataContext = new FidoViewModel(context.SessionId);
+
+                // Only an explicit true from the page counts as success. Both false and null, such
+                // as a dialog closed without a result, report failure.
+                var result = await this.NewPage(fidoControl, null);
+
+                return result == true;
+            }
+            catch (Exception e)
+            {
+                // Any exception is shown as a system error with a retry hint and reported as a
+                // failed step rather than rethrown.
+                MessageBoxWindow.ShowDialog(AppContext.Host.Language.System_Error, AppContext.Host.Language.Retry);
+                return false;
+            }
+        }
+    }
+}

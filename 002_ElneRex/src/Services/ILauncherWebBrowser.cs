@@ -1,0 +1,13 @@
+using System.Threading.Tasks;
+using Fenberia.Data;
+
+namespace ElneRex.Services
+{
+	public interface ILauncherWebBrowser
+	{
+		/// <summary>
+		/// The title defaults to null when no title is supplied.
+		/// </summary>
+		Task NavigateAsync(UriInfo uri, string title = null);
+	}
+}

@@ -1,0 +1,43 @@
+namespace ElneRex.Services
+{
+    #region Using Directives
+
+    using System;
+    using System.Threading.Tasks;
+
+    using Fenberia.Data;
+    using Fenberia.Data.Helpers;
+    using Fenberia.Data.Models;
+
+    using ElneRex.Common;
+    using ElneRex.Common.Extensions;
+
+    #endregion
+
+    public class LauncherWebBrowser : ILauncherWebBrowser
+    {
+        public async Task NavigateAsync(UriInfo info, string title = null)
+        {
+            if (info == null || string.IsNullOrEmpty(info.Url))
+            {
+                throw new ArgumentNullException(AppContext.Host.Language.Url_Empty);
+            }
+            var url = await OuterUri.GetAuthorizedUrl(AppContext.Host.Auth, info.Url, AppContext.AuthServerUrl);
+            // Links that need the token go to the launcher's own view through a message. The rest
+            // open through OuterUri.
+            if (!info.NoTokenIsOk)
+            {
+                // A null title is sent as an empty string so the data always has both entries.
+                var waitMessage = title ?? string.Empty;
+                var open = new CommonData();
+                open.Add(HUDDataHelper.Url, url);
+                open.Add(HUDDataHelper.Title, waitMessage);
+                MessagesHelper.Instance.Send<CommonData>(open);
+            }
+            else
+            {
+                await OuterUri.Open(url);
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+namespace ElneRex.Settings
+{
+    /// <summary>
+    /// Per-game settings record. GameId and Language start null and Is32Bit starts false, so a
+    /// fresh instance carries only defaults.
+    /// </summary>
+    public class GameSetting
+    {
+        private string _gameId;
+        private string _language;
+        private bool _is32Bit;
+
+        public GameSetting() { }
+
+        public string GameId
+        {
+            get { return _gameId; }
+            set { _gameId = value; }
+        }
+
+        public string Language
+        {
+            get { return _language; }
+            set { _language = value; }
+        }
+        public bool Is32Bit
+        {
+            get { return _is32Bit; }
+            set { _is32Bit = value; }
+        }
+    }
+}

@@ -1,0 +1,248 @@
+using GalaSoft.MvvmLight;
+
+using ElneRex.Settings;
+
+namespace ElneRex.ViewModels
+{
+    using System;
+    using System.IO;
+    using System.Linq;
+    using System.Net;
+    using System.Net.Security;
+    using System.Threading.Tasks;
+    using Core;
+    using Fenberia.Data;
+    using Fenberia.Data.Annotations;
+    using Fenberia.Data.AppLanguages;
+    using Launcher;
+    using NCLogging;
+    using PathUtil;
+
+    public partial class LauncherServiceLocator : ViewModelBase, ILauncherServiceProvider
+    {
+        public ApiGate GetApiGate()
+        {
+            // The gate is built once and reused; later calls keep the hardware id, URL file and
+            // region from the first call even if ContextGame changes.
+            if (apiGate is object)
+                return apiGate;
+
+            string localIpAddress = SystemNetworkInfo.GetLocalIpAddress();
+            NCLogger.WriteInfo("Read Api Gate URL File", localIpAddress);
+
+            cachedHardwareId = SystemNetworkInfo.GetHardwareId();
+            // This handler is added again on every first creation of the gate and it only accepts
+            // certificates with no policy errors, so any handler that tolerates errors is
+            // overruled for every connection in the process.
+            ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None;
+
+            string apiGateUrlFile = Path.Combine(GetRootPath(), ContextGame.ServiceName + "URL.txt");
+
+            apiGate = new ApiGate(ContextGame.ServiceName, ContextGame.ServiceRegion, (int)ContextGame.RegionType, cachedHardwareId, apiGateUrlFile, "1_6_1_0", 0, "ElneRex", LauncherSetting.Instance.Version, null);
+            return apiGate;
+        }
+
+        private ContentDownloader GetOrCreateDownloader()
+        {
+            // The hardware id is read again on each call even when the downloader already exists,
+            // so the cached value follows the latest read.
+            cachedHardwareId = SystemNetworkInfo.GetHardwareId();
+            return contentDownloader = contentDownloader ?? new ContentDownloader(ContextGame.ServiceName, LauncherInfo.RootPath, LauncherInfo.Version, cachedHardwareId, "Launcher");
+        }
+
+        private LocalPathProvider GetOrCreatePathProvider()
+        {
+            return authInfo = authInfo ?? new LocalPathProvider(ContextGame.InstallPath);
+        }
+
+        private AppLanguage GetGameLanguage(Game g)
+        {
+            // The saved choice is read before the multi-language check so an unknown game id still
+            // yields null settings instead of failing.
+            var s = LauncherSetting.Instance.GameSettings.GetOrDefault(g.GameId);
+            string lookupLanguageCode = s?.SelectedAppLanguage;
+            if (!g.IsMultiLanguage)
+            {
+                return null;
+            }
+
+            if (!string.IsNullOrEmpty(lookupLanguageCode))
+            {
+                var language = g.AppLanguages.FirstOrDefault(l => l.AppLanguageCode == lookupLanguageCode);
+
+                if (!(language is null))
+                {
+                    return language;
+                }
+            }
+
+            // Falls back to the first listed language when nothing is saved or the saved code is
+            // no longer offered; this throws if the game lists no languages.
+            return g.AppLanguages.First();
+        }
+
+        private IGameUpdater CreateGameUpdater([NotNull] Game game)
+        {
+            if (game is null)
+            {
+                throw new ArgumentNullException($"{nameof(game)}");
+            }
+
+            // Game type zero gets a localizable patcher in the game's default language rather than
+            // the language picked by GetGameLanguage; every other type comes from the repository.
+            IGameUpdater gameUpdater = game.GameType != 0 ? GameUpdaterRepository.CreateGameUpdaterInstance(game) : new LocalizableGamePatcher(game, game.DefaultAppLanguage.AppLanguageCode, game.DefaultAppLanguage.CustomSoundLanguageCode);
+            gameUpdater.RunOnSite = LauncherInfo.RunOnSiteCode != 0;
+            gameUpdater.PatchPath = GameSetting.GetPatchPath(game.GameCode);
+            gameUpdater.InstanceId = LauncherInfo.InstanceId;
+            gameUpdater.LauncherGameId = ContextGame.GameId;
+            gameUpdater.AccountId = LauncherSetting.Instance.AccountId.ToString();
+            // The memo ends in 1 in test mode and 0 otherwise, so patch requests can be told apart
+            // by launcher mode.
+            gameUpdater.Memo = LauncherSetting.Instance.IsTestMode ? "Launcher,1" : "Launcher,0";
+
+            return gameUpdater;
+        }
+
+        /// <summary>
+        /// 유저설정 폴더 얻기
+        /// </summary>
+        public static string GetRootPath()
+        {
+            return NCFileUserPath.SetRootPath(Launcher.Instance.Environment);
+        }
+
+        private void ReleaseSession()
+        {
+            if (cachedLauncherService is null)
+            {
+                return;
+            }
+
+            // A failing dispose is logged and swallowed so the session reference is still cleared
+            // below.
+            try
+            {
+                cachedLauncherService.Dispose();
+            }
+            catch (Exception e)
+            {
+                NCLogger.Instance.Write(e);
+
+                NCLogger.WriteDebug("LauncherServiceLocator.CancelPreviousIpAuthVerifying() End Debug Location");
+            }
+
+            cachedLauncherService = null;
+        }
+
+        /// <summary>
+        /// 아이피 제재 번호 발송
+        /// </summary>
+        public async Task<IpAuthCodeResult> SendIpAuthCodeAsync()
+        {
+            // These IP calls need GetApiGate to have run first; before that the gate is null.
+            return await apiGate.SendIpAuthCodeAsync();
+        }
+
+        /// <summary>
+        /// 아이피 제재 코드 유효성 확인
+        /// </summary>
+        public async Task<VerifyResult> VerifyIpAuthCodeAsync(string ipAuthCode)
+        {
+            return await apiGate.VerifyIpAuthCodeAsync(ipAuthCode);
+        }
+
+        /// <summary>
+        /// 아이피 제제 인증 정보 저장
+        /// </summary>
+        public async Task<SaveIpResult> SaveMyIpAsync()
+        {
+            return await apiGate.SaveMyIpAsync();
+        }
+
+        /// <summary>
+        /// 세션을 생성합니다. (로그인)
+        /// </summary>
+        public async Task<ValidateResult> LoginAsync(string loginName, string password)
+        {
+            return await AccountValidator.ValidateAccountAsync(loginName, password).ConfigureAwait(true);
+        }
+
+        /// <summary>
+        /// 세션 생성에 필요한 정보가 클라이언트에 저장되어 있는 경우 로그인 (자동로그인)
+        /// </summary>
+        public async Task<ValidateResult> ResumeLoginAsync()
+        {
+            return await AccountValidator.ResumeValidateAccountAsync(false).ConfigureAwait(true);
+        }
+
+        /// <summary>
+        /// 페이스북, 구글 계정으로 로그인
+        /// </summary>
+        /// <param name="authnToken">인증 토큰</param>
+        /// <param name="providerCode">인증 방식</param>
+        public async Task<ValidateResult> LoginWithSocialMediaAsync(string authnToken, string providerCode = "np")
+        {
+            return await AccountValidator.ValidateAccountWithAuthTokenAsync(authnToken, authProviderCode: providerCode).ConfigureAwait(true);
+        }
+
+        /// <summary>
+        /// 계정 이벤트 교체
+        /// </summary>
+        private void RebindSessionEvent()
+        {
+            var service = GetOrCreateService();
+
+            if (service is null)
+            {
+                return;
+            }
+
+            // Removing before adding keeps exactly one subscription when this runs more than once.
+            service.Kicked -= OnServiceError;
+
+            service.Kicked += OnServiceError;
+        }
+
+        /// <summary>
+        /// 계정 발급자를 생성한다.
+        /// </summary>
+        private AccountValidator CreateAccountValidator()
+        {
+          AccountValidator result;
+          switch (ServiceRegionSelector.CurrentServiceRegion)
+          {
+            case ServiceRegionType.Staging:
+              result = new E1AccountValidator();
+              break;
+
+            case ServiceRegionType.Alpha:
+              result = new AlphaAccountValidator();
+              break;
+
+            case ServiceRegionType.Beta:
+              result = new BetaAccountValidator();
+              break;
+
+            // Any region other than the three test stages, including an unrecognized one, signs in
+            // against production.
+            default:
+              result = new ProductionAccountValidator();
+              break;
+          }
+          return result;
+        }
+
+        /// <summary>
+        /// 로그아웃 합니다.
+        /// </summary>
+        public async Task<bool> SignOutAsync()
+        {
+            // Continuation may leave the UI thread, unlike the sign-in calls, so the code after
+            // this must not touch UI state.
+            await AccountValidator.SignOutAsync(false).ConfigureAwait(false);
+
+            NCLogger.Instance.Write(NCLoggingLocation.All, LogLevel.Info, "Sign out is completed successfully", this);
+            return true;
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using CefSharp;
+using Core;
+using Fenberia.Data;
+using Fenberia.Infrastructure;
+using Fenberia.Infrastructure.Helpers;
+using GameUpdateService.Updaters.Lineage1.Exceptions;
+using MPlayerAgentRemoteNet;
+using ElneRex.CefHandlers;
+using L1ExceptionCode = PRIRAVIO.Lineage1.ExceptionCode;
+
+namespace ElneRex.ViewModels {
+    public partial class MainWindowViewModel : LauncherViewModelBase {
+        /// <summary>
+        /// Returns true only when the error dialog was shown, meaning the outer code is a module
+        /// update failure and the Lineage1 code is a module or process failure. Any other
+        /// combination returns false and is left to the caller.
+        /// </summary>
+        private async Task<bool> HandleL1UpdateExceptionAsync(L1UpdateException updateException)
+        {
+            if (updateException.ExceptionCode != ExceptionCode.UPDATE_MODULE_UPDATE_FAILED)
+            {
+                return false;
+            }
+            switch (updateException.L1ExceptionCode)
+            {
+                case L1ExceptionCode.UPDATE_MODULE_UPDATE_FAILED:
+                case L1ExceptionCode.UPDATE_PROCESS_FAILED:
+                    await AppNavigatorCore.ShowErrorDialog((string)MPlayerApp.Language.Message, "");
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// This is an async void event handler. Each branch may resume after an await, by which
+        /// time the watched properties can have changed again.
+        /// </summary>
+        private async void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            string propertyName = e.PropertyName;
+            if (propertyName == "")
+            {
+                if (WebBrowser == null)
+                {
+                    return;
+                }
+                // Removing before adding keeps a repeated property change from attaching the same
+                // handler twice, which would make it fire twice per event.
+                WebBrowser.LoadError -= OnLoadErrorAsync;
+                WebBrowser.LoadError += OnLoadErrorAsync;
+                WebBrowser.LoadingStateChanged -= OnLoadingStateChanged;
+                WebBrowser.LoadingStateChanged += OnLoadingStateChanged;
+                // Popups take their position from the first rectangle of the active window and
+                // their size from the second.
+                Tuple<Rect, Rect, Rect, Rect> windowRects = ScreenHelper.GetWindowRects(Application.Current.Windows.OfType<Window>().FirstOrDefault((Window w) => w.IsActive));
+                // Floor before converting, so 10.7 becomes 10, because Convert.ToInt32 alone would
+                // round it up to 11.
+                CefSharp.Structs.Rect popupRect = new CefSharp.Structs.Rect(
+                    Convert.ToInt32(Math.Floor(windowRects.Item1.X)),
+                    Convert.ToInt32(Math.Floor(windowRects.Item1.Y)),
+                    Convert.ToInt32(Math.Floor(windowRects.Item2.Width)),
+                    Convert.ToInt32(Math.Floor(windowRects.Item2.Height)));
+                WebBrowser.LifeSpanHandler = new PopupHandler { PopupRect = popupRect };
+                NavigationRequestHandler requestHandler = new NavigationRequestHandler(WebBrowser);
+                // The handler is newly created here, so the removal only guards the pattern.
+                requestHandler.NavigationRequested -= NavigateToUrlAsync;
+                requestHandler.NavigationRequested += NavigateToUrlAsync;
+                WebBrowser.RequestHandler = requestHandler;
+                Launcher launcher = await LauncherService.Instance.GetLauncherAsync();
+                MainLoadHandler mainLoadHandler = MainLoadHandler.Create(launcher.Id);
+                mainLoadHandler.FrameLoadEnd -= OnFrameLoadEnd;
+                mainLoadHandler.FrameLoadEnd += OnFrameLoadEnd;
+                WebBrowser.LoadHandler = mainLoadHandler;
+                WebBrowser.DownloadHandler = new FileDownloadHandler();
+                WebBrowser.MenuHandler = ContextMenuHandlerFactory.Create();
+                // The handlers are wired even without a URL, so a later load uses them.
+                if (string.IsNullOrEmpty(currentUrl))
+                {
+                    return;
+                }
+                WebBrowser.Load(currentUrl);
+            }
+            else if (propertyName == "")
+            {
+                if (SelectedGameGroup == null)
+                {
+                    return;
+                }
+                IGameUpdater updater = SelectedGameGroup.Game.Updater;
+                if (updater != null && updater.Status == UpdateStatus.NeedUpdate
+                    && SelectedGameGroup.Game != null && SelectedGameGroup.Game.IsInstalled)
+                {
+                    // A false result stops the switch, so the browser, cache and saved last game
+                    // stay untouched.
+                    if (!await CheckForUpdatesAsync())
+                    {
+                        return;
+                    }
+                }
+                else
+                {
+                    // With no pending update, the view state is reset before switching.
+                    InitializeViewState();
+                }
+                // The old page is torn down before the new game group is announced.
+                DisposeWebBrowser();
+                ImageCacheHelper.Prefetch(SelectedGameGroup.Theme.BackgroundUrl);
+                LauncherService.Instance.SetSelectedGameGroup(SelectedGameGroup);
+                GameSettings.SaveLastGame(SelectedGameGroup.Game.Name);
+                LauncherLogger.Instance.Info(string.Concat("", SelectedGameGroup.Game.Name));
+                MessengerInstance.Send<GameGroup>(SelectedGameGroup);
+            }
+            else if (propertyName == "")
+            {
+                // No notice is shown while minimized or when there is none.
+                if (IsMinimized || CurrentNotice == null)
+                {
+                    return;
+                }
+                UpdateBackgroundImage();
+                ShowMessageAsync(SelectedGameGroup.Game.Name, CurrentNotice.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Core;
+using Fenberia.Data;
+using Fenberia.Data.Enums;
+using Microsoft.CSharp.RuntimeBinder;
+
+namespace ElneRex.ViewModels
+{
+	public partial class MainWindowViewModel : LauncherViewModelBase
+	{
+		#region SetupAppAsync
+
+		/// <summary>
+		/// Any exception while loading is logged and swallowed, so the view model can be left with
+		/// partial state, such as a launcher but no game groups.
+		/// </summary>
+		public async Task SetupAppAsync( )
+		{
+			try {
+				launcher = await LauncherDataService.Current.GetLauncherAsync( );
+				if (launcher != null) {
+					HasNotice = string.IsNullOrEmpty( launcher.Notice ) == (ResourceReader.ReadInt32( 13404 ) != 0);
+					LauncherTheme.Apply( launcher.Theme );
+				}
+				GameGroups = await LauncherDataService.Current.GetGameGroupsAsync( ResourceReader.ReadInt32( 13408 ) != 0, null );
+				GameActivityMonitor.Instance.Watch( GameGroups, gameActivitySubscriber.Callback );
+
+				var lastGameName = LauncherSettings.Default.LastGameName;
+				if (!string.IsNullOrEmpty( lastGameName )) {
+					// A saved name that matches no game falls back to the first group, which is
+					// null if there are no groups.
+					SelectedGameGroup = GameGroups.FirstOrDefault( group => group.Games.Any( game => game.Name == lastGameName ) )
+						?? GameGroups.FirstOrDefault( );
+				} else {
+					SelectedGameGroup = GameGroups.FirstOrDefault( IsGroupVisible )
+						?? GameGroups.FirstOrDefault( );
+				}
+
+				foreach (var group in GameGroups) {
+					foreach (Game game in group.Games) {
+						// Removing the handler before adding it keeps each game at one
+						// subscription when setup runs again on the same game objects.
+						game.Runtime.ErrorOccurred -= OnErrorReported;
+						game.Runtime.ErrorOccurred += OnErrorReported;
+						game.Runtime.GameSelected -= OnGameSelected;
+						game.Runtime.GameSelected += OnGameSelected;
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Logger.Error( ex );
+			}
+		}
+
+		#endregion
+		private async void OnStart( object param )
+		{
+			// A failed account refresh stops the start before any version check or launch.
+			if (!await RefreshAccountAsync( ))
+				return;
+
+			if (Environment.OSVersion.Version.Major < ResourceReader.ReadInt32( 13320 )) {
+				// The message text is read from Localization.Strings by a member name resolved at
+				// run time, then converted to a string.
+				var getText = CallSite<Func<CallSite, object, object>>.Create(
+					Binder.GetMember( CSharpBinderFlags.None, EmbeddedStrings.ReadString( 44999 ), typeof( MainWindowViewModel ),
+						new[] { CSharpArgumentInfo.Create( CSharpArgumentInfoFlags.None, null ) } ) );
+				var toString = CallSite<Func<CallSite, object, string>>.Create(
+					Binder.Convert( CSharpBinderFlags.ConvertExplicit, typeof( string ), typeof( MainWindowViewModel ) ) );
+				string message = toString.Target( toString, getText.Target( getText, Localization.Strings ) );
+				await ConfirmWindow.ShowAsync( message, "", "", "" );
+				return;
+			}
+
+			try
+			{
+				LauncherDataService.Current.Prepare( );
+				GameRunner.Start( LauncherDataService.Current.SelectedGame.StartArguments );
+			}
+			catch (Exception ex) {
+				Logger.Error( ex );
+				await ErrorWindow.ShowAsync( (NCLauncherError)ResourceReader.ReadInt32( 13364 ), ErrorWindow.DefaultTitle,
+					ResourceReader.ReadInt32( 13368 ) != 0, null );
+			}
+			// This runs after a successful start and after a handled failure, but not on the early
+			// returns above.
+			UsageTracker.Current.Commit( );
+		}
+	}
+}

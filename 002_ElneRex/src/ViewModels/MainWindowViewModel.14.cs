@@ -1,0 +1,125 @@
+using System;
+using System.Linq;
+using ElneRex.Source.Views;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+using GalaSoft.MvvmLight.CommandWpf;
+using GameInfoService.Models;
+using GameInfoService.Services;
+using Fenberia.Controls.Navigation;
+using Fenberia.Controls.SecureWebBrowser;
+using Fenberia.Common;
+using Fenberia.PanelResource;
+using Fenberia.PanelResource.Errors;
+using Fenberia.PanelResource.UI;
+using Fenberia.Infrastructure;
+using ElneRex.Navigation;
+using ElneRex.NetworkBenchmark;
+using ElneRex.Source.DataInterfaces;
+using ElneRex.Workers;
+using AldeNo;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Fenberia;
+using Fenberia.Data;
+using Fenberia.Services;
+using Fenberia.Update.Workers;
+using Fenberia.WorkFlow;
+using ElneRex.Source.Models;
+using ElneRex.Update;
+using ElneRex.ViewModels.NavigationDataObjects;
+
+
+using ElneRex.Util;
+using RestSharp;
+using CefSharp;
+using System.Security.Cryptography;
+using System.Windows.Controls.Primitives;
+using Fenberia.Update.Infrastructure;
+using Fenberia.Update.Models;
+using MessageBox = System.Windows.MessageBox;
+using ElneRex.Views.Controls.LoginPanel;
+using ElneRex.Views.Controls;
+using ElneRex.Views.UpdateFilesViewPage;
+using Result = Fenberia.WorkFlow.Result;
+using Timer = System.Timers.Timer;
+using GalaSoft.MvvmLight.Ioc;
+using GalaSoft.MvvmLight.Extras.ViewModels;
+using GameUpdateService;
+using GameUpdateService.Models.Game;
+using GameUpdateService.Services;
+using Microsoft.ApplicationInsights.Channel;
+using Microsoft.ApplicationInsights.DataContracts;
+using Formula.Services;
+using ElneRex.Services;
+using Fenberia.Game;
+using Core;
+
+namespace ElneRex.ViewModels {
+    /// <summary>
+    /// MainWindowViewModel
+    /// </summary>
+    public partial class MainWindowViewModel : LauncherViewModelBase
+    {
+        /// <summary>
+        /// Prepares and loads the page for the signed-in player; every early return leaves the
+        /// browser unloaded and the popup area unchanged.
+        /// </summary>
+        private async Task UpdateNcCollectItemAsync(Uri address, string accessToken)
+        {
+            if (address == null)
+                return;
+
+            if (CommunicationCenter.Instance.GetCurrentRegionId().Equals(ServiceRegions.NCS))
+                return;
+
+            var getUserProfileResult = await CommunicationCenter.Instance
+                .GetUserProfileAndRegistrationCode();
+            if (!await HandleProfileAsync(getUserProfileResult))
+                return;
+
+            // If no window is active, FirstOrDefault passes null to GetScreenRectInfo.
+            var overlayRect = GetScreenRectInfo(Application.Current.Windows.OfType<Window>()
+                .FirstOrDefault(window => window.IsActive));
+
+            if (NcCollectBrowser.LifeSpanHandler == null)
+                return;
+
+            // The cast throws if the handler is set but is not a PopupHandler.
+            var popupHandler = (PopupHandler)NcCollectBrowser.LifeSpanHandler;
+            // Rounds the screen position and size to whole pixels, e.g. X 100.6 and Width 1919.5
+            // become 101 and 1920.
+            popupHandler.OverlayRect = new CefSharp.Structs.Rect(
+                Convert.ToInt32(Math.Round(overlayRect.Item1.X)),
+                Convert.ToInt32(Math.Round(overlayRect.Item1.Y)),
+                Convert.ToInt32(Math.Round(overlayRect.Item2.Width)),
+                Convert.ToInt32(Math.Round(overlayRect.Item2.Height)));
+            // The token is inserted as given, without URL encoding.
+            var url = string.Format("{0}?token={1}", address, accessToken);
+
+            var retryCnt = 10;
+            for (var i = 0; i < retryCnt; i++)
+            {
+                try
+                {
+                    // retryCnt stays 10, so this check is always true and every attempt, including
+                    // the first, waits 300 ms; ten attempts can take about 3 seconds.
+                    if (retryCnt > 1)
+                        await Task.Delay(300);
+
+                    NcCollectBrowser.Load(url);
+                    // Leaves the loop after the first Load call that does not throw; a load that
+                    // fails later without throwing is not retried.
+                    break;
+                }
+                catch (Exception ex)
+                {
+                    // Failures are only logged; if all ten attempts throw, the method returns
+                    // normally.
+                    Logger.Instance.Error(ex);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,174 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using GalaSoft.MvvmLight.Command;
+using Fenberia.Data;
+using ElneRex.Infrastructure;
+using ElneRex.Models.MPlayer;
+using GameActivitySubscriber = ElneRex.Services.GameActivity.GameActivitySubscriber;
+
+namespace ElneRex.ViewModels
+{
+    public partial class MainWindowViewModel : LauncherViewModelBase
+    {
+        /// <summary>
+        /// Backed by the isBusy field, so setting this property raises change notification under
+        /// this name, while anything else that writes isBusy reads back here.
+        /// </summary>
+        public bool IsSelectedGameInstalled
+        {
+            get => isBusy;
+            set => Set(() => IsSelectedGameInstalled, ref isBusy, value);
+        }
+
+        /// <summary>
+        /// Shares the isNavigating field, so its value follows whatever writes that field.
+        /// </summary>
+        public bool ShowErrorText
+        {
+            get => isNavigating;
+            set => Set(() => ShowErrorText, ref isNavigating, value);
+        }
+
+        public System.Windows.WindowState MainWindowState
+        {
+            get => windowState;
+            set => Set(() => MainWindowState, ref windowState, value);
+        }
+
+        public Thickness BrowserMargin
+        {
+            get => browserMargin;
+            set => Set(() => BrowserMargin, ref browserMargin, value);
+        }
+
+        public string BrowserLoadErrorTooltipText
+        {
+            get => browserLoadErrorTooltipText;
+            set => Set(() => BrowserLoadErrorTooltipText, ref browserLoadErrorTooltipText, value);
+        }
+
+        /// <summary>
+        /// Shares the isSubPageOpen field, so its value follows whatever writes that field.
+        /// </summary>
+        public bool ShowErrorRefreshButton
+        {
+            get => isSubPageOpen;
+            set => Set(() => ShowErrorRefreshButton, ref isSubPageOpen, value);
+        }
+
+        public bool IsOpenAuthDashboard
+        {
+            get => isOpenAuthDashboard;
+            set => Set(() => IsOpenAuthDashboard, ref isOpenAuthDashboard, value);
+        }
+
+        /// <summary>
+        /// False when SecondaryAuthentication is null or empty, so a null list never throws here.
+        /// </summary>
+        public bool HasSecondaryAuthService => _launcherDataManager.SecondaryAuthentication?.Any() == true;
+
+        public ICommand OpenMPlayerCommand
+        {
+            get => openMPlayerCommand;
+            set => openMPlayerCommand = value;
+        }
+
+        public ICommand LogoutCommand
+        {
+            get => logoutCommand;
+            set => logoutCommand = value;
+        }
+
+        public ICommand TooltipClickedCommand
+        {
+            get => tooltipClickedCommand;
+            set => tooltipClickedCommand = value;
+        }
+
+        /// <summary>
+        /// Reports why the selected game cannot start, checked in order: an uninstalled game gives
+        /// NotInstalled before the updater state is looked at. Only the checking and patching
+        /// states give Updating; any other updater state, or none, gives Ok.
+        /// </summary>
+        private StartGameResponseCodes ResolveStartGameResponse(Game selectedGame)
+        {
+            if (selectedGame.Status.IsInstalled == false)
+            {
+                return StartGameResponseCodes.NotInstalled;
+            }
+
+            // The updater state comes from SelectedGameGroup, not from selectedGame. When
+            // SelectedGameGroup is null, updaterStatus is null, matches neither updating state and
+            // so gives Ok.
+            var updaterStatus = SelectedGameGroup?.Game.Status.UpdaterStatus;
+
+            if (updaterStatus == UpdaterStatus.CheckingGame || updaterStatus == UpdaterStatus.PatchingGame)
+            {
+                return StartGameResponseCodes.Updating;
+            }
+
+            return StartGameResponseCodes.Ok;
+        }
+
+        private void OnWatchedPropertyChanged(object _, PropertyChangedEventArgs e)
+        {
+            var propertyName = e.PropertyName;
+            // Only a change to "Game" rebuilds the view state; every other property name is
+            // ignored.
+            if (propertyName == "Game") InitializeViewState();
+        }
+
+        private void UpdateBackgroundImage()
+        {
+            // Each early return leaves the current background unchanged instead of clearing it.
+            if (SelectedGameGroup == null || SelectedWebsite == null) return;
+
+            var gameGroup = SelectedGameGroup.Game;
+            if (gameGroup == null) return;
+
+            var firstMenuItem = gameGroup.MenuItems.FirstOrDefault();
+            if (firstMenuItem == null) return;
+
+            // Reference equality: the primary background is used only while the selected site is
+            // the group's first menu item; any other selection gets the secondary image.
+            var backgroundName = SelectedWebsite == firstMenuItem ? PrimaryBackgroundImageName : SecondaryBackgroundImageName;
+
+            BackgroundImage = ThemeManager.Current.GetBackgroundImagePath(backgroundName, gameGroup.Key);
+        }
+
+        private void RegisterSubscriptions()
+        {
+            PropertyChanged += OnPropertyChangedAsync;
+
+            RefreshCommand = new RelayCommand(StartRefresh);
+            InitializeCommand = new RelayCommand(StartInitialize);
+            RestoreWindowStateCommand = new RelayCommand(SetWindowStateFromSettings);
+            ToggleWindowStateCommand = new RelayCommand(ToggleWindowState);
+            SaveCommand = new RelayCommand<bool>(SaveAsync);
+            CloseCommand = new RelayCommand(InitializeAsync);
+            MenuItemCommand = new RelayCommand<object>(HandleMenuItemInvoked);
+            SelectFirstMenuItemCommand = new RelayCommand(SelectFirstMenuItem);
+            RefreshBrowserCommand = new RelayCommand(RefreshBrowser);
+            // Back and forward pass CanGoBack and CanGoForward, so each button is enabled only
+            // when its check returns true.
+            BackCommand = new RelayCommand(GoBack, CanGoBack);
+            ForwardCommand = new RelayCommand(GoForward, CanGoForward);
+            GameSelectionChangedCommand = new RelayCommand(RefreshGameSelectionState);
+            BuffToonCommand = new RelayCommand(RefreshBuffToonState);
+            RefreshRequestedCommand = new AsyncRelayCommand(OnRefreshRequestedAsync);
+            GameGroupChangedCommand = new AsyncRelayCommand<GameGroup>(OnGameGroupChangedAsync);
+
+            gameActivitySubscriber = new GameActivitySubscriber()
+                .Subscribe();
+        }
+
+        public void HideAllSubViews()
+        {
+            ShowSettings = false;
+            ShowProfile = false;
+        }
+    }
+}

@@ -1,0 +1,441 @@
+using CefSharp;
+using Fenberia.Extensions;
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Threading;
+using GameLogic;
+using CysaNoCommon;
+using CysaNoCommon.IPC;
+using ElneRex.Controls;
+using ElneRex.Extensions;
+using ElneRex.Models;
+using ElneRex.UserControls;
+using ElneRex.Utility;
+using AldeNo;
+using NP.Sdk.Account;
+using NP.Sdk.License;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+
+namespace ElneRex.ViewModels
+{
+    public partial class MainWindowViewModel : LauncherViewModelBase
+    {
+        private bool TryGetWindowOffset(int x, int y, out Offset outsideOffset)
+        {
+            outsideOffset = new Offset();
+            // Only a window whose Name is exactly "MainWindow" is used; if none is open, the
+            // offset stays default and the method returns false.
+            var mainWindow = Application.Current.Windows.OfType<Window>().FirstOrDefault(obj => obj.Name == "MainWindow");
+            if (mainWindow == null)
+            {
+                return false;
+            }
+
+            // A false result here also leaves outsideOffset at its default value, so callers must
+            // check the return value before reading it.
+            if (!WpfUtils.ClientPosition(mainWindow, out var clientControl, out var clientRect))
+            {
+                return false;
+            }
+
+            outsideOffset.Left = clientRect.Left + clientControl.ActualWidth;
+            // Top is the window height minus y minus x, so the x argument shifts the result
+            // vertically, not horizontally. With ActualHeight 1080, y 40 and x 10, Top is 1030.
+            // Left ignores both arguments and is the client area's left edge plus its width.
+            outsideOffset.Top = (mainWindow.ActualHeight - y) - x;
+            return true;
+        }
+
+        private bool CanGoBack()
+        {
+            return NavigationBrowser == null ? false : NavigationBrowser.CanGoBack;
+        }
+
+        private bool CanGoForward()
+        {
+            return NavigationBrowser == null ? false : NavigationBrowser.CanGoForward;
+        }
+
+        private void GoForward()
+        {
+            if (NavigationBrowser == null)
+            {
+                return;
+            }
+
+            if (NavigationBrowser.CanGoForward)
+            {
+                NavigationBrowser.GoForward();
+            }
+        }
+
+        private void GoBack()
+        {
+            if (NavigationBrowser == null)
+            {
+                return;
+            }
+
+            if (NavigationBrowser.CanGoBack)
+            {
+                NavigationBrowser.GoBack();
+            }
+        }
+
+        private void RefreshBrowser()
+        {
+            NavigationWebBrowser browser = NavigationBrowser;
+            if (browser == null)
+            {
+                return;
+            }
+
+            browser.RefreshBrowser();
+        }
+
+        private async void InitializeAsync2()
+        {
+            WindowSizeHeight = 1080.0;
+            WindowSizeWidth = 1920.0;
+        }
+
+        private async void RefreshAsync()
+        {
+            this.IsWindowFocused = true;
+            await this.CloseAsync();
+        }
+
+        private async void SaveAsync(bool isUseNcStarter = false)
+        {
+            // A false result from Start(0) is when the loading animation starts. End is called
+            // only after LoadAsync finishes, including on its early returns.
+            if (!this.loadingDelay.Start(0))
+            {
+                Reflection.ReflectionUtils.DoCallMethodSafe(this, "StartLoadingAnimation", false, true);
+            }
+
+            await this.LoadAsync(isUseNcStarter);
+            Reflection.ReflectionUtils.DoCallMethodSafe(this, "InternalWindow_Deactivated", null, null);
+            this.loadingDelay.End();
+        }
+
+        private async Task LoadAsync(bool isUseNcStarter = false)
+        {
+            try
+            {
+                string empty = string.Empty;
+                if (string.IsNullOrEmpty(ServerInfo.FlightServer))
+                {
+                    Logger.Error(this, "The flight server is null or empty.");
+                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
+                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LanguageResource.GameUpdateFailCaption, LanguageResource.GameUpdateFailContent, null);
+                }
+                else
+                {
+                    Offset offset;
+                    // With 0 and 0, Top is the full height of the main window.
+                    // postGameUpdateOffset keeps its previous value when the lookup fails.
+                    if (this.TryGetWindowOffset(0, 0, out offset))
+                    {
+                        postGameUpdateOffset = offset;
+                    }
+
+                    bool usable = true;
+                    DataManager.Instance.RemoveUpdatedData();
+                    DataManager.Instance.UpdateLastLauncherUpgradeWhenLauncherStart();
+                    GameCommon game = DataManager.Instance.GetCurrentGameDataFromCultureInfo();
+                    Logger.Info(this, "Retrieved GameData for GameCode: " + game.GameCode);
+                    if (game.IsValidGameExePath())
+                    {
+                        LauncherPath = game.GameInstallFullPath;
+                        Logger.Info(this, "Using existing game path: " + LauncherPath);
+                        bool skipDownload = true;
+                        // A game that IsSupportedGoogleDriveGame always goes through the directory
+                        // check and the update path, even when its exe path is already valid.
+                        if (GameManager.GetInstance().IsSupportedGoogleDriveGame(game.GameCode))
+                        {
+                            skipDownload = false;
+                        }
+
+                        // The game starts straight away only when the exe path is valid, a clean
+                        // install is not allowed and no download is forced. Every other case goes
+                        // on to CheckGameDirectory.
+                        if (!game.CanCleanInstall && skipDownload)
+                        {
+                            StartGame(isUseNcStarter);
+                        }
+                        else
+                        {
+                            // LauncherPath is overwritten here with the path returned from the
+                            // directory check. That value, not the one set above, decides the
+                            // empty-path branch below.
+                            LauncherPath = (await game.CheckGameDirectory(ServerInfo.FlightServer, DataManager.Instance.CultureInfo)).GameInstallFullPath;
+                            Logger.Info(this, "LauncherPath after CheckGameDirectory: " + LauncherPath);
+                            bool hasUpdates = false;
+                            GameUpdater cysaNo = null;
+                            // Game code 38 skips creating a GameUpdater and is treated as having
+                            // updates. cysaNo stays null on this path, so nothing below may
+                            // dereference it.
+                            if (game.GameCode == 38)
+                            {
+                                hasUpdates = true;
+                                Logger.Info(this, "Sc5g is detected!");
+                            }
+                            else
+                            {
+                                // Failures while checking or downloading updates are handled here
+                                // rather than by the outer catch. They call RetryCctv and end the
+                                // load without showing the outer popup.
+                                try
+                                {
+                                    cysaNo = new GameUpdater(game, ServerInfo.FlightServer);
+                                    await cysaNo.CheckForUpdates();
+                                    Logger.Info(this, "hasUpdates: " + cysaNo.HasUpdates);
+                                    hasUpdates = cysaNo.HasUpdates;
+                                    if (hasUpdates)
+                                    {
+                                        await cysaNo.DownloadUpdates();
+                                        Reflection.ReflectionUtils.DoCallMethodSafe(this, "InternalWindow_Deactivated", null, null);
+                                        // If the download does not finish, the method stops before
+                                        // any start or version check. The launcher upgrade version
+                                        // is recorded only after a completed download.
+                                        if (cysaNo.IsGameDownloaded)
+                                        {
+                                            DataManager.Instance.AddOrUpdateLauncherUpgradeVersion(game);
+                                            // The launcher version changes only when the update
+                                            // included launcher files; otherwise it keeps its
+                                            // current value.
+                                            CurrentApplicationLauncherVersion = cysaNo.HasLauncherUpdates ? game.LauncherVersion : CurrentApplicationLauncherVersion;
+                                        }
+                                        else
+                                        {
+                                            Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
+                                            cysaNo = null;
+                                            game = null;
+                                            return;
+                                        }
+                                    }
+                                }
+                                catch (Exception error)
+                                {
+                                    Logger.Error(this, error.Message);
+                                    Logger.Debug(this, error.StackTrace);
+                                    Logger.Debug(this, error.Source);
+                                    RetryCctv();
+                                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
+                                    cysaNo = null;
+                                    game = null;
+                                    return;
+                                }
+                            }
+
+                            // An empty path still lets game code 36 start, with no auth or version
+                            // check. Any other game stops here.
+                            if (string.IsNullOrEmpty(LauncherPath))
+                            {
+                                Logger.Error(this, "LauncherPath is null or empty");
+                                if (game.GameCode == 36)
+                                {
+                                    Logger.Info(this, "This is Neptunia X Senran Kagura, skipping game path validation for now");
+                                    StartGame(isUseNcStarter);
+                                }
+                                else
+                                {
+                                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
+                                    RetryCctv();
+                                }
+                                cysaNo = null;
+                                game = null;
+                            }
+                            else
+                            if (game.IsValidGameExePath())
+                            {
+                                // A valid path is not enough to start. The member auth check and
+                                // the minimum-version check must both pass first.
+                                Logger.Info(this, "LauncherPath is valid - IsValidGameExePath(): " + game.IsValidGameExePath());
+                                bool authResult = await Authorization.CheckMemberAuth();
+                                if (!authResult)
+                                {
+                                    // The outer catch handles this exception and shows the
+                                    // update-failure popup on the dispatcher.
+                                    throw new System.Exception("Failed to check member auth.");
+                                }
+
+                                // The version rule applies only when both server minimums are
+                                // positive; otherwise usable stays true and the game starts.
+                                if (Authorization.MinVersionAppver > 0.0 && Authorization.MinVersionGameVersion > 0.0)
+                                {
+                                    // The game counts as usable if the server's minimum is above
+                                    // the game's own minimum, or if the game accepts the server
+                                    // minimum through IsValidMinVersion.
+                                    usable = (Authorization.MinGameVersion > game.MinGameVersion) || game.IsValidMinVersion(Authorization.MinGameVersion);
+                                }
+
+                                if (!usable)
+                                {
+                                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
+                                    // The link starts with SSLTopDomain. JPN and TCH wrap DataPath
+                                    // in their own format strings; every other language appends
+                                    // DataPath as it is.
+                                    empty = SSLTopDomain;
+                                    if (!(game.Language.ToUpper() == "JPN"))
+                                    {
+                                        if (game.Language.ToUpper() == "TCH")
+                                        {
+                                            empty += string.Format(ServerInfo.TCH_SSL_DOMAIN, game.DataPath);
+                                        }
+                                        else
+                                        {
+                                            empty += game.DataPath;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        empty += string.Format(ServerInfo.JPN_SSL_DOMAIN, game.DataPath);
+                                    }
+
+                                    // The result has the shape
+                                    // "res=upp&link=<link>&game_name=<name>". It is stored in
+                                    // response and the game is not started.
+                                    response = string.Concat(new string[]
+                                    {
+                                        "res=upp&link=",
+                                        empty,
+                                        "&game_name=",
+                                        game.GameName
+                                    });
+                                    // The popup is posted to the UI dispatcher because this code
+                                    // can run after an await, off the UI thread.
+                                    DispatcherHelper.RunAsync(delegate()
+                                    {
+                                        Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LanguageResource.GameUpdateFailCaption, LanguageResource.CannotStartGameContent, null);
+                                    });
+                                    cysaNo = null;
+                                    game = null;
+                                    return;
+                                }
+
+                                Logger.Info(this, "About to call StartGame(isUseNcStarter)");
+                                StartGame(isUseNcStarter);
+                                cysaNo = null;
+                                game = null;
+                                return;
+                            }
+                            else
+                            {
+                                Logger.Error(this, "LauncherPath is invalid - IsValidGameExePath() returned false");
+                                Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
+                                Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LanguageResource.GameUpdateFailCaption, LanguageResource.GameUpdateFailContent, null);
+                                cysaNo = null;
+                                game = null;
+                                return;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // The failure animation is requested twice on this path, and the same
+                        // popup is shown as on the other invalid-path branch.
+                        Logger.Error(this, string.Format("The main game folder is null or invalid. Game code : {0}", game.GameCode));
+                        Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
+                        Logger.Error(this, "LauncherPath is invalid - IsValidGameExePath() returned false");
+                        Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
+                        Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LanguageResource.GameUpdateFailCaption, LanguageResource.GameUpdateFailContent, null);
+                        game = null;
+                        empty = null;
+                    }
+                }
+            }
+            catch (Exception error2)
+            {
+                Logger.Error(this, error2.Message.ToString());
+                DispatcherHelper.RunAsync(delegate()
+                {
+                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
+                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LanguageResource.GameUpdateFailCaption, LanguageResource.GameUpdateFailContent, null);
+                });
+            }
+        }
+
+        private async Task CloseAsync()
+        {
+            try
+            {
+                if (Messenger.Default != null)
+                {
+                    // Product components are asked to close before shutdown starts. The message
+                    // goes only to receivers registered with the "MainWindowTokenKey" token.
+                    Messenger.Default.Send<NCMessages>(NCMessages.PleaseCloseProductComponent, "MainWindowTokenKey");
+                }
+                if (!this.loadingDelay.Start(0))
+                {
+                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "StartLoadingAnimation", false, true);
+                }
+
+                await this.ShutdownAsync();
+                // The loading delay ends here only when the game is not installed. Otherwise it
+                // stays open until the later SaveAsync or load flow ends it.
+                if (!Reflection.ReflectionUtils.DoCallMethodSafe<bool>(this, "IsGameInstalled", false, false))
+                {
+                    this.loadingDelay.End();
+                }
+                // This loop polls every 500 ms with no timeout. Nothing below runs until sign-in
+                // has stored an auth token.
+                while (string.IsNullOrEmpty(UserInfoHelper.UserInfo.AuthToken))
+                {
+                    await System.Threading.Tasks.Task.Delay(500);
+                }
+
+                Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowAdbeeLogo", false, true);
+                Logger.Info(this, "Timer NP Ticket Start.");
+                this.npTicketTimer.Start();
+                if (Reflection.ReflectionUtils.DoCallMethodSafe<bool>(this, "IsAutoStartAfterProductInit", false, false))
+                {
+                    // SaveAsync is async void and is not awaited, so the load runs at the same
+                    // time as the page navigation below. Any exception it throws is not caught by
+                    // this try.
+                    SaveAsync(false);
+                }
+
+                GameCommon gameFromCultureInfo = DataManager.Instance.GetCurrentGameDataFromCultureInfo();
+                // Without game data for the current culture, the start page is left as it is.
+                if (gameFromCultureInfo == null)
+                {
+                    return;
+                }
+
+                // For game code 36 in TCH or KOR, the browser steps back first; this may be
+                // followed by a forward step below.
+                if (gameFromCultureInfo.GameCode == 36 && (DataManager.Instance.CurrentLanguage.ToUpper() == "TCH" || DataManager.Instance.CurrentLanguage.ToUpper() == "KOR"))
+                {
+                    this.GoBack();
+                }
+                if (Reflection.ReflectionUtils.DoCallMethodSafe<bool>(this, "IsMyPageAvailable", false, false) && !Authorization.UseWelcomePage)
+                {
+                    this.GoForward();
+                }
+                else
+                {
+                    // A MemberId of 0 gets a browser refresh instead of the my-page command.
+                    if (UserInfoHelper.UserInfo.MemberId == 0L)
+                    {
+                        this.RefreshBrowser();
+                    }
+                    else
+                    {
+                        EventMyPage.Execute(null);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(this, ex.Message);
+            }
+        }
+    }
+}

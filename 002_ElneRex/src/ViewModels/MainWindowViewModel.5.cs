@@ -1,0 +1,208 @@
+namespace ElneRex.ViewModels
+{
+	using CefSharp;
+	using Core;
+	using Fenberia.Data;
+	using Fenberia.Data.Models;
+	using ElneRex.Helpers;
+	using ElneRex.Localizer;
+	using System.Linq;
+	using System.Windows;
+
+	public partial class MainWindowViewModel : LauncherViewModelBase
+	{
+		private void DetachTrayMenu()
+		{
+			// Remove Event.
+			if (trayIcon == null)
+			{
+				return;
+			}
+
+			// Handlers are matched by menu position, so the exit item must stay at index 0 and
+			// auto-start at index 1.
+			using (var menuList = trayIcon
+				.ContextMenu.MenuItems
+				.Cast<System.Windows.Forms.MenuItem>()
+				.GetEnumerator())
+			{
+				while (menuList.MoveNext())
+				{
+					var item = menuList.Current;
+					if (item.Index == 0)
+					{
+						item.Click -= OnExitMenuClick;
+					}
+
+					if (item.Index == 1)
+					{
+						item.Click -= OnAutoStartClick;
+					}
+				}
+			}
+
+			trayIcon.DoubleClick -= OnTrayIconClick;
+
+			trayIcon.Dispose();
+			// Clearing the field makes a repeated call return early above instead of touching a
+			// disposed icon.
+			trayIcon = null;
+		}
+
+		private void OnGameSelected(object sender, Fenberia.Data.Game e)
+		{
+			if (e == null)
+			{
+				return;
+			}
+
+			// Games that report server status get no update prompt or automatic update here.
+			if (IsEnabledSendServerStatus(e.ShortGameCode))
+			{
+				return;
+			}
+
+			if (sender is IGameUpdater game && game.IsUpdateAvailable)
+			{
+				if (IsEnabledUpdateAutomatic(e))
+				{
+					UpdateLauncherForGame(e.ShortGameCode);
+					return;
+				}
+
+				var error = ErrorData.UnspecifiedError();
+				error.ErrorCode = EmbeddedStrings.ReadString(11327);
+				error.Data = e;
+				error.Type = ResourceReader.ReadInt32(3184);
+
+				ShowError(error);
+			}
+		}
+
+		private void OnErrorReported(object sender, ErrorData e)
+		{
+			ShowError(e);
+		}
+
+		private void ShowError(ErrorData e)
+		{
+			if (e == null)
+			{
+				DialogStarter.ShowMessageBoxWithFunc(Localize.Get("er13044"), Properties.Resources.SystemDialog);
+				return;
+			}
+
+			// The dialog is shown through the application dispatcher, so this event can be raised
+			// on another thread; Invoke blocks until the dialog call returns.
+			Application.Current.Dispatcher.Invoke(() =>
+			{
+				_dialogStarter.ShowMessageWithError(e, Fenberia.NCLauncher.Properties.Resources.SystemDialog);
+			});
+		}
+
+		private void UpdateMargin(string strTargetUrl)
+		{
+			var firstMenu = Menus.FirstOrDefault(IsMenuItemEnabled);
+			// The home margin is used when no menu is enabled or the target is the first enabled
+			// menu's page. Any other URL gets the sub-page margin.
+			var deffaultWebMargin = firstMenu != null && firstMenu.ControlUrl != strTargetUrl
+				? MarginForSubPage
+				: MarginForHome;
+
+			WebMargin = deffaultWebMargin;
+		}
+
+		private void OnFrameLoadEnd(object sender, FrameLoadEndEventArgs e)
+		{
+			// Only finished loads change state. Loads still in progress are just logged below.
+			if (!e.Browser.IsLoading)
+			{
+				if (e.Url != startPageUrl)
+				{
+					if (e.HttpStatusCode == ResourceReader.ReadInt32(3204))
+					{
+						ApplyFrameUrl(e);
+						ResetState();
+						IsLoading = ResourceReader.ReadInt32(3208) != 0;
+						return;
+					}
+				}
+
+				// Status zero and these codes leave the error state unchanged.
+				if (e.HttpStatusCode == ResourceReader.ReadInt32(3212) || e.HttpStatusCode == 0 || e.HttpStatusCode == ResourceReader.ReadInt32(3216))
+				{
+					return;
+				}
+
+				LogHelper.Instance.Write(string.Format(EmbeddedStrings.ReadString(11377), e.Url, e.HttpStatusCode));
+				ErrorMessage = string.Format(EmbeddedStrings.ReadString(11440), e.HttpStatusCode);
+
+				if (e.HttpStatusCode == ResourceReader.ReadInt32(3220) || e.HttpStatusCode == ResourceReader.ReadInt32(3224))
+				{
+					if (IsIgnorableLoadError(e.HttpStatusCode, e.Url))
+					{
+						return;
+					}
+
+					IsErrorPage = ResourceReader.ReadInt32(3228) != 0;
+					backgroundImageSource = e.Url;
+				}
+				else
+				{
+					IsErrorPage = ResourceReader.ReadInt32(3232) != 0;
+				}
+
+				IsErrorVisible = ResourceReader.ReadInt32(3236) != 0;
+				IsLoading = ResourceReader.ReadInt32(3240) != 0;
+				return;
+			}
+
+			LogHelper.Instance.Write(string.Format(EmbeddedStrings.ReadString(11481), e.Url, e.HttpStatusCode));
+		}
+
+		private void ApplyFrameUrl(FrameLoadEndEventArgs e)
+		{
+			if (e.Url == null)
+			{
+				return;
+			}
+
+			var navigationUrl = Browser.FindNavigationUrl(e.Url);
+			if (navigationUrl != null)
+			{
+				navigationUrl.IsLoaded = ResourceReader.ReadInt32(3244) != 0;
+			}
+
+			Browser.UpdateNavigationState();
+		}
+
+		private void InitializeViewState()
+		{
+			Menus = MenuSource.Items.ToMenuCollection();
+
+			// This reads the flag's earlier value, because it is reassigned at the end of this
+			// method.
+			if (hasSubMenu)
+			{
+				SelectedMenu = Menus.FirstOrDefault();
+			}
+
+			MenuSource.Select(MenuSource.Items);
+			HasMultipleMenus = Menus.Count > ResourceReader.ReadInt32(3256);
+			hasSubMenu = ResourceReader.ReadInt32(3260) != 0;
+		}
+
+		public override void Cleanup()
+		{
+			MessengerInstance.Unregister<string>(this);
+
+			// The tray icon is removed before the browser is disposed; a missing icon is allowed.
+			DetachTrayMenu();
+
+			if (Browser != null)
+			{
+				Browser.Dispose();
+			}
+		}
+	}
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Fenberia.Data;
+using Fenberia.Data.Models;
+using Fenberia.Data.Properties;
+using GalaSoft.MvvmLight.CommandWpf;
+using GalaSoft.MvvmLight.Messaging;
+using GalaSoft.MvvmLight.Threading;
+using MPlayerAgentRemoteNet;
+using ElneRex.Messaging;
+using ElneRex.Properties;
+using ElneRex.Utility;
+using ElneRex.ViewModels.Common;
+
+namespace ElneRex.ViewModels
+{
+    public partial class MainWindowViewModel : LauncherViewModelBase
+    {
+        private void ResetState()
+        {
+            backgroundImageSource = "";
+            _SetProperty("LastError", "");
+            _SetProperty("IsUserFullScreen", Settings.Default.UserFullScreen != 0);
+            _SetProperty("IsSoundOn", Settings.Default.SoundOn != 0);
+        }
+
+        protected override void OnLoaded()
+        {
+            ResetState();
+            _SetProperty("IsTextLarge", Settings.Default.TextLargeMode != 0);
+            this.Register<CommonData>(this, OnCommonDataReceived);
+            this.Register<string>(this, OnStringMessageReceived);
+            this.Register<OpenSecondaryDashboardMessage>(this, OnOpenSecondaryDashboard);
+            this.Register<StartGame>(this, OnStartGameMessage);
+            // Initialisation runs on a thread-pool task and this method blocks the UI thread for
+            // up to 10 seconds; a timeout throws instead of continuing with a half-initialised
+            // view model.
+            if (!Task.Run(NavigateAsync).Wait(TimeSpan.FromSeconds(10))) throw new InvalidOperationException("The default runtime is out of order.");
+            // Each command is published as a name/command pair; receivers match on the key string,
+            // so renaming a key breaks the binding on the receiving side.
+            this.Send(new KeyValuePair<string, ICommand>("OpenTermsOfServicePopup", new RelayCommand(RefreshAsync)));
+            this.Send(new KeyValuePair<string, ICommand>("ManualSoundCommand", new RelayCommand(GetRefreshAction(), CanUpdate)));
+            this.Send(new KeyValuePair<string, ICommand>("ManualSoundStopCommand", new RelayCommand(GetRetryAction(), IsWindowMaximized)));
+            this.Send(new KeyValuePair<string, ICommand>("SimpleRegisterCommand", new RelayCommand(InitializeAsync2, CanExecuteCommand)));
+            this.Send(new KeyValuePair<string, ICommand>("HelpMenuCommand", new RelayCommand(GetRefreshAction(), CanExecuteCommand)));
+            this.Send(new KeyValuePair<string, ICommand>("SecondaryDashboardCommand", new RelayCommand(GetRetryAction(), CanExecuteCommand)));
+            this.Send(new KeyValuePair<string, ICommand>("RebootSoundCommand", new RelayCommand(GetRefreshAction(), CanExecuteCommand)));
+            this.Send(new KeyValuePair<string, ICommand>("OpenHelpCenterCommand", new RelayCommand(GetRetryAction())));
+            // The play command can execute only while downloadState is 0, so it is disabled during
+            // a download.
+            this.Send(new KeyValuePair<string, ICommand>("ShowDirectChannelCommand", new RelayCommand(OnPlayRequested, IsIdle)));
+            this.Send(new KeyValuePair<string, ICommand>("CancelCommand", new RelayCommand(GetCancelAction(), CanExecuteCommand)));
+            this.Send(new KeyValuePair<string, ICommand>("ForceCancelCommand", new RelayCommand(GetCancelAction())));
+            // The extra load step runs only when a debugger is attached.
+            if (CommonTools.IsDebuggerAttached()) OnLoadedAsync();
+            // These three tasks are started without being awaited, so OnLoaded returns before they
+            // finish and their exceptions are not observed here.
+            InitializeAsync();
+            RefreshGameListAsync();
+            StartBackgroundWorkAsync();
+        }
+
+        private Task StartBackgroundWorkAsync()
+        {
+            return Task.Run(InitializeAsync3);
+        }
+
+        private string GetInstallPath()
+        {
+            var subKeyName = "SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion";
+            var value = 0;
+
+            try
+            {
+                // The 64-bit registry view is opened explicitly so a 32-bit process reads the same
+                // key as a 64-bit one.
+                using (var regKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64).OpenSubKey(subKeyName))
+                {
+                    // A missing key leaves value at 0, giving "0"; a value that is not a boxed int
+                    // throws and also falls back to "0".
+                    if (regKey != null) value = (int) regKey.GetValue("ProductName");
+                    return value.ToString();
+                }
+            }
+            catch
+            {
+                return value.ToString();
+            }
+        }
+
+        private Task RefreshGameListAsync()
+        {
+            return Task.Run(RefreshAsync2);
+        }
+
+        private void OnStartGameMessage(StartGame message)
+        {
+            HandleStartGameAsync(message.RequestUrl);
+        }
+
+        private void OnOpenSecondaryDashboard(OpenSecondaryDashboardMessage msg)
+        {
+            // The handler may be called off the UI thread; the update is marshalled to the
+            // dispatcher.
+            DispatcherHelper.CheckBeginInvokeOnUI(UpdateAllowBuffToon);
+        }
+
+        private bool IsIdle()
+        {
+            return downloadState == 0;
+        }
+    }
+}

@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Forms;
+using System.Windows.Input;
+using Fenberia.Data;
+using Fenberia.Data.Models;
+using Fenberia.Data.Models.Launcher;
+using Fenberia.Data.Models.NPData;
+using Fenberia.Data.Models.Update;
+using Fenberia.Infrastructure.Services;
+using GalaSoft.MvvmLight.CommandWpf;
+using GalaSoft.MvvmLight.Messaging;
+using MessageBox = System.Windows.MessageBox;
+using Microsoft.Practices.ServiceLocation;
+using Microsoft.Win32;
+using ElneRex.Messages;
+using ElneRex.Models;
+using ElneRex.ServiceProxies;
+using ElneRex.Services;
+using ElneRex.Update;
+using ElneRex.ViewModelProviders;
+using Newtonsoft.Json;
+using NP.Sdk;
+using MessageBoxButton = System.Windows.MessageBoxButton;
+using MessageBoxResult = System.Windows.MessageBoxResult;
+
+namespace ElneRex.ViewModels
+{
+    public partial class MainWindowViewModel : LauncherViewModelBase
+    {
+        #region Helpers
+
+        private Task<bool> VerifySecondaryAuthAsync(string message)
+        {
+            // The second argument is always 0 here.
+            return this.GetService<SecondaryAuthController>().ShowLoginPage(message, 0);
+        }
+
+        /// <summary>
+        /// Logs an "EXIT" event carrying only the game code; nothing is written to disk here.
+        /// </summary>
+        private void SaveGameLaunchParameters(Game game)
+        {
+            var eventName = "EXIT";
+            var args = new KeyValuePair<string, string>[1];
+            args[0] = new KeyValuePair<string, string>("gameCode", game.GameCode);
+
+            LauncherLogger.LogInformation(eventName, args);
+        }
+
+        /// <summary>
+        /// Returns true as soon as one mapped file fails its hash check. A missing game, install
+        /// dir or map file counts as no change.
+        /// </summary>
+        private static bool HasFileChanges(Game game)
+        {
+            if (game == null)
+                return false;
+
+            if (string.IsNullOrEmpty(game.InstallDir))
+                return false;
+
+            var files = new Dictionary<string, string>();
+            var mapPath = Path.Combine(game.InstallDir, string.Concat("update_", game.GameCode, ".map"));
+            if (!File.Exists(mapPath))
+                return false;
+
+            var fileInfoMap = new FileInfoMap();
+            fileInfoMap.Load(mapPath);
+
+            foreach (var pair in fileInfoMap.Files.FindAll(IsUpdateFileMatch))
+            {
+                var filePath = string.Concat(game.InstallDir, "\\", pair.Value.Name);
+                // Duplicate map entries for the same path keep the first hash seen.
+                if (!files.ContainsKey(filePath))
+                    files.Add(filePath, pair.Value.Hash);
+            }
+
+            foreach (var file in files)
+            {
+                if (!IsFileUnchanged(file))
+                {
+                    Trace.WriteLine(string.Concat("Modified file: ", file.Key));
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Deletes the files and folders listed in DeleteFileInfo under InstallDir. Errors are
+        /// logged and never leave this method; with throwable true the whole list is tried once
+        /// more.
+        /// </summary>
+        private void DeleteGameFiles(Game game, bool throwable = true)
+        {
+            try
+            {
+                if (game == null)
+                    throw new InvalidOperationException("Current game is not set.");
+
+                if (game.DeleteFileInfo != null)
+                {
+                    foreach (var item in game.DeleteFileInfo)
+                    {
+                        var fileInfoType = item.DeleteInfoType;
+                        if (fileInfoType == Fenberia.Data.Models.Games.Game.DeleteInfoType.File)
+                        {
+                            var filePath = Path.Combine(game.InstallDir, item.DeleteInfoName);
+                            // Entries whose combined path resolves outside InstallDir, through
+                            // ".." or an absolute name, are logged and skipped rather than
+                            // deleted.
+                            if (!IsInsideDirectory(game.InstallDir, filePath))
+                            {
+                                LauncherLogger.Instance.Logger.Error(string.Concat("Skipped delete entry outside install dir: ", item.DeleteInfoName));
+                                continue;
+                            }
+
+                            if (!File.Exists(filePath))
+                                continue;
+
+                            // The attributes are reset first because File.Delete throws on a
+                            // read-only file.
+                            File.SetAttributes(filePath, FileAttributes.Normal);
+                            File.Delete(filePath);
+                        }
+                        else if (fileInfoType == Fenberia.Data.Models.Games.Game.DeleteInfoType.Directory)
+                        {
+                            var directoryPath = Path.Combine(game.InstallDir, item.DeleteInfoName);
+                            if (!IsInsideDirectory(game.InstallDir, directoryPath))
+                            {
+                                LauncherLogger.Instance.Logger.Error(string.Concat("Skipped delete entry outside install dir: ", item.DeleteInfoName));
+                                continue;
+                            }
+
+                            if (!Directory.Exists(directoryPath))
+                                continue;
+
+                            // Only top-level method_*.dat files are reset to Normal before the
+                            // recursive delete; read-only files elsewhere in the tree can still
+                            // make Directory.Delete throw.
+                            var paths = new DirectoryInfo(directoryPath).GetFiles("method_*.dat", SearchOption.TopDirectoryOnly);
+
+                            for (int i = 0; i < paths.Length; i += 1)
+                            {
+                                paths[i].Attributes = FileAttributes.Normal;
+                            }
+
+                            Directory.Delete(directoryPath, true);
+                        }
+                        else { LauncherLogger.Instance.Logger.Error("will not come here"); }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LauncherLogger.Instance.Logger.Error(ex);
+
+                if (throwable)
+                {
+                    // The retry runs with throwable false, so a second failure is only logged and
+                    // the method cannot recurse more than once. The retry restarts from the first
+                    // entry, and entries already removed are skipped by the existence checks.
+                    DeleteGameFiles(game, false);
+                }
+            }
+        }
+
+        private static bool IsInsideDirectory(string baseDir, string path)
+        {
+            // The trailing separator stops a sibling such as "Game2" from passing as inside
+            // "Game". The comparison ignores case because Windows paths do.
+            var root = Path.GetFullPath(string.IsNullOrEmpty(baseDir) ? "." : baseDir)
+                .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var fullPath = Path.GetFullPath(path);
+            return fullPath.StartsWith(root, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private Action GetRefreshAction()
+        {
+            return new Action(NavigateAsync2);
+        }
+
+        private Action GetRetryAction()
+        {
+            return new Action(LoadPageAsync);
+        }
+
+        private Action GetCancelAction()
+        {
+            return new Action(ReloadAsync);
+        }
+
+        #endregion Helpers
+    }
+}

@@ -1,0 +1,154 @@
+using Fenberia.Data;
+using Fenberia.Data.Models;
+using GalaSoft.MvvmLight.Command;
+using ElneRex.Helpers;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Input;
+
+namespace ElneRex.ViewModels
+{
+	public partial class ProgressAreaViewModel : LauncherViewModelBase
+	{
+		private Enums.MainGameButtonStatus GetMainGameButtonStatus(UpdaterStatus status, bool startable, bool isLinux)
+		{
+			// Only the Owari, Interrupted and NoRepair states can enable the button; every other
+			// state returns Disabled before startable is checked.
+			if (status != UpdaterStatus.Owari && status != UpdaterStatus.Interrupted && status != UpdaterStatus.NoRepair)
+			{
+				return Enums.MainGameButtonStatus.Disabled;
+			}
+			// Stays Disabled in those three states unless the game is startable.
+			Enums.MainGameButtonStatus mainGameButtonStatus = Enums.MainGameButtonStatus.Disabled;
+			if (startable)
+			{
+				if (isLinux)
+				{
+					mainGameButtonStatus = Enums.MainGameButtonStatus.LaunchForLinux;
+				}
+				else
+				{
+					mainGameButtonStatus = Enums.MainGameButtonStatus.Launch;
+				}
+			}
+			LogHelper.Logger.Error("获取主按钮状态 -> " + "UpdaterStatus {status} Startable {startable} IsLinux {linux} GameBtnStatus {mBtnStatus}", new object[]
+			{
+				status,
+				startable,
+				isLinux,
+				mainGameButtonStatus
+			});
+			return mainGameButtonStatus;
+		}
+
+		private void OnProgressChanged(object sender, UpdaterProgressArgs e)
+		{
+			Func<double, string> formatSpeed = this.gameProgressPresenter.UpdateGameSpeedUnit(e);
+			// Both speeds go through the same formatter built from this event, so they share one
+			// unit.
+			this.Progress = string.Format("{0} {1}", formatSpeed(e.Speed), formatSpeed(e.RecoveryVelocity));
+		}
+
+		private void RefreshCurrentGame()
+		{
+			Game game = base.RootViewModel.SelectedGame;
+			// No selected game means there is no updater to query, so the status texts keep their
+			// previous values.
+			if (game == null)
+			{
+				return;
+			}
+			this.CurrentStatusText = game.Updater.GetStatusText(game.TargetSite.Region);
+			game.StatusText = game.Updater.GetShortStatusText(game.TargetSite.Region);
+		}
+
+		private void ResetActionFlags()
+		{
+			this.IsFullReinstallation = false;
+			this.IsEnableMainBtn = false;
+			this.IsEqualGameStatus = false;
+		}
+
+		private void ApplySubStatus(UpdaterSubStatus subStatus)
+		{
+			LogHelper.Logger.Error(subStatus.ToString());
+			switch (subStatus)
+			{
+			case UpdaterSubStatus.PreDelete:
+				this.IsEnableMainBtn = false;
+				this.IsFullReinstallation = false;
+				this.IsEqualGameStatus = false;
+				return;
+			case UpdaterSubStatus.Deleting:
+				this.IsEnableMainBtn = false;
+				this.IsFullReinstallation = false;
+				this.IsEqualGameStatus = false;
+				return;
+			// From the delete retry through install preparation all three flags are set together;
+			// every other sub-status clears all three.
+			case UpdaterSubStatus.PreDeleteRetry:
+			case UpdaterSubStatus.PostDelete:
+			case UpdaterSubStatus.PreInstall:
+			case UpdaterSubStatus.PrepareInstall:
+				this.IsEnableMainBtn = true;
+				this.IsFullReinstallation = true;
+				this.IsEqualGameStatus = true;
+				return;
+			default:
+				this.IsEnableMainBtn = false;
+				this.IsFullReinstallation = false;
+				this.IsEqualGameStatus = false;
+				return;
+			}
+		}
+
+		private void RegisterMessages()
+		{
+			this.PropertyChanged += new PropertyChangedEventHandler(this.HandlePropertyChanged);
+			this.LanguageParameter = CommonParameterType.Language.ToString();
+			base.MessengerInstance.Register<string>(this, new Action<string>(this.StartProcessAsync));
+			base.MessengerInstance.Register<GameGroup>(this, new Action<GameGroup>(this.HandleGroupAsync));
+			base.MessengerInstance.Register<KeyValuePair<string, ICommand>>(this, new Action<KeyValuePair<string, ICommand>>(this.ExecuteCommand));
+			base.MessengerInstance.Register<CultureInfo>(this, new Action<CultureInfo>(this.OnCultureChanged));
+			this.InitializeCommand = new RelayCommand(new Action(this.InitializeAsync));
+			this.StartCommand = new RelayCommand(new Action(this.StartFireAndForget));
+		}
+
+		private void SelectDefaultGame()
+		{
+			this.AvailableContries = base.RootViewModel.AvailableGames.Select((Game it) => new CommonData
+			{
+				DisplayName = it.DisplayName,
+				Tag = it.TargetSite.Region,
+				TargetSite = it.TargetSite
+			}).ToList<CommonData>();
+			string currentSystemRegion = RegionInfo.CurrentRegion.TwoLetterISORegionName;
+			// Regions are matched against the two-letter ISO code of the current system region.
+			if (this.AvailableContries.Any((CommonData it) => it.TargetSite.Region.Equals(currentSystemRegion, StringComparison.OrdinalIgnoreCase)))
+			{
+				// First is safe here because the Any check above proved a match exists; the region
+				// compare ignores case, so "cn" and "CN" match.
+				this.SelectedContry = this.AvailableContries.First((CommonData it) => it.TargetSite.Region.Equals(currentSystemRegion, StringComparison.OrdinalIgnoreCase));
+				return;
+			}
+			if (this.AvailableContries.Any((CommonData it) => it.TargetSite.Region.Equals(TargetSite.CHN.Region)))
+			{
+				this.SelectedContry = this.AvailableContries.First((CommonData it) => it.TargetSite.Region.Equals(TargetSite.CHN.Region));
+				return;
+			}
+			if (!base.RootViewModel.GameManager.IsEnableRegio)
+			{
+				// First throws InvalidOperationException when no entry carries the GBL region,
+				// unlike the FirstOrDefault fallback below.
+				this.SelectedContry = this.AvailableContries.First((CommonData it) => it.TargetSite.Region.Equals(TargetSite.GBL.Region));
+				return;
+			}
+			// Reached only when regions are enabled and neither the system region nor CHN is
+			// offered; leaves null when no games are available.
+			this.SelectedContry = this.AvailableContries.FirstOrDefault<CommonData>();
+		}
+	}
+}

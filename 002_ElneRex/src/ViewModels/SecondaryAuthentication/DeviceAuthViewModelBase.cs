@@ -1,0 +1,18 @@
+using System.Windows;
+using ElneRex.Base;
+using ElneRex.Utils;
+
+namespace ElneRex.ViewModels.SecondaryAuthentication
+{
+    public class DeviceAuthViewModelBase : CommonDialogViewModelBase
+    {
+        /// <summary>
+        /// Sets an empty title so that dialogs built on this base have no visible caption unless a
+        /// subclass sets one.
+        /// </summary>
+        public DeviceAuthViewModelBase()
+        {
+            Title = ResourceProvider.Strings.Empty;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using Core;
+using Fenberia.Data.Annotations;
+using System;
+using System.Threading.Tasks;
+namespace ElneRex.ViewModels.SecondaryAuthentication
+{
+    /// <summary>
+    /// Represents the FIDO security keys verification service status view model.
+    /// </summary>
+    public class FidoStatusViewModel : SecondaryAuthServiceStatusViewModelBase
+    {
+        private readonly IFidoService _fidoService;
+        private static string PageViewNameFidoRegistration;
+        private static string PageViewNameFidoUnregistration;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="FidoStatusViewModel"/> class.
+        /// </summary>
+        /// <param name="mainWindowViewModel">
+        /// The main window view model that top the views.
+        /// </param>
+        /// <param name="fidoService">
+        /// The FIDO security keys service.
+        /// </param>
+        public FidoStatusViewModel([NotNull] MainWindowViewModel mainWindowViewModel, [NotNull] IFidoService fidoService) : base(mainWindowViewModel)
+        {
+            // The NotNull annotation is only a hint for analysis tools and is not enforced at
+            // runtime, so a null service is rejected here rather than failing later in
+            // OnLoadedAsync.
+            if (fidoService == null)
+            {
+                throw new ArgumentNullException(nameof(fidoService));
+            }
+            _fidoService = fidoService;
+        }
+
+        /// <inheritdoc />
+        protected override async Task OnLoadedAsync()
+        {
+            Title = LocalizedStrings.Current.FidoTitle;
+            // IsEnabled must be assigned before the next two lines because both read it. Title is
+            // set before the await so it can show while the service check is still running.
+            IsEnabled = await _fidoService.AreDependenciesEnabledAsync();
+            Description = IsEnabled ? (string)LocalizedStrings.Current.FidoRegistrationDescription : (string)LocalizedStrings.Current.FidoUnregistrationDescription;
+            // When IsEnabled is false, this picks the registration page name; when it is true, it
+            // picks the unregistration page name.
+            PageViewName = !IsEnabled ? PageViewNameFidoRegistration : PageViewNameFidoUnregistration;
+        }
+    }
+}

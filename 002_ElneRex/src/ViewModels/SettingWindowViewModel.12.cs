@@ -1,0 +1,63 @@
+using System;
+using System.Windows;
+using Fenberia.Infrastructure;
+using Fenberia.Infrastructure.Models;
+using GalaSoft.MvvmLight.Command;
+using MvvmDialogs;
+using CysaNo.Constants;
+using CysaNo.Utils;
+using ElneRex.Helpers;
+using ElneRex.ProcessCamera2;
+using CysaNo.Managers;
+using CysaNo.Servers;
+using AldeNo;
+using CysaNo;
+
+namespace ElneRex.ViewModels
+{
+    using Fenberia.Infrastructure.Tenant;
+
+    using GameInfoService;
+    using GameInfoService.Request;
+    using GameInfoService.Response;
+
+    using NCStreamerCefSharp.Common;
+
+    /// <summary>
+    /// Defines the <see cref="SettingWindowViewModel" />
+    /// </summary>
+    public partial class SettingWindowViewModel : WindowViewModelBase
+    {
+        /// <summary>
+        /// Progress of loading the settings data.
+        /// </summary>
+        private enum LoadPhase : int
+        {
+            /// <summary>
+            /// Zero is the value an enum field holds before any assignment, so a new view model
+            /// starts in Idle without explicit initialization.
+            /// </summary>
+            Idle = 0,
+            /// <summary>
+            /// Values rise with progress, Idle to Loading to Loaded.
+            /// </summary>
+            Loading = 1,
+            Loaded = 2,
+        }
+
+        /// <summary>
+        /// Lifecycle of a settings change.
+        /// </summary>
+        private enum ChangeState : int
+        {
+            /// <summary>
+            /// None is zero, so an untouched field reads as no change; numbering follows the
+            /// lifecycle order Pending, Active, Completed.
+            /// </summary>
+            None = 0,
+            Pending = 1,
+            Active = 2,
+            Completed = 3,
+        }
+    }
+}

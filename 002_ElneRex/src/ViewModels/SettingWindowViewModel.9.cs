@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using Fenberia.Controls;
+using Fenberia.Data;
+using Fenberia.Data.Models;
+using Fenberia.Infrastructure;
+using Fenberia.Infrastructure.Extensions;
+using ElneRex.Common;
+using ElneRex.Resources.Strings;
+using AldeNo;
+using Newtonsoft.Json;
+
+namespace ElneRex.ViewModels
+{
+    public partial class SettingWindowViewModel : WindowViewModelBase
+    {
+        /// <summary>
+        /// async void, so an exception thrown after the await is not returned to the caller and is
+        /// raised on the dispatcher context. It fits only as an event-style handler.
+        /// </summary>
+        private async void OnExitButtonBackgroundClicked()
+        {
+            string message = (string)Strings.Current.dialog_close_details;
+            string header = (string)Strings.Current.header_close;
+            string detail = (string)Strings.Current.dialog_message_withGame;
+            var dlg = await DialogCreator.CreateConfirmWindow(message, header, detail, true, false, false);
+            // Any result other than Yes or No falls through with no change and no log entry.
+            switch (dlg) {
+                case ConfirmWindowResult.Yes:
+                    IsModified = true;
+                    // First() throws on an empty list, so Languages, Games and Servers must each
+                    // hold at least one entry.
+                    SelectedLanguage = Languages.First();
+                    SelectedGame = Games.First();
+                    SelectedServer = Servers.First();
+                    break;
+                case ConfirmWindowResult.No:
+                    LogUtil.Write(LogUtil.Launcher(), "User: Close");
+                    break;
+            }
+        }
+    }
+}

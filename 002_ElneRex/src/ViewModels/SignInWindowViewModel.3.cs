@@ -1,0 +1,211 @@
+using System;
+using System.ComponentModel;
+using System.ComponentModel.Composition;
+using System.Linq;
+using AutomationPropertyChangedModule;
+using Framework.Wpf.Extensions;
+using Fenberia.Device.Integration;
+using Fenberia.Data;
+using Fenberia.Data.Models;
+using Fenberia.Data.Models.Login;
+using Fenberia.Data.Models.NPData;
+using Fenberia.Web.Httpclient;
+using GalaSoft.MvvmLight.Messaging;
+using Newtonsoft.Json;
+using Formula.Services.ThirdPartySignIn.TencentQQ.Http;
+using NCLauncher.Sdk.Interfaces;
+using ElneRex.Helpers;
+using NP.Sdk.Core;
+using NP.Sdk.SignIn.Interface.Messages;
+using NP.Sdk.SignIn.Interface.Models;
+using NP.Sdk.PolicyRemindService.Interface.Models;
+using NP.Sdk.DownloadService;
+using AldeNo;
+using Fenberia.Data.Models.ContinuationGame;
+using Newtonsoft.Json.Linq;
+using WindowsNativeUtils;
+
+namespace ElneRex.ViewModels
+{
+    public partial class SignInWindowViewModel : LauncherViewModelBase
+    {
+        public override void Cleanup()
+        {
+            // Unsubscribing keeps a disposed view model from reacting to later property changes.
+            PropertyChanged -= OnViewModelPropertyChanged;
+        }
+
+        protected override void OnLoaded()
+        {
+            MessengerInstance.Register<CommonData>(this, OnCommonDataReceived);
+            // The QQ variant signs in automatically, so remembered accounts are not restored and
+            // the save option is hidden.
+            if (INTEGRATION_SDK.GetIsQQVersion())
+            {
+                IsAutoLogining = true;
+                Placeholder = QQ_AUTO_LOGIN_TEXT;
+                ShowPlacehoderIcon = false;
+                IsAutoSaveCheckBoxShow = false;
+                return;
+            }
+            var list = _savedUserIdService.GetSavedUserIds();
+            // A null list leaves the fields as they are, while an empty list clears UserId
+            // explicitly.
+            if (list == null)
+            {
+                return;
+            }
+            if (list.Count == 0)
+            {
+                UserId = string.Empty;
+                return;
+            }
+            // The last entry is treated as the most recently remembered account; only a non-empty
+            // list reaches this line.
+            var item = list.Last();
+            // Server names are matched ignoring case, so a stored name differing only in case
+            // still selects its server; no match leaves Servers null.
+            Servers = CommonData.FirstOrDefault((CommonData d) => string.Compare(d.Name, item.ServerName, StringComparison.OrdinalIgnoreCase) == 0);
+            var publishContinentData = PublishContinentDatas.FirstOrDefault((PublishContinentData d) => d.ChineseName.Equals(item.PublishContinentName));
+            // An unknown or renamed region falls back to the first region, so PublishContinentData
+            // is never left unset here.
+            if (publishContinentData == null)
+            {
+                publishContinentData = PublishContinentDatas.First();
+            }
+
+            PublishContinentData = publishContinentData;
+            UserId = item.Id;
+            IsSaved = true;
+            // With exactly one saved account there is nothing to choose between, so focus moves to
+            // validation instead of running the asynchronous initialization.
+            if (list.Count == 1)
+            {
+                MessengerInstance.Send(NPMessenger.ValidateSetFocusMessage);
+                return;
+            }
+            InitializeAsync();
+        }
+
+        protected override void OnUnloaded()
+        {
+            // Pairs with the registration in OnLoaded so server data is not handled after the
+            // window unloads.
+            MessengerInstance.Unregister<CommonData>(this, OnCommonDataReceived);
+        }
+
+        private void OnCommonDataReceived(CommonData commonData)
+        {
+            // Only names containing "-pre-" trigger reselection; "-test-" and "-正式-" names are
+            // ignored even when they also contain "-pre-".
+            if (commonData.Name.Contains("-test-"))
+            {
+                return;
+            }
+
+            if (commonData.Name.Contains("-正式-"))
+            {
+                return;
+            }
+
+            if (commonData.Name.Contains("-pre-"))
+            {
+                var savedUserId = SavedUserIdHelper.GetSavedUserId(commonData.ServerList);
+                if (savedUserId == null) return;
+                // Unlike the load path, this match is case-sensitive.
+                Servers = CommonData.FirstOrDefault(d => d.Name.Equals(savedUserId.ServerName));
+                var publishContinentData = PublishContinentDatas.FirstOrDefault(d => d.ChineseName.Equals(savedUserId.PublishContinentName)) ?? PublishContinentDatas.First();
+                PublishContinentData = publishContinentData;
+                UserId = savedUserId.Id;
+                MessengerInstance.Send(NPMessenger.ValidateSetFocusMessage);
+            }
+        }
+
+        private bool HandleErrorResult(ErrorResult d)
+        {
+            if (d == null)
+            {
+                return false;
+            }
+            var errorResultDetail = d.ErrorResultDetail;
+            string source;
+            if (errorResultDetail == null)
+            {
+                source = string.Empty;
+            }
+            else
+            {
+                source = errorResultDetail.LocalizationMmessage();
+            }
+            
+            // A null localized message becomes an empty string, so TrackSignInEvent never receives
+            // null text.
+            var text = source?.Trim() ?? string.Empty;
+            var handled = false;
+
+            // The numeric code is read as an NCPlatformErrorCodes value; codes not listed below
+            // return false so the caller falls through to the generic message.
+            var num = (NCPlatformErrorCodes)d.GetCode();
+
+            switch (num)
+            {
+                case NCPlatformErrorCodes.AccountIsFreezed:
+                    TrackSignInEvent((string)Res.Fenberia_Common_ExceptionMessage_UserFreezingTip, text);
+                    handled = true;
+                    break;
+
+                case NCPlatformErrorCodes.AccountQQViaUsernameKick:
+                    TrackSignInEvent((string)Res.Fenberia_Common_ExceptionMessage_CommonTip, text);
+                    handled = true;
+                    break;
+
+                case NCPlatformErrorCodes.UserIdNameWordComplianceCheckFailed:
+                case NCPlatformErrorCodes.UserIdNameHamardCheckFailed:
+                case NCPlatformErrorCodes.UserIdNameUseExistUserIdName:
+                    TrackSignInEvent((string)Res.Fenberia_SignUp_UserIdNameWordComplianceCheckFailed, text);
+                    handled = true;
+                    break;
+            }
+
+            return handled;
+        }
+
+        private void ResetMessageState()
+        {
+            UserId = string.Empty;
+            IsWarning = false;
+        }
+
+        private void OnValidateResult(ValidateResult d)
+        {
+            var message = d.GetMessage();
+            if (message == null)
+            {
+                return;
+            }
+
+            // The flag is reset after one check, so the specific error handling applies only once
+            // per shown dialog.
+            if (errorDialogShown)
+            {
+                var isUserIdNotExist = HandleErrorResult(d.GetMessage());
+                errorDialogShown = false;
+                if (isUserIdNotExist)
+                {
+                    return;
+                }
+            }
+            var code = message.GetCode();
+            ShowMessageAsync(code.ToString(), d.GetMessageType());
+        }
+
+        private void OnViewModelPropertyChanged(object o, PropertyChangedEventArgs PropertyChangedEventArgs_0)
+        {
+            // Editing the user id removes any stale error tip from the previous attempt.
+            if (PropertyChangedEventArgs_0.PropertyName == nameof(UserId))
+            {
+                ClearErrorTip();
+            }
+        }
+    }
+}

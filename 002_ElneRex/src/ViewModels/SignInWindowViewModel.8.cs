@@ -1,0 +1,85 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows;
+using ElneRex.Dialogs;
+using Fenberia.Data;
+using Fenberia.Data.Enums;
+using Fenberia.Services;
+using Fenberia.Services.Logging;
+using ElneRex.Models.ProductConfig;
+using ElneRex.Helpers;
+
+namespace ElneRex.ViewModels
+{
+    public partial class SignInWindowViewModel : LauncherViewModelBase
+    {
+        /// <summary>
+        /// Outcome of a login attempt: false for a failed status, an unsupported second step or a
+        /// cancelled code dialog; true only when no second step is needed.
+        /// </summary>
+        private async Task<bool> SignIn(ValidateResult validateResult)
+        {
+            if (validateResult == null)
+            {
+                throw new Exception(CurrentConfigManager.CurrentConfig.LauncherSignIn.MandatoryField);
+            }
+
+            if (validateResult.Status != ValidateResultStatus.Succeeded)
+            {
+                return false;
+            }
+
+            if (validateResult.SecondaryAuthType == SecondaryAuthType.None)
+            {
+                OnValidateResult(validateResult);
+                // Not awaited (async void), so true is returned before authorization and
+                // confirmation finish.
+                SetLoadingStateAsync(true, true);
+                return true;
+            }
+
+            // 判斷是2階段驗證
+            if (validateResult.SecondaryAuthType != SecondaryAuthType.IpAuthCode)
+            {
+                return false;
+            }
+
+            VerifyIpAuthCodeWindow window = new VerifyIpAuthCodeWindow();
+            window.Owner = System.Windows.Application.Current.MainWindow;
+            window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            window.ShowDialog();
+
+            // A null DataContext after the dialog closes means no verified result came back, so
+            // sign-in is cancelled.
+            if (window.DataContext == null)
+            {
+                CancelSignIn();
+                return false;
+            }
+
+            // The dialog's result re-enters validation, which may ask for another step.
+            return await HandleLoginValidationAsync((ValidateResult)window.DataContext);
+        }
+
+        private async void SetLoadingStateAsync(bool requiresAuth, bool requiresConfirm)
+        {
+            // A failed authorization is only logged; loading still ends and the title is still
+            // reset.
+            if (requiresAuth)
+            {
+                if (!await SignInService.Instance.AuthorizeAsync())
+                {
+                    Logger.Instance.Warning("Authorization after sign-in failed.");
+                }
+
+                if (requiresConfirm)
+                {
+                    await LauncherService.ConfirmAsync();
+                }
+            }
+
+            IsLoading = false;
+            Title = CurrentConfigManager.CurrentConfig.SignInTitle;
+        }
+    }
+}
