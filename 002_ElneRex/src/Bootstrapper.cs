@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;

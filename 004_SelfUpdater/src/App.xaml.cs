@@ -15,7 +15,7 @@ using AldeNo;
 using GameInfoService;
 using SelfUpdater.Settings;
 using SelfUpdater.ViewModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace SelfUpdater
 {

@@ -9,7 +9,7 @@ using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using ElneRex.Services;
 using AldeNo;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace ElneRex.Helpers
 {

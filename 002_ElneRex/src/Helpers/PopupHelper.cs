@@ -4,7 +4,7 @@ using Fenberia.Controls;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models;
 using GalaSoft.MvvmLight.Messaging;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Newtonsoft.Json;
 using ElneRex.Controls;
 using ElneRex.Services;

@@ -14,7 +14,7 @@ namespace ElneRex.Services
 
     using GalaSoft.MvvmLight.Messaging;
 
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
 
     using ElneRex.Common;
     using ElneRex.Common.Extensions;

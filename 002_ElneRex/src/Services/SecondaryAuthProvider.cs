@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Fenberia.Data;
 using Fenberia.Data.Annotations;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using ElneRex.ViewModels.SecondaryAuthentication;
 
 namespace ElneRex.Services

@@ -38,7 +38,7 @@ namespace ElneRex.ViewModels
         private IReadOnlyList<AppLanguage> _GameLanguages;
         private AppLanguage _SelectedGameLanguage;
 
-        private readonly string _gameFolderName = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<MainViewModel>().SelectedGame.FolderName;
+        private readonly string _gameFolderName = CommonServiceLocator.ServiceLocator.Current.GetInstance<MainViewModel>().SelectedGame.FolderName;
 
         public GameInstallOptionViewModel()
         {
@@ -81,7 +81,7 @@ namespace ElneRex.ViewModels
             }
         }
 
-        public Game SelectedGame => Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<MainViewModel>().SelectedGame;
+        public Game SelectedGame => CommonServiceLocator.ServiceLocator.Current.GetInstance<MainViewModel>().SelectedGame;
 
         public string DownloadGameSize
         {

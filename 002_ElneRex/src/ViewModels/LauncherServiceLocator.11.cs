@@ -15,7 +15,7 @@ namespace ElneRex.ViewModels
             // Retry state is reset before submitting so that a previous attempt cannot count as
             // approval for this code.
             InitRetrySecondaryAuthSubmission();
-            var secondaryAuthService = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Core.SecondaryAuthService>();
+            var secondaryAuthService = CommonServiceLocator.ServiceLocator.Current.GetInstance<Core.SecondaryAuthService>();
 
             PDR secAuthResponse = await secondaryAuthService.SendSecondaryAuthResult(authCode, new NPData.SecondaryAuthDetail() { SecondaryAuthType = (GameEnums.SecondaryAuthType)2 });
 

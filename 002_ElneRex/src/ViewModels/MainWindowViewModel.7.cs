@@ -16,7 +16,7 @@ using Fenberia.Infrastructure.Services;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using MessageBox = System.Windows.MessageBox;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 using ElneRex.Messages;
 using ElneRex.Models;

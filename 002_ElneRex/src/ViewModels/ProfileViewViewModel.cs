@@ -1,6 +1,6 @@
 using Fenberia.Data;
 using GalaSoft.MvvmLight.CommandWpf;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using ElneRex.Models;
 using ElneRex.Services;
 using System;

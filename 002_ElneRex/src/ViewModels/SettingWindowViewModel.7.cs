@@ -5,7 +5,7 @@ using Fenberia.Data.StaticReferences;
 using Fenberia.Infrastructure.Framework.MVVM;
 using Fenberia.Infrastructure.Framework.MVVM.DialogService;
 using Fenberia.Infrastructure.Managers;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using MvvmDialogs;
 using NCDevice;
 using Newtonsoft.Json;

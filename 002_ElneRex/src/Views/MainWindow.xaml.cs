@@ -13,7 +13,7 @@ using Fenberia.Controls;
 using Fenberia.Data;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using ElneRex.Controls;
 using ElneRex.Controls.WebBrowserControls;
 using ElneRex.Dialogs;

@@ -11,7 +11,7 @@ using GalaSoft.MvvmLight.Messaging;
 using GameInfoService;
 using Fenberia.Darwin;
 using System.Windows;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using AldeNo;
 
 namespace SelfUpdater.ViewModel
