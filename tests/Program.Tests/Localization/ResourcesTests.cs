@@ -1,0 +1,15 @@
+using Localization.Resx;
+using Xunit;
+
+namespace Program.Tests.Localization
+{
+    public class ResourcesTests
+    {
+        [Fact]
+        public void KeyLooksUpItsString()
+        {
+            Assert.Equal("About", Resources.About);
+            Assert.False(string.IsNullOrEmpty(Resources.Agree));
+        }
+    }
+}
