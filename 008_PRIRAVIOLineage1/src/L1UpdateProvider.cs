@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Threading.Tasks;
 using static PRIRAVIO.Lineage1.NetworkModule;
 
 namespace PRIRAVIO.Lineage1
@@ -39,7 +40,7 @@ namespace PRIRAVIO.Lineage1
 
         public bool IsDevServer()
         {
-            return m_serverType == ServerType.DEV || m_serverType == ServerType.DEV_BETA || m_serverType == ServerType.SANDBOX_BETA
+            return m_serverType == ServerType.DEV_ALPHA || m_serverType == ServerType.DEV_BETA || m_serverType == ServerType.SANDBOX_BETA
                 || m_serverType == ServerType.DEV_REMASTER_ALPHA|| m_serverType == ServerType.DEV_REMASTER_BETA;
         }
 
@@ -102,7 +103,7 @@ namespace PRIRAVIO.Lineage1
                     m_networkModule.SendException();
                 }
             });
-            task.BeginInvoke(new AsyncCallback(WorkingCallback), task);
+            Task.Run(() => task()).ContinueWith(WorkingCallback);
         }
 
         public void StartDownloadForTesting()
@@ -119,19 +120,18 @@ namespace PRIRAVIO.Lineage1
                     m_networkModule.SendException();
                 }
             });
-            task.BeginInvoke(new AsyncCallback(WorkingCallback), task);
+            Task.Run(() => task()).ContinueWith(WorkingCallback);
         }
 
         /// <summary>
         /// Runs on the worker thread after the task ends. It logs the last error, invokes the
-        /// result callback, then calls EndInvoke to release the async call.
+        /// result callback, then waits on the finished task so its exception is rethrown.
         /// </summary>
         public void WorkingCallback(IAsyncResult result)
         {
             PrintLog(m_resultInfo.GetLastError().GetMessage());
-            AsyncDelegateCaller task = (AsyncDelegateCaller)result.AsyncState;
             m_resultInfoCallback?.Invoke(m_resultInfo);
-            task.EndInvoke(result);
+            ((Task)result).GetAwaiter().GetResult();
         }
 
         public LineageUpdateOverview GetUpdateOverview()
@@ -166,7 +166,7 @@ namespace PRIRAVIO.Lineage1
                     m_networkModule.SendException();
                 }
             });
-            task.BeginInvoke(new AsyncCallback(WorkingCallback), task);
+            Task.Run(() => task()).ContinueWith(WorkingCallback);
         }
 
         public bool IsEndDownload()
@@ -193,9 +193,9 @@ namespace PRIRAVIO.Lineage1
         {
             m_resultInfo.Reset();
             // Unlike the other starters, exceptions from packing are not caught here. They surface
-            // from EndInvoke in WorkingCallback.
+            // from the task in WorkingCallback.
             AsyncDelegateCaller task = m_packingModule.StartPacking;
-            task.BeginInvoke(new AsyncCallback(WorkingCallback), task);
+            Task.Run(() => task()).ContinueWith(WorkingCallback);
         }
 
         public bool IsEndPacking()
