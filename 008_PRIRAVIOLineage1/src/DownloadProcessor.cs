@@ -247,9 +247,9 @@ namespace PRIRAVIO.Lineage1
                 string basePath = Path.GetFullPath(string.IsNullOrEmpty(workingPath) ? "." : workingPath);
                 // The trailing separator stops a sibling folder such as "C:\game2" from matching
                 // the base "C:\game".
-                if (!basePath.EndsWith("\\"))
+                if (!basePath.EndsWith(Path.DirectorySeparatorChar))
                 {
-                    basePath += "\\";
+                    basePath += Path.DirectorySeparatorChar;
                 }
                 return Path.GetFullPath(path).StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
             }
@@ -264,7 +264,7 @@ namespace PRIRAVIO.Lineage1
             //디렉토리가 없는 경로에 파일을 생성하려는 경우 no such file or directory 에러가 발생한다. 따라서 상위 경로를 미리 생성해준다.
             try
             {
-                int pos = path.LastIndexOf('\\');
+                int pos = path.LastIndexOf(Path.DirectorySeparatorChar);
                 if (pos >= 0)
                 {
                     Directory.CreateDirectory(path.Substring(0, pos));

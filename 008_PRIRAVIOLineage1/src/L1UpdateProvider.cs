@@ -17,9 +17,9 @@ namespace PRIRAVIO.Lineage1
         private ResultInfoCallback m_resultInfoCallback;
         /// <summary>
         /// The default working folder is the current directory. SetWorkingPath always keeps a
-        /// trailing backslash, because other paths are built by concatenation.
+        /// trailing separator, because other paths are built by concatenation.
         /// </summary>
-        string m_workingPath = ".\\";
+        string m_workingPath = "." + System.IO.Path.DirectorySeparatorChar;
 
         public void SetServerType(ServerType serverType)
         {
@@ -210,9 +210,9 @@ namespace PRIRAVIO.Lineage1
 
         public void SetWorkingPath(string workingPath)
         {
-            if (!workingPath.EndsWith("\\"))
+            if (!workingPath.EndsWith(System.IO.Path.DirectorySeparatorChar))
             {
-                workingPath += "\\";
+                workingPath += System.IO.Path.DirectorySeparatorChar;
             }
             m_workingPath = workingPath;
         }

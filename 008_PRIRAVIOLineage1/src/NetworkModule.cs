@@ -420,11 +420,12 @@ namespace PRIRAVIO.Lineage1
                 return null;
             }
 
-            // A leading digit is taken to mean a numeric address; Parse throws on a malformed one,
-            // and that error is passed up.
+            // A leading digit is taken to mean a numeric address, optionally with ":port"; Parse
+            // throws on a malformed one, and that error is passed up.
             if (updateHost[0] >= '0' && updateHost[0] <= '9')
             {
-                return new IPEndPoint(IPAddress.Parse(updateHost), m_updatePort);
+                IPEndPoint endPoint = IPEndPoint.Parse(updateHost);
+                return new IPEndPoint(endPoint.Address, endPoint.Port == 0 ? m_updatePort : endPoint.Port);
             }
 
             try

@@ -302,7 +302,7 @@ namespace PRIRAVIO.Lineage1
                 bool packerHasVaccumedData = packer.CheckAndTransformIndex();
 
                 HashSet<string> packingCandidates = new HashSet<string>();
-                PackSubDirectory(m_updater.GetWorkingPath() + type + "\\", "", ref packingCandidates, packer);
+                PackSubDirectory(m_updater.GetWorkingPath() + type + Path.DirectorySeparatorChar, "", ref packingCandidates, packer);
 
                 if (packerHasVaccumedData || packingCandidates.Count > 0)
                 {
@@ -346,7 +346,7 @@ namespace PRIRAVIO.Lineage1
             DirectoryInfo[] subDirectories = baseDirectory.GetDirectories();
             foreach (DirectoryInfo di in subDirectories)
             {
-                PackSubDirectory(basePath + di.Name + "\\", namePath + di.Name + "\\", ref packingCandidates, packer);
+                PackSubDirectory(basePath + di.Name + Path.DirectorySeparatorChar, namePath + di.Name + "\\", ref packingCandidates, packer);
             }
 
             int filenameMaxSize = MAX_FILE_SIZE;

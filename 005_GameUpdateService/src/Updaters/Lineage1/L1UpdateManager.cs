@@ -31,7 +31,7 @@ namespace GameUpdateService.Updaters.Lineage1
         /// </summary>
         /// <param name="serverType"></param>
         /// <param name="packingVersion"></param>
-        public L1UpdateManager(ServerType serverType, PackingVersion packingVersion = PackingVersion.OnlyDat)
+        public L1UpdateManager(ServerType serverType, PackingVersion packingVersion = PackingVersion.DIVISION_PACKING)
         {
             // The manager starts in Idle, so Updating is false and StartAsync is accepted.
             _updateState = new L1IdleState(this);

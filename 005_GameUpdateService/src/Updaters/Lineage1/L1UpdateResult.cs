@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using GameUpdateService.Updaters.Lineage1.Exceptions;
 using PRIRAVIO.Lineage1;
 
@@ -38,6 +38,6 @@ namespace GameUpdateService.Updaters.Lineage1
         /// <summary>
         /// 오류가 있는지 여부
         /// </summary>
-        public bool HasErrors => Exceptions.Any(x => x.Level == ExceptionLevel.Error);
+        public bool HasErrors => Exceptions.Any(x => x.Level == ExceptionLevel.ERROR);
     }
 }

@@ -16,8 +16,8 @@ namespace GameUpdateService.Updaters.Lineage1.Exceptions
         public L1UpdateException(ExceptionLevel level, ExceptionCode code, string message) : base(message)
         {
             Level = level;
-            // Code has a public setter, while Level cannot change after construction.
-            Code = code;
+            // L1ExceptionCode has a public setter, while Level cannot change after construction.
+            L1ExceptionCode = code;
         }
 
         /// <summary>
@@ -28,6 +28,6 @@ namespace GameUpdateService.Updaters.Lineage1.Exceptions
         /// <summary>
         /// 예외 에러 코드
         /// </summary>
-        public ExceptionCode Code { get; set; }
+        public ExceptionCode L1ExceptionCode { get; set; }
     }
 }

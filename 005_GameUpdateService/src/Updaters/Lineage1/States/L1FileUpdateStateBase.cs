@@ -107,7 +107,7 @@ namespace GameUpdateService.Updaters.Lineage1.States
             else
             {
                 // The state comes from the FinishInfo that the provider last reported. It stays
-                // Idle, and so maps to Error, if that callback never ran.
+                // INVALID, and so maps to Error, if that callback never ran.
                 var resultState = ConvertResult(LastUpdateModuleState);
 
                 var exceptions = info.GetErrors().OfType<ExceptionInfo>()
@@ -134,17 +134,17 @@ namespace GameUpdateService.Updaters.Lineage1.States
 
             switch (finishInfo.state)
             {
-                case FinishInfo.FinishState.Canceled:
+                case FinishInfo.FinishState.CANCELED:
                     resultState = L1ResultState.Canceled;
                     break;
-                case FinishInfo.FinishState.Error:
+                case FinishInfo.FinishState.HALT:
                     resultState = L1ResultState.Error;
                     break;
-                // Reaching the end still in Idle counts as an error.
-                case FinishInfo.FinishState.Idle:
+                // Reaching the end still in INVALID (no finish reported) counts as an error.
+                case FinishInfo.FinishState.INVALID:
                     resultState = L1ResultState.Error;
                     break;
-                case FinishInfo.FinishState.Success:
+                case FinishInfo.FinishState.DONE:
                     resultState = L1ResultState.Completed;
                     break;
                 default:

@@ -9,8 +9,8 @@ namespace GameUpdateService.Updaters.Lineage1.States
         protected L1UpdateStateBase(L1UpdateManager updateManager)
         {
             UpdateManager = updateManager;
-            // The finish state starts as Idle until the provider reports one.
-            LastUpdateModuleState = new FinishInfo(FinishInfo.FinishState.Idle);
+            // The finish state starts as INVALID until the provider reports one.
+            LastUpdateModuleState = new FinishInfo(FinishInfo.FinishState.INVALID);
         }
 
         public event EventHandler<FileCountUpdateStarted> Started;
