@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using GameUpdateService.Updaters.Lineage1;
+using L1UpdateServer;
+using PRIRAVIO.Lineage1;
+using Xunit;
+
+namespace Program.Tests.Lineage1
+{
+    public class L1UpdateManagerTests : IDisposable
+    {
+        private const int LocalTimestamp = 1600000000;
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
+
+        private readonly string m_root = Path.Combine(Path.GetTempPath(), "l1-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_game;
+        private readonly UpdateServer m_server;
+        private L1UpdateResult m_doneResult;
+
+        public L1UpdateManagerTests()
+        {
+            m_game = Directory.CreateDirectory(Path.Combine(m_root, "game")).FullName;
+            File.WriteAllBytes(Path.Combine(m_game, "time.dat"), BitConverter.GetBytes(LocalTimestamp));
+            File.WriteAllBytes(Path.Combine(m_game, "restime.dat"), BitConverter.GetBytes(LocalTimestamp));
+            File.WriteAllBytes(Path.Combine(m_game, "serverid.dat"), BitConverter.GetBytes(0));
+            m_server = new UpdateServer(Path.Combine(m_root, "server"));
+            m_server.Start();
+        }
+
+        public void Dispose()
+        {
+            m_server.Dispose();
+            try { Directory.Delete(m_root, true); } catch (IOException) { }
+        }
+
+        private void Serve(string list, string name, string text, int timestamp)
+        {
+            string path = Path.Combine(m_root, "server", list, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            File.SetLastWriteTimeUtc(path, DateTimeOffset.FromUnixTimeSeconds(timestamp).UtcDateTime);
+        }
+
+        private int ReadTimestamp(string fileName)
+        {
+            return BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(m_game, fileName)), 0);
+        }
+
+        private L1UpdateManager CreateManager()
+        {
+            var manager = new L1UpdateManager(ServerType.LIVE_KOREA);
+            manager.Updater.SetUpdateHost("127.0.0.1:" + m_server.Port);
+            return manager;
+        }
+
+        private L1SubscribeConfigurator Subscribers(Action onDownloadStarted = null)
+        {
+            var configurator = new L1SubscribeConfigurator();
+            configurator.AddStateHandler(L1UpdatePhase.Downloading, new L1RelaySubscriber(_ => onDownloadStarted?.Invoke(), _ => { }, _ => { }));
+            configurator.AddStateHandler(L1UpdatePhase.Packing, null);
+            configurator.AddStateHandler(L1UpdatePhase.Done, new L1RelaySubscriber(_ => { }, _ => { }, r => m_doneResult = r));
+            return configurator;
+        }
+
+        [Fact]
+        public async Task Update_DownloadsFilesNewerThanLocalTimestampAndPacksThem()
+        {
+            Serve("main", Path.Combine("data", "a.txt"), "new data", LocalTimestamp + 100);
+            Serve("main", Path.Combine("data", "old.txt"), "old data", LocalTimestamp - 100);
+            Serve("resource", Path.Combine("sprite", "1.spr"), "sprite", LocalTimestamp + 200);
+            var manager = CreateManager();
+
+            await manager.StartAsync(m_game, false, Subscribers()).WaitAsync(Timeout);
+
+            Assert.Equal(L1UpdatePhase.Done, manager.CurrentPhase);
+            Assert.Equal(L1ResultState.Completed, m_doneResult.State);
+            Assert.Equal(LocalTimestamp + 100, ReadTimestamp("time.dat"));
+            Assert.Equal(LocalTimestamp + 200, ReadTimestamp("restime.dat"));
+            Assert.Empty(Directory.GetFiles(Path.Combine(m_game, "data")));
+            Assert.Equal("new data", File.ReadAllText(Path.Combine(m_game, "data.pak")));
+            Assert.Contains(Directory.GetFiles(m_game, "sprite*.pak"), p => File.ReadAllText(p) == "sprite");
+        }
+
+        [Fact]
+        public async Task Update_ServerHaltsWithForeignServerId_EndsInError()
+        {
+            Serve("main", Path.Combine("data", "a.txt"), "new data", LocalTimestamp + 100);
+            m_server.ProtocolVersion = 2;
+            m_server.ServerId = 3;
+            var manager = CreateManager();
+
+            await manager.StartAsync(m_game, false, Subscribers()).WaitAsync(Timeout);
+
+            Assert.Equal(L1UpdatePhase.Done, manager.CurrentPhase);
+            Assert.Equal(L1ResultState.Error, m_doneResult.State);
+            Assert.Contains(m_doneResult.Exceptions, e => e.L1ExceptionCode == ExceptionCode.MISMATCH_PROTOCOL);
+            Assert.Equal(LocalTimestamp, ReadTimestamp("time.dat"));
+            Assert.False(File.Exists(Path.Combine(m_game, "data.idx")));
+        }
+
+        [Fact]
+        public async Task Stop_DuringDownload_EndsCanceledWithoutPacking()
+        {
+            for (int i = 1; i <= 3; i++)
+                Serve("main", Path.Combine("data", i + ".txt"), "file " + i, LocalTimestamp + i);
+            var manager = CreateManager();
+
+            Task update = manager.StartAsync(m_game, false, Subscribers(() => manager.StopAsync()));
+
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => update.WaitAsync(Timeout));
+            Assert.Equal(L1UpdatePhase.Done, manager.CurrentPhase);
+            Assert.Equal(L1ResultState.Canceled, m_doneResult.State);
+            Assert.Equal(LocalTimestamp, ReadTimestamp("time.dat"));
+            Assert.False(File.Exists(Path.Combine(m_game, "data.idx")));
+        }
+
+        [Fact]
+        public async Task ProgressController_CountsDownloadAndPackTargetFilesFromServer()
+        {
+            Serve("main", Path.Combine("data", "a.txt"), "new data", LocalTimestamp + 100);
+            Serve("main", Path.Combine("data", "old.txt"), "old data", LocalTimestamp - 100);
+            Serve("resource", Path.Combine("sprite", "1.spr"), "sprite", LocalTimestamp + 200);
+            var manager = CreateManager();
+            manager.WorkingPath = m_game;
+            var controller = new L1UpdateProgressController(manager.Updater);
+
+            Assert.True(await controller.HasUpdate().WaitAsync(Timeout));
+            // two files to download, and the same two again as pack targets
+            Assert.Equal(4, controller.UpdateCount);
+        }
+    }
+}
