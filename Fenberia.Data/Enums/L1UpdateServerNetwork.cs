@@ -1,7 +1,7 @@
 namespace Fenberia.Data.Enums
 {
     /// <summary>
-    /// Lineage1 update server a game is updated from. Members carry the names and numbers of
+    /// L1 update server a game is updated from. Members carry the names and numbers of
     /// PRIRAVIO.Lineage1.ServerType, because GetServerType maps the two by name.
     /// </summary>
     public enum L1UpdateServerNetwork

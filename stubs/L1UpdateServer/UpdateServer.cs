@@ -1,4 +1,4 @@
-// Stand-in for the Lineage1 update server that PRIRAVIO.Lineage1's NetworkModule talks to over TCP.
+// Stand-in for the L1 update server that PRIRAVIO.Lineage1's NetworkModule talks to over TCP.
 // Listens on 127.0.0.1 (port 0 = any free port) and serves the files of a folder:
 //   <root>/main/...      main list        (asked for with the time.dat timestamp)
 //   <root>/resource/...  resource list    (asked for with the restime.dat timestamp)

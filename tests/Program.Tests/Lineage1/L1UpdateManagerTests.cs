@@ -60,6 +60,7 @@ namespace Program.Tests.Lineage1
         {
             var configurator = new L1SubscribeConfigurator();
             configurator.AddStateHandler(L1UpdatePhase.Downloading, new L1RelaySubscriber(_ => onDownloadStarted?.Invoke(), _ => { }, _ => { }));
+            configurator.AddStateHandler(L1UpdatePhase.Recovering, null);
             configurator.AddStateHandler(L1UpdatePhase.Packing, null);
             configurator.AddStateHandler(L1UpdatePhase.Done, new L1RelaySubscriber(_ => { }, _ => { }, r => m_doneResult = r));
             return configurator;
@@ -115,6 +116,31 @@ namespace Program.Tests.Lineage1
             Assert.Equal(L1ResultState.Canceled, m_doneResult.State);
             Assert.Equal(LocalTimestamp, ReadTimestamp("time.dat"));
             Assert.False(File.Exists(Path.Combine(m_game, "data.idx")));
+        }
+
+        [Fact]
+        public async Task Recovery_RestoresEveryRecoveryFileWhateverItsTimestamp()
+        {
+            Serve("recovery", "client.bin", "restored", LocalTimestamp - 1000);
+            var manager = CreateManager();
+
+            await manager.StartAsync(m_game, true, Subscribers()).WaitAsync(Timeout);
+
+            Assert.Equal(L1ResultState.Completed, m_doneResult.State);
+            Assert.Equal("restored", File.ReadAllText(Path.Combine(m_game, "client.bin")));
+            Assert.Equal(LocalTimestamp, ReadTimestamp("time.dat"));
+        }
+
+        [Fact]
+        public async Task Update_ServerUnreachable_EndsInErrorWithConnectionFailure()
+        {
+            var manager = CreateManager();
+            m_server.Dispose();
+
+            await manager.StartAsync(m_game, false, Subscribers()).WaitAsync(Timeout);
+
+            Assert.Equal(L1ResultState.Error, m_doneResult.State);
+            Assert.Contains(m_doneResult.Exceptions, e => e.L1ExceptionCode == ExceptionCode.CONNECTION_FAILURE_UPDATED_IS_NOT_ABLABLE);
         }
 
         [Fact]
