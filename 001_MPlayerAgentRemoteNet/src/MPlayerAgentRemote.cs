@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
 using WebSocketSharp;
 
 namespace MPlayerAgentRemoteNet
@@ -224,6 +225,30 @@ namespace MPlayerAgentRemoteNet
 
             ws.OnMessage += (sender, e) =>
             {
+                OnMessageReceived(e.Data);
+                try
+                {
+                    var message = RemoteMessage.Parse(e.Data);
+                    switch (message.Id)
+                    {
+                        case MessageIds.NotifyStreamingStart:
+                            OnStreamingStarted();
+                            break;
+                        case MessageIds.NotifyStreamingStop:
+                            OnStreamingStopped();
+                            break;
+                        case MessageIds.NotifyError:
+                            OnRemoteError((message.Data as JToken)?.ToObject<RemoteError>());
+                            break;
+                        case MessageIds.NotifyStartGameRequest:
+                            OnStartGameRequestEvent((message.Data as JToken)?.ToObject<StartGame>());
+                            break;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    OnInnerError(ex);
+                }
             };
 
             // A close from either side turns the client off, so TurnOn must be called again to
