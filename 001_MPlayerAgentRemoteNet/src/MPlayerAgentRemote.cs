@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using WebSocketSharp;
 
@@ -190,7 +191,7 @@ namespace MPlayerAgentRemoteNet
             Clear(_webSocket);
             _webSocket = new WebSocket(EndPoint);
             LinkEvents(_webSocket);
-            _webSocket.ConnectAsync();
+            Task.Run(_webSocket.Connect);
         }
 
         #endregion
