@@ -4,10 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Fenberia.Data.Models.NPData;
-using AppCommon.Logging;
+using AldeNo;
 using Fenberia.Data;
 using Fenberia.Extensions;
 using ElneRex.Models.MPlayer;
+using GalaSoft.MvvmLight.Messaging;
 using GameInfoService;
 
 namespace ElneRex.MPlayerAgent
@@ -71,20 +72,20 @@ namespace ElneRex.MPlayerAgent
             Logger.Instance.Info($"[StartGameProcessStatusChangedAsync.100] IsProcessing[{StartGameProcess.IsProcessing}] StartGameResponseCode[{(int)_startGameResponseCode}]");
 
             // A response goes to the agent only while a start request is being processed. Any code
-            // other than Processing clears the flag first, so a later code is not reported for the
+            // other than PendingStartGame clears the flag first, so a later code is not reported for the
             // same request.
             if (StartGameProcess.IsProcessing)
             {
-                if (_startGameResponseCode != StartGameResponseCodes.Processing)
+                if (_startGameResponseCode != StartGameResponseCodes.PendingStartGame)
                 {
                     ReleaseProcessingStartGameStatus();
                 }
 
-                SendStartGameResponse(StartGameProcess.GameCode, _startGameResponseCode);
+                SendStartGameResponse(StartGameProcess.AppId, _startGameResponseCode);
             }
 
-            // With None, RunningGameService keeps its previous value.
-            if (_startGameResponseCode == StartGameResponseCodes.None)
+            // With Undefined, RunningGameService keeps its previous value.
+            if (_startGameResponseCode == StartGameResponseCodes.Undefined)
             {
                 return;
             }
@@ -93,7 +94,7 @@ namespace ElneRex.MPlayerAgent
 
             // If no game code was recorded, the selected group's default game is used. Every
             // lookup that finds nothing stores an empty service.
-            if (StartGameProcess.GameCode == null)
+            if (StartGameProcess.AppId == null)
             {
                 GameGroup gameGroup = GameInfoManager.Instance.SelectedGameGroup;
                 if (gameGroup == null)
@@ -180,13 +181,11 @@ namespace ElneRex.MPlayerAgent
 
             mplayerAgentRemote.Connected += mplayerAgentRemote_Connected;
             mplayerAgentRemote.Disconnected += mplayerAgentRemote_Disconnected;
-            mplayerAgentRemote.MPlayerMessage += mplayerAgentRemote_MPlayerMessage;
-            mplayerAgentRemote.ExitGame += mplayerAgentRemote_ExitGame;
-            mplayerAgentRemote.GameExited += mplayerAgentRemote_GameExited;
-            mplayerAgentRemote.Error += mplayerAgentRemote_Error;
+            mplayerAgentRemote.MessageReceived += mplayerAgentRemote_MPlayerMessage;
+            mplayerAgentRemote.RemoteError += mplayerAgentRemote_Error;
             // The delegate is kept in a field so the same instance is detached in
             // ReleaseMPlayerAgentHandler.
-            mplayerAgentRemote.StartGame += _startGameEventHandler;
+            mplayerAgentRemote.StartGameReceived += _startGameEventHandler;
         }
         private void ReleaseMPlayerAgentHandler()
         {
@@ -194,11 +193,9 @@ namespace ElneRex.MPlayerAgent
 
             mplayerAgentRemote.Connected -= mplayerAgentRemote_Connected;
             mplayerAgentRemote.Disconnected -= mplayerAgentRemote_Disconnected;
-            mplayerAgentRemote.MPlayerMessage -= mplayerAgentRemote_MPlayerMessage;
-            mplayerAgentRemote.ExitGame -= mplayerAgentRemote_ExitGame;
-            mplayerAgentRemote.GameExited -= mplayerAgentRemote_GameExited;
-            mplayerAgentRemote.Error -= mplayerAgentRemote_Error;
-            mplayerAgentRemote.StartGame -= _startGameEventHandler;
+            mplayerAgentRemote.MessageReceived -= mplayerAgentRemote_MPlayerMessage;
+            mplayerAgentRemote.RemoteError -= mplayerAgentRemote_Error;
+            mplayerAgentRemote.StartGameReceived -= _startGameEventHandler;
         }
 
         /// <summary>
@@ -242,16 +239,16 @@ namespace ElneRex.MPlayerAgent
 
         private async Task HandleStartGameAsync(object sender, StartGameEventArgs e)
         {
-            Logger.Instance.Info($"[HandleStartGameAsync.100] gcode[{e.StartGame.GetGcode()}] IsProcessing[{StartGameProcess.IsProcessing}] IsDuringGameStart[{GmfLauncherInfo.Instance.IsDuringGameStart}]");
+            Logger.Instance.Info($"[HandleStartGameAsync.100] gcode[{e.StartGame.AppId}] IsProcessing[{StartGameProcess.IsProcessing}] IsDuringGameStart[{GmfLauncherInfo.Instance.IsDuringGameStart}]");
 
-            string gameService = await GetGameServiceAsync(e.StartGame.GetGcode());
+            string gameService = await GetGameServiceAsync(e.StartGame.AppId);
 
             // Unknown or disabled game codes are refused with NonClientGame and nothing is sent to
             // the launcher.
             if (string.IsNullOrEmpty(gameService))
             {
-                Logger.Instance.Info($"[HandleStartGameAsync.200] gcode[{e.StartGame.GetGcode()}] game service is not found");
-                SendStartGameResponse(e.StartGame.GetGcode(), StartGameResponseCodes.NonClientGame);
+                Logger.Instance.Info($"[HandleStartGameAsync.200] gcode[{e.StartGame.AppId}] game service is not found");
+                SendStartGameResponse(e.StartGame.AppId, StartGameResponseCodes.NotInstalledGame);
                 return;
             }
 
@@ -259,17 +256,17 @@ namespace ElneRex.MPlayerAgent
             {
                 // The code and flag are set before forwarding, so the later StartGameResponseCode
                 // update reports this game.
-                StartGameProcess.GameCode = e.StartGame.GetGcode();
+                StartGameProcess.AppId = e.StartGame.AppId;
                 StartGameProcess.IsProcessing = true;
-                LauncherRemoteManager.Instance.Send<StartGame>(e.StartGame);
+                Messenger.Default.Send<StartGame>(e.StartGame);
             }
             else if (GmfLauncherInfo.Instance.IsRunningGameService(gameService))
             {
-                SendStartGameResponse(e.StartGame.GetGcode(), StartGameResponseCodes.AlreadyRunningGame);
+                SendStartGameResponse(e.StartGame.AppId, StartGameResponseCodes.PlayingGame);
             }
             else
             {
-                SendStartGameResponse(e.StartGame.GetGcode(), StartGameResponseCodes.DuringGameStart);
+                SendStartGameResponse(e.StartGame.AppId, StartGameResponseCodes.PendingStartGame);
             }
         }
 
@@ -337,7 +334,7 @@ namespace ElneRex.MPlayerAgent
             }
 
             // Connect is called only after the token has passed validation.
-            GetMPlayerAgentRemote().Connect();
+            GetMPlayerAgentRemote().TurnOn();
             return true;
         }
 
@@ -349,8 +346,7 @@ namespace ElneRex.MPlayerAgent
             {
                 MPlayerAgentRemote mplayerAgentRemote = GetMPlayerAgentRemote();
 
-                mplayerAgentRemote.Disconnect();
-                mplayerAgentRemote.Dispose();
+                mplayerAgentRemote.TurnOff();
             }
             catch (Exception)
             {
@@ -366,10 +362,10 @@ namespace ElneRex.MPlayerAgent
             Logger.Instance.Info($"[SendStartGameResponse.100] gcode[{gameCode}] responseCode[{(int)responseCode}]");
 
             StartGame startGame = new StartGame();
-            startGame.SetGcode(gameCode);
-            startGame.SetStatus((int)responseCode);
+            startGame.AppId = gameCode;
+            startGame.Code = (int)responseCode;
 
-            mplayerAgentRemote.Send(startGame);
+            mplayerAgentRemote.RequestStartGameResponse(startGame);
         }
 
         public void ReleaseProcessingStartGameStatus()
@@ -391,7 +387,7 @@ namespace ElneRex.MPlayerAgent
             // Disabled games never count as the starting game, even when their key matches.
             if (game.IsEnabled)
             {
-                return string.Equals(game.Key, StartGameProcess.GameCode);
+                return string.Equals(game.Key, StartGameProcess.AppId);
             }
 
             return false;
