@@ -30,7 +30,7 @@ namespace ElneRex.ViewModels {
             {
                 case L1ExceptionCode.UPDATE_MODULE_UPDATE_FAILED:
                 case L1ExceptionCode.UPDATE_PROCESS_FAILED:
-                    await AppNavigatorCore.ShowErrorDialog((string)MPlayerApp.Language.Message, "");
+                    await AppNavigatorCore.ShowErrorDialog((string)AppContext.Host.Language.Message, "");
                     return true;
                 default:
                     return false;

@@ -12,6 +12,7 @@ namespace ElneRex.ViewModels
     using ElneRex.Models.Dashboard;
     using ElneRex.Models.Login;
     using ElneRex.Models.MPlayer;
+    using ElneRex.MPlayerAgent;
     using Newtonsoft.Json.Linq;
     using RestSharp;
     using System;
@@ -33,7 +34,7 @@ namespace ElneRex.ViewModels
         {
             // The agent is told of the failure before the popup, so it gets the error code whether
             // or not the user confirms.
-            MPlayerAgentHelper.Instance.SendStartGameResponse(StartGameResponseCodes.EasyAntiCheatError);
+            MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.GameStatusFailExeFile;
 
             var confirmWindowResult = await PopupHelper.ShowMessageAsync(payload, CommonStrings.NoticeEacyErrorSubject, CommonStrings.NoticeEacyError);
 

@@ -21,6 +21,7 @@ using ElneRex.Helpers;
 using ElneRex.Managers;
 using ElneRex.Models;
 using ElneRex.Models.MPlayer;
+using ElneRex.MPlayerAgent;
 using AldeNo;
 using Newtonsoft.Json;
 
@@ -52,22 +53,22 @@ namespace ElneRex.ViewModels
                     if (Interlocked.Increment(ref downloadState) > 1)
                     {
                         AldeNoWrapper.Logger.Info(string.Format(EmbeddedStrings.ReadString(46316), downloadState));
-                        CommandResultReceived(MPlayerManager.Instance, StartGameResponseCodes.AlreadyStarting);
+                        CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.PendingStartGame);
                         return;
                     }
 
                     var updateCheckResult = await CheckForUpdatesAsync();
                     if (!updateCheckResult)
                     {
-                        CommandResultReceived(MPlayerManager.Instance,
-                            StartGameResponseCodes.LauncherUpdateRequired);
+                        CommandResultReceived(MPlayerAgentManager.Instance,
+                            StartGameResponseCodes.LauncherSelfUpdate);
                         return;
                     }
 
                     if (Game == null)
                     {
-                        CommandResultReceived(MPlayerManager.Instance,
-                            StartGameResponseCodes.GameIsNull);
+                        CommandResultReceived(MPlayerAgentManager.Instance,
+                            StartGameResponseCodes.NotInstalledGame);
                         return;
                     }
 
@@ -77,7 +78,7 @@ namespace ElneRex.ViewModels
                     // not read afterwards.
                     if (!UpdateList.IsGameUpdated(Game.Id))
                     {
-                        CommandResultReceived(MPlayerManager.Instance, StartGameResponseCodes.GameIsNotUpdated);
+                        CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.GameStatusUpdate);
                         MessengerInstance.Send(SelectedGameGroup);
                         return;
                     }
@@ -98,8 +99,8 @@ namespace ElneRex.ViewModels
                             var roles = await launcher.Account.GetMyRolesAsync();
                             if (roles == null)
                             {
-                                CommandResultReceived(MPlayerManager.Instance,
-                                    StartGameResponseCodes.UserRolesUnavailable);
+                                CommandResultReceived(MPlayerAgentManager.Instance,
+                                    StartGameResponseCodes.AccountStatusUnknown);
                                 return;
                             }
 
@@ -107,8 +108,8 @@ namespace ElneRex.ViewModels
                             // here, while a null list is reported separately as unavailable.
                             if (!roles.Any(IsRoleAllowed))
                             {
-                                CommandResultReceived(MPlayerManager.Instance,
-                                    StartGameResponseCodes.UserHasNoRequiredRoles);
+                                CommandResultReceived(MPlayerAgentManager.Instance,
+                                    StartGameResponseCodes.AccountExpiredSubscription);
 
                                 string title = LocalizedStrings.RoleRequirementTitle;
                                 string message = LocalizedStrings.RoleRequirementMessage;
@@ -130,7 +131,7 @@ namespace ElneRex.ViewModels
                     // they ran.
                     if (UpdateList.IsUpdating(Game.Id))
                     {
-                        CommandResultReceived(MPlayerManager.Instance, StartGameResponseCodes.GameIsUpdating);
+                        CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.GameStatusUpdate);
                         return;
                     }
 
@@ -147,12 +148,12 @@ namespace ElneRex.ViewModels
                         try
                         {
                             confirmed = await GameLauncherManager.LaunchGameAsync(Game.GID, pathResult);
-                            CommandResultReceived(MPlayerManager.Instance, StartGameResponseCodes.GameLaunchRequested);
+                            CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.Success);
                         }
                         catch (FileNotFoundException fnfe)
                         {
                             AldeNoWrapper.Error(fnfe, ErrorHandling.CleanUpErrorDescription);
-                            CommandResultReceived(MPlayerManager.Instance, StartGameResponseCodes.GameFileException);
+                            CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.GameStatusFailExeFile);
                             await PopupHelper.Show(LocalizedStrings.GameFileMissingMessage);
                             MessengerInstance.Send(EmbeddedStrings.ReadString(46601));
                             return;
@@ -202,6 +203,14 @@ namespace ElneRex.ViewModels
                 // start and the next click can proceed.
                 Interlocked.Decrement(ref downloadState);
             }
+        }
+
+        /// <summary>
+        /// Hands the outcome of a start to the agent manager, which answers a pending agent request.
+        /// </summary>
+        private void CommandResultReceived(MPlayerAgentManager manager, StartGameResponseCodes code)
+        {
+            manager.StartGameResponseCode = code;
         }
     }
 }

@@ -8,6 +8,7 @@ using Fenberia.Data.Models.NPData;
 using GameInfo;
 using MPlayerAgentRemoteNet;
 using ElneRex.Models.MPlayer;
+using ElneRex.MPlayerAgent;
 using ElneRex.Util;
 
 namespace ElneRex.ViewModels
@@ -33,7 +34,7 @@ namespace ElneRex.ViewModels
                 // other lookups succeeded.
                 if (worldOccupationResult.Any(d => d == null))
                 {
-                    AppInfo.Current.ExitProgramWithMPlayerResponseCode(StartGameResponseCodes.LIMIT);
+                    MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.LauncherServiceError;
                     var result = MPlayerWrapper.Current.LastErrorResult;
                     var error = result != null ?
                         $"{result.ErrorCode}:{result.ErrorMessage}" : string.Empty;
@@ -61,7 +62,7 @@ namespace ElneRex.ViewModels
                 // the start whatever world is selected.
                 if (bans.Any(d => d.WorldId == 0))
                 {
-                    AppInfo.Current.ExitProgramWithMPlayerResponseCode(StartGameResponseCodes.NPSDK);
+                    MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.AccountStatusBlackAccount;
                     npsdkError = $"{launcher.LastLoginID},0,{menuTitle}";
                     await ShowNpsdkErrorAsync(npsdkError, menuTitle);
                     return false;
@@ -71,7 +72,7 @@ namespace ElneRex.ViewModels
                 // worlds are collected but let the game start.
                 if (bans.Any(d => d.WorldId == myWorldID))
                 {
-                    AppInfo.Current.ExitProgramWithMPlayerResponseCode(StartGameResponseCodes.NPSDK);
+                    MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.AccountStatusBlackAccount;
                     npsdkError = $"{launcher.LastLoginID},{bans.FirstOrDefault(d => d.WorldId == myWorldID)?.WorldId},{menuTitle}";
                     await ShowNpsdkErrorAsync(npsdkError, menuTitle);
                     return false;

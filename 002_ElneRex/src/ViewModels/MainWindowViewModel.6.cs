@@ -97,7 +97,7 @@ namespace ElneRex.ViewModels
 
         private void OnStartGameMessage(StartGame message)
         {
-            HandleStartGameAsync(message.RequestUrl);
+            HandleStartGameAsync(message.AppId);
         }
 
         private void OnOpenSecondaryDashboard(OpenSecondaryDashboardMessage msg)
