@@ -110,6 +110,19 @@ namespace Program.Tests.MPlayerAgentRemoteNet
         }
 
         [Fact]
+        public void StreamingNotificationsRaiseStreamingEvents()
+        {
+            var started = Signal<EventArgs>(h => _remote.StreamingStarted += (s, e) => h(e));
+            var stopped = Signal<EventArgs>(h => _remote.StreamingStopped += (s, e) => h(e));
+
+            _agent.Push(301, null);
+            Await(started);
+            Assert.False(stopped.IsCompleted);
+            _agent.Push(302, null);
+            Await(stopped);
+        }
+
+        [Fact]
         public void MalformedMessageIsReportedAsInnerErrorAndLinkStays()
         {
             var raw = Signal<MPlayerMessageEventArgs>(h => _remote.MessageReceived += (s, e) => h(e));
