@@ -3,7 +3,6 @@ using Fenberia.Logging;
 using GameInfoService;
 using MPlayerAgentRemoteNet;
 using ElneRex.Common;
-using ElneRex.Log;
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
