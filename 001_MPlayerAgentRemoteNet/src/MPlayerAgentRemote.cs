@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using WebSocketSharp;
 
 namespace MPlayerAgentRemoteNet
@@ -189,7 +191,7 @@ namespace MPlayerAgentRemoteNet
             Clear(_webSocket);
             _webSocket = new WebSocket(EndPoint);
             LinkEvents(_webSocket);
-            _webSocket.ConnectAsync();
+            Task.Run(_webSocket.Connect);
         }
 
         #endregion
@@ -224,6 +226,30 @@ namespace MPlayerAgentRemoteNet
 
             ws.OnMessage += (sender, e) =>
             {
+                OnMessageReceived(e.Data);
+                try
+                {
+                    var message = RemoteMessage.Parse(e.Data);
+                    switch (message.Id)
+                    {
+                        case MessageIds.NotifyStreamingStart:
+                            OnStreamingStarted();
+                            break;
+                        case MessageIds.NotifyStreamingStop:
+                            OnStreamingStopped();
+                            break;
+                        case MessageIds.NotifyError:
+                            OnRemoteError((message.Data as JToken)?.ToObject<RemoteError>());
+                            break;
+                        case MessageIds.NotifyStartGameRequest:
+                            OnStartGameRequestEvent((message.Data as JToken)?.ToObject<StartGame>());
+                            break;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    OnInnerError(ex);
+                }
             };
 
             // A close from either side turns the client off, so TurnOn must be called again to
