@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace Fenberia.Controls
+{
+    /// <summary>
+    /// The main window's MPlayer button.
+    /// </summary>
+    public class MPlayerButton : Button
+    {
+    }
+}
