@@ -90,14 +90,14 @@ namespace ElneRex.ViewModels
 
             // Any CultureInfo sent through the messenger reaches OnCultureInfoChanged. Cleanup
             // must run or the registration stays in place.
-            base.Messenger.Register<System.Globalization.CultureInfo>(this, new Action<System.Globalization.CultureInfo>(this.OnCultureInfoChanged));
+            base.MessengerInstance.Register<System.Globalization.CultureInfo>(this, new Action<System.Globalization.CultureInfo>(this.OnCultureInfoChanged));
         }
 
         public override void Cleanup()
         {
             // Only the culture registration is removed. Any other registrations a subclass made
             // must be removed by that subclass.
-            base.Messenger.Unregister<System.Globalization.CultureInfo>(this, new Action<System.Globalization.CultureInfo>(this.OnCultureInfoChanged));
+            base.MessengerInstance.Unregister<System.Globalization.CultureInfo>(this, new Action<System.Globalization.CultureInfo>(this.OnCultureInfoChanged));
         }
 
         protected virtual void OnCultureInfoChanged(System.Globalization.CultureInfo obj)

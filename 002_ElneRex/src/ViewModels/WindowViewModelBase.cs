@@ -1,10 +1,8 @@
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
-using Fenberia.Data.Logger;
+using JetBrains.Annotations;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using ElneRex.Messaging;
-using ElneRex.Resources;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Threading;
 
