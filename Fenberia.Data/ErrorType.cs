@@ -1,0 +1,9 @@
+namespace Fenberia.Data
+{
+    public enum ErrorType
+    {
+        Argument,
+        Game,
+        GameUpdateError
+    }
+}

@@ -1,0 +1,10 @@
+namespace Fenberia.Data
+{
+    public enum GameUpdateStatus
+    {
+        Install,
+        Update,
+        Latest,
+        Standby
+    }
+}

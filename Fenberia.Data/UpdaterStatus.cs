@@ -1,0 +1,18 @@
+namespace Fenberia.Data
+{
+    public enum UpdaterStatus
+    {
+        None,
+        Install,
+        Update,
+        UpdateNeeded,
+        Updating,
+        Recovering,
+        Repair,
+        FileCheck,
+        FileChecking,
+        Cancelling,
+        Standby,
+        End
+    }
+}
