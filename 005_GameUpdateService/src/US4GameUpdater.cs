@@ -12,6 +12,7 @@ using GameUpdateService.Updaters.SetupFileDownloader;
 using GameUpdateService.Updaters.US4Updater;
 using AldeNo;
 using System.IO;
+using FileInfo = System.IO.FileInfo;
 
 namespace GameUpdateService
 {
@@ -121,7 +122,7 @@ namespace GameUpdateService
 
             // A new updater is created on every call. The handlers below attach to this instance
             // only, so pause, resume and cancel act on the most recent run.
-            _Updater = new US4Updater();
+            _Updater = new Updaters.US4Updater.US4Updater();
 
             _Updater.Init(Game, InstallPath, GetLanguagePackageUpdateFileList());
 

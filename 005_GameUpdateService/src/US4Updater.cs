@@ -44,7 +44,7 @@ namespace GameUpdateService
             "zh-CN"
         };
 
-        private readonly int _Port = 27500;
+        public int Port { get; set; } = 27500;
         private static readonly List<US4Request> Requests = new List<US4Request>();
 
         #endregion
@@ -165,7 +165,7 @@ namespace GameUpdateService
                 if (ip == null) return false;
                 // Establish the remote end-point for the socket
 
-                var remoteC = new IPEndPoint(ip, _Port);
+                var remoteC = new IPEndPoint(ip, Port);
                 Logger.Instance.Debug(string.Format("up4svr connect ip: {0}", ip.ToString()));
 
                 // Create a TCP/IP socket.
@@ -1057,7 +1057,7 @@ namespace GameUpdateService
         public Task<Fenberia.Data.GameInfo> GetGameAsync(
             string gameId,
             CancellationToken token,
-            Fenberia.Controls.Enums.UpdateInfoType infoType)
+            Fenberia.Data.Models.Update.UpdateInfoType infoType)
         {
             var gameinfoTask = new TaskFactory<Fenberia.Data.GameInfo>().StartNew(() =>
             {

@@ -1,4 +1,3 @@
-using Fenberia.Common;
 using GameUpdateService.Updaters;
 using AldeNo;
 using System;

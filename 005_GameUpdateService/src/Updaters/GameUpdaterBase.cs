@@ -1,9 +1,7 @@
 using Fenberia.Controls.Helpers;
 using Fenberia.Data;
 using Fenberia.Data.AppLanguages;
-using Fenberia.Data.Consts;
 using Fenberia.Data.Models;
-using Fenberia.Data.Models.Games;
 using GalaSoft.MvvmLight;
 using System;
 using System.Collections.Generic;

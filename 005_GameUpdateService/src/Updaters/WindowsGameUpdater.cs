@@ -1,9 +1,7 @@
 using Fenberia.Controls.Helpers;
 using Fenberia.Data;
 using Fenberia.Data.AppLanguages;
-using Fenberia.Data.Consts;
 using Fenberia.Data.Models;
-using Fenberia.Data.Models.Games;
 using Fenberia.Data.Models.Update;
 using GameUpdateService.Exceptions;
 using GameUpdateService.Updaters.SetupFileDownloader;
@@ -68,7 +66,7 @@ namespace GameUpdateService.Updaters
 			var filePath = Path.Combine(DownloadPath, InstallerExecutionFilePath);
 			var checkInstallerType = GameInstallHelper.DetectInstallerType(filePath);
 
-			if (checkInstallerType == InstallerType.Unknown)
+			if (checkInstallerType == InstallerType.None)
 			{
 				OnStatusChanged(Status, UpdaterSubStatus.InstallError);
 				return;

@@ -1,4 +1,3 @@
-using Fenberia.Data.Consts;
 using Fenberia.Data.Models;
 using Fenberia.Data.Models.Update;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Fenberia.Data;
 using Fenberia.Data.Models;
 using Fenberia.Data.Models.Update;
-using GameUpdateService.Data;
 using GameUpdateService.Helpers;
 using GameUpdateService.Updaters.US4Updater.US4UpdateMode;
 using AldeNo;

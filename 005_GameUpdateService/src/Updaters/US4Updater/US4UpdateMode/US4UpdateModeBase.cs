@@ -306,7 +306,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
 
         protected async Task<bool> DownloadMapFileAsync(string fileInfoUrl, string downloadPath)
         {
-            if (await DownloadByHttpWebRequester(_CancellationTokenSource.Token, downloadPath, fileInfoUrl) == false)
+            if (await DownloadByHttpWebRequester(_CancellationTokenSource.Token, downloadPath, fileInfoUrl, null) == false)
                 return false;
 
             return true;
@@ -465,7 +465,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                     if (RecoverCheckingPercentage != 0)
                     {
                         var percentage = PreparationPercentage + UpdateTotalPercentage + (int)((double)(i + 1) / localFiles.Count * RecoverCheckingPercentage);
-                        OnRecoverCheckProgressEvent(percentage);
+                        OnRecoverCheckProgressEvent(percentage, _CurrentDownloadSize);
                     }
 
                     var localFile = localFiles[i];
