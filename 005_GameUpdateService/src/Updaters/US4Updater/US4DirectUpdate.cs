@@ -160,7 +160,7 @@ namespace GameUpdateService.Updaters.US4Updater
             var version = oldGlobalVersion + 1;
             var url = $"http://{_RepositoryAddress}/{_Game.GameId}/{version}/Patch/";
             var fileInfoMapUrl = $"{url}FileInfoMap_{_Game.GameId}_{version}.dat.zip";
-            var workingPath = $@"{_InstallPath}\$Patch$\{version}\";
+            var workingPath = $@"{_InstallPath}/$Patch$/{version}/";
             var remoteFileInfoMapName = $"{workingPath}FileInfoMap_{_Game.GameId}_{version}.dat";
             
             var patchUrl = $"{url}PatchFileInfo_{_Game.GameId}_{version}.dat.zip";
@@ -236,7 +236,7 @@ namespace GameUpdateService.Updaters.US4Updater
                 DownloadIndex = "0",
                 LanguagePackage = _LanguagePackageUpdateFiles?.IncludingFile.Locale == null ? string.Empty :  _LanguagePackageUpdateFiles?.IncludingFile.Locale
             });
-            DirectoryHelper.DeleteDirectory(_InstallPath + "\\$Patch$");
+            DirectoryHelper.DeleteDirectory(_InstallPath + "/$Patch$");
             base.OnUpdateComplete();
         }
     }

@@ -168,7 +168,7 @@ namespace GameUpdateService.Updaters.US4Updater
             var newFileUrl = $@"http://{_RepositoryAddress}/{_Game.GameId}/{newGlobalVersion}/Patch/";
             var fileInfoMapUrl = $"{fileUrl}FileInfoMap_{_Game.GameId}_{oldGlobalVersion}.dat.zip";
             var newFileInfoMapUrl = $"{newFileUrl}FileInfoMap_{_Game.GameId}_{newGlobalVersion}.dat.zip";
-            var remoteFilePath = $@"{_InstallPath}\$Patch$\{newGlobalVersion}\";
+            var remoteFilePath = $@"{_InstallPath}/$Patch$/{newGlobalVersion}/";
             var remoteOldFileInfoMapName = $@"{remoteFilePath}FileInfoMap_{_Game.GameId}_{oldGlobalVersion}.dat";
             var remoteFileInfoMapName = $@"{remoteFilePath}FileInfoMap_{_Game.GameId}_{newGlobalVersion}.dat";
             var patchFileInfoMapUrl = $"{newFileUrl}PatchFileInfo_{_Game.GameId}_{newGlobalVersion}.dat.zip";
@@ -254,7 +254,7 @@ namespace GameUpdateService.Updaters.US4Updater
             CopyFileInfoMap(_RemoteGlobalVersion);
             UpdateVersionInfoFile(new VersionInfoProperties { GlobalVersion = _RemoteGlobalVersion.ToString(), DownloadIndex = "0" });
 
-            DirectoryHelper.DeleteDirectory(_InstallPath + "\\$Patch$");
+            DirectoryHelper.DeleteDirectory(_InstallPath + "/$Patch$");
 
             base.OnUpdateComplete();
         }

@@ -30,7 +30,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
         internal override async Task<bool> ExecuteUpdateCycleAsync()
         {
             var version = (int)_Game.VersionInfoForward.ForwardVersion;
-            var downlodPatchPath = $"{_InstallPath}\\$Patch$\\{version}\\";
+            var downlodPatchPath = $"{_InstallPath}/$Patch$/{version}/";
 
             if (!(await ParseFileInfoMapAsync(version)))
                 return false;
@@ -53,7 +53,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
         {
             var result = true;
 
-            string patchFileMapPath = $"{_InstallPath}\\$Patch$\\{versionIndex}\\PatchFileInfo_{_Game.GameId}_{versionIndex}.dat";
+            string patchFileMapPath = $"{_InstallPath}/$Patch$/{versionIndex}/PatchFileInfo_{_Game.GameId}_{versionIndex}.dat";
 
             _PatchInfo = new UpdateInfo() { OldGlobalVersion = versionIndex - 1, NewGlobalVersion = versionIndex, NewPatchInfoMap = new PatchInfoMap() };
             if (_PatchInfo.NewPatchInfoMap.ParseInfoMap(patchFileMapPath) != FileInfoMapError.SUCCESS)
@@ -145,8 +145,8 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                         if (_CancellationTokenSource.Token.IsCancellationRequested)
                             _CancellationTokenSource.Token.ThrowIfCancellationRequested();
 
-                        var localFilePath = localPatchFolderPath + "Patch\\" + updatefileInfo.DestinationFilePath;
-                        if (!IsInsideFolder(localPatchFolderPath + "Patch\\", localFilePath))
+                        var localFilePath = localPatchFolderPath + "Patch/" + updatefileInfo.DestinationFilePath;
+                        if (!IsInsideFolder(localPatchFolderPath + "Patch/", localFilePath))
                             throw new InvalidDataException($"Patch file path is outside the patch folder: {updatefileInfo.DestinationFilePath}");
 
                         if (File.Exists(localFilePath))
@@ -217,7 +217,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
         {
             string url =
             $"http://{_RepositoryAddress}/{_Game.GameId}/{version}/Patch/";
-            string localMapPath = $"{_InstallPath}\\$Patch$\\{version}\\";
+            string localMapPath = $"{_InstallPath}/$Patch$/{version}/";
 
 
             string remotePatchInfoMap = $"{url}PatchFileInfo_{_Game.GameId}_{version}.dat.zip";

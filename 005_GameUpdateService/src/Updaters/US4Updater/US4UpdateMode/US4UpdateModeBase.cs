@@ -111,7 +111,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
 
         protected bool LoadPatchFileInfo(int versionIndex)
         {
-            var localPatchPath = $@"{_InstallPath}\$Patch$\{versionIndex}\";
+            var localPatchPath = $@"{_InstallPath}/$Patch$/{versionIndex}/";
 
             var localPatchFilePath = $"{localPatchPath}PatchFileInfo_{_Game.GameId}_{versionIndex}.dat";
             _PatchInfo = new UpdateInfo() { OldGlobalVersion = versionIndex - 1, NewGlobalVersion = versionIndex, OldFileInfoMap = _FileInfoData.OldFileInfoMap, NewFileInfoMap = _FileInfoData.NewFileInfoMap, NewPatchInfoMap = new PatchInfoMap() };
@@ -139,7 +139,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                 var fileInfoMapURL = $"{oldVersionURL}FileInfoMap_{_Game.GameId}_{oldGlobalVersion}.dat.zip";
                 var newFileInfoMapURL = $"{remoteURL}FileInfoMap_{_Game.GameId}_{remoteVersion}.dat.zip";
 
-                var localPatchFolderPath = $@"{_InstallPath}\$Patch$\{remoteVersion}\";
+                var localPatchFolderPath = $@"{_InstallPath}/$Patch$/{remoteVersion}/";
                 var fileInfoMapPath = $"{localPatchFolderPath}FileInfoMap_{_Game.GameId}_{oldGlobalVersion}.dat";
                 var newFileInfoMapPath = $"{localPatchFolderPath}FileInfoMap_{_Game.GameId}_{remoteVersion}.dat";
                 var localFileInfoPath = Path.Combine(_InstallPath, $"FileInfoMap_{_Game.GameId}.dat");
@@ -196,7 +196,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                 _PatchInfo = patchInfo;
                 int version = patchInfo.NewGlobalVersion;
 
-                var localPatchFolderPath = $@"{_InstallPath}\$Patch$\{version}\";
+                var localPatchFolderPath = $@"{_InstallPath}/$Patch$/{version}/";
                 if (await DownloadUpdateFilesAsync(localPatchFolderPath) == false)
                     return false;
 
@@ -224,7 +224,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
 
         protected void CopyFileInfoMap(int globalVersion)
         {
-            var localPatchFolderPath = $@"{_InstallPath}\$Patch$\{globalVersion}\";
+            var localPatchFolderPath = $@"{_InstallPath}/$Patch$/{globalVersion}/";
             var fileInfoMapPath = $"{localPatchFolderPath}FileInfoMap_{_Game.GameId}_{globalVersion}.dat";
             var localFileInfoPath = Path.Combine(_InstallPath, $"FileInfoMap_{_Game.GameId}.dat");
 
@@ -245,7 +245,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                 var removedList = _PatchInfo.UpdateInfoMap[(int)UpdateInfoType.RemovedInfoType].FindAll(x => x.UpdateFileType == UpdateFileType.Removed);
                 foreach (var removed in removedList)
                 {
-                    var deleteFile = _InstallPath + "\\" + removed.FileName;
+                    var deleteFile = _InstallPath + "/" + removed.FileName;
                     if (!IsPathInFolder(_InstallPath, deleteFile))
                     {
                         OnUpdateError(this, new UpdateErrorData((int)UpdateErrorCode.LocalFileInfomationIOEixst, "RF_" + deleteFile));
@@ -429,7 +429,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                     OnRecoverStartEvent(_DownloadTotalSize);
                     _CurrentDownloadSize = 0;
 
-                    var localPatchFolderPath = $@"{_InstallPath}\$Patch$\{_RemoteGlobalVersion}\";
+                    var localPatchFolderPath = $@"{_InstallPath}/$Patch$/{_RemoteGlobalVersion}/";
                     if (await RecoverFilesAsync(localPatchFolderPath) == false)
                         return false;
 
@@ -476,13 +476,13 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                         continue;
                     }
 
-                    if (!File.Exists(_InstallPath + "\\" + localFile.Value.FileName)) // 없을때 / 크기 같을때
+                    if (!File.Exists(_InstallPath + "/" + localFile.Value.FileName)) // 없을때 / 크기 같을때
                     {
                         isNeedsRecovery = true;
                     }
                     else
                     {
-                        System.IO.FileInfo localFileInfo = new System.IO.FileInfo(_InstallPath + "\\" + localFile.Value.FileName);
+                        System.IO.FileInfo localFileInfo = new System.IO.FileInfo(_InstallPath + "/" + localFile.Value.FileName);
                         if (localFileInfo.Length != localFile.Value.FileSize)
                         {
                             isNeedsRecovery = true;
@@ -528,13 +528,13 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                     if (_CancellationTokenSource.IsCancellationRequested)
                         return false;
 
-                    if (!IsPathInFolder(downlodPatchPath + "Patch\\", downlodPatchPath + "Patch\\" + changedInfo.DestinationFilePath))
+                    if (!IsPathInFolder(downlodPatchPath + "Patch/", downlodPatchPath + "Patch/" + changedInfo.DestinationFilePath))
                     {
                         OnUpdateError(this, new UpdateErrorData((int)UpdateErrorCode.CannotFindMatchedFileName, "DR_" + changedInfo.DestinationFilePath));
                         continue;
                     }
 
-                    if (await DownloadByHttpWebRequester(_CancellationTokenSource.Token, downlodPatchPath + "Patch\\" + changedInfo.DestinationFilePath, changedInfo.DownloadUrl, (downloadSize) =>
+                    if (await DownloadByHttpWebRequester(_CancellationTokenSource.Token, downlodPatchPath + "Patch/" + changedInfo.DestinationFilePath, changedInfo.DownloadUrl, (downloadSize) =>
                     {
                         _CurrentDownloadSize += downloadSize;
                         var percentage = (int)Math.Truncate(((double)_CurrentDownloadSize / _DownloadTotalSize) * 100);
@@ -585,16 +585,16 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
             Func<bool> getIsMultiCompressedAddedFile = () => (changedInfo.CompressedCount > 1 && changedInfo.ChildFileList.All(x => x.DestinationFilePath.Contains(".z")) == true);
             #endregion
 
-            var updateFileName = localPatchFolderPath + "Patch\\" + changedInfo.DestinationFilePath;
+            var updateFileName = localPatchFolderPath + "Patch/" + changedInfo.DestinationFilePath;
             var fileExtension = Path.GetExtension(changedInfo.DestinationFilePath);
             var updateFileNameWithoutExtension = changedInfo.DestinationFilePath.Replace(fileExtension ?? "", "");
-            var outputPatchFilePath = localPatchFolderPath + "Patch\\" + updateFileNameWithoutExtension;
+            var outputPatchFilePath = localPatchFolderPath + "Patch/" + updateFileNameWithoutExtension;
 
             var decompressInputFileName = updateFileName;
             var deltaPatchFilePath = makeDpStreamFiestFileName(outputPatchFilePath);
             var originalLocalFilePath = Path.Combine(_InstallPath ?? "", changedInfo.FileName);
 
-            if (!IsPathInFolder(localPatchFolderPath + "Patch\\", updateFileName) || !IsPathInFolder(localPatchFolderPath + "Patch\\", outputPatchFilePath) || !IsPathInFolder(_InstallPath, originalLocalFilePath))
+            if (!IsPathInFolder(localPatchFolderPath + "Patch/", updateFileName) || !IsPathInFolder(localPatchFolderPath + "Patch/", outputPatchFilePath) || !IsPathInFolder(_InstallPath, originalLocalFilePath))
             {
                 OnUpdateError(this, new UpdateErrorData((int)UpdateErrorCode.CannotFindMatchedFileName, "DR_" + changedInfo.FileName));
                 return;
@@ -617,7 +617,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                 var multiFilesName = new string[findFiles[0].CompressedCount];
                 for (int i = 0; i < findFiles[0].ChildFileList.Count; i++)
                 {
-                    multiFilesName[i] = localPatchFolderPath + "Patch\\" + findFiles[0].ChildFileList[i].DestinationFilePath;
+                    multiFilesName[i] = localPatchFolderPath + "Patch/" + findFiles[0].ChildFileList[i].DestinationFilePath;
                 }
 
                 var concatenateZipFileName = outputPatchFilePath + ".zip";
@@ -631,7 +631,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
             if (changedInfo.UpdateFileType == UpdateFileType.Changed)
             {
                 Logger.Instance.Debug("UpdateFileType.Changed");
-                var updateSourceFileName = localPatchFolderPath + "Patch\\" + changedInfo.DestinationFilePath.Replace(fileExtension, "");
+                var updateSourceFileName = localPatchFolderPath + "Patch/" + changedInfo.DestinationFilePath.Replace(fileExtension, "");
 
                 if (_PatchInfo.OldFileInfoMap.Find(changedInfo.FileName, out FileInfo orgLocalFileInfo) != FileInfoMapError.Success)
                 {
@@ -808,9 +808,9 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
                                 if (_CancellationTokenSource.Token.IsCancellationRequested)
                                     _CancellationTokenSource.Token.ThrowIfCancellationRequested();
 
-                                var destinationLocalPatchFilePath = $"{localPatchFolderPath}Patch\\{childInfo.DestinationFilePath}";
+                                var destinationLocalPatchFilePath = $"{localPatchFolderPath}Patch/{childInfo.DestinationFilePath}";
                                 Logger.Instance.Debug($"ParallelDownload destinationLocalPatchFilePath {destinationLocalPatchFilePath}");
-                                if (!IsPathInFolder($"{localPatchFolderPath}Patch\\", destinationLocalPatchFilePath))
+                                if (!IsPathInFolder($"{localPatchFolderPath}Patch/", destinationLocalPatchFilePath))
                                 {
                                     OnUpdateError(this, new UpdateErrorData((int)UpdateErrorCode.CanNotParallelDownload, "PD_" + childInfo.DestinationFilePath));
                                     continue;
