@@ -1023,7 +1023,6 @@ namespace GameUpdateService
                 if (sAsyncResult == null) return false;
                 sAsyncResult.AsyncWaitHandle.WaitOne();
                 _Socket.EndSend(sAsyncResult);
-                sAsyncResult.AsyncWaitHandle.Close();
 
 
                 // Receive code
@@ -1035,7 +1034,6 @@ namespace GameUpdateService
                 if (_Socket == null) return false;
 
                 var length = _Socket.EndReceive(rAsyncResult);
-                rAsyncResult.AsyncWaitHandle.Close();
 
                 // process received packet
                 PacketPack packet = Deserialize(buffer, length);

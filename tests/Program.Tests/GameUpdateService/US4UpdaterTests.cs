@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Fenberia.Controls.Helpers;
+using Fenberia.Data.Models.Update;
+using Xunit;
+
+namespace Program.Tests.GameUpdateService
+{
+    public class US4UpdaterTests
+    {
+        private static readonly Dictionary<string, string> Version1 = new Dictionary<string, string>
+        {
+            { "game.exe", "executable v1 " + new string('x', 3000) },
+            { "data.pak", "data v1 " + new string('d', 5000) },
+            { "readme.txt", "readme" }
+        };
+
+        private static string VersionInfo(US4Repository repo) => Path.Combine(repo.InstallPath, $"VersionInfo_{US4Repository.GameId}.ini");
+
+        [Fact]
+        public async Task FreshInstallDownloadsAndVerifiesEveryFile()
+        {
+            using var repo = new US4Repository();
+            repo.Publish(1, Version1);
+
+            var game = await repo.GetGameAsync();
+            Assert.Equal(1, game.GlobalVersion);
+            Assert.Equal(repo.Repository.Address, game.RepositoryUrl);
+
+            var run = await repo.RunAsync(game);
+
+            Assert.Equal("complete", run.Result);
+            foreach (var file in Version1)
+                Assert.Equal(file.Value, repo.ReadInstalled(file.Key));
+            Assert.Equal("1", IniHelper.ReadIniFile("VersionInfo", "GlobalVersion", VersionInfo(repo)));
+            Assert.False(Directory.Exists(Path.Combine(repo.InstallPath, "$Patch$")));
+        }
+
+        [Fact]
+        public async Task UpdateToNextVersionChangesExactlyTheChangedFiles()
+        {
+            using var repo = new US4Repository();
+            repo.Publish(1, Version1);
+            Assert.Equal("complete", (await repo.RunAsync(await repo.GetGameAsync())).Result);
+            var unchanged = File.GetLastWriteTimeUtc(Path.Combine(repo.InstallPath, "game.exe"));
+
+            var version2 = new Dictionary<string, string>(Version1) { ["data.pak"] = "data v2 " + new string('e', 5000), ["new.dat"] = "added in v2" };
+            repo.Publish(2, version2);
+            var fetchedBefore = repo.Repository.Fetched.Count;
+
+            var run = await repo.RunAsync(await repo.GetGameAsync());
+
+            Assert.Equal("complete", run.Result);
+            foreach (var file in version2)
+                Assert.Equal(file.Value, repo.ReadInstalled(file.Key));
+            Assert.Equal(unchanged, File.GetLastWriteTimeUtc(Path.Combine(repo.InstallPath, "game.exe")));
+            var packedFiles = repo.Repository.Fetched.Skip(fetchedBefore).Where(p => !p.Contains("InfoMap") && !p.Contains("PatchFileInfo"));
+            Assert.Equal(new[] { "/G100/2/Patch/data.pak.zip", "/G100/2/Patch/new.dat.zip" }, packedFiles.OrderBy(p => p));
+            Assert.Equal("2", IniHelper.ReadIniFile("VersionInfo", "GlobalVersion", VersionInfo(repo)));
+        }
+
+        [Fact]
+        public async Task FileCheckRepairsACorruptedFile()
+        {
+            using var repo = new US4Repository();
+            repo.Publish(1, Version1);
+            var game = await repo.GetGameAsync();
+            Assert.Equal("complete", (await repo.RunAsync(game)).Result);
+            var corrupted = Path.Combine(repo.InstallPath, "data.pak");
+            File.WriteAllText(corrupted, Version1["data.pak"].ToUpperInvariant());
+            var fetchedBefore = repo.Repository.Fetched.Count;
+
+            var run = await repo.RunAsync(game);
+
+            Assert.Equal("complete", run.Result);
+            Assert.Equal(Version1["data.pak"], repo.ReadInstalled("data.pak"));
+            Assert.Equal(new[] { "/G100/1/Patch/data.pak.zip" }, repo.Repository.Fetched.Skip(fetchedBefore).Where(p => p.EndsWith(".pak.zip") || p.EndsWith(".exe.zip") || p.EndsWith(".txt.zip")));
+        }
+
+        [Fact]
+        public async Task PauseThenResumeFinishes()
+        {
+            using var repo = new US4Repository();
+            var big = new Dictionary<string, string>(Version1) { ["big.bin"] = string.Concat(Enumerable.Range(0, 20000).Select(i => i.ToString("x5"))) };
+            repo.Publish(1, big);
+            repo.Repository.ChunkDelay = System.TimeSpan.FromMilliseconds(20);
+            var game = await repo.GetGameAsync();
+
+            var run = await repo.RunAsync(game, (updater, current) => Task.Run(async () =>
+            {
+                await current.Progress.Task;
+                updater.Stop();
+                await current.Stopped.Task;
+                repo.Repository.ChunkDelay = System.TimeSpan.Zero;
+                updater.Resume();
+            }));
+
+            Assert.True(run.Stopped.Task.IsCompleted);
+            Assert.Equal("complete", run.Result);
+            foreach (var file in big)
+                Assert.Equal(file.Value, repo.ReadInstalled(file.Key));
+        }
+
+        [Fact]
+        public async Task FileMissingFromTheRepositoryIsADownloadError()
+        {
+            using var repo = new US4Repository();
+            repo.Publish(1, Version1);
+            File.Delete(Path.Combine(repo.RepositoryFolder, US4Repository.GameId, "1", "Patch", "data.pak.zip"));
+
+            var run = await repo.RunAsync(await repo.GetGameAsync());
+
+            Assert.Equal("error", run.Result);
+            Assert.Equal((int)UpdateErrorCode.DownloadFile, run.Errors[0].ErrorCode);
+            Assert.Equal("URL", run.Errors[0].Properties.Keys.Single());
+        }
+
+        [Fact]
+        public async Task UnreadableFileInfoMapIsAnEmptyFileError()
+        {
+            using var repo = new US4Repository();
+            repo.Publish(1, Version1);
+            File.WriteAllBytes(Path.Combine(repo.RepositoryFolder, US4Repository.GameId, "1", "Patch", $"FileInfoMap_{US4Repository.GameId}_1.dat.zip"),
+                US4UpdateServer.US4RepositoryPublisher.Pack(System.Text.Encoding.UTF8.GetBytes("game.exe\tnot-a-size\tAB\t1")));
+
+            var run = await repo.RunAsync(await repo.GetGameAsync());
+
+            Assert.Equal("error", run.Result);
+            Assert.Equal((int)UpdateErrorType.EmptyFile, run.Errors[0].ErrorCode);
+        }
+    }
+}
