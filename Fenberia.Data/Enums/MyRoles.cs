@@ -1,0 +1,14 @@
+namespace Fenberia.Data.Enums
+{
+    /// <summary>A role an account holds for a game or the launcher.</summary>
+    public enum MyRoles
+    {
+        Member,
+        Operator,
+        Staff,
+        Test,
+        BetaTest,
+        BeginningTest,
+        Manke
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fenberia.Data.Enums
+{
+    public enum SetupFileDownloaderError
+    {
+        None
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fenberia.Data
+{
+    public enum GameGroupFilter
+    {
+        All
+    }
+}

@@ -1,0 +1,13 @@
+namespace Fenberia.Data
+{
+    public enum LoginType
+    {
+        Normal,
+        Auto,
+        Email,
+        SocialNetwork,
+        Google,
+        Facebook,
+        Apple
+    }
+}
