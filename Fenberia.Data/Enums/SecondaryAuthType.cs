@@ -7,6 +7,8 @@ namespace Fenberia.Data.Enums
         DeviceSecondaryAuth,
         IpAuthCode,
         GoogleOTP,
-        Fido
+        Fido,
+        DeviceAuth = DeviceSecondaryAuth,
+        Otp = GoogleOTP
     }
 }

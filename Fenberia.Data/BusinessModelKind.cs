@@ -1,0 +1,8 @@
+namespace Fenberia.Data
+{
+    public enum BusinessModelKind
+    {
+        Free,
+        Subscription
+    }
+}
