@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+
+namespace Fenberia.Data
+{
+    /// <summary>The launcher's own data: its service address and token, its web pages and the
+    /// secondary-authentication and profile links it offers.</summary>
+    public class Launcher
+    {
+        /// <summary>The launcher data in use.</summary>
+        public static Launcher Instance { get; set; }
+
+        /// <summary>True while the main view is being rebuilt (e.g. after a language change).</summary>
+        public static bool IsViewReInitializing { get; set; }
+
+        public string Id { get; set; }
+
+        public string Code { get; set; }
+
+        public string Version { get; set; }
+
+        public string Environment { get; set; }
+
+        public string Host { get; set; }
+
+        public int Port { get; set; }
+
+        public string Token { get; set; }
+
+        public string GameCode { get; set; }
+
+        public string CurrentGameId { get; set; }
+
+        public string LastLoginID { get; set; }
+
+        public string DeviceName { get; set; }
+
+        public string Notice { get; set; }
+
+        public Theme Theme { get; set; }
+
+        public LauncherUrlSettings Settings { get; set; } = new LauncherUrlSettings();
+
+        public string BaseUri { get; set; }
+
+        public string GameHomeUrl { get; set; }
+
+        public string SupportUrl { get; set; }
+
+        public string EventUrlBeta { get; set; }
+
+        public string TeenTimeUri { get; set; }
+
+        public IList<AuthInfo> AuthInfoList { get; set; } = new List<AuthInfo>();
+
+        public SecondaryAuthentication SecondaryAuthentication { get; set; }
+
+        public Profile ProfileUris { get; set; }
+
+        public SecondaryAuthentication GetSecondaryAuth() => SecondaryAuthentication;
+
+        public Profile GetProfileUris() => ProfileUris;
+    }
+}
