@@ -1,5 +1,6 @@
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
+using NP.Sdk.Core;
 
 namespace Fenberia.Data
 {
@@ -21,6 +22,11 @@ namespace Fenberia.Data
         public ValidateMessageType MessageType { get; set; }
 
         public ErrorResult ErrorResult { get; set; }
+
+        /// <summary>The platform's answer to the sign-in.</summary>
+        public NPResponse Error { get; set; }
+
+        public LoginResult LoginResult { get; set; }
 
         /// <summary>The error to show; null when there is none.</summary>
         public ErrorResult GetMessage() => ErrorResult;
