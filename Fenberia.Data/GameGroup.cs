@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
 
 namespace Fenberia.Data
 {
@@ -41,15 +42,19 @@ namespace Fenberia.Data
         }
 
         /// <summary>The games of the group, under the name some callers read them by.</summary>
+        [JsonIgnore]
         public IList<Game> GameList => Games;
 
         public IList<Game> GetGames() => Games;
 
         /// <summary>The group's main game, shown when nothing else is selected.</summary>
+        [JsonIgnore]
         public Game MainGame { get; set; }
 
+        [JsonIgnore]
         public Game DisplayGame { get; set; }
 
+        [JsonIgnore]
         public Game SelectedGame
         {
             get => selectedGame;
@@ -64,30 +69,35 @@ namespace Fenberia.Data
         }
 
         /// <summary>The selected game, under the names some callers read it by.</summary>
+        [JsonIgnore]
         public Game Game
         {
             get => SelectedGame;
             set => SelectedGame = value;
         }
 
+        [JsonIgnore]
         public Game CurrentGame
         {
             get => SelectedGame;
             set => SelectedGame = value;
         }
 
+        [JsonIgnore]
         public string SelectedGameCode
         {
             get => selectedGameCode;
             set => Set(ref selectedGameCode, value);
         }
 
+        [JsonIgnore]
         public bool IsSelected
         {
             get => isSelected;
             set => Set(ref isSelected, value);
         }
 
+        [JsonIgnore]
         public bool IsPlayable
         {
             get => isPlayable;
@@ -95,6 +105,7 @@ namespace Fenberia.Data
         }
 
         /// <summary>Install path of the game last run from this group.</summary>
+        [JsonIgnore]
         public string LastGamePath
         {
             get => lastGamePath;
