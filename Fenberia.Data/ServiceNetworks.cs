@@ -6,6 +6,7 @@ namespace Fenberia.Data
         UNKNOWN,
         Real,
         NXQA,
-        NXQA_TEST
+        NXQA_TEST,
+        Test
     }
 }
