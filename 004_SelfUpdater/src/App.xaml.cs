@@ -12,7 +12,6 @@ using Fenberia.Infrastructure;
 using GameUpdateService;
 using GalaSoft.MvvmLight.Messaging;
 using AldeNo;
-using GameInfoService;
 using SelfUpdater.Settings;
 using SelfUpdater.ViewModel;
 using CommonServiceLocator;

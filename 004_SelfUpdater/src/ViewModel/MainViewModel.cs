@@ -8,8 +8,6 @@ using Fenberia.Infrastructure;
 using GameUpdateService;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using GameInfoService;
-using Fenberia.Darwin;
 using System.Windows;
 using CommonServiceLocator;
 using AldeNo;

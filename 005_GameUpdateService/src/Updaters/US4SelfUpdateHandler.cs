@@ -72,6 +72,7 @@ namespace GameUpdateService.Updaters
         {
             try
             {
+                // Waits on the caller's thread: the info request resumes on the thread pool.
                 var game = GetLauncherInfoAsync(launcher, LauncherPath).GetAwaiter().GetResult();
                 var remoteVersion = game.ForceGV > 0 ? game.ForceGV : game.GlobalVersion;
 
@@ -252,14 +253,14 @@ namespace GameUpdateService.Updaters
             client.Initialize(game, server[0]);
             try
             {
-                await client.GetGameAsync(game.GameId, new CancellationTokenSource(InfoTimeout).Token, UpdateInfoType.NormalInfoType);
+                await client.GetGameAsync(game.GameId, new CancellationTokenSource(InfoTimeout).Token, UpdateInfoType.NormalInfoType).ConfigureAwait(false);
             }
             finally
             {
                 client.Release();
                 // The info client's request queue is shared by all its instances: let this one's
                 // request loop see its socket closed and end before another client queues requests.
-                await Task.Delay(300);
+                await Task.Delay(300).ConfigureAwait(false);
             }
 
             if (string.IsNullOrEmpty(game.RepositoryUrl) && !string.IsNullOrEmpty(_RepositoryUrl))
