@@ -34,6 +34,16 @@ namespace ElneRex.Dialogs
             set { SetValue(MaximunProperty, value); }
         }
 
+        /// <summary>
+        /// True shows the update's progress up to 100 %; false leaves no progress to show, so the
+        /// dialog closes as soon as it loads.
+        /// </summary>
+        public bool UpdatesNeeded
+        {
+            get { return Maximun > 0; }
+            set { Maximun = value ? 100 : 0; }
+        }
+
         private static void OnMaximumPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var dialog = (d as UpdateLauncherDialog);
