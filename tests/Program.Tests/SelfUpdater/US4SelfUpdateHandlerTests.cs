@@ -94,5 +94,53 @@ namespace Program.Tests.SelfUpdater
             Assert.False(await Handler(repo, "L404").UpdateAsync(repo.InstallPath));
             Assert.False(File.Exists(Path.Combine(repo.InstallPath, "QuavaVel.exe")));
         }
+
+        [Fact]
+        public void TheUpdateIsHandedToTheSelfUpdaterOnlyWhenItLiesBesideTheLauncher()
+        {
+            var folder = Directory.CreateTempSubdirectory("launcher-").FullName;
+            try
+            {
+                US4SelfUpdateHandler.LauncherPath = folder;
+                var handler = new US4SelfUpdateHandler(new Launcher { Id = "L1" }, "127.0.0.1:1", null);
+                Assert.True(handler.ApplySelfUpdate(false, string.Empty));
+                Assert.False(handler.ApplySelfUpdate(true, string.Empty));
+
+                File.WriteAllText(Path.Combine(folder, US4SelfUpdateHandler.UpdaterFileName), "updater");
+                Assert.True(handler.ApplySelfUpdate(true, string.Empty));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void RemainingOperationsRemoveTheOldVersionFoldersHandedOver()
+        {
+            var folder = Directory.CreateTempSubdirectory("launcher-").FullName;
+            try
+            {
+                US4SelfUpdateHandler.LauncherPath = folder;
+                File.WriteAllText(Path.Combine(folder, US4SelfUpdateHandler.UpdaterFileName), "updater");
+                foreach (var name in new[] { "rc_1.0zip", "rc_2.0zip", "Skins" })
+                    Directory.CreateDirectory(Path.Combine(folder, name));
+                Directory.SetLastWriteTimeUtc(Path.Combine(folder, "rc_1.0zip"), System.DateTime.UtcNow.AddDays(-1));
+
+                var versions = US4SelfUpdateHandler.CalcVersionsList();
+                Assert.Equal(new[] { "rc_2.0zip\\", "rc_1.0zip\\" }, versions);
+
+                Assert.True(new US4SelfUpdateHandler(new Launcher { Id = "L1" }, "127.0.0.1:1", null).ApplySelfUpdate(true, ";" + versions[1]));
+                US4SelfUpdateHandler.ProcessRemainingOperations();
+
+                Assert.False(Directory.Exists(Path.Combine(folder, "rc_1.0zip")));
+                Assert.True(Directory.Exists(Path.Combine(folder, "rc_2.0zip")));
+                Assert.True(Directory.Exists(Path.Combine(folder, "Skins")));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
