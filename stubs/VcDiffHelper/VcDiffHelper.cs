@@ -87,7 +87,7 @@ namespace GameUpdateService.ExtendComponent
                     var addrLength = ReadInt(delta, ref pos);
                     if ((winIndicator & 0x04) != 0)
                         pos += 4; // adler32 of the target window
-                    int data = pos, inst = data + dataLength, addr = inst + instLength, end = addr + addrLength;
+                    int data = pos, inst = data + dataLength, instEnd = inst + instLength, addr = instEnd, end = addr + addrLength;
                     if (end > delta.Length)
                         return vcdiff_error.VCD_FORMAT_ERROR;
 
@@ -97,7 +97,7 @@ namespace GameUpdateService.ExtendComponent
                     var same = new int[SameSize * 256];
                     var nextSlot = 0;
 
-                    while (inst < addr)
+                    while (inst < instEnd)
                     {
                         var code = delta[inst++];
                         for (var half = 0; half < 2; half++)

@@ -41,7 +41,7 @@ namespace Program.Tests.GameUpdateService
         /// Writes the files as version N of the game (compared with version N-1 if published) and
         /// makes the info server announce it.
         /// </summary>
-        public string Publish(int version, IDictionary<string, string> files)
+        public string Publish(int version, IDictionary<string, string> files, bool sequential = false)
         {
             var folder = Path.Combine(_Root, "source", version.ToString());
             Directory.CreateDirectory(folder);
@@ -54,7 +54,8 @@ namespace Program.Tests.GameUpdateService
                 "GameName=Test game",
                 $"GlobalVersion={version}",
                 $"RepositoryServerAddress={Repository.Address}",
-                "MultiVersionUpdateMode=0"
+                $"MultiVersionUpdateMode={(sequential ? 1 : 0)}",
+                "SequentialUpdateThreshold=5"
             });
             return folder;
         }

@@ -62,6 +62,29 @@ namespace Program.Tests.GameUpdateService
         }
 
         [Fact]
+        public async Task SequentialUpdatePatchesChangedFilesByDeltaAndRemovesDroppedOnes()
+        {
+            using var repo = new US4Repository();
+            repo.Publish(1, Version1);
+            Assert.Equal("complete", (await repo.RunAsync(await repo.GetGameAsync())).Result);
+
+            var version2 = Version1.Where(f => f.Key != "readme.txt").ToDictionary(f => f.Key, f => f.Value);
+            version2["data.pak"] = Version1["data.pak"].Insert(100, "inserted in v2");
+            version2["new.dat"] = "added in v2";
+            repo.Publish(2, version2, sequential: true);
+            var fetchedBefore = repo.Repository.Fetched.Count;
+
+            var run = await repo.RunAsync(await repo.GetGameAsync());
+
+            Assert.True(run.Result == "complete", string.Join(";", run.Errors.Select(e => e.ErrorCode + " " + e.ErrorMessage + " " + e.ErrorException)));
+            foreach (var file in version2)
+                Assert.Equal(file.Value, repo.ReadInstalled(file.Key));
+            Assert.False(File.Exists(Path.Combine(repo.InstallPath, "readme.txt")));
+            var packedFiles = repo.Repository.Fetched.Skip(fetchedBefore).Where(p => !p.Contains("InfoMap") && !p.Contains("PatchFileInfo"));
+            Assert.Equal(new[] { "/G100/2/Patch/data.pak.dlt.zip", "/G100/2/Patch/new.dat.zip" }, packedFiles.OrderBy(p => p));
+        }
+
+        [Fact]
         public async Task FileCheckRepairsACorruptedFile()
         {
             using var repo = new US4Repository();
