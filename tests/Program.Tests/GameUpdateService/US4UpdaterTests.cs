@@ -85,6 +85,26 @@ namespace Program.Tests.GameUpdateService
         }
 
         [Fact]
+        public async Task DeltaGivingAWrongHashFallsBackToTheFullFile()
+        {
+            using var repo = new US4Repository();
+            repo.Publish(1, Version1);
+            Assert.Equal("complete", (await repo.RunAsync(await repo.GetGameAsync())).Result);
+            var version2 = new Dictionary<string, string>(Version1) { ["data.pak"] = "data v2 " + new string('e', 5000) };
+            repo.Publish(2, version2, sequential: true);
+            var wrong = System.Text.Encoding.UTF8.GetBytes(version2["data.pak"].ToUpperInvariant());
+            var delta = US4UpdateServer.US4RepositoryPublisher.VcDiffEncode(System.Text.Encoding.UTF8.GetBytes(Version1["data.pak"]), wrong);
+            File.WriteAllBytes(Path.Combine(repo.RepositoryFolder, US4Repository.GameId, "2", "Patch", "data.pak.dlt.zip"), US4UpdateServer.US4RepositoryPublisher.Pack(delta));
+            var fetchedBefore = repo.Repository.Fetched.Count;
+
+            var run = await repo.RunAsync(await repo.GetGameAsync());
+
+            Assert.Equal("complete", run.Result);
+            Assert.Equal(version2["data.pak"], repo.ReadInstalled("data.pak"));
+            Assert.Equal(new[] { "/G100/2/Patch/data.pak.dlt.zip", "/G100/2/Patch/data.pak.zip" }, repo.Repository.Fetched.Skip(fetchedBefore).Where(p => p.Contains("data.pak")));
+        }
+
+        [Fact]
         public async Task FileCheckRepairsACorruptedFile()
         {
             using var repo = new US4Repository();
