@@ -1,0 +1,10 @@
+namespace Fenberia.Data.Models.NPData
+{
+    public enum SecondaryAuthResultStatus
+    {
+        Pending,
+        Success,
+        Rejected,
+        Expired
+    }
+}
