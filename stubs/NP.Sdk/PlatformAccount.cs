@@ -18,6 +18,8 @@ namespace NP.Sdk
         public string BanReason { get; set; }
         /// <summary>End of the ban; null bans for good.</summary>
         public DateTime? BanEndTime { get; set; }
+        /// <summary>Game groups (by id) the account is banned from, with the reason.</summary>
+        public Dictionary<string, string> GameBans { get; } = new Dictionary<string, string>();
 
         /// <summary>Sign-in from an address outside TrustedIps must be confirmed with a mailed code.</summary>
         public bool NeedsIpAuthCode { get; set; }

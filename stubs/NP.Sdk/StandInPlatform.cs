@@ -105,15 +105,20 @@ namespace NP.Sdk
             return session.IpVerified ? NCPlatformErrorCodes.None : NCPlatformErrorCodes.IpAuthCodeRequired;
         }
 
+        /// <summary>Raised when the platform ends a session (sign-out or kick).</summary>
+        public static event Action<PlatformSession> SessionEnded;
+
         public static void EndSession(string sessionId)
         {
+            PlatformSession s;
             lock (gate)
             {
-                if (!sessions.TryGetValue(sessionId ?? string.Empty, out var s)) return;
+                if (!sessions.TryGetValue(sessionId ?? string.Empty, out s)) return;
                 s.Ended = true;
                 sessions.Remove(sessionId);
                 if (CurrentSession == s) CurrentSession = null;
             }
+            SessionEnded?.Invoke(s);
         }
 
         /// <summary>Mails a fresh six-digit code to the account of a session waiting for it.</summary>

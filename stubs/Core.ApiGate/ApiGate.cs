@@ -1,0 +1,115 @@
+// Stand-in for the platform's API gateway: signs in against the stand-in platform's accounts and answers the IP auth
+// code, ban, currency, profile and cafe calls for the session of the last sign-in through this gate.
+using System.Threading.Tasks;
+using Fenberia.Data.Models.NPData;
+using NP.Sdk;
+using NP.Sdk.Core;
+
+namespace Core
+{
+    public partial class ApiGate
+    {
+        private PlatformSession session;
+        private NPResponse lastError;
+
+        /// <summary>The connection values are kept only as given; the stand-in talks to no server.</summary>
+        public ApiGate(string serviceName, object serviceRegion, int regionType, string hardwareId, string apiGateUrlFile, string sdkVersion, int flags, string appName, object launcherVersion, object options)
+        {
+            ServiceName = serviceName;
+            HardwareId = hardwareId;
+        }
+
+        public string ServiceName { get; }
+
+        public string HardwareId { get; }
+
+        public NPResponse GetLastError()
+        {
+            return lastError;
+        }
+
+        private bool Fail(NCPlatformErrorCodes code)
+        {
+            lastError = new NPResponse((int)code, code.ToString());
+            return false;
+        }
+
+        private PlatformAccount SignedInAccount(string userId = null)
+        {
+            if (session == null || !session.IsSignedIn)
+            {
+                Fail(NCPlatformErrorCodes.InvalidSession);
+                return null;
+            }
+            if (userId != null && userId != session.Account.UserId)
+            {
+                Fail(NCPlatformErrorCodes.AccountNotFound);
+                return null;
+            }
+            return session.Account;
+        }
+
+        /// <summary>Ends the session of the last sign-in through this gate.</summary>
+        public Task SignOutAsync()
+        {
+            if (session != null)
+                StandInPlatform.EndSession(session.Id);
+            session = null;
+            return Task.CompletedTask;
+        }
+
+        public Task<IpAuthCodeResult> SendIpAuthCodeAsync()
+        {
+            return Task.FromResult(PlatformAnswers.Api<IpAuthCodeResult>(StandInPlatform.SendIpAuthCode(session)));
+        }
+
+        public Task<VerifyResult> VerifyIpAuthCodeAsync(string ipAuthCode)
+        {
+            return Task.FromResult(PlatformAnswers.Api<VerifyResult>(StandInPlatform.VerifyIpAuthCode(session, ipAuthCode)));
+        }
+
+        public Task<SaveIpResult> SaveMyIpAsync()
+        {
+            return Task.FromResult(PlatformAnswers.Api<SaveIpResult>(StandInPlatform.SaveIp(session)));
+        }
+
+        public Task<BanResult> GetBanResultAsync(int slotIndex, string appGroupId)
+        {
+            var a = SignedInAccount();
+            return Task.FromResult(a == null ? null : PlatformAnswers.Ban(a, string.IsNullOrEmpty(appGroupId) ? null : appGroupId));
+        }
+
+        /// <summary>Signs in with e-mail and password and returns a token of the new session; null when refused.</summary>
+        public Task<TokenResult> GetSteamLoginAsync(string email, string password)
+        {
+            var code = StandInPlatform.SignIn(email, password, out var s);
+            if (code != NCPlatformErrorCodes.None)
+            {
+                Fail(code);
+                return Task.FromResult<TokenResult>(null);
+            }
+            session = s;
+            var token = PlatformAnswers.Token(s, null);
+            if (token == null) Fail(NCPlatformErrorCodes.InvalidSession);
+            return Task.FromResult(token);
+        }
+
+        public Task<InternetCafeResult> GetVaildInTernetCaFeInformation()
+        {
+            var a = SignedInAccount();
+            return Task.FromResult(a == null ? null : PlatformAnswers.Cafe(a));
+        }
+
+        public Task<VirtualCurrencyResult> GetVirtualCurrencyAsync(string userId, CurrencyGroups currencyGroups)
+        {
+            var a = SignedInAccount(userId);
+            return Task.FromResult(a == null ? null : PlatformAnswers.Currency(a, currencyGroups.ToString()));
+        }
+
+        public Task<GetUserProfileResult> GetUserProfileAsync(string userId)
+        {
+            var a = SignedInAccount(userId);
+            return Task.FromResult(a == null ? null : PlatformAnswers.Profile(a));
+        }
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for the platform's gateway: turns a stand-in platform sign-in into the launcher's ValidateResult.
+using System;
+using Fenberia.Data;
+using Fenberia.Data.Enums;
+using Fenberia.Data.Models.NPData;
+using NP.Sdk;
+using NP.Sdk.Core;
+
+namespace Core
+{
+    internal static partial class PlatformAnswers
+    {
+        /// <summary>
+        /// Passed (also when only the IP auth code is missing, which is asked for as the second step) or failed with the
+        /// platform's code; a passed sign-in names the second step the account still needs.
+        /// </summary>
+        public static ValidateResult Validate(NCPlatformErrorCodes code, PlatformSession session)
+        {
+            bool passed = code == NCPlatformErrorCodes.None || code == NCPlatformErrorCodes.IpAuthCodeRequired;
+            var secondStep = SecondaryAuthType.None;
+            if (code == NCPlatformErrorCodes.IpAuthCodeRequired)
+                secondStep = SecondaryAuthType.IpAuthCode;
+            else if (passed && session.NeedsSecondFactor)
+                secondStep = Enum.TryParse(session.Account.SecondFactor, out SecondaryAuthType t) ? t : SecondaryAuthType.None;
+            return new ValidateResult
+            {
+                Status = passed ? ValidateResultStatus.Ok : ValidateResultStatus.Failed,
+                SecondaryAuthType = secondStep,
+                Error = new NPResponse(code == NCPlatformErrorCodes.None ? OkCode : (int)code, code.ToString()),
+                ErrorResult = passed ? null : new ErrorResult((NPErrorCode)code, code.ToString()),
+                LoginResult = Login(session, code)
+            };
+        }
+    }
+}
