@@ -13,6 +13,8 @@ namespace NP.Sdk
         public string UserName { get; set; }
         public string Email { get; set; }
         public int Age { get; set; }
+        /// <summary>Whether the account holds a licence to play; none unless given.</summary>
+        public bool HasLicense { get; set; }
 
         public bool Banned { get; set; }
         public string BanReason { get; set; }
