@@ -23,27 +23,31 @@ namespace Core
 
         public string HardwareId { get; }
 
+        /// <summary>Gets every failed call of the gate.</summary>
+        public ErrorHandlerBase ErrorHandler { get; set; }
+
         public NPResponse GetLastError()
         {
             return lastError;
         }
 
-        private bool Fail(NCPlatformErrorCodes code)
+        private bool Fail(NCPlatformErrorCodes code, [System.Runtime.CompilerServices.CallerMemberName] string api = null)
         {
             lastError = new NPResponse((int)code, code.ToString());
+            ErrorHandler?.Handle(new ErrorResultContext(api, new ErrorResult((NPErrorCode)code, code.ToString()), ErrorViewLevel.Log));
             return false;
         }
 
-        private PlatformAccount SignedInAccount(string userId = null)
+        private PlatformAccount SignedInAccount(string userId = null, [System.Runtime.CompilerServices.CallerMemberName] string api = null)
         {
             if (session == null || !session.IsSignedIn)
             {
-                Fail(NCPlatformErrorCodes.InvalidSession);
+                Fail(NCPlatformErrorCodes.InvalidSession, api);
                 return null;
             }
             if (userId != null && userId != session.Account.UserId)
             {
-                Fail(NCPlatformErrorCodes.AccountNotFound);
+                Fail(NCPlatformErrorCodes.AccountNotFound, api);
                 return null;
             }
             return session.Account;
@@ -58,19 +62,25 @@ namespace Core
             return Task.CompletedTask;
         }
 
+        private T Answer<T>(NCPlatformErrorCodes code, [System.Runtime.CompilerServices.CallerMemberName] string api = null) where T : ApiResult, new()
+        {
+            if (code != NCPlatformErrorCodes.None) Fail(code, api);
+            return PlatformAnswers.Api<T>(code);
+        }
+
         public Task<IpAuthCodeResult> SendIpAuthCodeAsync()
         {
-            return Task.FromResult(PlatformAnswers.Api<IpAuthCodeResult>(StandInPlatform.SendIpAuthCode(session)));
+            return Task.FromResult(Answer<IpAuthCodeResult>(StandInPlatform.SendIpAuthCode(session)));
         }
 
         public Task<VerifyResult> VerifyIpAuthCodeAsync(string ipAuthCode)
         {
-            return Task.FromResult(PlatformAnswers.Api<VerifyResult>(StandInPlatform.VerifyIpAuthCode(session, ipAuthCode)));
+            return Task.FromResult(Answer<VerifyResult>(StandInPlatform.VerifyIpAuthCode(session, ipAuthCode)));
         }
 
         public Task<SaveIpResult> SaveMyIpAsync()
         {
-            return Task.FromResult(PlatformAnswers.Api<SaveIpResult>(StandInPlatform.SaveIp(session)));
+            return Task.FromResult(Answer<SaveIpResult>(StandInPlatform.SaveIp(session)));
         }
 
         public Task<BanResult> GetBanResultAsync(int slotIndex, string appGroupId)

@@ -8,7 +8,7 @@ using NP.Sdk;
 
 namespace Core
 {
-    public partial class DeviceAuthService
+    public abstract partial class DeviceAuthService
     {
         public string FromDeviceId => StandInPlatform.DeviceId;
 
@@ -50,24 +50,37 @@ namespace Core
             return Task.FromResult(result);
         }
 
+        /// <summary>Device-auth state of the current account; IsSuccess is false when the service is offline or nobody is signed in.</summary>
         public Task<DeviceAuthStatus> GetStatusAsync()
         {
             var a = Current?.Account;
-            if (a == null)
+            if (a == null || !StandInPlatform.DeviceAuthOnline)
                 return Task.FromResult(new DeviceAuthStatus());
             return Task.FromResult(new DeviceAuthStatus
             {
+                IsSuccess = true,
                 IsRegisteredDevice = a.Devices.Contains(FromDeviceId),
                 RegisteredDeviceCount = a.Devices.Count,
                 RegisterationCountLimit = a.DeviceLimit
             });
         }
 
+        public Task<DeviceAuthStatus> GetDeviceAuthStatusAsync()
+        {
+            return GetStatusAsync();
+        }
+
         /// <summary>True when this machine is a registered device of the current session's account.</summary>
-        public Task<bool> AuthenticateAsync()
+        public Task<bool> IsDeviceRegisteredAsync()
         {
             var a = Current?.Account;
             return Task.FromResult(a != null && a.Devices.Contains(FromDeviceId));
+        }
+
+        /// <summary>True when the service is online and this machine is a registered device of the current account.</summary>
+        public async Task<bool> AuthenticateAsync()
+        {
+            return StandInPlatform.DeviceAuthOnline && await IsDeviceRegisteredAsync();
         }
 
         /// <summary>
@@ -88,5 +101,10 @@ namespace Core
             result.Data.Uuid = Guid.NewGuid().ToString();
             return Task.FromResult(result);
         }
+    }
+
+    /// <summary>The device-auth service the launcher registers.</summary>
+    public class DefaultDeviceAuthService : DeviceAuthService
+    {
     }
 }

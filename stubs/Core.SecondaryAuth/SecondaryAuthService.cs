@@ -7,7 +7,7 @@ using NP.Sdk;
 
 namespace Core
 {
-    public partial class SecondaryAuthService
+    public abstract partial class SecondaryAuthService
     {
         private static PlatformSession Find(string sessionId)
         {
@@ -38,5 +38,10 @@ namespace Core
         {
             return Task.FromResult(!string.IsNullOrEmpty(token) && FidoRequests.Open.TryRemove(token, out _));
         }
+    }
+
+    /// <summary>The second-factor service the launcher registers.</summary>
+    public class DefaultSecondaryAuthService : SecondaryAuthService
+    {
     }
 }
