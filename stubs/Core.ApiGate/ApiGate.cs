@@ -89,16 +89,19 @@ namespace Core
             return Task.FromResult(a == null ? null : PlatformAnswers.Ban(a, string.IsNullOrEmpty(appGroupId) ? null : appGroupId));
         }
 
-        /// <summary>Signs in with e-mail and password and returns a token of the new session; null when refused.</summary>
+        /// <summary>
+        /// Signs in with e-mail and password and returns a token of the new session; null when refused or while the IP auth
+        /// code is still to be confirmed (the gate then holds the waiting session).
+        /// </summary>
         public Task<TokenResult> GetSteamLoginAsync(string email, string password)
         {
             var code = StandInPlatform.SignIn(email, password, out var s);
+            if (s != null) session = s;
             if (code != NCPlatformErrorCodes.None)
             {
                 Fail(code);
                 return Task.FromResult<TokenResult>(null);
             }
-            session = s;
             var token = PlatformAnswers.Token(s, null);
             if (token == null) Fail(NCPlatformErrorCodes.InvalidSession);
             return Task.FromResult(token);
