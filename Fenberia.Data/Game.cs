@@ -13,6 +13,8 @@ namespace Fenberia.Data
 
         public AppLanguage SelectedLanguage { get; set; }
 
+        public ServiceRegion ServiceRegion { get; set; }
+
         /// <summary>
         /// Other "key\value" registry paths under which an existing install may be registered.
         /// </summary>
