@@ -55,7 +55,7 @@ namespace ElneRex.CefHandlers
             }
             catch (Exception e)
             {
-                Log.Error(this, e);
+                Logger.Instance.Error(e);
             }
         }
 

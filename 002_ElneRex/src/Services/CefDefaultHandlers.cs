@@ -1,6 +1,7 @@
 namespace ElneRex.Services
 {
 	using CefSharp;
+	using ElneRex.CefHandlers;
 	
 	/// <summary>
 	/// Each handler is created once per process and shared by every browser that takes these
@@ -8,9 +9,9 @@ namespace ElneRex.Services
 	/// </summary>
 	public static class CefDefaultHandlers
 	{
-		private static readonly ILifeSpanHandler lifeSpanHandler = new CefLifeSpanHandler();
-		private static readonly IRequestHandler requestHandler = new CefRequestHandler();
-		private static readonly ILoadHandler loadHandler = new CefLoadHandler();
+		private static readonly ILifeSpanHandler lifeSpanHandler = new CommonLifeSpanHandler();
+		private static readonly IRequestHandler requestHandler = new CommonRequestHandler();
+		private static readonly ILoadHandler loadHandler = new CommonLoadHandler();
 		
 		public static ILifeSpanHandler LifeSpanHandler
 		{

@@ -1,4 +1,4 @@
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using System;
 using System.Collections.Specialized;
 using System.Web;

@@ -1,0 +1,138 @@
+// Stand-in for CefSharp (not served on NuGet): arguments of the load events and the data items
+// (cookie, download) the launcher's handlers read.
+using System;
+
+namespace CefSharp
+{
+    public class FrameLoadStartEventArgs : EventArgs
+    {
+        public FrameLoadStartEventArgs(IBrowser browser, IFrame frame, TransitionType transitionType)
+        {
+            Browser = browser;
+            Frame = frame;
+            Url = frame.Url;
+            TransitionType = transitionType;
+        }
+
+        public IBrowser Browser { get; }
+
+        public IFrame Frame { get; }
+
+        public string Url { get; }
+
+        public TransitionType TransitionType { get; }
+    }
+
+    public class FrameLoadEndEventArgs : EventArgs
+    {
+        public FrameLoadEndEventArgs(IBrowser browser, IFrame frame, int httpStatusCode)
+        {
+            Browser = browser;
+            Frame = frame;
+            Url = frame.Url;
+            HttpStatusCode = httpStatusCode;
+        }
+
+        public IBrowser Browser { get; }
+
+        public IFrame Frame { get; }
+
+        public string Url { get; }
+
+        public int HttpStatusCode { get; }
+    }
+
+    public class LoadErrorEventArgs : EventArgs
+    {
+        public LoadErrorEventArgs(IBrowser browser, IFrame frame, CefErrorCode errorCode, string errorText, string failedUrl)
+        {
+            Browser = browser;
+            Frame = frame;
+            ErrorCode = errorCode;
+            ErrorText = errorText;
+            FailedUrl = failedUrl;
+        }
+
+        public IBrowser Browser { get; }
+
+        public IFrame Frame { get; }
+
+        public CefErrorCode ErrorCode { get; }
+
+        public string ErrorText { get; }
+
+        public string FailedUrl { get; }
+    }
+
+    public class LoadingStateChangedEventArgs : EventArgs
+    {
+        public LoadingStateChangedEventArgs(IBrowser browser, bool canGoBack, bool canGoForward, bool isLoading)
+        {
+            Browser = browser;
+            CanGoBack = canGoBack;
+            CanGoForward = canGoForward;
+            IsLoading = isLoading;
+        }
+
+        public IBrowser Browser { get; }
+
+        public bool CanGoBack { get; }
+
+        public bool CanGoForward { get; }
+
+        public bool IsLoading { get; }
+    }
+
+    public class AddressChangedEventArgs : EventArgs
+    {
+        public AddressChangedEventArgs(IBrowser browser, string address)
+        {
+            Browser = browser;
+            Address = address;
+        }
+
+        public IBrowser Browser { get; }
+
+        public string Address { get; }
+    }
+
+    public class TitleChangedEventArgs : EventArgs
+    {
+        public TitleChangedEventArgs(string title)
+        {
+            Title = title;
+        }
+
+        public string Title { get; }
+    }
+
+    public class Cookie
+    {
+        public string Name { get; set; }
+
+        public string Value { get; set; }
+
+        public string Domain { get; set; }
+
+        public string Path { get; set; }
+
+        public bool Secure { get; set; }
+
+        public bool HttpOnly { get; set; }
+
+        public DateTime? Expires { get; set; }
+    }
+
+    public class DownloadItem
+    {
+        public string Url { get; set; }
+
+        public string SuggestedFileName { get; set; }
+
+        public string FullPath { get; set; }
+
+        public bool IsComplete { get; set; }
+
+        public bool IsCancelled { get; set; }
+    }
+}
