@@ -54,6 +54,8 @@ namespace CefSharp
     public interface IBrowserHost
     {
         IntPtr GetWindowHandle();
+
+        void CloseBrowser(bool forceClose);
     }
 
     public interface IFrame
@@ -97,14 +99,16 @@ namespace CefSharp
     {
         private static int lastIdentifier;
 
-        internal Browser(Func<IntPtr> windowHandle)
+        internal Browser(Func<IntPtr> windowHandle, Action close)
         {
             Identifier = Interlocked.Increment(ref lastIdentifier);
             this.windowHandle = windowHandle;
+            this.close = close;
             Frame = new Frame(this);
         }
 
         private readonly Func<IntPtr> windowHandle;
+        private readonly Action close;
 
         internal Frame Frame { get; }
 
@@ -119,6 +123,8 @@ namespace CefSharp
         public IBrowserHost GetHost() => this;
 
         public IntPtr GetWindowHandle() => windowHandle();
+
+        public void CloseBrowser(bool forceClose) => close();
     }
 
     internal sealed class Frame : IFrame

@@ -2,7 +2,6 @@ using System;
 using CefSharp;
 using CefSharp.WinForms;
 using Newtonsoft.Json.Linq;
-using Fenberia.Data;
 
 namespace ElneRex.CefHandlers
 {

@@ -74,7 +74,7 @@ namespace ElneRex.Helpers
                 currentX = Math.Max(0, currentX);
                 currentY = Math.Max(0, currentY);
 
-                AldeNo.Logger.Debug($"[SetWindowPos]: X={currentX}, Y={currentY}, W={currentWidth}, H={currentHeight}");
+                AldeNo.Logger.Instance.Debug($"[SetWindowPos]: X={currentX}, Y={currentY}, W={currentWidth}, H={currentHeight}");
                 var rs = NativeMethods.MoveWindow(hwnd, currentX, currentY, currentWidth, currentHeight, true);
             }
         }
@@ -144,21 +144,21 @@ namespace ElneRex.Helpers
                 // Each folder is deleted in its own try so a missing or locked "Cache" folder does
                 // not stop "Code Cache" from being removed.
                 Directory.Delete(Path.Combine(cachePath, "Cache"), true);
-                AldeNo.Logger.Debug($"Success to delete cef cache folder.");
+                AldeNo.Logger.Instance.Debug($"Success to delete cef cache folder.");
             }
             catch (Exception e)
             {
-                AldeNo.Logger.Error(e);
+                AldeNo.Logger.Instance.Error(e);
             }
 
             try
             {
                 Directory.Delete(Path.Combine(cachePath, "Code Cache"), true);
-                AldeNo.Logger.Debug($"Success to delete cef cache folder.");
+                AldeNo.Logger.Instance.Debug($"Success to delete cef cache folder.");
             }
             catch (Exception e)
             {
-                AldeNo.Logger.Error(e);
+                AldeNo.Logger.Instance.Error(e);
             }
         }
 

@@ -28,7 +28,7 @@ namespace CefSharp.WinForms
         public ChromiumWebBrowser(string address)
         {
             initialAddress = address;
-            browser = new Browser(() => windowHandle);
+            browser = new Browser(() => windowHandle, Close);
         }
 
         public event EventHandler<LoadErrorEventArgs> LoadError;
@@ -70,6 +70,18 @@ namespace CefSharp.WinForms
         public void Load(string url)
         {
             Task.Run(() => NavigateAsync(url, TransitionType.Explicit));
+        }
+
+        /// <summary>Closing the browser disposes the control on its own thread.</summary>
+        private void Close()
+        {
+            if (IsHandleCreated)
+            {
+                BeginInvoke(new Action(Dispose));
+                return;
+            }
+
+            Dispose();
         }
 
         protected override void OnHandleCreated(EventArgs e)
