@@ -1,6 +1,7 @@
 using CefSharp;
 using GalaSoft.MvvmLight.Messaging;
 using ElneRex.Messaging;
+using ElneRex.Services;
 using System.Web;
 
 namespace ElneRex.CefHandlers
@@ -21,7 +22,7 @@ namespace ElneRex.CefHandlers
         /// </summary>
         public IResourceHandler Create(IBrowser browser, IFrame frame, string schemeName, IRequest request)
         {
-            var msg = new CustomSchemeUrlMessage(HttpUtility.UrlDecode(request.Url));
+            var msg = new CustomSchemeUrlMessage(new WebRequestContext(HttpUtility.UrlDecode(request.Url)));
             _messenger.Send(msg);
             return null;
         }

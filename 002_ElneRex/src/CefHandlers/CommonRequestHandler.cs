@@ -43,7 +43,7 @@ namespace ElneRex.CefHandlers
         public virtual bool OnCertificateError(IWebBrowser browserControl, IBrowser browser, CefErrorCode errorCode, string requestUrl,
             ISslInfo sslInfo, IRequestCallback callback)
         {
-            Log.Warn(this, $"An error occured during secure connection establishment. ErrorCode: {errorCode}, Url: {requestUrl}, SSLInfo: {sslInfo}");
+            Logger.Instance.Error($"An error occured during secure connection establishment. ErrorCode: {errorCode}, Url: {requestUrl}, SSLInfo: {sslInfo}");
             callback.Continue(false);
             return true;
         }

@@ -4,7 +4,6 @@ using CefSharp;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using ElneRex.Messaging;
-using ElneRex.Model;
 
 namespace ElneRex.CefHandlers
 {
@@ -35,14 +34,14 @@ namespace ElneRex.CefHandlers
             // An error parameter takes priority and is sent on its own, without a result.
             if (!string.IsNullOrEmpty(error))
             {
-                _messenger.Send(new SignUpResultMessage(error));
+                _messenger.Send(new SignUpResultMessage { Error = error });
                 return null;
             }
 
             var result = paramCollection["result"];
             // A missing or empty result is reported as "failed" followed by the full URL, so
             // receivers still get a message.
-            _messenger.Send(new SignUpResultMessage { Result = string.IsNullOrEmpty(result) ? "failed" + request.Url : result });
+            _messenger.Send(new SignUpResultMessage(string.IsNullOrEmpty(result) ? "failed" + request.Url : result));
 
             return null;
         }

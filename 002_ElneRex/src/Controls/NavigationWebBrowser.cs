@@ -39,7 +39,7 @@ namespace ElneRex.Controls
 
         public bool ExistsHistoryUrl(string url)
         {
-            return History.ExistsUrl(url) ? true : false;
+            return History.Exists(url) ? true : false;
         }
 
         public NavigationUrl GetNavigationUrl(string url)
@@ -52,19 +52,19 @@ namespace ElneRex.Controls
            
             if (History.Count <= 0 )
             {
-                History.Add(NavigationUrl.Create(url, isSsoUrl));
+                History.Add(new NavigationUrl(url, isSsoUrl));
             }
             else
             {
-                var currentUrl = History.GetCurrentUrl(CurrentIndex);
+                var currentUrl = History.GetNavigationUrlAt(CurrentIndex);
 
                 if (currentUrl != null)
                 {
                     // A URL equal to the current entry is not added again, so a reload or a
                     // repeated load does not duplicate it.
-                    if (!url.Equals(History.GetCurrentUrl(CurrentIndex).Url))
+                    if (!url.Equals(History.GetNavigationUrlAt(CurrentIndex).Url))
                     {
-                        History.Add(NavigationUrl.Create(url, isSsoUrl));
+                        History.Add(new NavigationUrl(url, isSsoUrl));
                     }
                 }
 
@@ -80,7 +80,7 @@ namespace ElneRex.Controls
         public void ClearHistory()
         {
             CurrentIndex = 0;
-            NavigationCommand = NavigationCommands.NONE;
+            NavigationCommand = NavigationCommands.Navigation;
             History.Clear();
         }
 
@@ -114,37 +114,37 @@ namespace ElneRex.Controls
         /// Back and Forward only issue the load and set the command; the cursor is not moved here
         /// and must be moved through the increment and decrement methods.
         /// </summary>
-        public void Back()
+        public void GoBack()
         {
             NavigationUrl url = History.GetPreviousUrl(CurrentIndex);
 
             if(url == null)
                 return;
 
-            NavigationCommand = NavigationCommands.BACK;
-            Load(url.Url, url.IsSsoUrl);
+            NavigationCommand = NavigationCommands.Back;
+            Load(url.Url, url.IsSsoRequired);
 
         }
 
-        public void Forward()
+        public void GoForward()
         {
             NavigationUrl url = History.GetNextUrl(CurrentIndex);
 
             if (url == null)
                 return;
 
-            NavigationCommand = NavigationCommands.FORWARD;
-            Load(url.Url, url.IsSsoUrl);
+            NavigationCommand = NavigationCommands.Forward;
+            Load(url.Url, url.IsSsoRequired);
         }
 
-        public void Reload()
+        public void RefreshBrowser()
         {
-            if (History.GetCurrentUrl(CurrentIndex) == null)
+            if (History.GetNavigationUrlAt(CurrentIndex) == null)
                 return;
 
-            NavigationCommand = NavigationCommands.RELOAD;
-            Load(History.GetCurrentUrl(CurrentIndex).Url, 
-                            History.GetCurrentUrl(CurrentIndex).IsSsoUrl);
+            NavigationCommand = NavigationCommands.Refresh;
+            Load(History.GetNavigationUrlAt(CurrentIndex).Url, 
+                            History.GetNavigationUrlAt(CurrentIndex).IsSsoRequired);
             
         }
 

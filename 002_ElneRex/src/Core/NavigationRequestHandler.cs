@@ -116,7 +116,7 @@ namespace Core
                     _navigationWebBrowser.GoForward();
                     break;
             }
-            _navigationWebBrowser.NavigationCommand = NavigationCommands.None;
+            _navigationWebBrowser.NavigationCommand = NavigationCommands.Navigation;
         }
     }
 }

@@ -47,6 +47,32 @@ namespace Core
             return false;
         }
 
+        /// <summary>
+        /// A redirect continues a navigation that was already let through, so the session it
+        /// carries is kept.
+        /// </summary>
+        private bool HandleRetainSession(IWebBrowser chromiumWebBrowser, IBrowser browser, IFrame frame,
+            IRequest request, bool userGesture, bool isRedirect)
+        {
+            return isRedirect;
+        }
+
+        /// <summary>
+        /// Popups are left to the life span handler.
+        /// </summary>
+        private bool doAllowAll(IBrowser browser)
+        {
+            return browser.IsPopup;
+        }
+
+        /// <summary>
+        /// An address outside the allow list opens in the system browser.
+        /// </summary>
+        private void HandleUnmatchedHost(string url)
+        {
+            ElneRex.CefHandlers.LauncherHelpers.LaunchUrl(url);
+        }
+
         ///<summary>
         ///https://github.com/cefsharp/CefSharp/wiki/General-Usage#url-whitelisting is used.
         /// </summary>
