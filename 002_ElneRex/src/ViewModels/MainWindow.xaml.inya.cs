@@ -66,16 +66,16 @@ namespace ElneRex.ViewModels {
                     Convert.ToInt32(Math.Floor(windowRects.Item1.Y)),
                     Convert.ToInt32(Math.Floor(windowRects.Item2.Width)),
                     Convert.ToInt32(Math.Floor(windowRects.Item2.Height)));
-                WebBrowser.LifeSpanHandler = new PopupHandler { PopupRect = popupRect };
+                WebBrowser.LifeSpanHandler = new PopupHandler { WindowRect = popupRect };
                 NavigationRequestHandler requestHandler = new NavigationRequestHandler(WebBrowser);
                 // The handler is newly created here, so the removal only guards the pattern.
                 requestHandler.NavigationRequested -= NavigateToUrlAsync;
                 requestHandler.NavigationRequested += NavigateToUrlAsync;
                 WebBrowser.RequestHandler = requestHandler;
                 Launcher launcher = await LauncherService.Instance.GetLauncherAsync();
-                MainLoadHandler mainLoadHandler = MainLoadHandler.Create(launcher.Id);
-                mainLoadHandler.FrameLoadEnd -= OnFrameLoadEnd;
-                mainLoadHandler.FrameLoadEnd += OnFrameLoadEnd;
+                MainLoadHandler mainLoadHandler = new MainLoadHandler(null);
+                mainLoadHandler.FrameLoadEnded -= OnFrameLoadEnd;
+                mainLoadHandler.FrameLoadEnded += OnFrameLoadEnd;
                 WebBrowser.LoadHandler = mainLoadHandler;
                 WebBrowser.DownloadHandler = new FileDownloadHandler();
                 WebBrowser.MenuHandler = ContextMenuHandlerFactory.Create();

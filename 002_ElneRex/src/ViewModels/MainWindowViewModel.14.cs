@@ -90,7 +90,7 @@ namespace ElneRex.ViewModels {
             var popupHandler = (PopupHandler)NcCollectBrowser.LifeSpanHandler;
             // Rounds the screen position and size to whole pixels, e.g. X 100.6 and Width 1919.5
             // become 101 and 1920.
-            popupHandler.OverlayRect = new CefSharp.Structs.Rect(
+            popupHandler.WindowRect = new CefSharp.Structs.Rect(
                 Convert.ToInt32(Math.Round(overlayRect.Item1.X)),
                 Convert.ToInt32(Math.Round(overlayRect.Item1.Y)),
                 Convert.ToInt32(Math.Round(overlayRect.Item2.Width)),

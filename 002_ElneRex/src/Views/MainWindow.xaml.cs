@@ -291,9 +291,9 @@ namespace ElneRex.Views
             var popup = new WebContentWindow(webBrowserInstance)
             {
                 Owner = this,
-                Url = url,
-                WindowWidth = size.Width,
-                WindowHeight = size.Height
+                WebContentUrl = url,
+                Width = size.Width,
+                Height = size.Height
             };
             return popup;
         }
