@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using NCLogging;
+using AldeNo;
 
 namespace ElneRex.CefHandlers
 {
     using System.Drawing;
     using System.Windows.Threading;
     using CefSharp;
-    using CefSharp.Example;
     using Core;
     using Fenberia.Infrastructure;
+    using ElneRex.Helpers;
     using CysaNo;
 
     /// <summary>
@@ -65,13 +65,13 @@ namespace ElneRex.CefHandlers
                 return;
             }
 
-            NLogManager.LogMessage(
+            Logger.Instance.Info(
                 string.Format(
                     EmbeddedStrings.ReadString(56963),
                     frameLoadEndArgs.Browser.Identifier,
                     frameLoadEndArgs.Url));
 
-            PopupBrowsers.Register(frameLoadEndArgs.Browser);
+            CefHelper.SetAppIcon(frameLoadEndArgs.Browser);
 
             // A separate size source address takes precedence; when none is given, the popup's own
             // address is searched for size hints.
@@ -82,7 +82,7 @@ namespace ElneRex.CefHandlers
             }
 
             Size size;
-            if (Scrutiny.TryExtractSizeFromUrl(sizeUrl, out size))
+            if (ThirdPartyPopupFeatures.TryGetDesirableSizeForCommon(sizeUrl, out size))
             {
                 // The resize is posted to the WPF dispatcher while the end event is raised right
                 // away, so subscribers may run before the new bounds are applied.
@@ -91,10 +91,10 @@ namespace ElneRex.CefHandlers
                     new Action(
                         () =>
                         {
-                            var width = DpiHelper.Scale(size.Width + ResourceReader.ReadInt32(23804));
-                            var height = DpiHelper.Scale(size.Height + ResourceReader.ReadInt32(23808));
+                            var width = GraphicsHelper.ScaleInt(size.Width + ResourceReader.ReadInt32(23804));
+                            var height = GraphicsHelper.ScaleInt(size.Height + ResourceReader.ReadInt32(23808));
 
-                            PopupBrowsers.SetBounds(
+                            CefHelper.SetSize(
                                 frameLoadEndArgs.Browser,
                                 ResourceReader.ReadInt32(23812),
                                 ResourceReader.ReadInt32(23816),
@@ -144,23 +144,23 @@ namespace ElneRex.CefHandlers
                         var width = Convert.ToInt32(result[EmbeddedStrings.ReadString(56916)]);
                         var height = Convert.ToInt32(result[EmbeddedStrings.ReadString(56919)]);
 
-                        NLogManager.LogMessage(string.Format(EmbeddedStrings.ReadString(56922), width, height));
+                        Logger.Instance.Info(string.Format(EmbeddedStrings.ReadString(56922), width, height));
 
                         // Page-reported sizes are used, scaled, only when either dimension exceeds
                         // its threshold; otherwise fixed bounds apply.
                         if (width > ResourceReader.ReadInt32(23824) || height > ResourceReader.ReadInt32(23828))
                         {
-                            PopupBrowsers.SetBounds(
+                            CefHelper.SetSize(
                                 frameLoadEndArgs.Browser,
                                 ResourceReader.ReadInt32(23832),
                                 ResourceReader.ReadInt32(23836),
-                                DpiHelper.Scale(width),
-                                DpiHelper.Scale(height),
+                                GraphicsHelper.ScaleInt(width),
+                                GraphicsHelper.ScaleInt(height),
                                 ResourceReader.ReadInt32(23840) != 0);
                         }
                         else
                         {
-                            PopupBrowsers.SetBounds(
+                            CefHelper.SetSize(
                                 frameLoadEndArgs.Browser,
                                 ResourceReader.ReadInt32(23844),
                                 ResourceReader.ReadInt32(23848),

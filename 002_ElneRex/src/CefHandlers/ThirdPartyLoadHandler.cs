@@ -5,6 +5,8 @@ using System.Web;
 using System.Windows.Threading;
 using CefSharp;
 using System.Drawing;
+using AldeNo;
+using ElneRex.Helpers;
 
 namespace ElneRex.CefHandlers
 {
@@ -27,8 +29,8 @@ namespace ElneRex.CefHandlers
                 return;
             }
 
-            EventLog.LogWriter.Info(string.Format("ThirdParty popup loaded : {0} , {1}", frameLoadEndArgs.Browser.Identifier, frameLoadEndArgs.Url));
-            PopupWindowHelper.Prepare(frameLoadEndArgs.Browser);
+            Logger.Instance.Info(string.Format("ThirdParty popup loaded : {0} , {1}", frameLoadEndArgs.Browser.Identifier, frameLoadEndArgs.Url));
+            CefHelper.SetAppIcon(frameLoadEndArgs.Browser);
 
             // Matching uses the decoded address so encoded paths still hit the patterns; if
             // decoding gives null or empty, the raw address is used.
@@ -45,9 +47,9 @@ namespace ElneRex.CefHandlers
                 // onto the application dispatcher.
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                 {
-                    int popupWidth = PopupWindowHelper.ScaleToDpi(desirableSize.Width);
-                    int popupHeight = PopupWindowHelper.ScaleToDpi(desirableSize.Height);
-                    PopupWindowHelper.SetWindowBounds(frameLoadEndArgs.Browser, 0, 0, popupWidth, popupHeight, true);
+                    int popupWidth = GraphicsHelper.ScaleInt(desirableSize.Width);
+                    int popupHeight = GraphicsHelper.ScaleInt(desirableSize.Height);
+                    CefHelper.SetSize(frameLoadEndArgs.Browser, 0, 0, popupWidth, popupHeight, true);
                 }));
                 return;
             }
@@ -80,19 +82,19 @@ namespace ElneRex.CefHandlers
                 int width = Convert.ToInt32(sizeResource["width"]);
                 int height = Convert.ToInt32(sizeResource["height"]);
 
-                EventLog.LogWriter.Info($"CheckBalance : {width} , {height}");
+                Logger.Instance.Info($"CheckBalance : {width} , {height}");
 
                 // A positive value in either dimension is enough; the other is passed through as
                 // reported.
                 if (width > 0 || height > 0)
                 {
-                    PopupWindowHelper.SetWindowBounds(frameLoadEndArgs.Browser, 0, 0, PopupWindowHelper.ScaleToDpi(width), PopupWindowHelper.ScaleToDpi(height), true);
+                    CefHelper.SetSize(frameLoadEndArgs.Browser, 0, 0, GraphicsHelper.ScaleInt(width), GraphicsHelper.ScaleInt(height), true);
                     return;
                 }
 
                 // When the page reports zero or negative sizes for both, 800 by 600 is applied
                 // without DPI scaling.
-                PopupWindowHelper.SetWindowBounds(frameLoadEndArgs.Browser, 0, 0, 800, 600, true);
+                CefHelper.SetSize(frameLoadEndArgs.Browser, 0, 0, 800, 600, true);
             });
         }
     }
