@@ -130,7 +130,7 @@ namespace ElneRex.Services
             var window = new WebContentWindow(webBrowser);
             // With no close button, the dialog is meant to end through a result message.
             window.ShowCloseButton = false;
-            window.NavigateUrl(new Uri(HomepageUrls.CreateSignUpUrl(_signUpSession)));
+            window.WebContentUrl = HomepageUrls.CreateSignUpUrl(_signUpSession);
             window.SetLanguage(AppResources.CurrentCulture);
             window.SetStringResources(AppResources.GetCultureResource());
 
