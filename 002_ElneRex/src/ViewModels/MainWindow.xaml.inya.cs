@@ -69,8 +69,8 @@ namespace ElneRex.ViewModels {
                 WebBrowser.LifeSpanHandler = new PopupHandler { WindowRect = popupRect };
                 NavigationRequestHandler requestHandler = new NavigationRequestHandler(WebBrowser);
                 // The handler is newly created here, so the removal only guards the pattern.
-                requestHandler.NavigationRequested -= NavigateToUrlAsync;
-                requestHandler.NavigationRequested += NavigateToUrlAsync;
+                requestHandler.LauncherProtocolCalled -= NavigateToUrlAsync;
+                requestHandler.LauncherProtocolCalled += NavigateToUrlAsync;
                 WebBrowser.RequestHandler = requestHandler;
                 Launcher launcher = await LauncherService.Instance.GetLauncherAsync();
                 MainLoadHandler mainLoadHandler = new MainLoadHandler(null);
