@@ -14,7 +14,7 @@ namespace CefSharp
     {
         private static readonly Dictionary<string, ISchemeHandlerFactory> schemes = new Dictionary<string, ISchemeHandlerFactory>(StringComparer.OrdinalIgnoreCase);
         private static readonly CookieManager cookieManager = new CookieManager();
-        private static HttpClient client;
+        private static readonly Lazy<HttpClient> client = new Lazy<HttpClient>(() => new HttpClient(new HttpClientHandler { CookieContainer = cookieManager.Container }) { Timeout = TimeSpan.FromSeconds(30) });
 
         public static bool IsInitialized { get; private set; }
 
@@ -23,13 +23,7 @@ namespace CefSharp
 
         internal static string UserAgent { get; private set; }
 
-        internal static HttpClient Client
-        {
-            get
-            {
-                return client ?? (client = new HttpClient(new HttpClientHandler { CookieContainer = cookieManager.Container }) { Timeout = TimeSpan.FromSeconds(30) });
-            }
-        }
+        internal static HttpClient Client => client.Value;
 
         /// <summary>Takes the user agent and the custom schemes; can be called once per process.</summary>
         public static bool Initialize(CefSettings settings, bool performDependencyCheck = true, IBrowserProcessHandler browserProcessHandler = null)

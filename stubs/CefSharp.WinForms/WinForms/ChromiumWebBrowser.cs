@@ -9,6 +9,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
@@ -19,6 +20,7 @@ namespace CefSharp.WinForms
         private readonly Browser browser;
         private readonly string initialAddress;
         private IntPtr windowHandle;
+        private int lastNavigation;
 
         public ChromiumWebBrowser()
             : this(null)
@@ -125,6 +127,7 @@ namespace CefSharp.WinForms
                 return;
             }
 
+            var navigation = Interlocked.Increment(ref lastNavigation);
             frame.Url = url;
             Address = url;
             AddressChanged?.Invoke(this, new AddressChangedEventArgs(browser, url));
@@ -180,6 +183,15 @@ namespace CefSharp.WinForms
 
                         using (var response = await Cef.Client.SendAsync(message).ConfigureAwait(false))
                         {
+                            // Redirects are followed; the address becomes where they led.
+                            var final = response.RequestMessage.RequestUri.AbsoluteUri;
+                            if (final != url && navigation == lastNavigation)
+                            {
+                                frame.Url = final;
+                                Address = final;
+                                AddressChanged?.Invoke(this, new AddressChangedEventArgs(browser, final));
+                            }
+
                             status = (int)response.StatusCode;
                             html = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                         }
@@ -214,6 +226,13 @@ namespace CefSharp.WinForms
             catch (Exception)
             {
                 error = CefErrorCode.Failed;
+            }
+
+            // A later navigation replaced this one while it was fetched.
+            if (navigation != lastNavigation)
+            {
+                RaiseLoadError(frame, CefErrorCode.Aborted, "Navigation replaced by a later one.", url);
+                return;
             }
 
             if (error != CefErrorCode.None)
