@@ -142,18 +142,19 @@ namespace CefSharp.WinForms
             try
             {
                 Uri uri;
-                if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
+                if (url != null && url.StartsWith("data:", StringComparison.OrdinalIgnoreCase))
+                {
+                    // Checked before parsing, since markup can outgrow the longest Uri.
+                    status = 200;
+                    html = ReadDataUrl(url);
+                }
+                else if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
                 {
                     error = CefErrorCode.InvalidUrl;
                 }
                 else if (uri.Scheme == "about")
                 {
                     status = 200;
-                }
-                else if (uri.Scheme == "data")
-                {
-                    status = 200;
-                    html = ReadDataUrl(url);
                 }
                 else if (uri.IsFile)
                 {
