@@ -129,11 +129,7 @@ namespace CefSharp
             {
                 Name = c.Name,
                 Value = c.Value,
-                Domain = c.Domain,
-                Path = c.Path,
-                Secure = c.Secure,
-                HttpOnly = c.HttpOnly,
-                Expires = c.Expires == DateTime.MinValue ? (DateTime?)null : c.Expires
+                Domain = c.Domain
             }).ToList());
         }
 

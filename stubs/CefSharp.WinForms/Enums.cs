@@ -18,70 +18,38 @@ namespace CefSharp
     public enum CefReturnValue
     {
         Cancel = 0,
-        Continue = 1,
-        ContinueAsync = 2
+        Continue = 1
     }
 
     public enum CefTerminationStatus
     {
-        AbnormalTermination,
-        ProcessWasKilled,
-        ProcessCrashed,
-        OutOfMemory
     }
 
     public enum UrlRequestStatus
     {
-        Unknown,
-        Success,
-        IoPending,
-        Canceled,
-        Failed
     }
 
     public enum WindowOpenDisposition
     {
-        Unknown,
-        CurrentTab,
-        SingletonTab,
-        NewForegroundTab,
-        NewBackgroundTab,
-        NewPopup,
-        NewWindow
     }
 
     public enum ResourceType
     {
-        MainFrame,
-        SubFrame,
-        Stylesheet,
-        Script,
-        Image
+        MainFrame
     }
 
     public enum TransitionType
     {
         LinkClicked = 0,
         Explicit = 1,
-        AutoSubFrame = 3,
-        FormSubmit = 7,
-        Reload = 8
+        FormSubmit = 7
     }
 
     public enum CefMenuCommand
     {
-        NotFound = -1,
-        Back = 100,
-        Forward = 101,
-        Reload = 102
     }
 
-    [System.Flags]
     public enum CefEventFlags
     {
-        None = 0,
-        ShiftDown = 1 << 1,
-        ControlDown = 1 << 2,
-        AltDown = 1 << 3
     }
 }

@@ -66,34 +66,15 @@ namespace CefSharp
 
     public class LoadingStateChangedEventArgs : EventArgs
     {
-        public LoadingStateChangedEventArgs(IBrowser browser, bool canGoBack, bool canGoForward, bool isLoading)
+        public LoadingStateChangedEventArgs(IBrowser browser, bool isLoading)
         {
             Browser = browser;
-            CanGoBack = canGoBack;
-            CanGoForward = canGoForward;
             IsLoading = isLoading;
         }
 
         public IBrowser Browser { get; }
 
-        public bool CanGoBack { get; }
-
-        public bool CanGoForward { get; }
-
         public bool IsLoading { get; }
-    }
-
-    public class AddressChangedEventArgs : EventArgs
-    {
-        public AddressChangedEventArgs(IBrowser browser, string address)
-        {
-            Browser = browser;
-            Address = address;
-        }
-
-        public IBrowser Browser { get; }
-
-        public string Address { get; }
     }
 
     public class TitleChangedEventArgs : EventArgs
@@ -113,23 +94,11 @@ namespace CefSharp
         public string Value { get; set; }
 
         public string Domain { get; set; }
-
-        public string Path { get; set; }
-
-        public bool Secure { get; set; }
-
-        public bool HttpOnly { get; set; }
-
-        public DateTime? Expires { get; set; }
     }
 
     public class DownloadItem
     {
-        public string Url { get; set; }
-
         public string SuggestedFileName { get; set; }
-
-        public string FullPath { get; set; }
 
         public bool IsComplete { get; set; }
 

@@ -1,7 +1,5 @@
 // Stand-in for CefSharp (not served on NuGet): the handler interfaces the launcher implements and
 // the browser control calls. Only the members the launcher implements are declared.
-using System.Security.Cryptography.X509Certificates;
-
 namespace CefSharp
 {
     public interface IRequestHandler
@@ -78,20 +76,14 @@ namespace CefSharp
     public interface IRequestCallback
     {
         void Continue(bool allow);
-
-        void Cancel();
     }
 
     public interface IAuthCallback
     {
-        void Continue(string username, string password);
-
-        void Cancel();
     }
 
     public interface ISelectClientCertificateCallback
     {
-        void Select(X509Certificate2 cert);
     }
 
     public interface ISslInfo
@@ -100,9 +92,6 @@ namespace CefSharp
 
     public interface IResponse
     {
-        int StatusCode { get; }
-
-        string MimeType { get; }
     }
 
     public interface IContextMenuParams
@@ -111,14 +100,11 @@ namespace CefSharp
 
     public interface IMenuModel
     {
-        int Count { get; }
-
         bool Clear();
     }
 
     public interface IRunContextMenuCallback
     {
-        void Cancel();
     }
 
     public interface IBeforeDownloadCallback

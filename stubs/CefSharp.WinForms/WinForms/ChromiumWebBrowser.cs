@@ -41,8 +41,6 @@ namespace CefSharp.WinForms
 
         public event EventHandler<LoadingStateChangedEventArgs> LoadingStateChanged;
 
-        public event EventHandler<AddressChangedEventArgs> AddressChanged;
-
         public event EventHandler<TitleChangedEventArgs> TitleChanged;
 
         public string Address { get; private set; }
@@ -130,7 +128,6 @@ namespace CefSharp.WinForms
             var navigation = Interlocked.Increment(ref lastNavigation);
             frame.Url = url;
             Address = url;
-            AddressChanged?.Invoke(this, new AddressChangedEventArgs(browser, url));
             SetLoading(true);
             var start = new FrameLoadStartEventArgs(browser, frame, transitionType);
             LoadHandler?.OnFrameLoadStart(this, start);
@@ -190,7 +187,6 @@ namespace CefSharp.WinForms
                             {
                                 frame.Url = final;
                                 Address = final;
-                                AddressChanged?.Invoke(this, new AddressChangedEventArgs(browser, final));
                             }
 
                             status = (int)response.StatusCode;
@@ -266,7 +262,7 @@ namespace CefSharp.WinForms
         private void SetLoading(bool isLoading)
         {
             browser.IsLoading = isLoading;
-            var args = new LoadingStateChangedEventArgs(browser, false, false, isLoading);
+            var args = new LoadingStateChangedEventArgs(browser, isLoading);
             LoadHandler?.OnLoadingStateChange(this, args);
             LoadingStateChanged?.Invoke(this, args);
         }
@@ -284,10 +280,6 @@ namespace CefSharp.WinForms
         private sealed class RequestCallback : IRequestCallback
         {
             public void Continue(bool allow)
-            {
-            }
-
-            public void Cancel()
             {
             }
         }
