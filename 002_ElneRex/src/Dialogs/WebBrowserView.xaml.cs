@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using CefSharp;
 using ElneRex.CefHandlers;
+using ElneRex.Services;
 
 namespace ElneRex.Dialogs
 {
@@ -22,8 +23,8 @@ namespace ElneRex.Dialogs
         /// property still has its default value. Because the change callback does not run for a
         /// default value, the browser is handed a handler only when the property is set explicitly.
         /// </summary>
-        public static readonly DependencyProperty LifeSpanHandlerProperty = DependencyProperty.Register("LifeSpanHandler", typeof(ILifeSpanHandler), typeof(WebBrowserView), new PropertyMetadata(new LifeSpanHandler(), OnLifeSpanHandlerChanged));
-        public static readonly DependencyProperty RequestHandlerProperty = DependencyProperty.Register("RequestHandler", typeof(IRequestHandler), typeof(WebBrowserView), new PropertyMetadata(new RequestHandler(), OnRequestHandlerChanged));
+        public static readonly DependencyProperty LifeSpanHandlerProperty = DependencyProperty.Register("LifeSpanHandler", typeof(ILifeSpanHandler), typeof(WebBrowserView), new PropertyMetadata(CefDefaultHandlers.LifeSpanHandler, OnLifeSpanHandlerChanged));
+        public static readonly DependencyProperty RequestHandlerProperty = DependencyProperty.Register("RequestHandler", typeof(IRequestHandler), typeof(WebBrowserView), new PropertyMetadata(CefDefaultHandlers.RequestHandler, OnRequestHandlerChanged));
         public static readonly DependencyProperty LoadHandlerProperty = DependencyProperty.Register("LoadHandler", typeof(ILoadHandler), typeof(WebBrowserView), new PropertyMetadata(new CommonLoadHandler(), OnLoadHandlerChanged));
         public static readonly DependencyProperty OverrideCssProperty = DependencyProperty.Register("OverrideCss", typeof(string), typeof(WebBrowserView), new PropertyMetadata(OnOverrideCssChanged));
 
@@ -85,7 +86,7 @@ namespace ElneRex.Dialogs
         {
             if (Browser.LoadHandler is CommonLoadHandler c)
             {
-                c.CssToOverride = css;
+                c.OverrideCss = css;
             }
         }
 
