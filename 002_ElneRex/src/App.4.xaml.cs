@@ -69,12 +69,12 @@ namespace ElneRex
 		protected override async void OnStartup(StartupEventArgs e)
 		{
 			ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-			LaunchOptions.Instance.Load(e);
-			ServiceRegion region = RegionConverter.ToServiceRegion(LaunchOptions.Instance.RegionName);
+			AppArgs.Instance.Parse(e);
+			ServiceRegion region = RegionConverter.ToServiceRegion(AppArgs.Instance.ServiceRegion);
 			ShowSplash(region);
 			BrowserHost.Initialize();
 			LauncherService.Instance.ServiceRegion = region;
-			LauncherService.Instance.ServerMode = LaunchOptions.Instance.ServerMode;
+			LauncherService.Instance.ServerMode = AppArgs.Instance.ServiceNetwork;
 			WriteLauncherSettings();
 
 			string version = AppInfo.GetVersion(Assembly.GetExecutingAssembly());
@@ -104,7 +104,7 @@ namespace ElneRex
 			if (mainFont != null)
 				mainFont.Value = FontLoader.Load(FontSettings.Current);
 
-			if (!LaunchOptions.Instance.IsRelaunch)
+			if (!AppArgs.Instance.AllowMultiLauncher)
 			{
 				if (SingleInstance.IsAlreadyRunning())
 				{

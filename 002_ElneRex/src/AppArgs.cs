@@ -1,7 +1,5 @@
 using Fenberia.Data;
 using GalaSoft.MvvmLight.Messaging;
-using ElneRex.Launcher;
-using ElneRex.Logger;
 using System;
 using System.Globalization;
 using System.Windows;
@@ -83,10 +81,14 @@ namespace ElneRex
             // A null argument leaves every property unchanged, so the string properties stay null
             // rather than taking the defaults below.
             if (e == null) return;
+            ParseCommandLine(e.Args);
+        }
 
+        public void ParseCommandLine(string[] commandLine)
+        {
             // Every option is optional: when a key is missing, its property is set to the matching
             // default, so calling Parse again resets options absent from the new arguments.
-            var args = e.ParseToDictionary();
+            var args = commandLine.ParseToDictionary();
 
             if (args.TryGetValue("GameId", out var v1)) GameId = v1; else GameId = DEFAULT_GAMEID;
             if (args.TryGetValue("LauncherId", out var v2)) LauncherId = v2; else LauncherId = DEFAULT_LAUNCHERID;
