@@ -101,18 +101,18 @@ namespace ElneRex
             );
 
             // Register the launcher instance
-            SimpleIoc.Default.Register(() => Settings.Default.Launcher);
+            SimpleIoc.Default.Register(() => Properties.Settings.Default.Launcher);
 
             // The BRILELIN regions get the BRILELIN controller and every other region gets the NCS
             // controller. The factories read Settings.Default only when the controller is first
             // resolved, not at registration.
-            if (IsIn(ServiceRegions.BRILELIN, Settings.Default.Region))
+            if (IsIn(ServiceRegions.BRILELIN, Properties.Settings.Default.Region))
             {
-                SimpleIoc.Default.Register<IServiceRegionController>(() => ServiceRegionControllerFactory.CreateBRILELINController(Settings.Default));
+                SimpleIoc.Default.Register<IServiceRegionController>(() => ServiceRegionControllerFactory.CreateBRILELINController(Properties.Settings.Default));
             }
             else
             {
-                SimpleIoc.Default.Register<IServiceRegionController>(() => ServiceRegionControllerFactory.CreateNCSController(Settings.Default));
+                SimpleIoc.Default.Register<IServiceRegionController>(() => ServiceRegionControllerFactory.CreateNCSController(Properties.Settings.Default));
             }
         }
 
@@ -126,7 +126,7 @@ namespace ElneRex
             // The factory returns the shared Settings.Default.ApiGate instance and replaces its
             // ErrorHandler on every run, so errors from the gate reach telemetry.
             container.Register<Core.ApiGate>(() => {
-                var apiGate = Settings.Default.ApiGate;
+                var apiGate = Properties.Settings.Default.ApiGate;
                 apiGate.ErrorHandler = new AppInsightsErrorHandler(container.GetInstance<IAppInsights>());
                 return apiGate;
             },
@@ -144,7 +144,7 @@ namespace ElneRex
             // Secondary authenticators are wired only for the default service region type; any
             // other region throws NotSupportedException, which aborts ConfigureDependency before
             // the service locator, windows and region controller are registered.
-            if (Settings.Default.Region.ToServiceRegionType() == default(ServiceRegionType))
+            if (Properties.Settings.Default.Region.ToServiceRegionType() == default(ServiceRegionType))
             {
                 container.Register<DeviceAuthStatusViewModel>();
                 container.Register<FidoStatusViewModel>();
@@ -187,7 +187,7 @@ namespace ElneRex
             // Returns null when the launcher has no secondary-authentication data or no dashboard
             // service of the requested type, so the keyed registrations can resolve to null rather
             // than a view model.
-            var authInfo = Settings.Default.Launcher
+            var authInfo = Properties.Settings.Default.Launcher
                                            .SecondaryAuthentication?
                                            .CreateDashboardServices()
                                            .FirstOrDefault(d => d.AuthType == authType);

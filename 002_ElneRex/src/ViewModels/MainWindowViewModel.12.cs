@@ -28,7 +28,7 @@ namespace ElneRex.ViewModels
 				GameGroups = await LauncherDataService.Current.GetGameGroupsAsync( ResourceReader.ReadInt32( 13408 ) != 0, null );
 				GameActivityMonitor.Instance.Watch( GameGroups, gameActivitySubscriber.Callback );
 
-				var lastGameName = LauncherSettings.Default.LastGameName;
+				var lastGameName = Properties.Settings.Default.LastGameName;
 				if (!string.IsNullOrEmpty( lastGameName )) {
 					// A saved name that matches no game falls back to the first group, which is
 					// null if there are no groups.

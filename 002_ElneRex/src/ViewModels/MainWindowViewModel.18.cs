@@ -32,7 +32,7 @@ namespace ElneRex.ViewModels
 
             if (!isMyCafe)
             {
-                var accountId = Properties.GlobalSettings.Default.LoggedInId;
+                var accountId = Properties.Settings.Default.LoggedInId;
                 var cafeBalanceResult = await NPRepository.GetInternetCafeChargeResult(game.GameCode, accountId);
 
                 // A failed balance lookup blocks the launch rather than letting it through; the

@@ -91,7 +91,7 @@ namespace ElneRex.ViewModels
                 }
             }
 
-            var disposeGameId = LauncherSettings.Default.DisposeGameId;
+            var disposeGameId = Properties.Settings.Default.DisposeGameId;
 
             if (!string.IsNullOrEmpty(disposeGameId))
             {

@@ -22,14 +22,14 @@ namespace ElneRex.ViewModels
         {
             backgroundImageSource = "";
             _SetProperty("LastError", "");
-            _SetProperty("IsUserFullScreen", Settings.Default.UserFullScreen != 0);
-            _SetProperty("IsSoundOn", Settings.Default.SoundOn != 0);
+            _SetProperty("IsUserFullScreen", Properties.Settings.Default.UserFullScreen != 0);
+            _SetProperty("IsSoundOn", Properties.Settings.Default.SoundOn != 0);
         }
 
         protected override void OnLoaded()
         {
             ResetState();
-            _SetProperty("IsTextLarge", Settings.Default.TextLargeMode != 0);
+            _SetProperty("IsTextLarge", Properties.Settings.Default.TextLargeMode != 0);
             this.Register<CommonData>(this, OnCommonDataReceived);
             this.Register<string>(this, OnStringMessageReceived);
             this.Register<OpenSecondaryDashboardMessage>(this, OnOpenSecondaryDashboard);

@@ -62,7 +62,7 @@ namespace ElneRex.ViewModels
 				IList<SavedUserId> enumerable = PersistedAccountsManager.GetSavedUserIds();
 				if (enumerable == null)
 				{
-					Settings.Default.LastSignedInAccount = string.Empty;
+					Properties.Settings.Default.LastSignedInAccount = string.Empty;
 					MessengerInstance.Send<string>("Turn_On_Sign_In_Mode");
 					base.IsOtherAccountSigningInVisible = false;
 				}
@@ -73,7 +73,7 @@ namespace ElneRex.ViewModels
 					// forced.
 					if (flag == false)
 					{
-						Settings.Default.LastSignedInAccount = string.Empty;
+						Properties.Settings.Default.LastSignedInAccount = string.Empty;
 						MessengerInstance.Send<string>("Turn_On_Sign_In_Mode");
 						// First() throws if no continents are installed.
 						this.SelectedContinent = base.InstalledContinents.First();
@@ -87,7 +87,7 @@ namespace ElneRex.ViewModels
 		{
 			// A different account from the last one signed in starts the full sign-in flow
 			// instead.
-			if (!string.Equals(Settings.Default.LastSignedInAccount, Email))
+			if (!string.Equals(Properties.Settings.Default.LastSignedInAccount, Email))
 			{
 				Sign_In(Platform.SignInStartPressed);
 				MessengerInstance.Send<string>("Busy_Authenticating_Credentials");
