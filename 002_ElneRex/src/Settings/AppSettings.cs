@@ -9,6 +9,7 @@ using System.Text;
 using System.Windows;
 using GalaSoft.MvvmLight.Messaging;
 using Fenberia.Controls;
+using Fenberia.Controls.Helpers;
 using Fenberia.Data.Models.Login;
 using NCDevice;
 using AldeNo;
@@ -19,7 +20,6 @@ using Fenberia.Data.AppLanguages;
 
 namespace ElneRex.Settings
 {
-    using Models;
     using static String;
 
     /// <summary>
@@ -138,7 +138,7 @@ namespace ElneRex.Settings
             }
             catch (ConfigurationErrorsException e)
             {
-                Logger.Error(e);
+                Logger.Instance.Error(e);
                 new AlertWindow().ShowDialog("Settings file is read-only. don't save the App Setting.");
             }
         }
@@ -476,7 +476,7 @@ namespace ElneRex.Settings
                     // one, goes through the reorder. In that branch the value moves to the front,
                     // any earlier copy is removed, and empty entries are dropped when the text is
                     // rebuilt.
-                    var keys = path.Split(','.ToCharArray()).ToList();
+                    var keys = path.Split(",".ToCharArray()).ToList();
                     if (keys.Count() > 50)
                     {
                         if (keys.Contains(value)) keys.Remove(value);
@@ -515,7 +515,7 @@ namespace ElneRex.Settings
             }
 
             var playGameKeysStr = ConfigurationManager.AppSettings["PlayGameList"];
-            var keys = playGameKeysStr.Split(','.ToCharArray()).ToList();
+            var keys = playGameKeysStr.Split(",".ToCharArray()).ToList();
 
             if (keys.Count() > 50) return keys;
 
@@ -536,7 +536,7 @@ namespace ElneRex.Settings
 
                 if (IsNullOrEmpty(str))
                 {
-                    Logger.Debug(@"IsNullOrEmpty");
+                    Logger.Instance.Debug(@"IsNullOrEmpty");
                     return null;
                 }
 
@@ -593,7 +593,7 @@ namespace ElneRex.Settings
                     }
                     catch (JsonException jsonException)
                     {
-                        Logger.Error(jsonException);
+                        Logger.Instance.Error(jsonException);
 
                         try
                         {
@@ -605,13 +605,13 @@ namespace ElneRex.Settings
                         }
                         catch (Exception exception)
                         {
-                            Logger.Error(exception);
+                            Logger.Instance.Error(exception);
                             return new List<GameSetting>();
                         }
                     }
                     catch (Exception exception)
                     {
-                        Logger.Error(exception);
+                        Logger.Instance.Error(exception);
                         return new List<GameSetting>();
                     }
 
@@ -852,7 +852,7 @@ namespace ElneRex.Settings
                 }
                 catch (Exception ex)
                 {
-                    Logger.Error(ex);
+                    Logger.Instance.Error(ex);
                 }
 
                 return value;
@@ -877,32 +877,32 @@ namespace ElneRex.Settings
             {
                 // Read from the LiveChat section of the overlay INI file. Convert.ToInt32 throws
                 // on non-numeric text, unlike the int.TryParse getters above.
-                var str = IniFile.Read("LiveChat", nameof(Settings.AppSettings.UseLiveChatView), OverlayIniPath);
+                var str = IniHelper.ReadIniFile("LiveChat", nameof(Settings.AppSettings.UseLiveChatView), OverlayIniPath);
                 if (!IsNullOrWhiteSpace(str)) return Convert.ToInt32(str);
 
                 var value = Settings.AppSettings.DefaultUseLiveChatView;
 
-                IniFile.Write("LiveChat", nameof(Settings.AppSettings.UseLiveChatView), value.ToString(), OverlayIniPath);
+                IniHelper.WriteIniFile("LiveChat", nameof(Settings.AppSettings.UseLiveChatView), value.ToString(), OverlayIniPath);
 
                 return value;
             }
-            set => IniFile.Write("LiveChat", nameof(Settings.AppSettings.UseLiveChatView), value.ToString(), OverlayIniPath);
+            set => IniHelper.WriteIniFile("LiveChat", nameof(Settings.AppSettings.UseLiveChatView), value.ToString(), OverlayIniPath);
         }
 
         public static Rect LiveChatWidgetRect
         {
             get
             {
-                var str = IniFile.Read("LiveChat", nameof(Settings.AppSettings.LiveChatWidgetRect), OverlayIniPath);
+                var str = IniHelper.ReadIniFile("LiveChat", nameof(Settings.AppSettings.LiveChatWidgetRect), OverlayIniPath);
                 // Malformed JSON here throws, because unlike WebcamWidgetRect this getter has no
                 // try/catch.
                 if (!IsNullOrWhiteSpace(str)) return JsonConvert.DeserializeObject<Rect>(str);
 
-                IniFile.Write("LiveChat", nameof(Settings.AppSettings.LiveChatWidgetRect), JsonConvert.SerializeObject(DefaultLiveChatWidgetRect), OverlayIniPath);
+                IniHelper.WriteIniFile("LiveChat", nameof(Settings.AppSettings.LiveChatWidgetRect), JsonConvert.SerializeObject(DefaultLiveChatWidgetRect), OverlayIniPath);
 
                 return DefaultLiveChatWidgetRect;
             }
-            set => IniFile.Write("LiveChat", nameof(Settings.AppSettings.LiveChatWidgetRect), JsonConvert.SerializeObject(value), OverlayIniPath);
+            set => IniHelper.WriteIniFile("LiveChat", nameof(Settings.AppSettings.LiveChatWidgetRect), JsonConvert.SerializeObject(value), OverlayIniPath);
         }
 
         public static int UseChromaKey
@@ -988,31 +988,31 @@ namespace ElneRex.Settings
         {
             get
             {
-                var str = IniFile.Read("Overlay", nameof(Settings.AppSettings.UseOverlayHotkey), OverlayIniPath);
+                var str = IniHelper.ReadIniFile("Overlay", nameof(Settings.AppSettings.UseOverlayHotkey), OverlayIniPath);
                 if (!IsNullOrWhiteSpace(str)) return Convert.ToInt32(str);
 
                 var value = Settings.AppSettings.DefaultUseOverlayHotkey;
 
-                IniFile.Write("Overlay", nameof(Settings.AppSettings.UseOverlayHotkey), value.ToString(), OverlayIniPath);
+                IniHelper.WriteIniFile("Overlay", nameof(Settings.AppSettings.UseOverlayHotkey), value.ToString(), OverlayIniPath);
 
                 return value;
             }
-            set => IniFile.Write("Overlay", nameof(Settings.AppSettings.UseOverlayHotkey), value.ToString(), OverlayIniPath);
+            set => IniHelper.WriteIniFile("Overlay", nameof(Settings.AppSettings.UseOverlayHotkey), value.ToString(), OverlayIniPath);
         }
 
         public static string BroadcastingStartHotkey
         {
             get
             {
-                var str = IniFile.Read("Broadcasting", nameof(Settings.AppSettings.BroadcastingStartHotkey), OverlayIniPath);
+                var str = IniHelper.ReadIniFile("Broadcasting", nameof(Settings.AppSettings.BroadcastingStartHotkey), OverlayIniPath);
                 if (!IsNullOrWhiteSpace(str)) return str;
 
                 var value = DefaultStartHotkey;
-                IniFile.Write("Broadcasting", nameof(Settings.AppSettings.BroadcastingStartHotkey), value, OverlayIniPath);
+                IniHelper.WriteIniFile("Broadcasting", nameof(Settings.AppSettings.BroadcastingStartHotkey), value, OverlayIniPath);
 
                 return value;
             }
-            set => IniFile.Write("Broadcasting", nameof(Settings.AppSettings.BroadcastingStartHotkey), value, OverlayIniPath);
+            set => IniHelper.WriteIniFile("Broadcasting", nameof(Settings.AppSettings.BroadcastingStartHotkey), value, OverlayIniPath);
         }
 
 
@@ -1020,15 +1020,15 @@ namespace ElneRex.Settings
         {
             get
             {
-                var str = IniFile.Read("Broadcasting", nameof(Settings.AppSettings.BroadcastingCloseHotkey), OverlayIniPath);
+                var str = IniHelper.ReadIniFile("Broadcasting", nameof(Settings.AppSettings.BroadcastingCloseHotkey), OverlayIniPath);
                 if (!IsNullOrWhiteSpace(str)) return str;
 
                 var value = DefaultCloseHotkey;
-                IniFile.Write("Broadcasting", nameof(Settings.AppSettings.BroadcastingCloseHotkey), value, OverlayIniPath);
+                IniHelper.WriteIniFile("Broadcasting", nameof(Settings.AppSettings.BroadcastingCloseHotkey), value, OverlayIniPath);
 
                 return value;
             }
-            set => IniFile.Write("Broadcasting", nameof(Settings.AppSettings.BroadcastingCloseHotkey), value, OverlayIniPath);
+            set => IniHelper.WriteIniFile("Broadcasting", nameof(Settings.AppSettings.BroadcastingCloseHotkey), value, OverlayIniPath);
         }
 
         /// <summary>
