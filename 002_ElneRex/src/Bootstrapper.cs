@@ -127,7 +127,7 @@ namespace ElneRex
             // ErrorHandler on every run, so errors from the gate reach telemetry.
             container.Register<Core.ApiGate>(() => {
                 var apiGate = Properties.Settings.Default.ApiGate;
-                apiGate.ErrorHandler = new AppInsightsErrorHandler(container.GetInstance<IAppInsights>());
+                apiGate.ErrorHandler = new AnalyticsErrorHandler(container.GetInstance<IAppInsights>());
                 return apiGate;
             },
                 Core.ResourceReader.ReadInt32(936) != 0);

@@ -1,5 +1,6 @@
+using AldeNo;
 using Core;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using Fenberia.Data.Models.NPData;
 using Fenberia.Infrastructure;
 using System;
@@ -20,7 +21,7 @@ namespace ElneRex.Services
         /// Sends the error to analytics and then to the log. Any exception inside is swallowed, so
         /// reporting never fails the caller, but if tracking throws, the log line is skipped.
         /// </summary>
-        public Task Handle(ErrorResultContext context)
+        public override Task Handle(ErrorResultContext context)
         {
             try
             {
@@ -29,7 +30,7 @@ namespace ElneRex.Services
                 properties.Add("error_str", context.ToString());
                 properties.Add("error_level", context.ErrorViewLevel.ToString());
                 _appInsights.TrackEvent(evt, properties);
-                Logger.Error(Errors.C30002030, context.ToString());
+                Logger.Instance.Error(context.ToString());
             }
             catch (Exception)
             {

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Program.Tests.FenberiaInfrastructure
 {
+    [Collection("AppInsights")]
     public class AppInsightsTests
     {
         private class LocalChannel : ITelemetryChannel

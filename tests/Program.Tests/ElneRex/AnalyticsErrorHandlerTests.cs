@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Core;
+using ElneRex.Services;
+using Fenberia.Data.Models.NPData;
+using Fenberia.Infrastructure;
+using Microsoft.ApplicationInsights.Channel;
+using Microsoft.ApplicationInsights.DataContracts;
+using Microsoft.ApplicationInsights.Extensibility;
+using Xunit;
+
+namespace Program.Tests.ElneRex
+{
+    [Collection("AppInsights")]
+    public class AnalyticsErrorHandlerTests
+    {
+        private class LocalChannel : ITelemetryChannel
+        {
+            public readonly ConcurrentQueue<ITelemetry> Items = new ConcurrentQueue<ITelemetry>();
+            public bool? DeveloperMode { get; set; }
+            public string EndpointAddress { get; set; }
+            public void Send(ITelemetry item) => Items.Enqueue(item);
+            public void Flush() { }
+            public void Dispose() { }
+        }
+
+        private class FailingAppInsights : IAppInsights
+        {
+            public void TrackPageView(string pageViewName) { }
+            public void TrackPageView(string pageViewName, IEnumerable<KeyValuePair<string, string>> values) { }
+            public void TrackEvent(string eventName, IDictionary<string, string> properties = null) => throw new InvalidOperationException("offline");
+            public void TrackException(Exception ex, IDictionary<string, string> properties = null) { }
+            public void SetCustomProperty(string name, string value) { }
+        }
+
+        [Fact]
+        public async Task GateErrorIsTrackedWithItsTextAndLevel()
+        {
+            var channel = new LocalChannel();
+#pragma warning disable CS0618
+            TelemetryConfiguration.Active.TelemetryChannel = channel;
+#pragma warning restore CS0618
+            AppInsights.Init("00000000-0000-0000-0000-000000000000", "1.0.0");
+            var context = new ErrorResultContext(new ErrorResult(NPErrorCode.InvalidSession, "session expired"), 2);
+
+            await new AnalyticsErrorHandler(new AppInsights()).Handle(context);
+
+            var ev = channel.Items.OfType<EventTelemetry>().Single();
+            Assert.Equal("InvalidSession: session expired", ev.Name);
+            Assert.Equal("InvalidSession: session expired", ev.Properties["error_str"]);
+            Assert.Equal("2", ev.Properties["error_level"]);
+        }
+
+        [Fact]
+        public async Task FailingTelemetryDoesNotFailTheCaller()
+        {
+            var context = new ErrorResultContext(new ErrorResult(NPErrorCode.UnderMaintenance), 1);
+
+            await new AnalyticsErrorHandler(new FailingAppInsights()).Handle(context);
+        }
+    }
+}
