@@ -2,8 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using ElneRex;
-using ElneRex.Analytics;
-using ElneRex.TheAppView;
+using AldeNo;
+using Fenberia.Infrastructure;
 
 namespace ElneRex.Behaviors
 {
@@ -41,11 +41,11 @@ namespace ElneRex.Behaviors
             // never reaches the click handling.
             try
             {
-                AnalyticsHelper.TrackPageView(PageViewName);
+                AppInsights.TrackPageView(PageViewName);
             }
             catch (Exception ex)
             {
-                Logger.LogS(LogCommons.Action, $"Failed to track pageview {ex.Message} {PageViewName}");
+                Logger.Instance.Error($"Failed to track pageview {ex.Message} {PageViewName}");
             }
         }
     }
