@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Fenberia.Data;
-using NP.Service;
-using NP.Service.Login.V2;
-using QuavaVel;
-using Fenberia.CysaNoService;
 
 namespace ElneRex.Service
 {
