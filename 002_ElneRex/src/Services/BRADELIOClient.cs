@@ -4,10 +4,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Threading.Tasks;
-using Fenberia.Data.Models.Video;
-using Fenberia.ViewModels.Dialog;
 using FormulaNetworkPlatform.SDK;
-using Fenberia.Data.Models.NcStreamer;
 namespace ElneRex.Services {
     /// <summary>
     /// Starts, pings and stops a broadcast using settings from InitializeBRADELIOParameters, which must
@@ -109,6 +106,25 @@ namespace ElneRex.Services {
             await this.PingProcessAsync(sender, e);
         }
         //ping test scope end
+
+        /// <summary>
+        /// Called when the streamer goes on air: takes the broadcast's parameters and starts it at the
+        /// service; the transition lasts until EndStreamingTransition.
+        /// </summary>
+        public void BeginBRADELIOStreaming(string gameWindowTitle, string serviceProvider, string postUrl, string videoId, string channelId, string privacy, string accessToken, string description, string userPage) {
+            this.IsInStreamingTransition = true;
+            this.InitializeBRADELIOParameters(gameWindowTitle, serviceProvider, postUrl, videoId, channelId, privacy, accessToken, description, userPage);
+            this.StreamingStart = this.StartStreamingAsync();
+        }
+
+        public void EndStreamingTransition() {
+            this.IsInStreamingTransition = false;
+        }
+
+        public bool IsInStreamingTransition { get; private set; }
+
+        /// <summary>The start begun by BeginBRADELIOStreaming.</summary>
+        public Task StreamingStart { get; private set; }
 
         //initialize parameter scope
         public void InitializeBRADELIOParameters(string gameWindowTitle, string serviceProvider, string postUrl, string videoId, string channelId, string privacy, string accessToken, string description, string userPage) {
