@@ -3,7 +3,6 @@ using System.Text;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Threading;
 using System.Windows.Threading;
-using ElneRex.UserControls;
 using System.Windows;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
