@@ -1,66 +1,40 @@
-// Stand-in for the gateway client's error hook: the gate holds one handler (ErrorHandler) that is given each error
-// as an ErrorResultContext (the platform error and how it is to be shown), and the analytics event made of an error.
+// Stand-in for the platform's gateway error handling: the gate hands each failed call to its error handler.
 using System.Threading.Tasks;
 using Fenberia.Data.Models.NPData;
 
 namespace Core
 {
-    public abstract class ErrorHandlerBase
+    public enum ErrorViewLevel
     {
-        public abstract Task Handle(ErrorResultContext context);
+        None,
+        Log,
+        Alert
     }
 
+    /// <summary>A failed gateway call: which call, the platform's error and how visible it should be.</summary>
     public class ErrorResultContext
     {
-        public ErrorResultContext(ErrorResult error, int errorViewLevel)
+        public ErrorResultContext(string api, ErrorResult error, ErrorViewLevel errorViewLevel)
         {
+            Api = api;
             Error = error;
             ErrorViewLevel = errorViewLevel;
         }
 
-        public ErrorResult Error { get; }
-
-        /// <summary>How the error is to be shown; 0 shows nothing.</summary>
-        public int ErrorViewLevel { get; }
-
-        /// <summary>Code and text of the error, e.g. "InvalidSession: session expired".</summary>
-        public override string ToString()
-        {
-            return Error == null ? string.Empty : Error.ErrorCode + ": " + Error.ErrorContent;
-        }
-    }
-
-    /// <summary>An event for analytics, named by the caller or by the code of a platform error.</summary>
-    public class AnalyticsEvent
-    {
-        public AnalyticsEvent(string name)
-        {
-            Name = name;
-        }
-
-        public AnalyticsEvent(ErrorResult error)
-            : this(error?.ErrorCode.ToString())
-        {
-            Error = error;
-        }
-
-        public string Name { get; }
+        public string Api { get; }
 
         public ErrorResult Error { get; }
 
+        public ErrorViewLevel ErrorViewLevel { get; }
+
         public override string ToString()
         {
-            return Name;
-        }
-
-        public static implicit operator string(AnalyticsEvent analyticsEvent)
-        {
-            return analyticsEvent?.Name;
+            return $"{Api}: {(int)(Error?.ErrorCode ?? NPErrorCode.None)} {Error?.ErrorContent}";
         }
     }
 
-    public partial class ApiGate
+    public abstract class ErrorHandlerBase
     {
-        public ErrorHandlerBase ErrorHandler { get; set; }
+        public abstract Task Handle(ErrorResultContext context);
     }
 }

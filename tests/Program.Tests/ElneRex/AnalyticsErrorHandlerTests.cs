@@ -37,27 +37,29 @@ namespace Program.Tests.ElneRex
         }
 
         [Fact]
-        public async Task GateErrorIsTrackedWithItsTextAndLevel()
+        public async Task FailedGateCallIsTrackedWithItsTextAndLevel()
         {
             var channel = new LocalChannel();
 #pragma warning disable CS0618
             TelemetryConfiguration.Active.TelemetryChannel = channel;
 #pragma warning restore CS0618
             AppInsights.Init("00000000-0000-0000-0000-000000000000", "1.0.0");
-            var context = new ErrorResultContext(new ErrorResult(NPErrorCode.InvalidSession, "session expired"), 2);
+            var gate = new ApiGate("launcher", null, 0, "hw-1", null, null, 0, null, null, null);
+            gate.ErrorHandler = new AnalyticsErrorHandler(new AppInsights());
 
-            await new AnalyticsErrorHandler(new AppInsights()).Handle(context);
+            await gate.GetUserProfileAsync("nobody");
 
             var ev = channel.Items.OfType<EventTelemetry>().Single();
-            Assert.Equal("InvalidSession: session expired", ev.Name);
-            Assert.Equal("InvalidSession: session expired", ev.Properties["error_str"]);
-            Assert.Equal("2", ev.Properties["error_level"]);
+            string text = $"GetUserProfileAsync: {(int)NPErrorCode.InvalidSession} InvalidSession";
+            Assert.Equal(text, ev.Name);
+            Assert.Equal(text, ev.Properties["error_str"]);
+            Assert.Equal("Log", ev.Properties["error_level"]);
         }
 
         [Fact]
         public async Task FailingTelemetryDoesNotFailTheCaller()
         {
-            var context = new ErrorResultContext(new ErrorResult(NPErrorCode.UnderMaintenance), 1);
+            var context = new ErrorResultContext("GetBanResult", new ErrorResult(NPErrorCode.UnderMaintenance), ErrorViewLevel.Log);
 
             await new AnalyticsErrorHandler(new FailingAppInsights()).Handle(context);
         }
