@@ -92,14 +92,14 @@ namespace Fenberia.Infrastructure
         /// Track events
         /// </summary>
         /// <param name="eventName">Event Name</param>
-        public static void TrackEvent(string eventName)
+        public static void TrackEvent(string eventName, IDictionary<string, string> properties = null)
         {
             if (Insights == null)
             {
                 return;
             }
 
-            Insights.TrackEvent(eventName);
+            Insights.TrackEvent(eventName, properties);
         }
 
         /// <summary>
@@ -200,9 +200,9 @@ namespace Fenberia.Infrastructure
         /// Track events
         /// </summary>
         /// <param name="eventName">Event Name</param>
-        void IAppInsights.TrackEvent(string eventName)
+        void IAppInsights.TrackEvent(string eventName, IDictionary<string, string> properties)
         {
-            TrackEvent(eventName);
+            TrackEvent(eventName, properties);
         }
 
         /// <summary>

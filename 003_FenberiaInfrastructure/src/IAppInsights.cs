@@ -25,7 +25,7 @@ namespace Fenberia.Infrastructure
         /// Track events
         /// </summary>
         /// <param name="eventName">Event Name</param>
-        void TrackEvent(string eventName);
+        void TrackEvent(string eventName, IDictionary<string, string> properties = null);
 
         /// <summary>
         /// Track Exceptions.

@@ -1,8 +1,5 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using ElneRex.Language;
-using QuavaVel.Utility;
-using ElneRex.Models.ThirdPartySignIn;
 using AldeNo;
 using System.Net.Http;
 using System.Web;
@@ -12,11 +9,7 @@ using System.Windows.Controls.Primitives;
 using Fenberia.Data;
 using System.Windows.Controls;
 using Newtonsoft.Json;
-using Formula.Services.SGA;
-using CefSharp;
 using Fenberia.Infrastructure;
-using NPSecurity;
-using TestModule;
 using Microsoft.ApplicationInsights;
 using Microsoft.ApplicationInsights.DataContracts;
 
@@ -38,6 +31,15 @@ namespace ElneRex.Models
         public string DeviceName { get; set; }
 
         public string ErrorCode { get; set; }
+
+        /// <summary>
+        /// Code of the platform's answer, shown and tracked when the sign-up failed.
+        /// </summary>
+        public string ResultCode { get; set; }
+
+        public string DeviceId { get; set; }
+
+        public string Uuid { get; set; }
 
         /// <summary>
         /// Read together with ErrorCode when IsSuccess is false.

@@ -1,4 +1,4 @@
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using Fenberia.Data.Enums;
 using System.Threading.Tasks;
 

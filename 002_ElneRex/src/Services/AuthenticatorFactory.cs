@@ -4,7 +4,7 @@ namespace ElneRex.Services
 	using System.Collections.Generic;
 	using System.Linq;
 	
-	using Fenberia.Data.Annotations;
+	using JetBrains.Annotations;
 	using Fenberia.Data.Enums;
 	
 	public class AuthenticatorFactory : IAuthenticatorFactory
@@ -20,7 +20,7 @@ namespace ElneRex.Services
 		{
 			// ToDictionary throws if two authenticators report the same SecondaryAuthType, so each
 			// type may be supplied only once here.
-			_authenticatorByType = authenticators.ToDictionary(a => a.SecondaryAuthType);
+			_authenticatorByType = authenticators.ToDictionary(a => a.AuthType);
 		}
 
 		public void AddOrUpdate(SecondaryAuthType authType, [NotNull] IAuthenticator authenticator)

@@ -5,7 +5,7 @@ namespace ElneRex.Services
     using System;
     using System.Collections.Generic;
 
-    using Fenberia.Data.Annotations;
+    using JetBrains.Annotations;
     using Fenberia.Data.Enums;
 
     #endregion

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Core;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
 using Fenberia.Infrastructure;
@@ -66,9 +66,9 @@ namespace ElneRex.Services
 
                 foreach (var authMethod in availableAuthTypes)
                 {
-                    authContext.Method = authMethod;
+                    authContext.SetCurrentAuth(authMethod);
 
-                    var authenticator = _authenticatorFactory[authMethod];
+                    var authenticator = _authenticatorFactory.CreateAuthenticator(authMethod);
 
                     if ((await authenticator.AuthenticateAsync(authContext)))
                     {
@@ -80,7 +80,7 @@ namespace ElneRex.Services
                         break;
                     }
 
-                    if (!authenticator.CanFallback)
+                    if (!authenticator.CanNext)
                     {
                         break;
                     }
