@@ -3,13 +3,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using Core;
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
+using DeviceAuth = Fenberia.Data.Models.NPData.DeviceAuth;
 using Fenberia.Infrastructure;
 using GalaSoft.MvvmLight.Messaging;
 using ElneRex.Messaging;
-using ElneRex.Utilities;
 
 namespace ElneRex.Services
 {
@@ -48,21 +48,21 @@ namespace ElneRex.Services
         /// </summary>
         public override async Task<bool> AuthenticateAsync(SecondaryAuthContext context)
         {
-            if (await _deviceAuthService.IsOnline())
+            if (await NPService.IsOnline())
             {
-                var rAuthService = await _deviceAuthService.GetCurrentAuthenticationStateAsync();
+                var rAuthService = await NPService.GetCurrentAuthenticationStateAsync();
                 if (rAuthService.Success)
                 {
                     var authDetail = new DeviceAuth.DeviceAuthDetail
                     {
                         AuthType = SecondaryAuthType.DeviceSecondaryAuth,
-                        FromDeviceId = _deviceAuthService.FromDeviceId,
+                        FromDeviceId = NPService.FromDeviceId,
                         AuthRequest = rAuthService.Data
                     };
 
                     // Any non-null approval result counts as success; its contents are not
                     // inspected.
-                    var approveResult = await _deviceAuthService.ApproveSecondaryAuthAsync(context.UserId, authDetail);
+                    var approveResult = await NPService.ApproveSecondaryAuthAsync(context.UserId, authDetail);
                     if (approveResult != null)
                     {
                         return true;

@@ -8,9 +8,8 @@ namespace ElneRex.Services
 
     using Core;
 
-    using Fenberia.Data.Annotations;
+    using JetBrains.Annotations;
     using Fenberia.Data.Enums;
-    using Fenberia.Data.Interfaces;
 
     using GalaSoft.MvvmLight.Messaging;
 

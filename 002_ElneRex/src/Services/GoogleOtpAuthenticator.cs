@@ -7,9 +7,8 @@ namespace ElneRex.Services
 
     using Core;
 
-    using Fenberia.Data.Annotations;
+    using JetBrains.Annotations;
     using Fenberia.Data.Enums;
-    using Fenberia.Data.Interfaces;
 
     using GalaSoft.MvvmLight.Messaging;
 
@@ -37,7 +36,7 @@ namespace ElneRex.Services
         {
             try
             {
-                var result = await this.OtpService.SecondaryGetAuthAsync(context.SessionId);
+                var result = await this.NPService.SecondaryGetAuthAsync(context.SessionId);
                 // Only an initial (not yet registered) result carries a URL to open for setup.
                 // Later attempts skip it.
                 if (result.IsInitial)

@@ -32,6 +32,16 @@ namespace ElneRex.Services
         /// </summary>
         public string SessionId => _sessionId;
 
+        /// <summary>
+        /// Platform user the session belongs to; a device approval is sent for this user.
+        /// </summary>
+        public string UserId { get; set; }
+
+        /// <summary>
+        /// True when the user signed in with a saved password.
+        /// </summary>
+        public bool IsPasswordSave { get; set; }
+
         public SecondaryAuthType CurrentAuth
         {
             get => _currentAuth;

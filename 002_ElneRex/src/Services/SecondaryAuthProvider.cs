@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using GalaSoft.MvvmLight.Ioc;
 using CommonServiceLocator;
 using ElneRex.ViewModels.SecondaryAuthentication;

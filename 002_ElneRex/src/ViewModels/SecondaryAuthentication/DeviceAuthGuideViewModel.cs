@@ -4,7 +4,7 @@ using System.Windows.Input;
 using Core;
 using Fenberia.Controls.Infrastructure;
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using GalaSoft.MvvmLight.Command;
 using MvvmDialogs;
 using ElneRex.BasicServices.Main;

@@ -1,7 +1,7 @@
 using Core;
 using Fenberia.Controls;
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using Fenberia.Data.Models.NPData.DeviceAuth;
 using Fenberia.Infrastructure;
 using MvvmDialogs;
@@ -136,8 +136,8 @@ namespace ElneRex.ViewModels.SecondaryAuthentication {
                 return string.Empty;
             }
 
-            if (!string.IsNullOrEmpty(dialogModel.RegisterCode)) {
-                return dialogModel.RegisterCode;
+            if (!string.IsNullOrEmpty(dialogModel.BackupToken)) {
+                return dialogModel.BackupToken;
             }
 
             await ConfirmWindow.ShowAsync((string)Localization.Strings.DeviceAuthRegisterCodeEmpty, "", "", "");

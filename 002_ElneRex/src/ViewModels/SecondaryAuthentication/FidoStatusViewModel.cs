@@ -1,5 +1,5 @@
 using Core;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using System;
 using System.Threading.Tasks;
 namespace ElneRex.ViewModels.SecondaryAuthentication

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Core;
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 
 namespace ElneRex.ViewModels.SecondaryAuthentication
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using Fenberia.Controls.Infrastructure;
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using GalaSoft.MvvmLight;
 using ElneRex.Services;
 
@@ -37,10 +37,10 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
 
             // The field is readonly, so Title is fixed after construction and needs no change
             // notification.
-            _title = _secondaryAuthProvider.WebUri;
+            _title = _secondaryAuthProvider.TitleInfo;
             Items = _secondaryAuthProvider.Items;
             // Always opens the provider's web address captured above.
-            NavigateCommand = new AsyncRelayCommand(() => _launcherWebBrowser.BrowseTo(Title, null));
+            NavigateCommand = new AsyncRelayCommand(() => _launcherWebBrowser.NavigateAsync(Title, null));
         }
 
         #endregion Constructor / Destructor

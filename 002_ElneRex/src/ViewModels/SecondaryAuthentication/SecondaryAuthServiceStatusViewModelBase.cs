@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using Fenberia.Controls.Infrastructure;
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using Fenberia.Infrastructure.Logging;
 using QuavaVel.ApplicationUtilities;
 using AldeNo;
