@@ -142,6 +142,24 @@ namespace Program.Tests.ElneRex
             Assert.False(session.IsSignedIn);
         }
 
+        private class ClosedPrompt : IAuthenticator
+        {
+            public SecondaryAuthType AuthType => SecondaryAuthType.Fido;
+            public bool CanNext => true;
+            public Task<bool> AuthenticateAsync(SecondaryAuthContext context) => throw new TaskCanceledException();
+        }
+
+        [Fact]
+        public async Task PromptClosedByTheUserEndsTheSignInAsFailed()
+        {
+            var session = SignIn("Fido", "GoogleOTP");
+            var otp = new User(SecondaryAuthType.GoogleOTP, _service, "482913");
+
+            Assert.False(await Controller(new ClosedPrompt(), otp).AuthenticateAsync(session.Id));
+
+            Assert.Empty(otp.AskedFor);
+        }
+
         [Fact]
         public async Task FactorWithNoAuthenticatorRegisteredIsAnError()
         {
