@@ -25,7 +25,7 @@ namespace ElneRex.Dialogs
 
         private void ViewModel_AuthenticationRequestResent(object sender, EventArgs e)
         {
-            string message = ResourceProvider.Resources.Resent;
+            string message = LocalizationManager.Strings.Resent;
             MessageBox.Show(this, message);
         }
 

@@ -102,9 +102,9 @@ namespace ElneRex.ViewModels
 
         private async Task ShowCancelConfirmDialogAsync()
         {
-            string message = LanguageHelper.Strings.SecAuthCancelConfirmMessage;
-            string leftButtonText = LanguageHelper.Strings.SecAuthCancelConfirmYes;
-            string rightButtonText = LanguageHelper.Strings.SecAuthCancelConfirmNo;
+            string message = LocalizationManager.Strings.SecAuthCancelConfirmMessage;
+            string leftButtonText = LocalizationManager.Strings.SecAuthCancelConfirmYes;
+            string rightButtonText = LocalizationManager.Strings.SecAuthCancelConfirmNo;
 
             await DispatcherHelper.RunAsync(async () =>
             {
@@ -190,7 +190,7 @@ namespace ElneRex.ViewModels
             {
                 case SecAuthResult.Rejected:
                     StopTimer();
-                    await PopupHelper.CreateMessagePopupDialogAsync(LanguageHelper.Strings.SecAuthRejectedMessage);
+                    await PopupHelper.CreateMessagePopupDialogAsync(LocalizationManager.Strings.SecAuthRejectedMessage);
                     MessengerInstance.Send("focusPassword");
                     break;
                 case SecAuthResult.Approved:
@@ -204,17 +204,17 @@ namespace ElneRex.ViewModels
                         break;
                     }
 
-                    await PopupHelper.CreateMessagePopupDialogAsync(LanguageHelper.Strings.SecAuthTimeoutMessage);
+                    await PopupHelper.CreateMessagePopupDialogAsync(LocalizationManager.Strings.SecAuthTimeoutMessage);
                     MessengerInstance.Send("focusPassword");
                     break;
                 case SecAuthResult.Blocked:
                     StopTimer();
-                    await PopupHelper.CreateMessagePopupDialogAsync(LanguageHelper.Strings.SecAuthBlockedMessage);
+                    await PopupHelper.CreateMessagePopupDialogAsync(LocalizationManager.Strings.SecAuthBlockedMessage);
                     MessengerInstance.Send("focusPassword");
                     break;
                 case SecAuthResult.Timeout:
                     StopTimer();
-                    await PopupHelper.CreateMessagePopupDialogAsync(LanguageHelper.Strings.SecAuthTimeoutMessage);
+                    await PopupHelper.CreateMessagePopupDialogAsync(LocalizationManager.Strings.SecAuthTimeoutMessage);
                     MessengerInstance.Send("focusPassword");
                     break;
                 case SecAuthResult.AlreadyRequested:
@@ -228,7 +228,7 @@ namespace ElneRex.ViewModels
                     }
 
                     StopTimer();
-                    await PopupHelper.CreateMessagePopupDialogAsync(LanguageHelper.Strings.SecAuthAlreadyRequestedMessage);
+                    await PopupHelper.CreateMessagePopupDialogAsync(LocalizationManager.Strings.SecAuthAlreadyRequestedMessage);
                     MessengerInstance.Send("focusPassword");
                     // Released only after the popup closes, so the guard covers the whole time the
                     // message is on screen.

@@ -31,7 +31,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
             _dialogService = dialogService;
 
             OpenLearnMoreCommand = new AsyncRelayCommand(OnOpenLearnMore);
-            Title = ResourceProvider.Strings.Empty;
+            Title = LocalizationManager.Strings.Empty;
 
             LearnMoreUriInfo = authInfo.GetBackupAuthHelpUrlInfo();
             // The setter throws when the backup URL is missing, so construction fails rather than

@@ -27,7 +27,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
 
             if (deviceSignupResult.IsSuccess)
             {
-                ResultTitleMessage = LocalizationHelper.Strings.DeviceSignupSuccessTitle;
+                ResultTitleMessage = LocalizationManager.Strings.DeviceSignupSuccessTitle;
                 // The date is taken once, at construction, in local time, as a four-digit year,
                 // two-digit month and two-digit day separated by dots.
                 SignupDate = DateTime.Now.ToString("yyyy.MM.dd");
@@ -47,7 +47,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
 
                 _abortErrorCode = deviceSignupResult.ErrorCode;
 
-                ResultTitleMessage = LocalizationHelper.Strings.DeviceSignupFailedTitle;
+                ResultTitleMessage = LocalizationManager.Strings.DeviceSignupFailedTitle;
                 ErrorCode = deviceSignupResult.ResultCode;
 
                 // The command is only created on failure. On success it stays null, so anything

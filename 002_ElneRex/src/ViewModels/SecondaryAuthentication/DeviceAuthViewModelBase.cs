@@ -1,6 +1,4 @@
 using System.Windows;
-using ElneRex.Base;
-using ElneRex.Utils;
 
 namespace ElneRex.ViewModels.SecondaryAuthentication
 {
@@ -12,7 +10,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
         /// </summary>
         public DeviceAuthViewModelBase()
         {
-            Title = ResourceProvider.Strings.Empty;
+            Title = LocalizationManager.Strings.Empty;
         }
     }
 }

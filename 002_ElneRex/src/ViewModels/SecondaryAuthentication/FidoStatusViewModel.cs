@@ -37,11 +37,11 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
         /// <inheritdoc />
         protected override async Task OnLoadedAsync()
         {
-            Title = LocalizedStrings.Current.FidoTitle;
+            Title = LocalizationManager.Strings.FidoTitle;
             // IsEnabled must be assigned before the next two lines because both read it. Title is
             // set before the await so it can show while the service check is still running.
             IsEnabled = await _fidoService.AreDependenciesEnabledAsync();
-            Description = IsEnabled ? (string)LocalizedStrings.Current.FidoRegistrationDescription : (string)LocalizedStrings.Current.FidoUnregistrationDescription;
+            Description = IsEnabled ? (string)LocalizationManager.Strings.FidoRegistrationDescription : (string)LocalizationManager.Strings.FidoUnregistrationDescription;
             // When IsEnabled is false, this picks the registration page name; when it is true, it
             // picks the unregistration page name.
             PageViewName = !IsEnabled ? PageViewNameFidoRegistration : PageViewNameFidoUnregistration;

@@ -33,7 +33,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
         {
             // The name is set before the await, so the label shows while the load is still
             // pending.
-            Name = Properties.Resources.Item_Label_OTP;
+            Name = LocalizationManager.Strings.Item_Label_OTP;
 
             var loaded = await _otpAuthService.LoadAsync();
 
@@ -43,12 +43,12 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
             // Heading and description both depend on IsActive, which comes from the base class, so
             // they always agree.
             Title = IsActive
-                ? Properties.Resources.Item_Label_OTPEnabled
-                : Properties.Resources.Item_Label_OTPDisabled;
+                ? LocalizationManager.Strings.Item_Label_OTPEnabled
+                : LocalizationManager.Strings.Item_Label_OTPDisabled;
 
             Description = !IsActive
-                ? Properties.Resources.Item_OTP_Description_Disabled
-                : Properties.Resources.Item_OTP_Description_Enabled;
+                ? LocalizationManager.Strings.Item_OTP_Description_Disabled
+                : LocalizationManager.Strings.Item_OTP_Description_Enabled;
         }
 
         #endregion Override methods

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Fenberia.Controls.Infrastructure;
 using Fenberia.Data;
 using JetBrains.Annotations;
+using Fenberia.Infrastructure;
 using Fenberia.Infrastructure.Logging;
 using QuavaVel.ApplicationUtilities;
 using AldeNo;
@@ -32,6 +33,11 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
         private UriInfo _currentAuthUriInfo;
         private AuthInfo _authInfo;
         private string _pageViewName;
+        private string _name;
+        private string _description;
+        private string _message;
+        private bool _isEnabled;
+        private bool _isAuthenticated;
         
         protected SecondaryAuthServiceStatusViewModelBase([NotNull] MainWindowViewModel mainWindowViewModel)
         {
@@ -105,6 +111,54 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
         {
             get { return _pageViewName; }
             set { Set(() => PageViewName, ref _pageViewName, value); }
+        }
+
+        public string Name
+        {
+            get { return _name; }
+            set { Set(() => Name, ref _name, value); }
+        }
+
+        public string Description
+        {
+            get { return _description; }
+            set { Set(() => Description, ref _description, value); }
+        }
+
+        public string Message
+        {
+            get { return _message; }
+            set { Set(() => Message, ref _message, value); }
+        }
+
+        public bool IsEnabled
+        {
+            get { return _isEnabled; }
+            set { Set(() => IsEnabled, ref _isEnabled, value); }
+        }
+
+        public bool IsAuthenticated
+        {
+            get { return _isAuthenticated; }
+            set { Set(() => IsAuthenticated, ref _isAuthenticated, value); }
+        }
+
+        /// <summary>
+        /// The service is in use for the account.
+        /// </summary>
+        public bool IsActive => IsInUse;
+
+        /// <summary>
+        /// Tracks the page view named by PageViewName.
+        /// </summary>
+        protected void SendPageView()
+        {
+            GetService<IAppInsights>().TrackPageView(PageViewName);
+        }
+
+        protected static bool HasUri(string uri)
+        {
+            return !string.IsNullOrEmpty(uri);
         }
 
         protected virtual bool CanOpenAuthService(UriInfo uriInfo)
