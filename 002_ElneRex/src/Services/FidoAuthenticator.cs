@@ -49,7 +49,7 @@ namespace ElneRex.Services
                     return false;
                 }
 
-                fidoControl.DataContext = new FidoViewModel(context.SessionId);
+                fidoControl.DataContext = new FidoViewModel { SessionId = context.SessionId };
 
                 // Only an explicit true from the page counts as success. Both false and null, such
                 // as a dialog closed without a result, report failure.
