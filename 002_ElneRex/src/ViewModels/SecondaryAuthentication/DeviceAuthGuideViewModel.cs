@@ -4,7 +4,7 @@ using System.Windows.Input;
 using Core;
 using Fenberia.Controls.Infrastructure;
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using GalaSoft.MvvmLight.Command;
 using MvvmDialogs;
 using ElneRex.BasicServices.Main;
@@ -31,7 +31,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
             _dialogService = dialogService;
 
             OpenLearnMoreCommand = new AsyncRelayCommand(OnOpenLearnMore);
-            Title = ResourceProvider.Strings.Empty;
+            Title = LocalizationManager.Strings.Empty;
 
             LearnMoreUriInfo = authInfo.GetBackupAuthHelpUrlInfo();
             // The setter throws when the backup URL is missing, so construction fails rather than
