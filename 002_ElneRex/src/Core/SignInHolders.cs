@@ -1,0 +1,75 @@
+using System.Threading.Tasks;
+using Fenberia.Data;
+using Fenberia.Data.Models.NPData;
+using ElneRex;
+using ElneRex.ViewModels;
+
+namespace Core
+{
+    /// <summary>
+    /// Proxies of the sign-in state kept by LauncherServiceLocator and of validation results.
+    /// </summary>
+    internal sealed class ValidationHolder
+    {
+        /// <summary>
+        /// Never assigned, so it stays null: the result when no check ran.
+        /// </summary>
+        internal static ValidateResult Validation;
+    }
+
+    internal sealed class ErrorHolder
+    {
+        /// <summary>
+        /// Never assigned, so it stays null: "no error".
+        /// </summary>
+        internal static ErrorResult Error;
+    }
+
+    internal sealed class InstanceHolder912
+    {
+        internal static void Invoke(LauncherServiceLocator locator, LoginResult loginResult)
+        {
+            locator.LoginResult = loginResult;
+        }
+    }
+
+    internal sealed class KeenIngot
+    {
+        internal static void Invoke(LauncherServiceLocator locator, ErrorResult error)
+        {
+            locator.LastError = error;
+        }
+    }
+
+    internal sealed class InstanceHolder128
+    {
+        internal static ValidateResultStatus Get(ValidateResult result)
+        {
+            return result.Status;
+        }
+    }
+
+    internal sealed class Lanterner
+    {
+        internal static ErrorResult Get(ValidateResult result)
+        {
+            return result.Error;
+        }
+    }
+
+    internal sealed class Sluicer
+    {
+        internal static LoginResult Get(ValidateResult result)
+        {
+            return result.LoginResult;
+        }
+    }
+
+    internal sealed class SingletonHolder34
+    {
+        internal static Task<ValidateResult> Get(AccountValidator validator, string authnToken, string providerCode, ApiGate apiGate)
+        {
+            return validator.ValidateTokenLoginAccount(authnToken, providerCode, apiGate);
+        }
+    }
+}
