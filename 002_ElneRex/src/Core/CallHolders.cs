@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using AldeNo;
 using Fenberia.Infrastructure;
 
@@ -124,6 +125,45 @@ namespace Core
         internal static void Invoke(string eventName)
         {
             AppInsights.TrackEvent(eventName);
+        }
+    }
+    internal sealed class InstanceHolder046
+    {
+        internal static bool Invoke(string first, string second)
+        {
+            return string.Equals(first, second);
+        }
+    }
+
+    internal sealed class Holder302
+    {
+        internal static bool Call<T>(IList<T> list, T item)
+        {
+            return list.Contains(item);
+        }
+    }
+
+    internal sealed class SingletonHolder1122
+    {
+        internal static bool Call<T>(IList<T> list, T item)
+        {
+            return list.Remove(item);
+        }
+    }
+
+    internal sealed class SingletonHolder0742
+    {
+        internal static void Call<T>(IList<T> list, int index, T item)
+        {
+            list.Insert(index, item);
+        }
+    }
+
+    internal sealed class InstanceHolder82
+    {
+        internal static void Call<T>(IList<T> list, T item)
+        {
+            list.Add(item);
         }
     }
 }
