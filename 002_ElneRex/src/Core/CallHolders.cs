@@ -166,4 +166,11 @@ namespace Core
             list.Add(item);
         }
     }
+    internal sealed class InstanceHolder148
+    {
+        /// <summary>
+        /// Never assigned, so it stays null until a region setting is stored.
+        /// </summary>
+        internal static ElneRex.Settings.GameRegionSetting RegionSetting;
+    }
 }

@@ -1,0 +1,45 @@
+using System;
+using System.Drawing;
+using System.Web;
+
+namespace Core
+{
+    /// <summary>
+    /// Reads the size hints a popup address carries in its query.
+    /// </summary>
+    internal sealed class Scrutiny
+    {
+        /// <summary>
+        /// The first query value that is itself an absolute web address, or null.
+        /// </summary>
+        internal static string GetSizeSourceUrl(string url)
+        {
+            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri)) return null;
+
+            var query = HttpUtility.ParseQueryString(uri.Query);
+            foreach (string key in query.AllKeys)
+            {
+                var value = query[key];
+                if (Uri.TryCreate(value, UriKind.Absolute, out var source) && (source.Scheme == Uri.UriSchemeHttp || source.Scheme == Uri.UriSchemeHttps))
+                    return value;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// True when the query holds positive whole numbers for both width and height.
+        /// </summary>
+        internal static bool TryExtractSizeFromUrl(string url, out Size size)
+        {
+            size = Size.Empty;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri)) return false;
+
+            var query = HttpUtility.ParseQueryString(uri.Query);
+            if (!int.TryParse(query["width"], out var width) || !int.TryParse(query["height"], out var height) || width <= 0 || height <= 0)
+                return false;
+
+            size = new Size(width, height);
+            return true;
+        }
+    }
+}
