@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Fenberia.Common;
 
 namespace ElneRex.Helpers
 {

@@ -3,7 +3,6 @@ using Fenberia.Data;
 using Fenberia.Data.Models.Games;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
-using ElneRex.Languages;
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -26,7 +25,7 @@ namespace ElneRex.Helpers
 
             // The handler is attached to the selected job's updater, which may not be the updater
             // of gameWork.
-            var updater = SelectedGameWork.Updater;
+            var updater = CurrentGameWork.Updater;
             var handler = new EventHandler<StatusChangedArgs>(OnWorkStatusChanged);
             // Removing the handler before adding it keeps repeated starts from subscribing twice.
             // Delegates built from the same instance method compare equal, so the removal matches.
@@ -72,7 +71,7 @@ namespace ElneRex.Helpers
         {
             // The sender is matched to a job through its updater. Events from updaters outside the
             // list are ignored.
-            var gamework = _gameWorkList.FirstOrDefault(_ => sender.Equals(_.Updater));
+            var gamework = GameWorks.FirstOrDefault(_ => sender.Equals(_.Updater));
 
             if (gamework == null)
                 return;
@@ -115,14 +114,14 @@ namespace ElneRex.Helpers
             // Frame 1 is the caller, so its method name shows up in the log line.
             var method = new StackFrame(1, false).GetMethod();
             var detail = message ?? string.Empty;
-            var text = $"[GameWork] {SelectedGameWork?.Name} (Working: {SelectedGameWork?.IsWorking})"
-                + $" Status: {SelectedGameWork?.Status}, {method.Name} : {detail}";
+            var text = $"[GameWork] {CurrentGameWork?.Name} (Working: {CurrentGameWork?.IsWorking})"
+                + $" Status: {CurrentGameWork?.Status}, {method.Name} : {detail}";
             Log.Information(text);
         }
 
         private void RefreshWorkingState()
         {
-            var isWorking = _gameWorkList.Contains(SelectedGameWork);
+            var isWorking = GameWorks.Contains(CurrentGameWork);
         }
     }
 }

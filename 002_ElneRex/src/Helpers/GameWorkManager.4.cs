@@ -13,7 +13,7 @@ namespace ElneRex.Helpers
         {
             // Matches by the job's Address against GameId, ignoring case; when several jobs match,
             // only the first in GameWork order runs.
-            var gameWork = GameWork.FirstOrDefault(work =>
+            var gameWork = GameWorks.FirstOrDefault(work =>
             {
                 return string.Equals(work.Address, GameId, StringComparison.OrdinalIgnoreCase);
             });

@@ -6,11 +6,9 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
-using Formula.Services.ThirdPartySignIn.Models;
 using Fenberia.Controls;
 using Fenberia.Data;
 using Fenberia.Data.Models.Games;
-using Fenberia.Infrastructure.Helpers;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Threading;
@@ -27,7 +25,7 @@ namespace ElneRex.Helpers
 		/// </summary>
 		private async Task ConfirmGameWorkAsync(GameWork game)
 		{
-			if (CurrentGameWork != null && UpdaterTasks.Any(IsGameWorkValid))
+			if (CurrentGameWork != null && GameWorks.Any(IsGameWorkValid))
 			{
 				// The confirm message is built from the first updater status, so a game with none
 				// cannot be confirmed.
@@ -48,7 +46,7 @@ namespace ElneRex.Helpers
 					{
 						if (CurrentGameWork.WorkType == GameWorkType.Install)
 						{
-							if (UpdaterTasks.Contains(CurrentGameWork))
+							if (GameWorks.Contains(CurrentGameWork))
 							{
 								// A running install is cancelled instead of being resumed.
 								await CancelGameWorkAsync(CurrentGameWork.GameProductId, true);
@@ -62,20 +60,20 @@ namespace ElneRex.Helpers
 					}
 					// Removing before inserting keeps the game in the queue once, at index 0, so
 					// it becomes CurrentGameWork.
-					if (UpdaterTasks.Contains(game))
+					if (GameWorks.Contains(game))
 					{
-						UpdaterTasks.Remove(game);
+						GameWorks.Remove(game);
 					}
-					UpdaterTasks.Insert(0, game);
-					CurrentGameWork = UpdaterTasks.First();
+					GameWorks.Insert(0, game);
+					CurrentGameWork = GameWorks.First();
 					await StartGameWorkAsync(CurrentGameWork);
 					break;
 				case ConfirmWindowResult.SecondaryButton:
 					// The secondary choice keeps the current job and adds the game at most once,
 					// at the end of the queue.
-					if (!UpdaterTasks.Contains(game))
+					if (!GameWorks.Contains(game))
 					{
-						UpdaterTasks.Add(game);
+						GameWorks.Add(game);
 					}
 					await RunGameWorkAsync2(game);
 					break;
@@ -85,12 +83,12 @@ namespace ElneRex.Helpers
 				}
 				return;
 			}
-			if (UpdaterTasks.Contains(game))
+			if (GameWorks.Contains(game))
 			{
-				UpdaterTasks.Remove(game);
+				GameWorks.Remove(game);
 			}
-			UpdaterTasks.Insert(0, game);
-			CurrentGameWork = UpdaterTasks.First();
+			GameWorks.Insert(0, game);
+			CurrentGameWork = GameWorks.First();
 			await StartGameWorkAsync(CurrentGameWork);
 		}
 	}

@@ -7,21 +7,10 @@ using Fenberia.Data;
 using Fenberia.Data.Models.Games;
 using GalaSoft.MvvmLight;
 using GameUpdateService;
-using Fenberia.Data.GameLaunch;
-using Fenberia.Data.Repositories.Interfaces;
-using Fenberia.Data.Servers;
 using Microsoft.ApplicationInsights;
-using ElneRex.Models.GameIntegration;
 using AldeNo;
-using ElneRex.Modules.Support;
 using ElneRex.Services;
-using ElneRex.Services.Common;
-using ElneRex.Services.GameClient;
-using ElneRex.Services.UserAct;
 using ElneRex.Helpers;
-using ElneRex.Services.RedChase;
-using ElneRex.ViewModel.Modals;
-using Fenberia.Data.Models.Games.Configuration;
 
 
 namespace ElneRex.Helpers
@@ -32,7 +21,7 @@ namespace ElneRex.Helpers
 
         public async Task PauseGameWorkAsync(string gameId, bool skipNotify)
         {
-            var work = GameWorkList.FirstOrDefault(d => d.GameId == gameId);
+            var work = GameWorks.FirstOrDefault(d => d.GameId == gameId);
 
             if (work == null)
             {
@@ -52,7 +41,7 @@ namespace ElneRex.Helpers
 
         public async Task CancelGameWorkAsync(string gameId, bool skipNotify)
         {
-            var work = GameWorkList.FirstOrDefault(d => d.GameId == gameId);
+            var work = GameWorks.FirstOrDefault(d => d.GameId == gameId);
 
             if (work == null)
             {
@@ -71,7 +60,7 @@ namespace ElneRex.Helpers
         {
             // Jobs are matched by updater instance, so a status change from an updater no longer
             // in the list is ignored.
-            var work = GameWorkList.FirstOrDefault(d => object.Equals(d.Updater, sender));
+            var work = GameWorks.FirstOrDefault(d => object.Equals(d.Updater, sender));
 
             if (work == null)
             {

@@ -1,13 +1,8 @@
 using CefSharp;
 using Fenberia.Controls;
 using Fenberia.Data;
-using Fenberia.Data.GameSupports;
-using Fenberia.Data.GameSupports.Models;
 using Fenberia.Data.Models.Games;
-using Fenberia.DataService.Games;
 using GalaSoft.MvvmLight;
-using CysaNo;
-using CysaNo.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,16 +21,16 @@ namespace ElneRex.Helpers
         /// </summary>
         private async void Current_Elapsed(object sender, string e)
         {
-            if (_workingItem == null) return;
-            var finish = _currentGameWorks
+            if (CurrentGameWork == null) return;
+            var finish = GameWorks
                 .FirstOrDefault(work => work.ServerGroup == e);
             if (finish == null) return;
             LogWorkState("Current_Elapsed");
-            LogManager.Logger.Error("workingItemGroup:" + _workingItem.ServerGroup + ", finishGroup:" +
+            LogManager.Logger.Error("workingItemGroup:" + CurrentGameWork.ServerGroup + ", finishGroup:" +
                                     finish.ServerGroup + ".");
             // The elapsed group is the one in progress. It is dropped only once it has finished
             // checking or updating, and no other work is started on this tick.
-            if (_workingItem.ServerGroup == finish.ServerGroup)
+            if (CurrentGameWork.ServerGroup == finish.ServerGroup)
             {
                 if (finish.CurrentUpdater.Status == UpdaterSubStatus.Checked ||
                     finish.CurrentUpdater.Status == UpdaterSubStatus.FileUpdatedFinish)
@@ -45,13 +40,13 @@ namespace ElneRex.Helpers
 
             // An elapsed timer for a different group preempts the current work. Finished work is
             // left as it is, while work still downloading or speed-testing is paused.
-            switch (_workingItem.CurrentUpdater.Status)
+            switch (CurrentGameWork.CurrentUpdater.Status)
             {
                 case UpdaterSubStatus.Checked:
                 case UpdaterSubStatus.FileUpdatedFinish:
                     // Another group is only announced when more than one work is queued; a lone
                     // finished work has no other group to start.
-                    if (_currentGameWorks?.Count > 1)
+                    if (GameWorks?.Count > 1)
                     {
                         LogManager.Logger.Error(
                             Constants.Constants.Message_StartGameTimer_Elapsed_OtherGroupGameStarting);
@@ -66,11 +61,11 @@ namespace ElneRex.Helpers
                 case UpdaterSubStatus.SpeedTestFinished:
                     // Subscribes before pausing so the status change raised by Pause reaches
                     // OnWorkStatusChanged.
-                    _workingItem.CurrentUpdater.StatusChanged +=
+                    CurrentGameWork.CurrentUpdater.StatusChanged +=
                         OnWorkStatusChanged;
-                    _workingItem.CurrentUpdater.Pause();
+                    CurrentGameWork.CurrentUpdater.Pause();
 
-                    if (_currentGameWorks.Contains(_workingItem))
+                    if (GameWorks.Contains(CurrentGameWork))
                     {
                         Dispatcher.CurrentDispatcher.Invoke(
                             this.OtherGroupGameStarting);
@@ -81,7 +76,7 @@ namespace ElneRex.Helpers
 
             // When every queued work has already run, there is nothing to start next, so messaging
             // is reinitialized and the rotation below is skipped.
-            if (!_currentGameWorks.Any() || !_currentGameWorks.Any(work => work.IsNotRun()))
+            if (!GameWorks.Any() || !GameWorks.Any(work => work.IsNotRun()))
             {
                 LogManager.Logger.Error(
                     Constants.Constants.Message_StartGameTimer_Elapsed_StartedAllGames);
@@ -92,21 +87,21 @@ namespace ElneRex.Helpers
             // Rotates run or running works to the back until an unrun one leads. The check above
             // guarantees one exists, so this ends within one pass. For example [A run, B run, C
             // not run] becomes [C, A, B].
-            while (!_currentGameWorks.First().IsNotRun())
+            while (!GameWorks.First().IsNotRun())
             {
-                var item = _currentGameWorks.First();
-                _currentGameWorks.Remove(item);
-                _currentGameWorks.Add(item);
+                var item = GameWorks.First();
+                GameWorks.Remove(item);
+                GameWorks.Add(item);
             }
 
-            _workingItem = _currentGameWorks.FirstOrDefault();
-            if (_workingItem == null) return;
+            CurrentGameWork = GameWorks.FirstOrDefault();
+            if (CurrentGameWork == null) return;
 
-            LogManager.Logger.Error("workingItemGroup:" + _workingItem.ServerGroup + " started.");
+            LogManager.Logger.Error("workingItemGroup:" + CurrentGameWork.ServerGroup + " started.");
 
             try
             {
-                await StartGameWorkAsync(_workingItem);
+                await StartGameWorkAsync(CurrentGameWork);
             }
             catch (OperationCanceledException)
             {
@@ -136,7 +131,7 @@ namespace ElneRex.Helpers
             try
             {
                 if (this.IsMultiRunning) return false;
-                if (_currentGameWorks?.Count == 0) return false;
+                if (GameWorks?.Count == 0) return false;
                 if (NotCompleteWorks.Count == 0 || CurrentGameWork == null) return false;
                 var groups = await GroupsByExcutableGameWorks();
 

@@ -49,96 +49,6 @@ namespace ElneRex.Helpers
             targetGameWork.Cancel();
         }
 
-        public async void AddGameWork(GameWork addItem, bool needRemoveExistGameWork = false, bool forceAdd = false)
-        {
-            // 已經添加過這個圖標
-            var installedGameExitGameWork = GameWorks.FirstOrDefault(w => w.InstalledGame?.GameId == addItem.InstalledGame?.GameId);
-            // 新的game work
-            var sameNewWorkExitGameWork = GameWorks.FirstOrDefault(w => w.Type == addItem.Type &&
-                                                                        w.NewVersion == addItem.NewVersion);
-
-            // Unless forceAdd is set, the job is skipped when the game already has a job, or, if
-            // removal was asked for, only when a job with the same type and version also exists.
-            if (forceAdd == false && ((needRemoveExistGameWork == false && installedGameExitGameWork != null) ||
-                (needRemoveExistGameWork && installedGameExitGameWork != null && sameNewWorkExitGameWork != null)))
-            {
-                var text = GetStatusText(installedGameExitGameWork.InstalledGame?.GameId, installedGameExitGameWork.Status);
-                if (string.IsNullOrEmpty(text) == false)
-                {
-                    Fenberia.Services.NotificationService.ShowNotification($"{installedGameExitGameWork.InstalledGame?.GameData?.Name} {text}");
-                }
-
-                // 已經存在相同的game work
-                return;
-            }
-
-            // The old job for this game is removed and cancelled before the new one is added, so
-            // both are never in the list under one game id.
-            if (needRemoveExistGameWork && installedGameExitGameWork != null)
-            {
-                // 如果想移除已經存在相同GameId的gamework
-                var text = GetStatusText(installedGameExitGameWork.InstalledGame?.GameId, installedGameExitGameWork.Status);
-                if (string.IsNullOrEmpty(text) == false)
-                {
-                    Fenberia.Services.NotificationService.ShowNotification($"{installedGameExitGameWork.InstalledGame?.GameData?.Name} {text}");
-                }
-
-                await Task.Run(() =>
-                {
-                    RemoveGameWork(installedGameExitGameWork.InstalledGame?.GameId);
-                });
-            }
-
-            // Subscribe before adding; every removal path unsubscribes, so a job stays subscribed
-            // only while it is in the list.
-            addItem.StatusChanged += OnWorkStatusChanged;
-
-            // The newest job always becomes current, even when other jobs are still queued.
-            CurrentGameWork = addItem;
-            GameWorks.Add(addItem);
-
-            //触发下载下一个任务
-            if (addItem.Status == UpdaterStatus.Start)
-                addItem.Pause();
-            // A job already in Start is paused first, so Download begins again from the newest
-            // job.
-            addItem.Download();
-        }
-
-        public async void ClearAll(string gameId = null)
-        {
-            // A null gameId falls back to the current job's game, and if there is no current job,
-            // nothing is matched.
-            var targetGameId = gameId ?? CurrentGameWork?.InstalledGame?.GameId;
-
-            var removeItem = GameWorks.FirstOrDefault(w => w.InstalledGame.GameId == targetGameId);
-
-            if (removeItem != null)
-            {
-                removeItem.StatusChanged -= OnWorkStatusChanged;
-                GameWorks.Remove(removeItem);
-            }
-
-            // Per game, only the first Add or Install job whose NewVersion differs from the
-            // installed version is removed; later mismatches stay.
-            var sameAddOrInstallWorks = GameWorks.Where(w => w.Type == GameWorkType.Add || w.Type == GameWorkType.Install);
-            foreach (var group in sameAddOrInstallWorks.GroupBy(w => w.InstalledGame.GameId))
-            {
-                await Task.Run(() =>
-                {
-                    var needRemoveGameWork = group.FirstOrDefault(w => w.NewVersion != VersionHelper.Instance.Current.InstalledVersion);
-                    if (needRemoveGameWork != null)
-                    {
-                        needRemoveGameWork.StatusChanged -= OnWorkStatusChanged;
-                        GameWorks.Remove(needRemoveGameWork);
-                    }
-                });
-            }
-
-            // Cancel runs last, after the job is out of the list and unsubscribed.
-            removeItem?.Cancel();
-        }
-
         public async Task ResumeGameWorkAsync(string gameId)
         {
             var existGameWork = GameWorks.FirstOrDefault(w => w.InstalledGame?.GameId == gameId);
@@ -152,33 +62,6 @@ namespace ElneRex.Helpers
                 });
             }
         }
-        public async Task PauseGameWorkAsync(string gameId, bool forcePause = false)
-        {
-            var existGameWork = GameWorks.FirstOrDefault(w => w.InstalledGame?.GameId == gameId);
-            // With forcePause, Pause is tried even when the job reports it cannot pause; a missing
-            // job is skipped.
-            if (existGameWork?.CanResumeOrPause == true || forcePause)
-            {
-                await Task.Run(() =>
-                {
-                    existGameWork?.Pause();
-                });
-            }
-        }
-
-        public async Task CancelGameWorkAsync(string gameId, bool forceCancel = false)
-        {
-            var existGameWork = GameWorks.FirstOrDefault(w => w.InstalledGame.GameId == gameId);
-            // Cancels a job that is running or waiting, or any job when forced.
-            if (existGameWork?.IsWorking == true || forceCancel || existGameWork?.Status==UpdaterStatus.Waitting)
-            {
-                await Task.Run(() =>
-                {
-                    ClearAll(gameId);
-                });
-            }
-        }
-
         private string GetStatusText(string gameId, UpdaterStatus status)
         {
             if (string.IsNullOrEmpty(gameId)) return string.Empty;

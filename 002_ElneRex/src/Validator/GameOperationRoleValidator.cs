@@ -1,7 +1,5 @@
 using Fenberia.Controls;
-using ElneRex.Rest;
 
-using NPSdk;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -3,7 +3,6 @@ namespace ElneRex.Validator
     using Fenberia.Data;
     using Fenberia.Data.Enums;
     using ElneRex.Enums;
-    using ElneRex.Language;
     using ElneRex.Models;
     using System.Collections.Generic;
     using System.Linq;

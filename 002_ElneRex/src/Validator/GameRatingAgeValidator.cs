@@ -1,10 +1,6 @@
 using Fenberia.Data;
-using Fenberia.Infrastructure.Configuration;
-using Fenberia.Infrastructure.Extension;
 using GalaSoft.MvvmLight.Messaging;
 using NP.Sdk.Config;
-using NP.Sdk.Facade;
-using NP.Sdk.Model.Api.GetServerTime;
 using System;
 using System.Collections.Generic;
 

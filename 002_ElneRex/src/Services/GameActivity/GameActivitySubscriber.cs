@@ -1,5 +1,5 @@
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using Fenberia.Data.Models;
 using System;
 using System.Collections.Generic;
