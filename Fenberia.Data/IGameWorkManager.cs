@@ -13,17 +13,17 @@ namespace Fenberia.Data
 
         bool IsWorking { get; }
 
-        void AddGameWork(GameWork addItem, bool needRemoveExistGameWork = false, bool forceAdd = false);
+        void AddGameWork(GameWork game, bool isConfirmed, bool forceRefresh);
 
         void RemoveGameWork(string gameId);
 
-        void ClearAll(string gameId = null);
+        void ClearAll(string workName);
 
-        Task PauseGameWorkAsync(string gameId, bool forcePause = false);
+        Task PauseGameWorkAsync(string gameId, bool skipNotify);
 
         Task ResumeGameWorkAsync(string gameId);
 
-        Task CancelGameWorkAsync(string gameId, bool forceCancel = false);
+        Task CancelGameWorkAsync(string gameId, bool skipNotify);
 
         Task LaunchGameAsync(string gameId);
     }
