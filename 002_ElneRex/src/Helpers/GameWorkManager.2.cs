@@ -1,3 +1,4 @@
+using AldeNo;
 using Core;
 using Fenberia.Data;
 using Fenberia.Data.Models.Games;
@@ -36,7 +37,7 @@ namespace ElneRex.Helpers
             {
                 // An idle job begins at the first queued update step.
                 gameWork.Status = gameWork.UpdateStatus.First();
-                gameWork.Updater.ReportStepAsync(gameWork.Status);
+                gameWork.Updater.RunGameWorkAsync(gameWork.Status);
                 gameWork.Start();
             }
             else
@@ -48,7 +49,7 @@ namespace ElneRex.Helpers
                     // again. Any sub-status that is not listed here leaves the job untouched.
                     case UpdaterSubStatus.Error:
                     case UpdaterSubStatus.Hang:
-                        gameWork.Updater.Retry();
+                        gameWork.Updater.ResumeCurrentActionAsync();
                         gameWork.Start();
                         break;
                     case UpdaterSubStatus.None:
@@ -56,7 +57,7 @@ namespace ElneRex.Helpers
                     case UpdaterSubStatus.FileDownloading:
                     case UpdaterSubStatus.FileDownloaded:
                     case UpdaterSubStatus.Connecting:
-                        gameWork.Updater.ReportStepAsync(gameWork.Status);
+                        gameWork.Updater.RunGameWorkAsync(gameWork.Status);
                         gameWork.Start();
                         break;
                 }
@@ -79,14 +80,14 @@ namespace ElneRex.Helpers
             switch (statusChangedArgs.SubStatus)
             {
                 case UpdaterSubStatus.Connecting:
-                    ProcessStatusChangeAsync(sender);
+                    OnUpdaterStatusChanged(sender);
                     break;
                 case UpdaterSubStatus.FileDownloading:
-                    ProcessStatusChangeAsync(sender);
+                    OnUpdaterStatusChanged(sender);
                     break;
                 case UpdaterSubStatus.PatchFileDownloaded:
                 case UpdaterSubStatus.FileDownloaded:
-                    ProcessStatusChangeAsync(sender);
+                    OnUpdaterStatusChanged(sender);
                     break;
                 // These patch phases do not trigger re-processing.
                 case UpdaterSubStatus.PatchUpdateStarted:
@@ -105,7 +106,7 @@ namespace ElneRex.Helpers
         private void InitializeMessaging()
         {
             RaisePropertyChanged(GameWorkHolder.CurrentGameWork);
-            Log.Information($"Push Message");
+            Logger.Instance.Info($"Push Message");
             Messenger.Default.Send(L.CheckStartBrowser);
         }
 
@@ -116,7 +117,7 @@ namespace ElneRex.Helpers
             var detail = message ?? string.Empty;
             var text = $"[GameWork] {CurrentGameWork?.Name} (Working: {CurrentGameWork?.IsWorking})"
                 + $" Status: {CurrentGameWork?.Status}, {method.Name} : {detail}";
-            Log.Information(text);
+            Logger.Instance.Info(text);
         }
 
         private void RefreshWorkingState()

@@ -84,12 +84,12 @@ namespace ElneRex.Helpers
                     {
                         InstanceHolder82.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame);
                     }
-                    await RunGameWorkAsync2(nameClosure.TargetGame);
+                    await StartGameWorkAsync(nameClosure.TargetGame);
                 }
             }
             else
             {
-                await RunGameWorkAsync(nameClosure.TargetGame);
+                await RunWork(nameClosure.TargetGame);
             }
         }
 

@@ -22,7 +22,7 @@ namespace ElneRex.Helpers
             if (gameWork == null) return;
 
             LogWorkState("");
-            await RunGameWorkAsync(gameWork);
+            await RunWork(gameWork);
         }
     }
 }

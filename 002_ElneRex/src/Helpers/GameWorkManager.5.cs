@@ -37,7 +37,7 @@ namespace ElneRex.Helpers
 				message = GetStatusText(message, game.UpdaterStatus.FirstOrDefault());
 				string title = LocalizationManager.Strings.GameMayBeInProgressConfirmTitle;
 				string primaryButton = LocalizationManager.Strings.ForceCloseAndReinstallGame;
-				switch (await ShowConfirmWindow(message, title, primaryButton, showDialog: true, showRetryButton: false, showCancel: true))
+				switch (await PopupHelper.ShowConfirmWindow(message, title, primaryButton, showDialog: true, showRetryButton: false, showCancel: true))
 				{
 				case ConfirmWindowResult.PrimaryButton:
 					// Checked again because CurrentGameWork may have changed while the dialog was
@@ -55,7 +55,7 @@ namespace ElneRex.Helpers
 						}
 						else
 						{
-							await RunGameWorkAsync2(CurrentGameWork);
+							await StartGameWorkAsync(CurrentGameWork);
 						}
 					}
 					// Removing before inserting keeps the game in the queue once, at index 0, so
@@ -75,7 +75,7 @@ namespace ElneRex.Helpers
 					{
 						GameWorks.Add(game);
 					}
-					await RunGameWorkAsync2(game);
+					await StartGameWorkAsync(game);
 					break;
 				default:
 					// Any other dialog result throws.
@@ -90,6 +90,14 @@ namespace ElneRex.Helpers
 			GameWorks.Insert(0, game);
 			CurrentGameWork = GameWorks.First();
 			await StartGameWorkAsync(CurrentGameWork);
+		}
+
+		/// <summary>
+		/// A job counts as running while it has an updater and is working.
+		/// </summary>
+		private static bool IsGameWorkValid(GameWork work)
+		{
+			return work.Updater != null && work.IsWorking;
 		}
 	}
 }

@@ -6,6 +6,7 @@ using ElneRex;
 using Fenberia.Data;
 using Fenberia.Data.Models.Games;
 using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Messaging;
 using GameUpdateService;
 using Microsoft.ApplicationInsights;
 using AldeNo;
@@ -30,7 +31,7 @@ namespace ElneRex.Helpers
 
             // Pausing also discards the job's progress, so the next report has no stale figures.
             LogWorkState("");
-            await work.Updater.PauseAsync();
+            await work.Updater.PauseCurrentActionAsync();
             work.ClearProgress();
 
             if (!skipNotify)
@@ -48,7 +49,7 @@ namespace ElneRex.Helpers
                 return;
             }
 
-            await work.Updater.CancelAsync();
+            await work.Updater.CancelCurrentActionAsync();
 
             if (!skipNotify)
             {
@@ -71,8 +72,8 @@ namespace ElneRex.Helpers
             // has failed or been canceled; in each case the outcome is reported instead of
             // starting another step.
             if (work.CurrentStatus == work.UpdaterStatusList.Last()
-                || work.Updater.State == UpdaterState.Failed
-                || work.Updater.State == UpdaterState.Canceled)
+                || work.Updater.SubStatus == UpdaterSubStatus.ErrorOccurred
+                || work.Updater.SubStatus == UpdaterSubStatus.Cancelled)
             {
                 ProcessMessageAsync(work.GameId);
                 return;
@@ -87,6 +88,17 @@ namespace ElneRex.Helpers
             work.CurrentStatus = work.UpdaterStatusList.FirstOrDefault();
 
             await StartGameWorkAsync(work);
+        }
+
+        /// <summary>
+        /// Tells the views that a job's state changed (paused, cancelled, finished): the same
+        /// "GameWorkUpdated" message a started job sends.
+        /// </summary>
+        private Task ProcessMessageAsync(string gameId)
+        {
+            LogWorkState(gameId);
+            Messenger.Default.Send("GameWorkUpdated");
+            return Task.CompletedTask;
         }
 
         #endregion

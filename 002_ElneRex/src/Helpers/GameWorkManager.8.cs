@@ -18,7 +18,7 @@ namespace ElneRex.Helpers
             if ((await GameManager.Current.GetGroupsAsync(false)).SelectMany(g => g.Games).Any(g => g.CanRun))
                 return true;
 
-            await ShowConfirmAsync("게임을 실행할 수 없습니다. 시스템 점검 중이거나 서비스가 중지된 상태입니다.", "", "", "");
+            await PopupHelper.OpenAlertWindowAsync("게임을 실행할 수 없습니다. 시스템 점검 중이거나 서비스가 중지된 상태입니다.", "", "", "");
 
             return false;
         }
@@ -30,7 +30,7 @@ namespace ElneRex.Helpers
             if (GameManager.Current.LauncherSetting.LastSelectedGameId != null)
                 return true;
 
-            var result = await ShowConfirmAsync("게임을 선택해 주세요", "확인", "", "");
+            var result = await PopupHelper.OpenAlertWindowAsync("게임을 선택해 주세요", "확인", "", "");
 
             return false;
         }
