@@ -1,3 +1,4 @@
+using AldeNo;
 using CefSharp;
 using Fenberia.Controls;
 using Fenberia.Data;
@@ -26,21 +27,21 @@ namespace ElneRex.Helpers
                 .FirstOrDefault(work => work.ServerGroup == e);
             if (finish == null) return;
             LogWorkState("Current_Elapsed");
-            LogManager.Logger.Error("workingItemGroup:" + CurrentGameWork.ServerGroup + ", finishGroup:" +
+            Logger.Instance.Error("workingItemGroup:" + CurrentGameWork.ServerGroup + ", finishGroup:" +
                                     finish.ServerGroup + ".");
             // The elapsed group is the one in progress. It is dropped only once it has finished
             // checking or updating, and no other work is started on this tick.
             if (CurrentGameWork.ServerGroup == finish.ServerGroup)
             {
-                if (finish.CurrentUpdater.Status == UpdaterSubStatus.Checked ||
-                    finish.CurrentUpdater.Status == UpdaterSubStatus.FileUpdatedFinish)
+                if (finish.CurrentUpdater.SubStatus == UpdaterSubStatus.Checked ||
+                    finish.CurrentUpdater.SubStatus == UpdaterSubStatus.FileUpdatedFinish)
                     RemoveGameWork(finish.ServerGroup);
                 return;
             }
 
             // An elapsed timer for a different group preempts the current work. Finished work is
             // left as it is, while work still downloading or speed-testing is paused.
-            switch (CurrentGameWork.CurrentUpdater.Status)
+            switch (CurrentGameWork.CurrentUpdater.SubStatus)
             {
                 case UpdaterSubStatus.Checked:
                 case UpdaterSubStatus.FileUpdatedFinish:
@@ -48,7 +49,7 @@ namespace ElneRex.Helpers
                     // finished work has no other group to start.
                     if (GameWorks?.Count > 1)
                     {
-                        LogManager.Logger.Error(
+                        Logger.Instance.Error(
                             Constants.Constants.Message_StartGameTimer_Elapsed_OtherGroupGameStarting);
                         Dispatcher.CurrentDispatcher.Invoke(
                             this.OtherGroupGameStarting);
@@ -63,7 +64,7 @@ namespace ElneRex.Helpers
                     // OnWorkStatusChanged.
                     CurrentGameWork.CurrentUpdater.StatusChanged +=
                         OnWorkStatusChanged;
-                    CurrentGameWork.CurrentUpdater.Pause();
+                    CurrentGameWork.CurrentUpdater.PauseCurrentActionAsync();
 
                     if (GameWorks.Contains(CurrentGameWork))
                     {
@@ -78,7 +79,7 @@ namespace ElneRex.Helpers
             // is reinitialized and the rotation below is skipped.
             if (!GameWorks.Any() || !GameWorks.Any(work => work.IsNotRun()))
             {
-                LogManager.Logger.Error(
+                Logger.Instance.Error(
                     Constants.Constants.Message_StartGameTimer_Elapsed_StartedAllGames);
                 InitializeMessaging();
                 return;
@@ -97,7 +98,7 @@ namespace ElneRex.Helpers
             CurrentGameWork = GameWorks.FirstOrDefault();
             if (CurrentGameWork == null) return;
 
-            LogManager.Logger.Error("workingItemGroup:" + CurrentGameWork.ServerGroup + " started.");
+            Logger.Instance.Error("workingItemGroup:" + CurrentGameWork.ServerGroup + " started.");
 
             try
             {
@@ -111,11 +112,11 @@ namespace ElneRex.Helpers
         private async Task RunWork(GameWork item)
         {
             LogWorkState("RunWork start");
-            await item.CurrentUpdater.Run();
+            await item.CurrentUpdater.RunGameWorkAsync(item.Status);
 
             // A NotPatchable result leaves the work marked as not running, and every other status
             // marks it running.
-            if (item.CurrentUpdater.Status == UpdaterSubStatus.NotPatchable)
+            if (item.CurrentUpdater.SubStatus == UpdaterSubStatus.NotPatchable)
                 item.IsRunning = false;
             else
                 item.IsRunning = true;
@@ -135,14 +136,14 @@ namespace ElneRex.Helpers
                 if (NotCompleteWorks.Count == 0 || CurrentGameWork == null) return false;
                 var groups = await GroupsByExcutableGameWorks();
 
-                LogManager.Logger.Error(
+                Logger.Instance.Error(
                     Constants.Constants.Message_RunGame_Precheck_CheckFilePath);
                 var (isPass, inValidPath) = this.CheckGameFilePath(groups);
                 if (isPass == false)
                 {
-                    LogManager.Logger.ErrorF(
+                    Logger.Instance.Error(string.Format(
                         Constants.Constants.Message_RunGame_Precheck_Invalid_FilePath,
-                        inValidPath);
+                        inValidPath));
                     return false;
                 }
 
