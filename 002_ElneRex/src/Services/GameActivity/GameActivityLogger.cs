@@ -15,7 +15,7 @@ namespace ElneRex.Services.GameActivity {
             {
                 { "AcivityId", activityId },
                 { "GameCode", game.GetCode() },
-                { "GameName", game.Name }
+                { "GameName", game.GameName }
             };
 
             // A null values dictionary sends only the three base fields.
@@ -25,7 +25,7 @@ namespace ElneRex.Services.GameActivity {
                 }
             }
 
-            Fenberia.Infrastructure.Analytics.SendAppEvent(actionName, dict);
+            Fenberia.Infrastructure.AppInsights.Insights?.TrackEvent(actionName, dict);
         }
 
         public void Log(string actionName, string activityId, Fenberia.Data.Game game, IDictionary<string, string> values = null)
@@ -51,7 +51,7 @@ namespace ElneRex.Services.GameActivity {
             errors.Add("Reason", errorData.Reason);
             errors.Add("UpdaterStatus", errorData.UpdaterStatus.ToString());
 
-            Fenberia.Infrastructure.Analytics.SendAppEvent(actionName, errors);
+            Fenberia.Infrastructure.AppInsights.Insights?.TrackEvent(actionName, errors);
         }
     }
 }
