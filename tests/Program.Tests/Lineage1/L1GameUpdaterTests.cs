@@ -107,5 +107,30 @@ namespace Program.Tests.Lineage1
             Assert.Equal(UpdaterSubStatus.Interrupted, updater.SubStatus);
             Assert.Equal(LocalTimestamp, BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(m_game, "time.dat")), 0));
         }
+
+        [Fact]
+        public async Task PauseDuringDownload_EndsPausedAndResumeRunsTheWorkToEnd()
+        {
+            for (int i = 1; i <= 3; i++)
+                Serve(i + ".txt", "file " + i, LocalTimestamp + i);
+            IGameUpdater updater = CreateUpdater();
+            bool paused = false;
+            updater.StatusChanged += (s, e) =>
+            {
+                if (e.SubStatus == UpdaterSubStatus.Download && !paused)
+                {
+                    paused = true;
+                    updater.PauseCurrentActionAsync();
+                }
+            };
+
+            await updater.UpdateGameAsync().WaitAsync(Timeout);
+            Assert.Equal(UpdaterStatus.Update, updater.Status);
+            Assert.Equal(UpdaterSubStatus.Paused, updater.SubStatus);
+
+            await updater.ResumeCurrentActionAsync().WaitAsync(Timeout);
+            Assert.Equal(UpdaterStatus.End, updater.Status);
+            Assert.Equal(LocalTimestamp + 3, BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(m_game, "time.dat")), 0));
+        }
     }
 }
