@@ -1,3 +1,4 @@
+using AldeNo;
 using Fenberia.Data;
 using GalaSoft.MvvmLight.Messaging;
 using NP.Sdk.Config;
@@ -57,7 +58,7 @@ namespace ElneRex.Validator
         {
             // Only KOR is handled. The adult age and the notices are set together here, so a new
             // region must set both.
-            switch (ServerConfigManager.Instance.ServiceRegion.Type)
+            switch (LauncherService.Instance.ServiceRegion.Type)
             {
                 case ServiceRegionType.KOR:
                     standardAgeForDivision = ServerConfig.GameRating.STANDARDAGE_18_UP;
@@ -73,7 +74,7 @@ namespace ElneRex.Validator
         /// </summary>
         private void FilterInitForKor(List<int> kindOfServer)
         {
-            var serviceRegion = ServerConfigManager.Instance.ServiceRegion;
+            var serviceRegion = LauncherService.Instance.ServiceRegion;
             foreach (var attributeValue in kindOfServer)
             {
                 // This skips a rating that is listed twice, so Add never throws on a duplicate
@@ -109,7 +110,7 @@ namespace ElneRex.Validator
                 {
                     // This only logs an unknown rating. The player is still blocked, with the
                     // default message.
-                    Logger.E("We can not find FilterApp. kindOfServer is " + gameRatingAge);
+                    Logger.Instance.Error("We can not find FilterApp. kindOfServer is " + gameRatingAge);
                 }
                 string tempString = LocalizationManager.Strings.GameRatingBlockMessage;
                 // The combined notice is used only when both parts have text. Otherwise the
