@@ -22,7 +22,7 @@ namespace ElneRex.Helpers
 
         public async Task PauseGameWorkAsync(string gameId, bool skipNotify)
         {
-            var work = GameWorks.FirstOrDefault(d => d.GameId == gameId);
+            var work = GameWorks.FirstOrDefault(d => d.GameProductId == gameId);
 
             if (work == null)
             {
@@ -42,7 +42,7 @@ namespace ElneRex.Helpers
 
         public async Task CancelGameWorkAsync(string gameId, bool skipNotify)
         {
-            var work = GameWorks.FirstOrDefault(d => d.GameId == gameId);
+            var work = GameWorks.FirstOrDefault(d => d.GameProductId == gameId);
 
             if (work == null)
             {
@@ -71,21 +71,21 @@ namespace ElneRex.Helpers
             // The job is finished once the current step is the last in the list, or the updater
             // has failed or been canceled; in each case the outcome is reported instead of
             // starting another step.
-            if (work.CurrentStatus == work.UpdaterStatusList.Last()
+            if (work.Status == work.Statuses.Last()
                 || work.Updater.SubStatus == UpdaterSubStatus.ErrorOccurred
                 || work.Updater.SubStatus == UpdaterSubStatus.Cancelled)
             {
-                ProcessMessageAsync(work.GameId);
+                ProcessMessageAsync(work.GameProductId);
                 return;
             }
 
             // The step list is rebuilt without the current step, so the list always begins with
             // the next one. With steps A, B, C and current A, the list becomes B, C and B is the
             // new current step.
-            var statusList = work.UpdaterStatusList.ToList();
-            statusList.Remove(work.CurrentStatus);
-            work.UpdaterStatusList = statusList;
-            work.CurrentStatus = work.UpdaterStatusList.FirstOrDefault();
+            var statusList = work.Statuses.ToList();
+            statusList.Remove(work.Status);
+            work.Statuses = statusList;
+            work.Status = work.Statuses.FirstOrDefault();
 
             await StartGameWorkAsync(work);
         }
