@@ -1,3 +1,4 @@
+using ElneRex.Settings;
 using Fenberia.Data;
 using GalaSoft.MvvmLight;
 using System;
@@ -27,7 +28,7 @@ namespace ElneRex.Helpers
         {
             // Only a null id stops the step; any non-null id passes without checking it names a
             // real game.
-            if (GameManager.Current.LauncherSetting.LastSelectedGameId != null)
+            if (AppSettings.LastSelectedGameId != null)
                 return true;
 
             var result = await PopupHelper.OpenAlertWindowAsync("게임을 선택해 주세요", "확인", "", "");
