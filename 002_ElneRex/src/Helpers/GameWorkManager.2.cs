@@ -37,7 +37,7 @@ namespace ElneRex.Helpers
             {
                 // An idle job begins at the first queued update step.
                 gameWork.Status = gameWork.UpdateStatus.First();
-                gameWork.Updater.RunGameWorkAsync(gameWork.Status);
+                gameWork.Updater.ReportStepAsync(gameWork.Status);
                 gameWork.Start();
             }
             else
@@ -49,7 +49,7 @@ namespace ElneRex.Helpers
                     // again. Any sub-status that is not listed here leaves the job untouched.
                     case UpdaterSubStatus.Error:
                     case UpdaterSubStatus.Hang:
-                        gameWork.Updater.ResumeCurrentActionAsync();
+                        gameWork.Updater.Retry();
                         gameWork.Start();
                         break;
                     case UpdaterSubStatus.None:
@@ -57,7 +57,7 @@ namespace ElneRex.Helpers
                     case UpdaterSubStatus.FileDownloading:
                     case UpdaterSubStatus.FileDownloaded:
                     case UpdaterSubStatus.Connecting:
-                        gameWork.Updater.RunGameWorkAsync(gameWork.Status);
+                        gameWork.Updater.ReportStepAsync(gameWork.Status);
                         gameWork.Start();
                         break;
                 }
