@@ -1,3 +1,4 @@
+using ElneRex.Settings;
 using Fenberia.Data;
 using GalaSoft.MvvmLight;
 using System;
@@ -18,7 +19,7 @@ namespace ElneRex.Helpers
             if ((await GameManager.Current.GetGroupsAsync(false)).SelectMany(g => g.Games).Any(g => g.CanRun))
                 return true;
 
-            await ShowConfirmAsync("게임을 실행할 수 없습니다. 시스템 점검 중이거나 서비스가 중지된 상태입니다.", "", "", "");
+            await PopupHelper.OpenAlertWindowAsync("게임을 실행할 수 없습니다. 시스템 점검 중이거나 서비스가 중지된 상태입니다.", "", "", "");
 
             return false;
         }
@@ -27,10 +28,10 @@ namespace ElneRex.Helpers
         {
             // Only a null id stops the step; any non-null id passes without checking it names a
             // real game.
-            if (GameManager.Current.LauncherSetting.LastSelectedGameId != null)
+            if (AppSettings.LastSelectedGameId != null)
                 return true;
 
-            var result = await ShowConfirmAsync("게임을 선택해 주세요", "확인", "", "");
+            var result = await PopupHelper.OpenAlertWindowAsync("게임을 선택해 주세요", "확인", "", "");
 
             return false;
         }

@@ -1,10 +1,7 @@
+using AldeNo;
 using Fenberia.Data;
-using Fenberia.Infrastructure.Configuration;
-using Fenberia.Infrastructure.Extension;
 using GalaSoft.MvvmLight.Messaging;
 using NP.Sdk.Config;
-using NP.Sdk.Facade;
-using NP.Sdk.Model.Api.GetServerTime;
 using System;
 using System.Collections.Generic;
 
@@ -61,7 +58,7 @@ namespace ElneRex.Validator
         {
             // Only KOR is handled. The adult age and the notices are set together here, so a new
             // region must set both.
-            switch (ServerConfigManager.Instance.ServiceRegion.Type)
+            switch (LauncherService.Instance.ServiceRegion.Type)
             {
                 case ServiceRegionType.KOR:
                     standardAgeForDivision = ServerConfig.GameRating.STANDARDAGE_18_UP;
@@ -77,7 +74,7 @@ namespace ElneRex.Validator
         /// </summary>
         private void FilterInitForKor(List<int> kindOfServer)
         {
-            var serviceRegion = ServerConfigManager.Instance.ServiceRegion;
+            var serviceRegion = LauncherService.Instance.ServiceRegion;
             foreach (var attributeValue in kindOfServer)
             {
                 // This skips a rating that is listed twice, so Add never throws on a duplicate
@@ -113,7 +110,7 @@ namespace ElneRex.Validator
                 {
                     // This only logs an unknown rating. The player is still blocked, with the
                     // default message.
-                    Logger.E("We can not find FilterApp. kindOfServer is " + gameRatingAge);
+                    Logger.Instance.Error("We can not find FilterApp. kindOfServer is " + gameRatingAge);
                 }
                 string tempString = LocalizationManager.Strings.GameRatingBlockMessage;
                 // The combined notice is used only when both parts have text. Otherwise the
