@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using Fenberia.Data.Models.Games;
 using ElneRex.Services;
 using ElneRex.Utilities;

@@ -1,6 +1,4 @@
 using Fenberia.Data;
-using Fenberia.Extension;
-using ElneRex.Constants;
 using ElneRex.ViewModels;
 using System.Windows;
 
@@ -18,7 +16,7 @@ namespace ElneRex.Dialogs
 
         public NotConnectMessageWindowViewModel ViewModel
         {
-            get => DataContext.As<NotConnectMessageWindowViewModel>();
+            get => DataContext as NotConnectMessageWindowViewModel;
             set => DataContext = value;
         }
 

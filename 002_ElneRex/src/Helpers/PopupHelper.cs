@@ -6,8 +6,6 @@ using Fenberia.Data.Models;
 using GalaSoft.MvvmLight.Messaging;
 using CommonServiceLocator;
 using Newtonsoft.Json;
-using ElneRex.Controls;
-using ElneRex.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows.Input;
-using ElneRex.Languages;
-using Polaris.Models;
 
 namespace ElneRex.ViewModels
 {

@@ -15,8 +15,8 @@ namespace ElneRex.ViewModels
 			// and never broadcasts messages.
 			if (IsInDesignMode)
 			{
-				OKButtonText = clientResx.confirmlogindialog_okbutton;
-				Message = clientResx.confirmlogindialog_messagetext;
+				OKButtonText = LocalizationManager.Strings.confirmlogindialog_okbutton;
+				Message = LocalizationManager.Strings.confirmlogindialog_messagetext;
 			}
 			else
 			{
@@ -25,8 +25,8 @@ namespace ElneRex.ViewModels
 				OKCommand = new RelayCommand(() => Messenger.Default.Send<string>("COMMAND_CONFIRMLOGIN_OK"));
 				CloseCommand = new RelayCommand(() => Messenger.Default.Send<string>("COMMAND_CONFIRMLOGIN_CANCEL"));
 
-				OKButtonText = clientResx.confirmlogindialog_okbutton;
-				Message = clientResx.confirmlogindialog_messagetext;
+				OKButtonText = LocalizationManager.Strings.confirmlogindialog_okbutton;
+				Message = LocalizationManager.Strings.confirmlogindialog_messagetext;
 			}
         }
 

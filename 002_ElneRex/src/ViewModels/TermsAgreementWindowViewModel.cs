@@ -1,11 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Fenberia.Data;
-using Fenberia.Launcher.Common.Properties;
-using ElneRex.Models.Login;
-using ElneRex.Service;
 using Newtonsoft.Json;
-using NP.Service;
 using System;
 using System.IO;
 using System.Windows;
@@ -13,7 +9,6 @@ using System.Windows.Input;
 
 
 using Microsoft.ApplicationInsights.DataContracts;
-using NP.Sdk.Model.Response.RestApis.V2.Game;
 using System.Windows.Documents;
 
 namespace ElneRex.ViewModels

@@ -1,0 +1,17 @@
+namespace ElneRex
+{
+    /// <summary>
+    /// The launcher's texts read by name, in the language last chosen: 006's
+    /// Localization.Resx.Resources through the shared text source (Core.InstanceHolder058), whose
+    /// one-string call switches the culture the resources are read in. LanguageManager,
+    /// Localization.Strings, Strings.Current, LanguageResource and clientResx name the same thing
+    /// and point here.
+    /// </summary>
+    public static class LocalizationManager
+    {
+        public static dynamic Strings
+        {
+            get { return Core.InstanceHolder058.Invoke(); }
+        }
+    }
+}
