@@ -13,5 +13,13 @@ namespace ElneRex
         {
             get { return Core.InstanceHolder058.Invoke(); }
         }
+
+        /// <summary>
+        /// The text of one resource name in the language last chosen; null when there is none.
+        /// </summary>
+        public static string GetString(string name)
+        {
+            return Localization.Resx.Resources.ResourceManager.GetString(name, Localization.Resx.Resources.Culture);
+        }
     }
 }

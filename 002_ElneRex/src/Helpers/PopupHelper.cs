@@ -73,6 +73,26 @@ namespace ElneRex.Helpers
 
         #endregion
 
+        #region Short names the callers use
+
+        public static Task<ConfirmWindowResult> ShowAlert(string message) => OpenAlertWindowAsync(message);
+
+        public static Task<ConfirmWindowResult> ShowAlertAsync(string title, string message) => ConfirmWindow.ShowAsync(title, message, string.Empty, false, false, false);
+
+        public static Task<ConfirmWindowResult> ShowConfirm(string message, string okText, string hyperlinkText, string hyperlinkUri) => ConfirmWindow.ShowAsync(message, okText, hyperlinkText, hyperlinkUri);
+
+        public static Task<ConfirmWindowResult> ShowConfirm(string title, string message, string detail) => ConfirmWindow.ShowAsync(title, message, detail, true, false, false);
+
+        public static Task<ConfirmWindowResult> ShowConfirmWindow(string title, string message, string detail, bool showCancel = true, bool isNotAskAnymore = false, bool allowDonAskAnymore = false) => ConfirmWindow.ShowAsync(title, message, detail, showCancel, isNotAskAnymore, allowDonAskAnymore);
+
+        public static Task<ConfirmWindowResult> ShowConfirmResult(string title, string message, string detail) => ConfirmWindow.ShowAsync(title, message, detail, true, false, false);
+
+        public static Task<ConfirmWindowResult> ShowMessageAsync(string message) => OpenAlertWindowAsync(message);
+
+        public static Task<ConfirmWindowResult> ShowMessageAsync(object owner, string title, string message) => ConfirmWindow.ShowAsync(title, message, string.Empty, false, false, false);
+
+        #endregion
+
         #region Extension Confirm Window Methods
 
         public static async Task<ConfirmWindowResult> OpenExtensionConfirmWindowAsync(string message, string additionalMessage, string positiveButtonText, string negativeButtonText = "", bool isNotAskAnymore = false, bool allowDonAskAnymore = false, bool isCountdown = false, string additionalMessageTitle = "", string externalPopupUri = "")
@@ -110,7 +130,7 @@ namespace ElneRex.Helpers
                 throw new ArgumentNullException("window");
             // With an empty stack the dialog becomes its own owner candidate; WPF rejects a window
             // owning itself, which the catch below handles.
-            var dialogOwner = _windows.PeekOrDefault<Window>() ?? m_window;
+            var dialogOwner = _windows.FirstOrDefault() ?? m_window;
 
             try
             {
@@ -149,7 +169,7 @@ namespace ElneRex.Helpers
         {
             if (m_window == null)
                 return;
-            var top = _windows.PeekOrDefault<Window>();
+            var top = _windows.FirstOrDefault();
             if (top == null)
                 return;
             if (top == m_window)
@@ -378,7 +398,7 @@ namespace ElneRex.Helpers
 
         private static Func<string, Task<string>> GetString = async s =>
         {
-            string Text = await TranslationServices.Instance.TranslateAsync(s);
+            string Text = LocalizationManager.GetString(s);
 
             // Falls back to the key itself when the translation is empty, so a missing entry shows
             // the key rather than a blank text.

@@ -1,27 +1,15 @@
 using System;
 using System.Windows;
 using Fenberia.Infrastructure;
-using Fenberia.Infrastructure.Models;
 using GalaSoft.MvvmLight.Command;
 using MvvmDialogs;
-using CysaNo.Constants;
-using CysaNo.Utils;
 using ElneRex.Helpers;
-using ElneRex.ProcessCamera2;
-using CysaNo.Managers;
-using CysaNo.Servers;
 using AldeNo;
-using CysaNo;
 
 namespace ElneRex.ViewModels
 {
-    using Fenberia.Infrastructure.Tenant;
 
-    using GameInfoService;
-    using GameInfoService.Request;
-    using GameInfoService.Response;
 
-    using NCStreamerCefSharp.Common;
 
     /// <summary>
     /// Defines the <see cref="SettingWindowViewModel" />

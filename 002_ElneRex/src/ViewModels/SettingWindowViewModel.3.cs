@@ -8,8 +8,6 @@ using GalaSoft.MvvmLight.Views;
 using Fenberia.Data;
 using Fenberia.Data.Models;
 using Fenberia.Controls.ResourceCollections;
-using ElneRex.Utils;
-using AForge.Video.DirectShow;
 using System.Diagnostics;
 using Core;
 

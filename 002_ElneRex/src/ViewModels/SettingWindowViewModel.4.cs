@@ -2,19 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using ElneRex.Common;
-using ElneRex.Helper;
-using ElneRex.Model;
 using GalaSoft.MvvmLight.Messaging;
-using CefSharp;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
-using ElneRex.AppFramework.Message;
-using ElneRex.Framework.Message;
 using GalaSoft.MvvmLight.CommandWpf;
-using ElneRex.ViewModel;
-using ElneRex.View;
-using Fenberia.Controls.Converters;
 using ElneRex.ViewModels;
 
 namespace ElneRex.ViewModels

@@ -1,13 +1,8 @@
 using Fenberia.Controls;
 using Fenberia.Controls.ResourceCollections;
 using Fenberia.Data.Models;
-using Fenberia.Data.StaticReferences;
-using Fenberia.Infrastructure.Framework.MVVM;
-using Fenberia.Infrastructure.Framework.MVVM.DialogService;
-using Fenberia.Infrastructure.Managers;
 using CommonServiceLocator;
 using MvvmDialogs;
-using NCDevice;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -19,8 +14,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Threading;
-using AForge.Video;
-using AForge.Video.DirectShow;
 
 namespace ElneRex.ViewModels
 {

@@ -5,9 +5,6 @@ using Fenberia.Controls;
 using Fenberia.Data;
 using Fenberia.Data.Models;
 using Fenberia.Infrastructure;
-using Fenberia.Infrastructure.Extensions;
-using ElneRex.Common;
-using ElneRex.Resources.Strings;
 using AldeNo;
 using Newtonsoft.Json;
 
