@@ -41,19 +41,19 @@ namespace ElneRex
             {
                 case HostType.None:
                 case HostType.Launcher:
-                    await PopupHelper.ShowAlert(LanguageManager.Strings.ExitNotice);
+                    await PopupHelper.ShowAlert(LocalizationManager.Strings.ExitNotice);
                     break;
                 case HostType.Game:
                     shutdown = await PopupHelper.ShowConfirm(
-                        LanguageManager.Strings.GameExitTitle,
-                        LanguageManager.Strings.GameExitMessage,
-                        LanguageManager.Strings.Exit) == ConfirmWindowResult.Yes;
+                        LocalizationManager.Strings.GameExitTitle,
+                        LocalizationManager.Strings.GameExitMessage,
+                        LocalizationManager.Strings.Exit) == ConfirmWindowResult.Yes;
                     break;
                 case HostType.Update:
                     shutdown = await PopupHelper.ShowConfirm(
-                        LanguageManager.Strings.UpdateExitTitle,
-                        LanguageManager.Strings.UpdateExitMessage,
-                        LanguageManager.Strings.Exit) == ConfirmWindowResult.Yes;
+                        LocalizationManager.Strings.UpdateExitTitle,
+                        LocalizationManager.Strings.UpdateExitMessage,
+                        LocalizationManager.Strings.Exit) == ConfirmWindowResult.Yes;
                     break;
             }
 

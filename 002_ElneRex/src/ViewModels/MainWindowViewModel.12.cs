@@ -64,14 +64,14 @@ namespace ElneRex.ViewModels
 				return;
 
 			if (Environment.OSVersion.Version.Major < ResourceReader.ReadInt32( 13320 )) {
-				// The message text is read from Localization.Strings by a member name resolved at
+				// The message text is read from LocalizationManager.Strings by a member name resolved at
 				// run time, then converted to a string.
 				var getText = CallSite<Func<CallSite, object, object>>.Create(
 					Binder.GetMember( CSharpBinderFlags.None, EmbeddedStrings.ReadString( 44999 ), typeof( MainWindowViewModel ),
 						new[] { CSharpArgumentInfo.Create( CSharpArgumentInfoFlags.None, null ) } ) );
 				var toString = CallSite<Func<CallSite, object, string>>.Create(
 					Binder.Convert( CSharpBinderFlags.ConvertExplicit, typeof( string ), typeof( MainWindowViewModel ) ) );
-				string message = toString.Target( toString, getText.Target( getText, Localization.Strings ) );
+				string message = toString.Target( toString, getText.Target( getText, LocalizationManager.Strings ) );
 				await ConfirmWindow.ShowAsync( message, "", "", "" );
 				return;
 			}

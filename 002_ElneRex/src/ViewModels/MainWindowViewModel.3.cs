@@ -133,7 +133,7 @@ namespace ElneRex.ViewModels
                 {
                     Logger.Error(this, "The flight server is null or empty.");
                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
-                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LanguageResource.GameUpdateFailCaption, LanguageResource.GameUpdateFailContent, null);
+                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                 }
                 else
                 {
@@ -313,7 +313,7 @@ namespace ElneRex.ViewModels
                                     // can run after an await, off the UI thread.
                                     DispatcherHelper.RunAsync(delegate()
                                     {
-                                        Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LanguageResource.GameUpdateFailCaption, LanguageResource.CannotStartGameContent, null);
+                                        Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.CannotStartGameContent, null);
                                     });
                                     cysaNo = null;
                                     game = null;
@@ -330,7 +330,7 @@ namespace ElneRex.ViewModels
                             {
                                 Logger.Error(this, "LauncherPath is invalid - IsValidGameExePath() returned false");
                                 Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
-                                Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LanguageResource.GameUpdateFailCaption, LanguageResource.GameUpdateFailContent, null);
+                                Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                                 cysaNo = null;
                                 game = null;
                                 return;
@@ -345,7 +345,7 @@ namespace ElneRex.ViewModels
                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                         Logger.Error(this, "LauncherPath is invalid - IsValidGameExePath() returned false");
                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
-                        Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LanguageResource.GameUpdateFailCaption, LanguageResource.GameUpdateFailContent, null);
+                        Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                         game = null;
                         empty = null;
                     }
@@ -357,7 +357,7 @@ namespace ElneRex.ViewModels
                 DispatcherHelper.RunAsync(delegate()
                 {
                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
-                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LanguageResource.GameUpdateFailCaption, LanguageResource.GameUpdateFailContent, null);
+                    Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                 });
             }
         }

@@ -16,20 +16,20 @@ namespace ElneRex.ViewModels
                 // Open edits only block the request while streaming is enabled.
                 if (IsTargetEditing || IsGameSettingEditing)
                 {
-                    ValidationMessage = (string)LanguageResource.EditingNotFinished;
+                    ValidationMessage = (string)LocalizationManager.Strings.EditingNotFinished;
                     hasPendingChanges = true;
                 }
             }
 
             if (IsLanguageEnabled && languageChangeState != ChangeState.Completed)
             {
-                LanguageMessage = (string)LanguageResource.ChangeNotApplied;
+                LanguageMessage = (string)LocalizationManager.Strings.ChangeNotApplied;
                 hasPendingChanges = true;
             }
 
             if (IsMicrophoneEnabled && microphoneStatus != ChangeState.Completed)
             {
-                MicrophoneMessage = (string)LanguageResource.ChangeNotApplied;
+                MicrophoneMessage = (string)LocalizationManager.Strings.ChangeNotApplied;
                 hasPendingChanges = true;
             }
 

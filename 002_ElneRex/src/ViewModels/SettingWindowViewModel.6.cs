@@ -57,7 +57,7 @@ namespace ElneRex.ViewModels
                 IsLanguageChanged = ResourceReader.ReadInt32(17284) != 0;
                 StatusMessage = string.Empty;
 
-                string message = GetResourceText(LanguageResource.Instance, EmbeddedStrings.ReadString(49643));
+                string message = GetResourceText(LocalizationManager.Strings, EmbeddedStrings.ReadString(49643));
                 await ConfirmWindow.ShowAsync(message, "", "", "");
             }
             else if (propertyName == EmbeddedStrings.ReadString(49610))

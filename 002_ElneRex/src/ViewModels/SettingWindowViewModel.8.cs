@@ -21,9 +21,9 @@ namespace ElneRex.ViewModels
         /// </summary>
         private async void RequestClearCache(object obj)
         {
-            string Title = LanguageManager.Strings.ClearCacheTitle;
-            string message = LanguageManager.Strings.ClearCacheMessage;
-            string detail = LanguageManager.Strings.ClearCacheDetail;
+            string Title = LocalizationManager.Strings.ClearCacheTitle;
+            string message = LocalizationManager.Strings.ClearCacheMessage;
+            string detail = LocalizationManager.Strings.ClearCacheDetail;
             switch (await ConfirmWindow.ShowAsync(Title, message, detail, true, false, false))
             {
                 case ConfirmWindowResult.Yes:

@@ -18,9 +18,9 @@ namespace ElneRex.ViewModels
         /// </summary>
         private async void OnExitButtonBackgroundClicked()
         {
-            string message = (string)Strings.Current.dialog_close_details;
-            string header = (string)Strings.Current.header_close;
-            string detail = (string)Strings.Current.dialog_message_withGame;
+            string message = (string)LocalizationManager.Strings.dialog_close_details;
+            string header = (string)LocalizationManager.Strings.header_close;
+            string detail = (string)LocalizationManager.Strings.dialog_message_withGame;
             var dlg = await DialogCreator.CreateConfirmWindow(message, header, detail, true, false, false);
             // Any result other than Yes or No falls through with no change and no log entry.
             switch (dlg) {

@@ -53,9 +53,9 @@ namespace ElneRex.ViewModels
             OptionalConnectionCommand = new RelayCommand<bool>(SetKeepSignedIn);
 
             var commonDataList = new List<CommonData>();
-            commonDataList.Add(new CommonData { Key = "", Value = (string)Localization.Strings.Text1 });
-            commonDataList.Add(new CommonData { Key = "", Value = (string)Localization.Strings.Text2 });
-            commonDataList.Add(new CommonData { Key = "", Value = (string)Localization.Strings.Text3 });
+            commonDataList.Add(new CommonData { Key = "", Value = (string)LocalizationManager.Strings.Text1 });
+            commonDataList.Add(new CommonData { Key = "", Value = (string)LocalizationManager.Strings.Text2 });
+            commonDataList.Add(new CommonData { Key = "", Value = (string)LocalizationManager.Strings.Text3 });
             CommonDataList = commonDataList;
 
             CommonData = CommonDataList.First();
@@ -76,7 +76,7 @@ namespace ElneRex.ViewModels
 
             SubmitCommand = new RelayCommand(SubmitCredentials);
             LoadGameGroupsCommand = new RelayCommand(LoadGameGroups);
-            WindowTitle = (string)Localization.Strings.Text4;
+            WindowTitle = (string)LocalizationManager.Strings.Text4;
         }
     }
 }

@@ -69,7 +69,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication {
 
         protected override async Task OnLoadedAsync() {
 
-            Title = (string)Localization.Strings.DeviceRegistration;
+            Title = (string)LocalizationManager.Strings.DeviceRegistration;
 
             // The status fields are copied before branching, since the limit check later reads
             // RegisteredDeviceCount and RegisterationCountLimit.
@@ -83,12 +83,12 @@ namespace ElneRex.ViewModels.SecondaryAuthentication {
             if (IsRegisteredDevice) {
 
                 IsAuthenticated = await _deviceAuthService.AuthenticateAsync();
-                Message = (string)Localization.Strings.DeviceAuthRegistered;
+                Message = (string)LocalizationManager.Strings.DeviceAuthRegistered;
                 PageViewName = PageViewNameDeviceManagement;
 
             } else {
                 IsAuthenticated = false;
-                Message = (string)Localization.Strings.DeviceAuthNotRegistered;
+                Message = (string)LocalizationManager.Strings.DeviceAuthNotRegistered;
                 PageViewName = PageViewNameDeviceRegistration;
             }
         }
@@ -140,7 +140,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication {
                 return dialogModel.RegisterCode;
             }
 
-            await ConfirmWindow.ShowAsync((string)Localization.Strings.DeviceAuthRegisterCodeEmpty, "", "", "");
+            await ConfirmWindow.ShowAsync((string)LocalizationManager.Strings.DeviceAuthRegisterCodeEmpty, "", "", "");
             return string.Empty;
         }
 
@@ -185,7 +185,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication {
             // considered.
             if (DeviceEnvironment.IsRegistrationRestricted) {
 
-                await ConfirmWindow.ShowAsync((string)Localization.Strings.DeviceAuthRegistrationUnavailable, "", "", "");
+                await ConfirmWindow.ShowAsync((string)LocalizationManager.Strings.DeviceAuthRegistrationUnavailable, "", "", "");
                 return false;
             }
 
@@ -193,8 +193,8 @@ namespace ElneRex.ViewModels.SecondaryAuthentication {
             // the limit message with a management link is shown instead.
             if (RegisteredDeviceCount < RegisterationCountLimit) return true;
 
-            string message = (string)Localization.Strings.DeviceAuthRegistrationLimitExceeded;
-            string linkText = (string)("" + Localization.Strings.DeviceManagementLink + "");
+            string message = (string)LocalizationManager.Strings.DeviceAuthRegistrationLimitExceeded;
+            string linkText = (string)("" + LocalizationManager.Strings.DeviceManagementLink + "");
             string linkUri = AuthInfo.DeviceManagementUri.Url;
             await ConfirmWindow.ShowAsync(message, "", linkText, linkUri);
             return false;
