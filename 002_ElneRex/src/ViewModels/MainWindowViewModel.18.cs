@@ -58,7 +58,7 @@ namespace ElneRex.ViewModels
                     string message = LocalizedStrings.Current.UIStringCompleteConfirmMessage;
                     string buttonText = LocalizedStrings.Current.UIStringConfirmButton;
 
-                    var confirmWindowResult = await UserConfirmWindow.Open
+                    var confirmWindowResult = await ConfirmWindow.ShowAsync
                         (
                         title,
                         message,
@@ -91,7 +91,7 @@ namespace ElneRex.ViewModels
                 string chargeMessage = LocalizedStrings.Current.UIStringChargeConfirmMessage;
                 string chargeButtonText = LocalizedStrings.Current.UIStringChargeConfirmButton;
 
-                var chargeConfirmResult = await UserConfirmWindow.Open
+                var chargeConfirmResult = await ConfirmWindow.ShowAsync
                     (
                     chargeTitle,
                     chargeMessage,

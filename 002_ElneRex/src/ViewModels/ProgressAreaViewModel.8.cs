@@ -44,7 +44,7 @@ namespace ElneRex.ViewModels
 
             if (!this.RefreshDownloadState())
             {
-                var result = await MessageBox.ShowConfirmWindow((string)LocalizationManager.Strings.UpdateUnavailableMessage, string.Empty, string.Empty, string.Empty);
+                var result = await ConfirmWindow.ShowAsync((string)LocalizationManager.Strings.UpdateUnavailableMessage, string.Empty, string.Empty, string.Empty);
                 this.IsUpdateInProgress = false;
                 return;
             }

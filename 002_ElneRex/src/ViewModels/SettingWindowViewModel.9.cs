@@ -21,7 +21,7 @@ namespace ElneRex.ViewModels
             string message = (string)LocalizationManager.Strings.dialog_close_details;
             string header = (string)LocalizationManager.Strings.header_close;
             string detail = (string)LocalizationManager.Strings.dialog_message_withGame;
-            var dlg = await DialogCreator.CreateConfirmWindow(message, header, detail, true, false, false);
+            var dlg = await ConfirmWindow.ShowAsync(message, header, detail, true, false, false);
             // Any result other than Yes or No falls through with no change and no log entry.
             switch (dlg) {
                 case ConfirmWindowResult.Yes:
