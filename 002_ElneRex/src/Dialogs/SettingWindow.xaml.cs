@@ -47,7 +47,7 @@ namespace ElneRex.Dialogs
             }
 
             ViewModel.PropertyChanged += ViewModel_PropertyChanged;
-            ViewModel.ValidateResultActionHandler += (d) =>
+            ViewModel.ValidateCompleted += (d) =>
             {
                 if (!d)
                 {
@@ -67,13 +67,13 @@ namespace ElneRex.Dialogs
         private void ViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             string propertyName = e.PropertyName;
-            if (propertyName == nameof(ViewModels.SettingWindowViewModel.LiveChatWidget))
+            if (propertyName == nameof(ViewModels.SettingWindowViewModel.LiveChatWidgetRect))
             {
                 LiveChatInput.Focus();
                 return;
             }
 
-            if (propertyName == nameof(ViewModels.SettingWindowViewModel.WebcamWidget))
+            if (propertyName == nameof(ViewModels.SettingWindowViewModel.WebcamWidgetRect))
             {
                 WebcamInput.Focus();
             }

@@ -46,6 +46,12 @@ namespace ElneRex.ViewModels
             Pending = 1,
             Active = 2,
             Completed = 3,
+            /// <summary>
+            /// Device list states while the lists load (Init, AutoNG).
+            /// </summary>
+            Loading = 4,
+            Loaded = 5,
+            Empty = 6,
         }
     }
 }
