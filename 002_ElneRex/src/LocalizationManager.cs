@@ -15,6 +15,15 @@ namespace ElneRex
         }
 
         /// <summary>
+        /// Code of the language the texts are read in ("ja", ...); the neutral texts when none
+        /// was chosen.
+        /// </summary>
+        public static string LanguageCode
+        {
+            get { return Localization.Resx.Resources.Culture?.Name ?? string.Empty; }
+        }
+
+        /// <summary>
         /// The text of one resource name in the language last chosen; null when there is none.
         /// </summary>
         public static string GetString(string name)

@@ -1,6 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Fenberia.Data;
+using ElneRex.Helpers;
 using Newtonsoft.Json;
 using System;
 using System.IO;
@@ -100,16 +101,16 @@ namespace ElneRex.ViewModels
 
         protected override void OnLoaded()
         {
-            string languageCode = LauncherService.Instance.Configuration.LanguageCode;
+            string languageCode = LocalizationManager.LanguageCode;
 
             // Documents are read from Terms\<language code>\ under the current working directory,
             // not the executable's folder, so launching from another directory changes the path.
             string termsAgreementPath = Path.Combine(Environment.CurrentDirectory, string.Concat("Terms\\", languageCode, "\\TermsAgreement.xaml"));
-            LogService.Instance.Debug(string.Concat("Agreement document path : ", termsAgreementPath));
+            AldeNo.Logger.Instance.Debug(string.Concat("Agreement document path : ", termsAgreementPath));
             TermsAgreementDocument = FlowDocumentHelper.Load(termsAgreementPath, null);
 
             string personalAgreementPath = Path.Combine(Environment.CurrentDirectory, string.Concat("Terms\\", languageCode, "\\PersonalAgreement.xaml"));
-            LogService.Instance.Debug(string.Concat("Agreement document path : ", personalAgreementPath));
+            AldeNo.Logger.Instance.Debug(string.Concat("Agreement document path : ", personalAgreementPath));
             PersonalAgreementDocument = FlowDocumentHelper.Load(personalAgreementPath, null);
         }
 

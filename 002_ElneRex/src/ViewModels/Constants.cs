@@ -1,0 +1,13 @@
+namespace ElneRex.ViewModels
+{
+    /// <summary>
+    /// Message texts window view models send through the default Messenger.
+    /// </summary>
+    public static class Constants
+    {
+        /// <summary>
+        /// Asks the view to close its window.
+        /// </summary>
+        public const string CLOSING_WINDOW = "CLOSING_WINDOW";
+    }
+}
