@@ -1,20 +1,15 @@
 using Fenberia.Data;
-using Fenberia.Data.Annotations;
-using Fenberia.Data.Logger;
+using JetBrains.Annotations;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
-using ElneRex.Configs;
 using ElneRex.Messaging;
-using ElneRex.Resources;
 using ElneRex.Services;
-using ElneRex.ViewModels.Login;
 using System;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Windows.Threading;
 using CefSharp;
-using AldeNo.Interface;
 using Formula.Services.ThirdPartySignIn;
 
 namespace ElneRex.ViewModels
