@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using ElneRex;
+using Fenberia.Data;
+using GalaSoft.MvvmLight.Messaging;
+using Xunit;
+
+namespace Program.Tests.ElneRex
+{
+    public class AppArgsTests
+    {
+        [Fact]
+        public void CommandLineReachesProperties()
+        {
+            AppArgs.Instance.ParseCommandLine(new[] { "/gameid:L1", "/lid:launcher7", "-ServiceRegion=us", "/GlobalVersion:42", "/selfupdate:no", "/useproxy" });
+
+            Assert.Equal("L1", AppArgs.Instance.GameId);
+            Assert.Equal("launcher7", AppArgs.Instance.LauncherId);
+            Assert.Equal("US", AppArgs.Instance.ServiceRegion);
+            Assert.Equal(42, AppArgs.Instance.GlobalVersion);
+            Assert.False(AppArgs.Instance.SelfUpdate);
+            Assert.True(AppArgs.Instance.AllowProxy);
+            Assert.Equal("en-US", AppArgs.Instance.Language);
+            Assert.Equal(-1, AppArgs.Instance.ChannelGroupIndex);
+        }
+
+        [Fact]
+        public void MalformedValueFallsBackAndWarns_UnknownArgumentIsIgnored()
+        {
+            var warnings = new List<string>();
+            var recipient = new object();
+            Messenger.Default.Register<string>(recipient, warnings.Add);
+            try
+            {
+                AppArgs.Instance.ParseCommandLine(new[] { "/nosuchoption:1", "/:orphan", "/ChannelGroupIndex:two", "/gameid:L2" });
+            }
+            finally
+            {
+                Messenger.Default.Unregister(recipient);
+            }
+
+            Assert.Equal(-1, AppArgs.Instance.ChannelGroupIndex);
+            Assert.Equal("L2", AppArgs.Instance.GameId);
+            Assert.Single(warnings);
+            Assert.Contains("ChannelGroupIndex", warnings[0]);
+        }
+
+        [Fact]
+        public void NxqaWithoutAdminModeKeepsSelfUpdate()
+        {
+            AppArgs.Instance.ParseCommandLine(new[] { "/ServiceNetwork:nxqa", "/admin:no", "/selfupdate:no" });
+
+            Assert.Equal(ServiceNetworks.NXQA, AppArgs.Instance.ServiceNetwork);
+            Assert.False(AppArgs.Instance.AdminMode);
+            Assert.True(AppArgs.Instance.SelfUpdate);
+        }
+    }
+}
