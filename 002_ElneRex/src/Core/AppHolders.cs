@@ -133,14 +133,9 @@ namespace Core
 
     internal sealed class DefaultHolder078
     {
-        internal static bool Invoke(ServiceRegions regions, ServiceRegion region)
+        internal static bool Invoke(ServiceRegion first, ServiceRegion second)
         {
-            return string.Equals(regions.ToString(), System.Convert.ToString(region), System.StringComparison.OrdinalIgnoreCase);
-        }
-
-        internal static bool Invoke(ServiceRegion region, ServiceRegions regions)
-        {
-            return Invoke(regions, region);
+            return first == second;
         }
     }
 
