@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Fenberia.Data;
 using Fenberia.Data.Models.NPData;
@@ -71,5 +73,28 @@ namespace Core
         {
             return validator.ValidateTokenLoginAccount(authnToken, providerCode, apiGate);
         }
+    }
+    internal sealed class SingletonHolder1193
+    {
+        internal static Task<GetUserProfileResult> Call(LauncherServiceLocator locator)
+        {
+            return locator.GetUserProfileAsync();
+        }
+    }
+
+    internal sealed class InstanceHolder0944
+    {
+        internal static Task<IList<GameGroup>> Call(ILauncherServiceProvider provider, bool needRefresh, Predicate<Game> gameFilter)
+        {
+            return provider.GetGameGroupAsync(needRefresh, gameFilter);
+        }
+    }
+
+    internal sealed class SingletonHolder0892
+    {
+        /// <summary>
+        /// Never assigned, so it stays null: no game filter.
+        /// </summary>
+        internal static Predicate<Game> Filter;
     }
 }

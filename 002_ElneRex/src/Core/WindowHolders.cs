@@ -1,6 +1,7 @@
 using System.Windows;
 using Fenberia.Data;
 using Fenberia.Data.Models.Games;
+using ElneRex.Helpers;
 using ElneRex.ViewModels;
 
 namespace Core
@@ -20,4 +21,7 @@ namespace Core
     internal sealed class InstanceHolder972 { internal static GameGroup Invoke(MainWindowViewModel vm) { return vm.SelectedGameGroup; } }
     internal sealed class SharedHolder030 { internal static IGameUpdater Call(Game game) { return game.Updater; } }
     internal sealed class IvoryHarbor { internal static void Call(GameWork work, IGameUpdater updater) { work.Updater = updater; } }
+    internal sealed class InstanceHolder1067 { internal static Game Call(GameGroup group) { return group.SelectedGame; } }
+    internal sealed class DefaultHolder125 { internal static NcStreamerRemoteManager Invoke() { return NcStreamerRemoteManager.Instance; } }
+    internal sealed class InstanceHolder77 { internal static bool Call(NcStreamerRemoteManager manager) { return manager.IsConnected; } }
 }
