@@ -27,28 +27,28 @@ namespace ElneRex
 {
     public partial class App : Application
     {
-        public static string DefaultVesion;
-        public static string DefaultVesionForUserAgent;
-        public static string Name;
-        private static string UserSettingsConfig;
-        private static string AppSettingsElement;
+        public static string DefaultVesion = ElneRex.Properties.Settings.Default.DefaultVesion;
+        public static string DefaultVesionForUserAgent = ElneRex.Properties.Settings.Default.DefaultVesionForUserAgent;
+        public static string Name = ElneRex.Properties.Settings.Default.Name;
+        private static string UserSettingsConfig = ElneRex.Properties.Settings.Default.UserSettingsConfig;
+        private static string AppSettingsElement = ElneRex.Properties.Settings.Default.AppSettingsElement;
 
-        private static string Redist2015RegistryPath;
-        private static string Redist2015RegistryKey;
-        private static int Redist2015InstalledValue;
-        private static string Redist2015GuideUriLineage;
-        private static string Redist2015GuideUriBns;
-        private static string Redist2015GuideUriAion;
+        private static string Redist2015RegistryPath = ElneRex.Properties.Settings.Default.Redist2015RegistryPath;
+        private static string Redist2015RegistryKey = ElneRex.Properties.Settings.Default.Redist2015RegistryKey;
+        private static int Redist2015InstalledValue = ElneRex.Properties.Settings.Default.Redist2015InstalledValue;
+        private static string Redist2015GuideUriLineage = ElneRex.Properties.Settings.Default.Redist2015GuideUriLineage;
+        private static string Redist2015GuideUriBns = ElneRex.Properties.Settings.Default.Redist2015GuideUriBns;
+        private static string Redist2015GuideUriAion = ElneRex.Properties.Settings.Default.Redist2015GuideUriAion;
 
-        private static string LauncherDownloadUrlBns;
-        private static string LauncherDownloadUrlAion;
-        private static string LauncherDownloadUrlLineage;
-        private static string LauncherDownloadUrlLineage2;
-        public static string MainWindowTitle;
-        public static string AppIconPath;
-        private static string KB2468871Url;
+        private static string LauncherDownloadUrlBns = ElneRex.Properties.Settings.Default.LauncherDownloadUrlBns;
+        private static string LauncherDownloadUrlAion = ElneRex.Properties.Settings.Default.LauncherDownloadUrlAion;
+        private static string LauncherDownloadUrlLineage = ElneRex.Properties.Settings.Default.LauncherDownloadUrlLineage;
+        private static string LauncherDownloadUrlLineage2 = ElneRex.Properties.Settings.Default.LauncherDownloadUrlLineage2;
+        public static string MainWindowTitle = ElneRex.Properties.Settings.Default.MainWindowTitle;
+        public static string AppIconPath = ElneRex.Properties.Settings.Default.AppIconPath;
+        private static string KB2468871Url = ElneRex.Properties.Settings.Default.KB2468871Url;
 
-        private static int DefaultConnectionLimit;
+        private static int DefaultConnectionLimit = ElneRex.Properties.Settings.Default.DefaultConnectionLimit;
         private static Views.SplashWindow _SplashWindow = null;
 
         private bool initialized;
