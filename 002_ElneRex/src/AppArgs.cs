@@ -103,7 +103,7 @@ namespace ElneRex
             // Only ServiceRegion is upper-cased; "us" is stored as "US", matching the form of its
             // default. ToUpper uses the current culture.
             if (args.TryGetValue("ServiceRegion", out var v11)) ServiceRegion = v11.ToUpper(); else ServiceRegion = DEFAULT_SERVICE_REGION;
-            if (args.TryGetValue("Language", out var v12)) Language = v12; else Language = DEFAULT_LANGUAGE;
+            if (args.TryGetValue("TextLanguage", out var v12)) Language = v12; else Language = DEFAULT_LANGUAGE;
             if (args.TryGetValue("SessKey", out var v13)) SessKey = v13; else SessKey = DEFAULT_SESSKEY;
 
             if (args.TryGetValue("AdminMode", out var v14)) AdminMode = ConvertYesNoToBool(v14); else AdminMode = DEFAULT_ADMINMODE;
@@ -152,7 +152,7 @@ namespace ElneRex
 
             if (args.TryGetValue("SkipSelfUpdateOnStartup", out var v16)) SkipSelfUpdateOnStartup = ConvertYesNoToBool(v16); else SkipSelfUpdateOnStartup = DEFAULT_SKIP_SELF_UPDATE_ON_STARTUP;
             if (args.TryGetValue("EnableLog", out var v17)) EnableLog = ConvertYesNoToBool(v17); else EnableLog = DEFAULT_ENABLE_LOG;
-            if (args.TryGetValue("AutoExitAfterUpdate", out var v32)) AutoExitAfterUpdate = ConvertYesNoToBool(v32); else AutoExitAfterUpdate = DEFAULT_AUTO_EXIT_AFTER_UPDATE;
+            if (args.TryGetValue("ExitAfterUpdate", out var v32)) AutoExitAfterUpdate = ConvertYesNoToBool(v32); else AutoExitAfterUpdate = DEFAULT_AUTO_EXIT_AFTER_UPDATE;
 
             var globalVersion = DEFAULT_GLOBAL_VERSION;
             if (args.TryGetValue("GlobalVersion", out var v26)) 

@@ -11,7 +11,7 @@ namespace Program.Tests.ElneRex
         [Fact]
         public void CommandLineReachesProperties()
         {
-            AppArgs.Instance.ParseCommandLine(new[] { "/gameid:L1", "/lid:launcher7", "-ServiceRegion=us", "/GlobalVersion:42", "/selfupdate:no", "/useproxy" });
+            AppArgs.Instance.ParseCommandLine(new[] { "/gameid:L1", "/lid:launcher7", "-ServiceRegion=us", "/GlobalVersion:42", "/selfupdate:no", "/useproxy", "/TextLanguage:ko-KR", "/ExitAfterUpdate:no" });
 
             Assert.Equal("L1", AppArgs.Instance.GameId);
             Assert.Equal("launcher7", AppArgs.Instance.LauncherId);
@@ -19,7 +19,9 @@ namespace Program.Tests.ElneRex
             Assert.Equal(42, AppArgs.Instance.GlobalVersion);
             Assert.False(AppArgs.Instance.SelfUpdate);
             Assert.True(AppArgs.Instance.AllowProxy);
-            Assert.Equal("en-US", AppArgs.Instance.Language);
+            Assert.Equal("ko-KR", AppArgs.Instance.Language);
+            Assert.False(AppArgs.Instance.AutoExitAfterUpdate);
+            Assert.True(AppArgs.Instance.AdminMode);
             Assert.Equal(-1, AppArgs.Instance.ChannelGroupIndex);
         }
 
