@@ -1,6 +1,5 @@
 using Core;
 using Fenberia.Data;
-using Fenberia.Infrastructure.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

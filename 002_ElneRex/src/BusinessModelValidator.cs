@@ -1,9 +1,6 @@
-using Fenberia.Core;
 using Fenberia.Data;
 using Fenberia.Data.Models;
 using Fenberia.Data.Models.NPData;
-using Fenberia.Data.Models.NPData.PCBang;
-using Fenberia.Services.Logging;
 using System;
 using System.Threading.Tasks;
 

@@ -1,5 +1,4 @@
 using Core;
-using Fenberia.Common;
 using Fenberia.Data;
 using System;
 using System.Collections.Generic;

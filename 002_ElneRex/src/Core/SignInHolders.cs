@@ -9,16 +9,9 @@ using ElneRex.ViewModels;
 namespace Core
 {
     /// <summary>
-    /// Proxies of the sign-in state kept by LauncherServiceLocator and of validation results.
+    /// Proxies of the sign-in state kept by LauncherServiceLocator and of validation results
+    /// (ValidationHolder is in ValidationHolder.cs).
     /// </summary>
-    internal sealed class ValidationHolder
-    {
-        /// <summary>
-        /// Never assigned, so it stays null: the result when no check ran.
-        /// </summary>
-        internal static ValidateResult Validation;
-    }
-
     internal sealed class ErrorHolder
     {
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using ElneRex.Enums;
+using Newtonsoft.Json;
 namespace ElneRex.Models
 {
 	public class ThirdPartySignInResultParam
@@ -22,7 +23,7 @@ namespace ElneRex.Models
 		{
 			this.error = error;
 			this.errorMessage = errorMsg;
-			this.result = ThirdPartySignInResultKind.Error;
+			this.result = ThirdPartySignInResultKind.Failure;
 		}
 
 		/// <summary>
@@ -31,6 +32,18 @@ namespace ElneRex.Models
 		public ThirdPartySignInResultParam()
 		{
 			this.result = ThirdPartySignInResultKind.Cancel;
+		}
+
+		/// <summary>
+		/// Read back from a result message (JSON), so a success keeps its token instead of arriving as a cancel.
+		/// </summary>
+		[JsonConstructor]
+		private ThirdPartySignInResultParam(ThirdPartySignInResultKind result, string token, int error, string errorMessage)
+		{
+			this.result = result;
+			this.token = token;
+			this.error = error;
+			this.errorMessage = errorMessage;
 		}
 
 		public ThirdPartySignInResultKind Result

@@ -1,5 +1,5 @@
 using Core;
-using Fenberia.Data.Annotations;
+using JetBrains.Annotations;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using ElneRex.Messaging;

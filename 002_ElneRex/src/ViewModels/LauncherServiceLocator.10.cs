@@ -14,7 +14,7 @@ namespace ElneRex.ViewModels
         {
             // The signed-in account's token is fetched first. Without one the mission log cannot
             // be authorized, so the method returns false and makes no request.
-            TokenResult authTokenData = await GetToken(CurrentAccount.Email, "");
+            TokenResult authTokenData = await GetTokenAsync(CurrentAccount.Email, "");
 
             if (authTokenData == null)
             {

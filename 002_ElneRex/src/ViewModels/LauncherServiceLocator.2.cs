@@ -5,9 +5,6 @@ using Fenberia.Data.Models.NPData;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using AldeNo;
-using AldeNoService;
-using ElneRex.Messages;
-using ElneRex.Utils;
 using RestSharp;
 using System;
 using System.Collections.Generic;
@@ -180,33 +177,19 @@ namespace ElneRex.ViewModels
                      {
                          foreach (var i in found.Data.Serviceable)
                          {
-                             ServiceRole role;
+                             MyRoles role;
                              if (Enum.TryParse(i, out role))
                              {
-                                 // The trial flag tolerates a null GrantServiceType, but the next
-                                 // line reads GrantServiceType.Expired directly.
+                                 // The trial flag tolerates a null GrantServiceType.
                                  bool isTrial = game.GrantServiceType != null
                                     && game.GrantServiceType.ServiceType == ServiceKind.Trial;
-                                 result.Add(new MyRoles(role, game.GrantServiceType.Expired, isTrial));
+                                 result.Add(role);
                              }
                          }
                      }
                      return result;
                  });
 
-        }
-
-        /// <summary>
-        /// 스텝프 퀘스트 로그를 추가 합니다.
-        /// </summary>
-        public async Task<bool> AddStampMissionLog(string crossPromotionAppGroupCode, string crossPromotionMissionKey)
-        {
-            return await Task.Run
-                (() =>
-                {
-                    return GetOrCreateService().AddStampMissionLog(crossPromotionAppGroupCode, crossPromotionMissionKey);
-                });
-             ;
         }
 
         /// <summary>

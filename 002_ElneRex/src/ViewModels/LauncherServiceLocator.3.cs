@@ -4,14 +4,8 @@ using GalaSoft.MvvmLight;
 using Fenberia.Data;
 using Fenberia.Data.AppLanguages;
 using Fenberia.Data.Enums;
-using Fenberia.Data.Menus;
 using Fenberia.Data.Models.NPData;
-using Fenberia.Data.Popup;
 using Fenberia.Infrastructure;
-using Fenberia.Infrastructure.Entities;
-using Fenberia.Launcher.Communication.Data;
-using L1UpdaterLib;
-using ElneRex.Forms;
 using ElneRex.Properties;
 using AldeNo;
 using NP.Sdk;
@@ -156,7 +150,7 @@ namespace ElneRex.ViewModels
 					// saving; the SSO session id is passed as is and may be empty.
 					if (string.IsNullOrEmpty(this.LoginResult.PlayPcClientSessionId) == false)
 					{
-						AccountManager.Save(this.LoginResult.SessionId, this.LoginResult.PlayPcClientSessionId, this.LoginResult.PlaySsoSessionId);
+						AccountManager.AddAccount(this.LoginResult.SessionId, this.LoginResult.PlayPcClientSessionId, null);
 						return;
 					}
 				}
@@ -172,7 +166,7 @@ namespace ElneRex.ViewModels
 				// integrity warning is logged.
 				if (string.IsNullOrEmpty(this.LoginResult.PlayPcClientSessionId) == false)
 				{
-					AccountManager.Delete(this.LoginResult.PlayPcClientSessionId);
+					AccountManager.DeleteAccount(this.LoginResult.PlayPcClientSessionId);
 					return;
 				}
 				AldeNo.Logger.Warn("Error_Misc_Integrity");

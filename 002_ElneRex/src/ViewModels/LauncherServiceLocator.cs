@@ -12,14 +12,38 @@ namespace ElneRex.ViewModels
     using System.Threading.Tasks;
     using Core;
     using Fenberia.Data;
-    using Fenberia.Data.Annotations;
+    using Fenberia.Data.Models.NPData;
+    using JetBrains.Annotations;
     using Fenberia.Data.AppLanguages;
-    using Launcher;
-    using NCLogging;
-    using PathUtil;
 
     public partial class LauncherServiceLocator : ViewModelBase, ILauncherServiceProvider
     {
+        private ApiGate apiGate;
+        private AuthClient cachedLauncherService;
+        private string cachedHardwareId;
+        private ContentDownloader contentDownloader;
+        private LocalPathProvider authInfo;
+        private ExecuteArguments cachedExecuteArguments;
+        private System.Windows.Threading.DispatcherTimer statusTimer;
+        private bool isAuthenticating;
+        private EventHandler nCoinRechargedHandler;
+        private SessionChangedHandler kickedHandler;
+        private System.Collections.Generic.IList<GameGroup> gameGroups;
+
+        public LoginResult LoginResult { get; set; }
+
+        public ErrorResult LastError { get; set; }
+
+        public Task<System.Collections.Generic.IEnumerable<Fenberia.Data.Enums.MyRoles>> GetLauncherRolesAsync()
+        {
+            return GetMyRolesAsync();
+        }
+
+        public Task<System.Collections.Generic.IList<GameGroup>> GetGameGroupAsync(bool needRefresh = false, Predicate<Game> gamefilter = null)
+        {
+            return GetAvailableTagGroupsAsync(gamefilter, needRefresh);
+        }
+
         public ApiGate GetApiGate()
         {
             // The gate is built once and reused; later calls keep the hardware id, URL file and
@@ -212,21 +236,21 @@ namespace ElneRex.ViewModels
           switch (ServiceRegionSelector.CurrentServiceRegion)
           {
             case ServiceRegionType.Staging:
-              result = new E1AccountValidator();
+              result = new NCSAccountValidator();
               break;
 
             case ServiceRegionType.Alpha:
-              result = new AlphaAccountValidator();
+              result = new NCSAccountValidator();
               break;
 
             case ServiceRegionType.Beta:
-              result = new BetaAccountValidator();
+              result = new NCSAccountValidator();
               break;
 
             // Any region other than the three test stages, including an unrecognized one, signs in
             // against production.
             default:
-              result = new ProductionAccountValidator();
+              result = new NCSAccountValidator();
               break;
           }
           return result;

@@ -1,16 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Fenberia.Data.Controls;
 using GalaSoft.MvvmLight.Messaging;
 using Fenberia.Data.Models;
-using Fenberia.Data.Extensions;
 using GalaSoft.MvvmLight.CommandWpf;
-using Fenberia.Data.Models.Account;
-using Fenberia.Data.Models.Launcher;
 using Fenberia.Data.Models.Login;
-using Fenberia.Data.Validate;
-using Fenberia.Data.StaticValues.Sample;
 
 namespace ElneRex.ViewModels
 {

@@ -1,29 +1,17 @@
 using System;
 using System.ComponentModel;
-using System.ComponentModel.Composition;
 using System.Linq;
-using AutomationPropertyChangedModule;
-using Framework.Wpf.Extensions;
-using Fenberia.Device.Integration;
 using Fenberia.Data;
 using Fenberia.Data.Models;
 using Fenberia.Data.Models.Login;
 using Fenberia.Data.Models.NPData;
-using Fenberia.Web.Httpclient;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
-using Formula.Services.ThirdPartySignIn.TencentQQ.Http;
-using NCLauncher.Sdk.Interfaces;
 using ElneRex.Helpers;
 using NP.Sdk.Core;
 using NP.Sdk.SignIn.Interface.Messages;
-using NP.Sdk.SignIn.Interface.Models;
-using NP.Sdk.PolicyRemindService.Interface.Models;
-using NP.Sdk.DownloadService;
 using AldeNo;
-using Fenberia.Data.Models.ContinuationGame;
 using Newtonsoft.Json.Linq;
-using WindowsNativeUtils;
 
 namespace ElneRex.ViewModels
 {

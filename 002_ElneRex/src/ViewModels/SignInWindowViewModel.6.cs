@@ -4,11 +4,8 @@ using System.Windows.Controls;
 using Fenberia.Data;
 using Fenberia.Data.Models;
 using Fenberia.Data.Models.Login;
-using Fenberia.Data.Models.Platform;
-using Fenberia.Infrastructure.Log;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Threading;
-using ElneRex.Models.Auth;
 
 namespace ElneRex.ViewModels
 {

@@ -4,7 +4,6 @@ using Fenberia.Infrastructure;
 using GalaSoft.MvvmLight.Command;
 using ElneRex.Models;
 using ElneRex.Services;
-using ElneRex.View;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

@@ -4,9 +4,6 @@ using System.Windows;
 using ElneRex.Dialogs;
 using Fenberia.Data;
 using Fenberia.Data.Enums;
-using Fenberia.Services;
-using Fenberia.Services.Logging;
-using ElneRex.Models.ProductConfig;
 using ElneRex.Helpers;
 
 namespace ElneRex.ViewModels

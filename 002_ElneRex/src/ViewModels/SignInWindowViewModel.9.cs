@@ -7,15 +7,11 @@ using System.Windows.Controls;
 
 using Core;
 using Fenberia.Controls;
-using Fenberia.Controls.CustomMessageBox;
 using Fenberia.Data;
 using Fenberia.Data.Models;
 using Fenberia.Data.Models.Login;
 using GalaSoft.MvvmLight.Messaging;
-using L1UpdaterLib;
-using ElneRex.Models.Managers;
 using AldeNo;
-using ElneRex.Utils;
 using Newtonsoft.Json;
 
 namespace ElneRex.ViewModels

@@ -6,8 +6,6 @@ using Fenberia.Data;
 using Fenberia.Data.Models.Login;
 using GalaSoft.MvvmLight.Messaging;
 using ElneRex.Enums;
-using ElneRex.Logger;
-using ElneRex.Managers;
 using ElneRex.Models;
 
 namespace ElneRex.ViewModels

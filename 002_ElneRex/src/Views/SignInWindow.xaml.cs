@@ -10,7 +10,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using ElneRex.ViewModels;
 using AldeNo;
-using CysaNo.Helpers;
 using ElneRex.Helpers;
 
 namespace ElneRex.Views
