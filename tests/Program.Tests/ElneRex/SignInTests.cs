@@ -1,0 +1,155 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Core;
+using ElneRex;
+using ElneRex.Enums;
+using ElneRex.Models;
+using Fenberia.Data;
+using Fenberia.Data.Enums;
+using Fenberia.Data.Models.NPData;
+using Formula.Services.ThirdPartySignIn;
+using Formula.Services.ThirdPartySignIn.Data;
+using Newtonsoft.Json;
+using NP.Sdk;
+using NP.Sdk.Core;
+using Xunit;
+
+namespace Program.Tests.ElneRex
+{
+    /// <summary>The stand-in platform is shared by the process, so these tests do not run in parallel.</summary>
+    [CollectionDefinition("StandInPlatform", DisableParallelization = true)]
+    public class StandInPlatformCollection
+    {
+    }
+
+    [Collection("StandInPlatform")]
+    public class SignInTests : IDisposable
+    {
+        private readonly PlatformAccount account;
+
+        public SignInTests()
+        {
+            StandInPlatform.Clear();
+            account = new PlatformAccount { LoginName = "mia@example.test", Password = "pw-1", UserName = "Mia" };
+            StandInPlatform.AddAccount(account);
+        }
+
+        public void Dispose()
+        {
+            StandInPlatform.Clear();
+        }
+
+        private static ApiGate NewGate() => new ApiGate("ElneRex", null, 0, "hw", "url.txt", "1_6_1_0", 0, "ElneRex", null, null);
+
+        private static NPErrorCode Code(NCPlatformErrorCodes code) => (NPErrorCode)code;
+
+        [Fact]
+        public async Task GoodIdAndPasswordSignIn()
+        {
+            var result = await new NCSAccountValidator().ValidateLoginAccount("mia@example.test", "pw-1", NewGate());
+
+            Assert.Equal(ValidateResultStatus.Success, result.Status);
+            Assert.Equal(SecondaryAuthType.None, result.SecondaryAuthType);
+            Assert.Equal(account.UserId, result.LoginResult.UserId);
+            Assert.Null(result.LoginResult.Error);
+            Assert.True(StandInPlatform.CurrentSession.IsSignedIn);
+        }
+
+        [Fact]
+        public async Task WrongPasswordAndEmptyIdAreRefusedWithTheirErrors()
+        {
+            var validator = new BRILELINAccountValidator();
+
+            var wrongPassword = await validator.ValidateLoginAccount("mia@example.test", "pw-2", NewGate());
+            var emptyId = await validator.ValidateLoginAccount(string.Empty, "pw-1", NewGate());
+
+            Assert.Equal(ValidateResultStatus.Failed, wrongPassword.Status);
+            Assert.Equal(Code(NCPlatformErrorCodes.InvalidPassword), wrongPassword.GetMessage().ErrorCode);
+            Assert.Equal(ValidateResultStatus.Failed, emptyId.Status);
+            Assert.Equal(Code(NCPlatformErrorCodes.AccountNotFound), emptyId.GetMessage().ErrorCode);
+            Assert.Null(StandInPlatform.CurrentSession);
+        }
+
+        [Fact]
+        public async Task BannedAccountIsRefused()
+        {
+            account.Banned = true;
+
+            var result = await new NCTAccountValidator().ValidateLoginAccount("mia@example.test", "pw-1", NewGate());
+
+            Assert.Equal(ValidateResultStatus.Failed, result.Status);
+            Assert.Equal(Code(NCPlatformErrorCodes.AccountIsFreezed), result.GetMessage().ErrorCode);
+            Assert.Null(result.LoginResult.SessionId);
+        }
+
+        [Fact]
+        public async Task AccountNeedingIpCodeGetsOne_OnlyTheRightCodeLetsItIn()
+        {
+            account.NeedsIpAuthCode = true;
+            var gate = NewGate();
+
+            var first = await new NCSAccountValidator().ValidateLoginAccount("mia@example.test", "pw-1", gate);
+            Assert.Equal(SecondaryAuthType.IpAuthCode, first.SecondaryAuthType);
+
+            Assert.Equal(ApiResultStatus.Success, (await gate.SendIpAuthCodeAsync()).Status);
+            string mailed = Assert.Single(account.MailedIpAuthCodes);
+
+            var wrong = await gate.VerifyIpAuthCodeAsync(mailed == "000000" ? "111111" : "000000");
+            Assert.Equal(ApiResultStatus.Failure, wrong.Status);
+            Assert.Equal(SecondaryAuthType.IpAuthCode, (await gate.ValidateAsync()).SecondaryAuthType);
+            Assert.False(StandInPlatform.CurrentSession.IsSignedIn);
+
+            Assert.Equal(ApiResultStatus.Success, (await gate.VerifyIpAuthCodeAsync(mailed)).Status);
+            var after = await gate.ValidateAsync();
+            Assert.Equal(ValidateResultStatus.Success, after.Status);
+            Assert.Equal(SecondaryAuthType.None, after.SecondaryAuthType);
+            Assert.True(StandInPlatform.CurrentSession.IsSignedIn);
+        }
+
+        [Fact]
+        public async Task TokenFromTheCommandLineSignsIn()
+        {
+            account.AuthTokens.Add("cmd-token-7");
+            var args = new[] { "/gameid:L1", "/ExAuthnToken:cmd-token-7" }.ParseToDictionary();
+
+            var result = await new WELNERIOAccountValidator().ValidateTokenLoginAccount(args["ExAuthnToken"], "np", NewGate());
+            var unknown = await new WELNERIOAccountValidator().ValidateTokenLoginAccount("other-token", "np", NewGate());
+
+            Assert.Equal(ValidateResultStatus.Success, result.Status);
+            Assert.Equal(account.UserId, result.LoginResult.UserId);
+            Assert.Equal(ValidateResultStatus.Failed, unknown.Status);
+        }
+
+        [Fact]
+        public async Task ThirdPartyResultMessageCompletesTheSignIn()
+        {
+            account.AuthTokens.Add("google-token-3");
+            using var provider = ThirdPartySignInProvider.Create("app", "http://127.0.0.1/return", ThirdPartyKind.Google, Rectangle.Empty, null, null);
+            var waiting = provider.SignInAsync(CancellationToken.None);
+            Assert.True(ThirdPartySignInProvider.Deliver(ThirdPartyKind.Google, JsonConvert.SerializeObject(new ThirdPartySignInResultParam("google-token-3"))));
+
+            var message = JsonConvert.DeserializeObject<ThirdPartySignInResultParam>((await waiting).OriginalMessageData);
+            var result = await new NCSAccountValidator().ValidateTokenLoginAccount(message.Token, "google", NewGate());
+
+            Assert.Equal(ThirdPartySignInResultKind.Success, message.Result);
+            Assert.Equal(ValidateResultStatus.Success, result.Status);
+            Assert.True(StandInPlatform.CurrentSession.IsSignedIn);
+        }
+
+        [Fact]
+        public void ThirdPartyErrorAndCancelMessagesKeepTheirKind()
+        {
+            var error = JsonConvert.DeserializeObject<ThirdPartySignInResultParam>(JsonConvert.SerializeObject(new ThirdPartySignInResultParam(5, "denied")));
+            var cancel = JsonConvert.DeserializeObject<ThirdPartySignInResultParam>(JsonConvert.SerializeObject(new ThirdPartySignInResultParam()));
+
+            Assert.Equal(ThirdPartySignInResultKind.Failure, error.Result);
+            Assert.Equal(5, error.Error);
+            Assert.Equal("denied", error.ErrorMessage);
+            Assert.Equal(ThirdPartySignInResultKind.Cancel, cancel.Result);
+            Assert.Null(cancel.Token);
+        }
+    }
+}
