@@ -70,12 +70,12 @@ public partial class VerifyIpAuthCodeWindow :
     {
         switch (message.Event)
         {
-            case Message.VerifyIpAuthCodeEvent.StartAntiFraudCodeVerify:
+            case Message.VerifyIpAuthCodeEvent.FormInitialized:
             {
                 this.PPParamResetTimerStart();
                 break;
             }
-            case Message.VerifyIpAuthCodeEvent.RemoveAntiFraudCode:
+            case Message.VerifyIpAuthCodeEvent.AuthCodeError:
             {
                 this.PPParamResetTimerStart();
 

@@ -11,6 +11,7 @@ namespace ElneRex.ViewModels
 	using Formula.Services.ThirdPartySignIn.Data;
 	using GalaSoft.MvvmLight.Messaging;
 	using MvvmDialogs;
+	using ElneRex.Messaging;
 	using ElneRex.Models;
 	using AldeNo;
 	using Newtonsoft.Json;

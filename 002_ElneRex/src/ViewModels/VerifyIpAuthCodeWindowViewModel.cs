@@ -137,9 +137,9 @@ namespace ElneRex.ViewModels
             // submitted against it.
             _IpAuthCodeSent = false;
             this.IpAuthCode = "";
-            Messenger.Default.Send<VerifyIpAuthCodeMessage>(new VerifyIpAuthCodeMessage(VerifyIpAuthCodeMessage.VerifyIpAuthCodeEvent.IpAuthCodeRequested));
+            Messenger.Default.Send<VerifyIpAuthCodeMessage>(new VerifyIpAuthCodeMessage(VerifyIpAuthCodeMessage.VerifyIpAuthCodeEvent.FormInitialized));
 
-            var result = await FenberiaAuthService.Service.SendIpAuthCodeAsync();
+            var result = await Holder1103.Invoke().SendIpAuthCodeAsync();
             switch (result.Status)
             {
                 case ApiResultStatus.Failure:
@@ -194,7 +194,7 @@ namespace ElneRex.ViewModels
             }
 
             _isVerifyingIpAuthCode = true;
-            var result = await FenberiaAuthService.Service.VerifyIpAuthCodeAsync(this.IpAuthCode);
+            var result = await Holder1103.Invoke().VerifyIpAuthCodeAsync(this.IpAuthCode);
             if (result == null)
             {
                 return;
@@ -223,7 +223,7 @@ namespace ElneRex.ViewModels
                         }
 
                         this.NotificationMessage = string.Format("{0} : {1}", message, result.Error.Code);
-                        Messenger.Default.Send<VerifyIpAuthCodeMessage>(new VerifyIpAuthCodeMessage(VerifyIpAuthCodeMessage.VerifyIpAuthCodeEvent.IpAuthCodeFailed));
+                        Messenger.Default.Send<VerifyIpAuthCodeMessage>(new VerifyIpAuthCodeMessage(VerifyIpAuthCodeMessage.VerifyIpAuthCodeEvent.AuthCodeError));
                         break;
                     }
 
@@ -235,7 +235,7 @@ namespace ElneRex.ViewModels
                 default:
                     {
                         AppLogger.Log("OnVerifyIpAuthCode - Success");
-                        this.LoginResult = await FenberiaAuthService.Service.ValidateAsync();
+                        this.LoginResult = await Holder1103.Invoke().ValidateAsync();
 
                         NPResponse err = LoginResult.Error;
                         // The IP is saved only when the user opted in and the validate response's
@@ -259,7 +259,7 @@ namespace ElneRex.ViewModels
 
         private async Task SaveMyIpAsync()
         {
-            var result = await FenberiaAuthService.Service.SaveMyIpAsync();
+            var result = await Holder1103.Invoke().SaveMyIpAsync();
             if (result == null)
             {
                 return;
