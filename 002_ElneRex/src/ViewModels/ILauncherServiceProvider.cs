@@ -20,5 +20,7 @@ namespace ElneRex.ViewModels
 		/// Without needRefresh, a cached list may be returned; a null filter keeps every game.
 		/// </summary>
 		Task<IList<GameGroup>> GetGameGroupAsync(bool needRefresh = false, Predicate<Game> gamefilter = null);
+
+		Task<string> tokenConvert(string sid);
 	}
 }
