@@ -188,7 +188,7 @@ namespace ElneRex.ViewModels
         /// </summary>
         public async Task<ValidateResult> LoginAsync(string loginName, string password)
         {
-            return await AccountValidator.ValidateAccountAsync(loginName, password).ConfigureAwait(true);
+            return await ValidateAsync(loginName, password).ConfigureAwait(true);
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace ElneRex.ViewModels
         /// </summary>
         public async Task<ValidateResult> ResumeLoginAsync()
         {
-            return await AccountValidator.ResumeValidateAccountAsync(false).ConfigureAwait(true);
+            return await ValidateAsync().ConfigureAwait(true);
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace ElneRex.ViewModels
         /// <param name="providerCode">인증 방식</param>
         public async Task<ValidateResult> LoginWithSocialMediaAsync(string authnToken, string providerCode = "np")
         {
-            return await AccountValidator.ValidateAccountWithAuthTokenAsync(authnToken, authProviderCode: providerCode).ConfigureAwait(true);
+            return await CreateAccountValidator().ValidateTokenLoginAccount(authnToken, providerCode, GetApiGate()).ConfigureAwait(true);
         }
 
         /// <summary>
@@ -225,6 +225,14 @@ namespace ElneRex.ViewModels
             service.Kicked -= OnServiceError;
 
             service.Kicked += OnServiceError;
+        }
+
+        /// <summary>
+        /// The platform ended the session (kicked or signed in elsewhere): passed on to the Kicked subscribers.
+        /// </summary>
+        private void OnServiceError(object sender, SessionChangedEventArgs e)
+        {
+            OnKicked(e);
         }
 
         /// <summary>
@@ -263,7 +271,7 @@ namespace ElneRex.ViewModels
         {
             // Continuation may leave the UI thread, unlike the sign-in calls, so the code after
             // this must not touch UI state.
-            await AccountValidator.SignOutAsync(false).ConfigureAwait(false);
+            await GetApiGate().SignOutAsync().ConfigureAwait(false);
 
             NCLogger.Instance.Write(NCLoggingLocation.All, LogLevel.Info, "Sign out is completed successfully", this);
             return true;
