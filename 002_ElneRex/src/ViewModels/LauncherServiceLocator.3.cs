@@ -6,6 +6,7 @@ using Fenberia.Data.AppLanguages;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
 using Fenberia.Infrastructure;
+using ElneRex.Helpers;
 using ElneRex.Properties;
 using AldeNo;
 using NP.Sdk;

@@ -30,6 +30,9 @@ namespace ElneRex.ViewModels
         private SessionChangedHandler kickedHandler;
         private System.Collections.Generic.IList<GameGroup> gameGroups;
 
+        /// <summary>The gate of the current service (built on first use).</summary>
+        private ApiGate ApiGate => GetApiGate();
+
         public LoginResult LoginResult { get; set; }
 
         public ErrorResult LastError { get; set; }
