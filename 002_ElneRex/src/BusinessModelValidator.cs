@@ -1,3 +1,4 @@
+using Core;
 using Fenberia.Data;
 using Fenberia.Data.Models;
 using Fenberia.Data.Models.NPData;
@@ -13,7 +14,7 @@ namespace ElneRex
         {
             if (businessModel == null)
             {
-                CentralLog.Log.Debug($"BusinessModel is null");
+                AldeNo.Logger.Instance.Debug($"BusinessModel is null");
                 return false;
             }
             // Free plans never include a subscription, so no network call is made for them.
@@ -23,11 +24,11 @@ namespace ElneRex
             }
             if (string.IsNullOrEmpty(businessModel.ProductId))
             {
-                CentralLog.Log.Debug($"GetGameSubscriptionAsync");
+                AldeNo.Logger.Instance.Debug($"GetGameSubscriptionAsync");
                 return false;
             }
             // The product lookup runs only for paid plans that name a product.
-            var result = await API.Product.GetGameSubscriptionAsync(businessModel.ProductId);
+            var result = await Holder1103.Invoke().GetGameSubscriptionAsync(businessModel.ProductId);
             int returnCode;
             // A return code of zero or below counts as an active subscription; a missing result or
             // non-numeric code counts as none.
