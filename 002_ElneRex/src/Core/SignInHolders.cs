@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Fenberia.Data;
 using Fenberia.Data.Models.NPData;
@@ -7,16 +9,9 @@ using ElneRex.ViewModels;
 namespace Core
 {
     /// <summary>
-    /// Proxies of the sign-in state kept by LauncherServiceLocator and of validation results.
+    /// Proxies of the sign-in state kept by LauncherServiceLocator and of validation results
+    /// (ValidationHolder is in ValidationHolder.cs).
     /// </summary>
-    internal sealed class ValidationHolder
-    {
-        /// <summary>
-        /// Never assigned, so it stays null: the result when no check ran.
-        /// </summary>
-        internal static ValidateResult Validation;
-    }
-
     internal sealed class ErrorHolder
     {
         /// <summary>
@@ -71,5 +66,28 @@ namespace Core
         {
             return validator.ValidateTokenLoginAccount(authnToken, providerCode, apiGate);
         }
+    }
+    internal sealed class SingletonHolder1193
+    {
+        internal static Task<GetUserProfileResult> Call(LauncherServiceLocator locator)
+        {
+            return locator.GetUserProfileAsync();
+        }
+    }
+
+    internal sealed class InstanceHolder0944
+    {
+        internal static Task<IList<GameGroup>> Call(ILauncherServiceProvider provider, bool needRefresh, Predicate<Game> gameFilter)
+        {
+            return provider.GetGameGroupAsync(needRefresh, gameFilter);
+        }
+    }
+
+    internal sealed class SingletonHolder0892
+    {
+        /// <summary>
+        /// Never assigned, so it stays null: no game filter.
+        /// </summary>
+        internal static Predicate<Game> Filter;
     }
 }
