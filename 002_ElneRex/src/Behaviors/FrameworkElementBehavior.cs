@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
-using CongLib.Ex;
 using ElneRex.Extensions;
-using ElneRex.CLUpdater.Extensions;
 
 namespace ElneRex.Behaviors
 {

@@ -1,7 +1,5 @@
 using ElneRex.Extensions;
-using ElneRex.CLUpdater;
 using ElneRex.Settings;
-using ElneRex.Update;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Web;
 using Fenberia.Data;
 using Fenberia.Data.AppLanguages;
-using Fenberia.Data.Models.XmlGames;
 
 namespace ElneRex.CefHandlers
 {

@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using CefSharp;
 using CefSharp.Structs;
 using ElneRex.CefHandlers;
-using ElneRex.Common;
 
 namespace Core
 {

@@ -1,4 +1,3 @@
-using ElneRex.Utils;
 using System;
 using System.Globalization;
 using System.IO;

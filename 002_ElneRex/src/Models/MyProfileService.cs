@@ -1,12 +1,8 @@
 using CefSharp;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
-using Fenberia.Data.SGA;
 using GalaSoft.MvvmLight;
 using Fenberia.Infrastructure;
-using ElneRex.Launcher;
-using ElneRex.Models.ThirdPartySignIn;
-using QuavaVel.Utility;
 using AldeNo;
 using Newtonsoft.Json;
 using System;

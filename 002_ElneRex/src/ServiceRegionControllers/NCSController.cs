@@ -5,7 +5,6 @@ using System.Collections;
 using ElneRex.ViewModels;
 using Fenberia.Data;
 using Fenberia.Data.Enums;
-using Fenberia.Data.Extensions;
 using Fenberia.Data.Models;
 
 namespace ElneRex.ServiceRegionControllers

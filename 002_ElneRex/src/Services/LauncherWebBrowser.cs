@@ -6,11 +6,8 @@ namespace ElneRex.Services
     using System.Threading.Tasks;
 
     using Fenberia.Data;
-    using Fenberia.Data.Helpers;
     using Fenberia.Data.Models;
 
-    using ElneRex.Common;
-    using ElneRex.Common.Extensions;
 
     #endregion
 

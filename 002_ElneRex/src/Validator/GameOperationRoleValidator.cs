@@ -1,5 +1,4 @@
 using Fenberia.Controls;
-using ElneRex.Rest;
 
 using NPSdk;
 using System;

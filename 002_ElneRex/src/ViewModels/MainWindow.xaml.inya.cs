@@ -7,7 +7,6 @@ using CefSharp;
 using Core;
 using Fenberia.Data;
 using Fenberia.Infrastructure;
-using Fenberia.Infrastructure.Helpers;
 using GameUpdateService.Updaters.Lineage1.Exceptions;
 using MPlayerAgentRemoteNet;
 using ElneRex.CefHandlers;

@@ -4,13 +4,9 @@ namespace ElneRex.ViewModels
     using Fenberia.Controls;
     using Fenberia.Data;
     using Fenberia.Infrastructure;
-    using Fenberia.Models.Clients;
     using NCDeviceNet;
-    using ElneRex.Handlers;
     using ElneRex.Helpers;
     using ElneRex.Models;
-    using ElneRex.Models.Dashboard;
-    using ElneRex.Models.Login;
     using ElneRex.Models.MPlayer;
     using ElneRex.MPlayerAgent;
     using Newtonsoft.Json.Linq;

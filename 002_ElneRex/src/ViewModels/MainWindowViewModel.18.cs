@@ -1,11 +1,7 @@
 using Fenberia.Controls;
 using Fenberia.Data;
-using Fenberia.Data.CM6;
 using Fenberia.Data.Models.NPData;
 using Fenberia.Data.Models;
-using Fenberia.Data.Windows;
-using Fenberia.Infrastructure.Repositories.Fenberia.v1;
-using Fenberia.Infrastructure.Services.Fenberia.v1;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using MvvmDialogs;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using Fenberia.Data;
-using ElneRex.Infrastructure;
 using ElneRex.Models.MPlayer;
 using GameActivitySubscriber = ElneRex.Services.GameActivity.GameActivitySubscriber;
 

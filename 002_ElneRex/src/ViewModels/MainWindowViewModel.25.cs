@@ -9,7 +9,6 @@ using GameInfo;
 using MPlayerAgentRemoteNet;
 using ElneRex.Models.MPlayer;
 using ElneRex.MPlayerAgent;
-using ElneRex.Util;
 
 namespace ElneRex.ViewModels
 {

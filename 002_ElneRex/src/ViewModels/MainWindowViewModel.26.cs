@@ -1,7 +1,6 @@
 using Core;
 using Fenberia.Data;
 using Fenberia.Data.Models.Games;
-using ElneRex.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;

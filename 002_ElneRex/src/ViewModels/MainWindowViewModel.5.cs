@@ -5,7 +5,6 @@ namespace ElneRex.ViewModels
 	using Fenberia.Data;
 	using Fenberia.Data.Models;
 	using ElneRex.Helpers;
-	using ElneRex.Localizer;
 	using System.Linq;
 	using System.Windows;
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Fenberia.Data;
 using Fenberia.Data.Models;
-using Fenberia.Data.Properties;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
@@ -12,7 +11,6 @@ using MPlayerAgentRemoteNet;
 using ElneRex.Messaging;
 using ElneRex.Properties;
 using ElneRex.Utility;
-using ElneRex.ViewModels.Common;
 
 namespace ElneRex.ViewModels
 {

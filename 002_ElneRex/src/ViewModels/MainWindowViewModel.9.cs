@@ -9,7 +9,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Threading;
 using MvvmDialogs;
 using Newtonsoft.Json;
-using ElneRex.Common;
 using Formula.Services.ThirdPartySignIn;
 using L1UpdaterLib;
 using NCDeviceNet;
