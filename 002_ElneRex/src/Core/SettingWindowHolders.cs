@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Microsoft.Win32;
 using Fenberia.Data;
 using Fenberia.Data.AppLanguages;
 using Fenberia.Data.Models;
@@ -20,76 +19,6 @@ namespace Core
         internal static RuntimeTypeHandle GetTypeHandle()
         {
             return typeof(SettingWindowViewModel).TypeHandle;
-        }
-    }
-
-    internal sealed class InstanceHolder1009
-    {
-        internal static string Invoke()
-        {
-            return Environment.ProcessPath;
-        }
-    }
-
-    internal sealed class BriskHarbor2
-    {
-        internal static void Invoke(string name, string value)
-        {
-            using (var key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
-            {
-                key.SetValue(name, value);
-            }
-        }
-    }
-
-    internal sealed class InstanceHolder1004
-    {
-        internal static void Invoke(string name)
-        {
-            using (var key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true))
-            {
-                key?.DeleteValue(name, false);
-            }
-        }
-    }
-
-    internal sealed class InstanceHolder1117
-    {
-        internal static int Invoke(string value)
-        {
-            return int.Parse(value);
-        }
-    }
-
-    internal sealed class StaticHolder1062
-    {
-        internal static string Call(CommonData data)
-        {
-            return data.Code;
-        }
-    }
-
-    internal sealed class InstanceHolder044
-    {
-        internal static string Call(CommonData data)
-        {
-            return data.Code;
-        }
-    }
-
-    internal sealed class InstanceHolder027
-    {
-        internal static int Call(CommonData data)
-        {
-            return int.Parse(data.Code);
-        }
-    }
-
-    internal sealed class InstanceHolder0684
-    {
-        internal static CommonData Call(IList<CommonData> items, int index)
-        {
-            return items.ElementAt(index);
         }
     }
 
@@ -111,7 +40,6 @@ namespace Core
     internal sealed class Holder1082 { internal static void Invoke(int value) { AppSettings.TrayMode = value; } }
     internal sealed class EagerGarden { internal static int Invoke() { return AppSettings.NotAskAnymore; } }
     internal sealed class InstanceHolder0973 { internal static void Invoke(int value) { AppSettings.NotAskAnymore = value; } }
-    internal sealed class InstanceHolder1302 { internal static bool Invoke(int value) { return value != 0; } }
     internal sealed class SingletonHolder0302 { internal static void Invoke(int value) { AppSettings.StateAfterGameStart = value; } }
     internal sealed class Holder23 { internal static void Invoke(int value) { AppSettings.StateAfterGameEnd = value; } }
     internal sealed class IvoryEngine { internal static void Invoke(string value) { AppSettings.DownloadPath = value; } }
