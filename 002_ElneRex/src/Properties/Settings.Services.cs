@@ -1,7 +1,7 @@
 namespace ElneRex.Properties
 {
     /// <summary>
-    /// Settings whose values are whole objects; they are kept in the user's config as XML.
+    /// The sign-in gate, kept in the user's config as XML.
     /// </summary>
     public sealed partial class Settings
     {
@@ -11,14 +11,6 @@ namespace ElneRex.Properties
         {
             get { return ((global::Core.ApiGate)(this["ApiGate"])); }
             set { this["ApiGate"] = value; }
-        }
-
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.SettingsSerializeAs(global::System.Configuration.SettingsSerializeAs.Xml)]
-        public global::Fenberia.Data.Launcher Launcher
-        {
-            get { return ((global::Fenberia.Data.Launcher)(this["Launcher"])); }
-            set { this["Launcher"] = value; }
         }
     }
 }
