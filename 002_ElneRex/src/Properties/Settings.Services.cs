@@ -1,16 +1,16 @@
 namespace ElneRex.Properties
 {
-    /// <summary>
-    /// The sign-in gate, kept in the user's config as XML.
-    /// </summary>
     public sealed partial class Settings
     {
-        [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.SettingsSerializeAs(global::System.Configuration.SettingsSerializeAs.Xml)]
+        private global::Core.ApiGate apiGate;
+
+        /// <summary>
+        /// The shared sign-in gate, built once from these settings with the same arguments
+        /// LauncherServiceLocator gives its own gate.
+        /// </summary>
         public global::Core.ApiGate ApiGate
         {
-            get { return ((global::Core.ApiGate)(this["ApiGate"])); }
-            set { this["ApiGate"] = value; }
+            get { return apiGate ?? (apiGate = new global::Core.ApiGate(Name, Region, 0, string.Empty, string.Empty, "1_6_1_0", 0, "ElneRex", DefaultVesion, null)); }
         }
     }
 }
