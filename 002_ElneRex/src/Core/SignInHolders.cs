@@ -3,30 +3,15 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Fenberia.Data;
 using Fenberia.Data.Models.NPData;
+using NP.Sdk.Core;
 using ElneRex;
 using ElneRex.ViewModels;
 
 namespace Core
 {
     /// <summary>
-    /// Proxies of the sign-in state kept by LauncherServiceLocator and of validation results.
+    /// Proxies of the sign-in state kept by LauncherServiceLocator.
     /// </summary>
-    internal sealed class ValidationHolder
-    {
-        /// <summary>
-        /// Never assigned, so it stays null: the result when no check ran.
-        /// </summary>
-        internal static ValidateResult Validation;
-    }
-
-    internal sealed class ErrorHolder
-    {
-        /// <summary>
-        /// Never assigned, so it stays null: "no error".
-        /// </summary>
-        internal static ErrorResult Error;
-    }
-
     internal sealed class InstanceHolder912
     {
         internal static void Invoke(LauncherServiceLocator locator, LoginResult loginResult)
@@ -37,33 +22,9 @@ namespace Core
 
     internal sealed class KeenIngot
     {
-        internal static void Invoke(LauncherServiceLocator locator, ErrorResult error)
+        internal static void Invoke(LauncherServiceLocator locator, NPResponse error)
         {
             locator.LastError = error;
-        }
-    }
-
-    internal sealed class InstanceHolder128
-    {
-        internal static ValidateResultStatus Get(ValidateResult result)
-        {
-            return result.Status;
-        }
-    }
-
-    internal sealed class Lanterner
-    {
-        internal static ErrorResult Get(ValidateResult result)
-        {
-            return result.Error;
-        }
-    }
-
-    internal sealed class Sluicer
-    {
-        internal static LoginResult Get(ValidateResult result)
-        {
-            return result.LoginResult;
         }
     }
 
