@@ -85,44 +85,4 @@ namespace Core
             return manager.ShowNoLastSelectedGameIdConfirmAsync();
         }
     }
-
-    internal sealed class SingletonHolder1142
-    {
-        internal static string Call(GameWork work)
-        {
-            return work.GameId;
-        }
-    }
-
-    internal sealed class InstanceHolder0897
-    {
-        internal static IEnumerable<UpdaterStatus> Call(GameWork work)
-        {
-            return work.UpdaterStatusList;
-        }
-    }
-
-    internal sealed class DuskyHarbor2
-    {
-        internal static void Call(GameWork work, UpdaterStatus[] statuses)
-        {
-            work.UpdaterStatusList = statuses;
-        }
-    }
-
-    internal sealed class Holder07
-    {
-        internal static GameWork Invoke()
-        {
-            return new GameWork();
-        }
-    }
-
-    internal sealed class UpdaterStatusArrayFactory
-    {
-        internal static UpdaterStatus[] CreateArray(int length)
-        {
-            return new UpdaterStatus[length];
-        }
-    }
 }

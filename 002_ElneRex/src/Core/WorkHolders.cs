@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using Fenberia.Data;
+using Fenberia.Data.Models.Games;
+
+namespace Core
+{
+    /// <summary>
+    /// Proxies of a game work's fields.
+    /// </summary>
+    internal sealed class SingletonHolder1142
+    {
+        internal static string Call(GameWork work)
+        {
+            return work.InstalledGame?.GameId;
+        }
+    }
+
+    internal sealed class InstanceHolder0897
+    {
+        internal static IEnumerable<UpdaterStatus> Call(GameWork work)
+        {
+            return work.Statuses;
+        }
+    }
+
+    internal sealed class DuskyHarbor2
+    {
+        internal static void Call(GameWork work, UpdaterStatus[] statuses)
+        {
+            work.Statuses = statuses;
+        }
+    }
+
+    internal sealed class Holder07
+    {
+        internal static GameWork Invoke()
+        {
+            return new GameWork();
+        }
+    }
+
+    internal sealed class UpdaterStatusArrayFactory
+    {
+        internal static UpdaterStatus[] CreateArray(int length)
+        {
+            return new UpdaterStatus[length];
+        }
+    }
+}
