@@ -1,7 +1,5 @@
 using Fenberia.Data;
 using GalaSoft.MvvmLight.Messaging;
-using ElneRex.Launcher;
-using ElneRex.Logger;
 using System;
 using System.Globalization;
 using System.Windows;
@@ -83,10 +81,14 @@ namespace ElneRex
             // A null argument leaves every property unchanged, so the string properties stay null
             // rather than taking the defaults below.
             if (e == null) return;
+            ParseCommandLine(e.Args);
+        }
 
+        public void ParseCommandLine(string[] commandLine)
+        {
             // Every option is optional: when a key is missing, its property is set to the matching
             // default, so calling Parse again resets options absent from the new arguments.
-            var args = e.ParseToDictionary();
+            var args = commandLine.ParseToDictionary();
 
             if (args.TryGetValue("GameId", out var v1)) GameId = v1; else GameId = DEFAULT_GAMEID;
             if (args.TryGetValue("LauncherId", out var v2)) LauncherId = v2; else LauncherId = DEFAULT_LAUNCHERID;
@@ -101,7 +103,7 @@ namespace ElneRex
             // Only ServiceRegion is upper-cased; "us" is stored as "US", matching the form of its
             // default. ToUpper uses the current culture.
             if (args.TryGetValue("ServiceRegion", out var v11)) ServiceRegion = v11.ToUpper(); else ServiceRegion = DEFAULT_SERVICE_REGION;
-            if (args.TryGetValue("Language", out var v12)) Language = v12; else Language = DEFAULT_LANGUAGE;
+            if (args.TryGetValue("TextLanguage", out var v12)) Language = v12; else Language = DEFAULT_LANGUAGE;
             if (args.TryGetValue("SessKey", out var v13)) SessKey = v13; else SessKey = DEFAULT_SESSKEY;
 
             if (args.TryGetValue("AdminMode", out var v14)) AdminMode = ConvertYesNoToBool(v14); else AdminMode = DEFAULT_ADMINMODE;
@@ -150,7 +152,7 @@ namespace ElneRex
 
             if (args.TryGetValue("SkipSelfUpdateOnStartup", out var v16)) SkipSelfUpdateOnStartup = ConvertYesNoToBool(v16); else SkipSelfUpdateOnStartup = DEFAULT_SKIP_SELF_UPDATE_ON_STARTUP;
             if (args.TryGetValue("EnableLog", out var v17)) EnableLog = ConvertYesNoToBool(v17); else EnableLog = DEFAULT_ENABLE_LOG;
-            if (args.TryGetValue("AutoExitAfterUpdate", out var v32)) AutoExitAfterUpdate = ConvertYesNoToBool(v32); else AutoExitAfterUpdate = DEFAULT_AUTO_EXIT_AFTER_UPDATE;
+            if (args.TryGetValue("ExitAfterUpdate", out var v32)) AutoExitAfterUpdate = ConvertYesNoToBool(v32); else AutoExitAfterUpdate = DEFAULT_AUTO_EXIT_AFTER_UPDATE;
 
             var globalVersion = DEFAULT_GLOBAL_VERSION;
             if (args.TryGetValue("GlobalVersion", out var v26)) 
