@@ -58,7 +58,7 @@ namespace ElneRex.Behaviors
         protected override void OnAttached()
         {
             // In the designer no handler is attached, so key presses do nothing there.
-            if (DependencyPropertyExt.IsInDesignMode(this))
+            if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(this))
             {
                 return;
             }

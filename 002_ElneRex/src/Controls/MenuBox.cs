@@ -115,7 +115,7 @@ namespace ElneRex.Controls
         protected virtual void OnButtonClickedEvent(IMenuItem clickedItem)
         {
             var e = new ButtonClickedEventArg();
-            e.Item = clickedItem;
+            e.ClickedMenuItem = clickedItem;
             ButtonClickedEvent?.Invoke(this, e);
         }
 
