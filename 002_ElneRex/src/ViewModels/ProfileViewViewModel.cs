@@ -78,7 +78,7 @@ namespace ElneRex.ViewModels
             {
                 OpenPopupCommand = new AsyncRelayCommand<ProfileUriInfo>(BrowserOpenCallback);
 
-                _myProfileService = MyProfileServiceFactory.Create(ServiceRegion);
+                _myProfileService = MyProfileProvider.Create(ServiceRegion);
             }
         }
 
@@ -86,7 +86,7 @@ namespace ElneRex.ViewModels
         {
             // Runs both from OnLoaded and from LauncherReady, so the profile may be fetched twice;
             // the later result wins.
-            MyProfile = await _myProfileService.GetProfile();
+            MyProfile = await _myProfileService.GetMyProfile();
         }
         #endregion
 
