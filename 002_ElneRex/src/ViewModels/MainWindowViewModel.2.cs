@@ -87,6 +87,26 @@ namespace ElneRex.ViewModels
             set => tooltipClickedCommand = value;
         }
 
+        public ICommand RefreshCommand { get; private set; }
+
+        public ICommand InitializeCommand { get; private set; }
+
+        public ICommand RestoreWindowStateCommand { get; private set; }
+
+        public ICommand ToggleWindowStateCommand { get; private set; }
+
+        public ICommand SaveCommand { get; private set; }
+
+        public ICommand SelectFirstMenuItemCommand { get; private set; }
+
+        public ICommand GameSelectionChangedCommand { get; private set; }
+
+        public ICommand BuffToonCommand { get; private set; }
+
+        public ICommand RefreshRequestedCommand { get; private set; }
+
+        public ICommand GameGroupChangedCommand { get; private set; }
+
         /// <summary>
         /// Reports why the selected game cannot start, checked in order: an uninstalled game gives
         /// NotInstalled before the updater state is looked at. Only the checking and patching
@@ -147,14 +167,14 @@ namespace ElneRex.ViewModels
             RestoreWindowStateCommand = new RelayCommand(SetWindowStateFromSettings);
             ToggleWindowStateCommand = new RelayCommand(ToggleWindowState);
             SaveCommand = new RelayCommand<bool>(SaveAsync);
-            CloseCommand = new RelayCommand(InitializeAsync);
-            MenuItemCommand = new RelayCommand<object>(HandleMenuItemInvoked);
+            CloseCommand = new RelayCommand(() => CheckAndCloseAsync(false));
+            MenuItemClickedCommand = new RelayCommand<object>(HandleMenuItemInvoked);
             SelectFirstMenuItemCommand = new RelayCommand(SelectFirstMenuItem);
-            RefreshBrowserCommand = new RelayCommand(RefreshBrowser);
+            RefreshWebCommand = new RelayCommand(RefreshBrowser);
             // Back and forward pass CanGoBack and CanGoForward, so each button is enabled only
             // when its check returns true.
-            BackCommand = new RelayCommand(GoBack, CanGoBack);
-            ForwardCommand = new RelayCommand(GoForward, CanGoForward);
+            GoBackCommand = new RelayCommand(GoBack, CanGoBack);
+            GoForwardCommand = new RelayCommand(GoForward, CanGoForward);
             GameSelectionChangedCommand = new RelayCommand(RefreshGameSelectionState);
             BuffToonCommand = new RelayCommand(RefreshBuffToonState);
             RefreshRequestedCommand = new AsyncRelayCommand(OnRefreshRequestedAsync);

@@ -98,12 +98,6 @@ namespace ElneRex.ViewModels
             WindowSizeWidth = 1920.0;
         }
 
-        private async void RefreshAsync()
-        {
-            this.IsWindowFocused = true;
-            await this.CloseAsync();
-        }
-
         private async void SaveAsync(bool isUseNcStarter = false)
         {
             // A false result from Start(0) is when the loading animation starts. End is called

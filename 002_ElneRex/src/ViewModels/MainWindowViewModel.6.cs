@@ -38,7 +38,7 @@ namespace ElneRex.ViewModels
             if (!Task.Run(NavigateAsync).Wait(TimeSpan.FromSeconds(10))) throw new InvalidOperationException("The default runtime is out of order.");
             // Each command is published as a name/command pair; receivers match on the key string,
             // so renaming a key breaks the binding on the receiving side.
-            this.Send(new KeyValuePair<string, ICommand>("OpenTermsOfServicePopup", new RelayCommand(RefreshAsync)));
+            this.Send(new KeyValuePair<string, ICommand>("OpenTermsOfServicePopup", new RelayCommand(() => RefreshAsync())));
             this.Send(new KeyValuePair<string, ICommand>("ManualSoundCommand", new RelayCommand(GetRefreshAction(), CanUpdate)));
             this.Send(new KeyValuePair<string, ICommand>("ManualSoundStopCommand", new RelayCommand(GetRetryAction(), IsWindowMaximized)));
             this.Send(new KeyValuePair<string, ICommand>("SimpleRegisterCommand", new RelayCommand(InitializeAsync2, CanExecuteCommand)));
