@@ -88,7 +88,7 @@ namespace ElneRex.ViewModels
             }
 
             this.WebBrowser.LoadError -= this.OnLoadErrorAsync;
-            ((IWebBrowser)this.WebBrowser.Browser).FrameLoadEnd -= this.OnFrameLoadEnd;
+            ((IWebBrowser)this.WebBrowser).FrameLoadEnd -= this.OnFrameLoadEnd;
             this.WebBrowser.LoadingStateChanged -= this.OnLoadingStateChanged;
         }
 
