@@ -2,6 +2,8 @@ using System.Windows;
 using Fenberia.Data;
 using Fenberia.Data.Models.Games;
 using ElneRex.Helpers;
+using ElneRex.Models.MPlayer;
+using ElneRex.MPlayerAgent;
 using ElneRex.ViewModels;
 
 namespace Core
@@ -24,4 +26,6 @@ namespace Core
     internal sealed class InstanceHolder1067 { internal static Game Call(GameGroup group) { return group.SelectedGame; } }
     internal sealed class DefaultHolder125 { internal static NcStreamerRemoteManager Invoke() { return NcStreamerRemoteManager.Instance; } }
     internal sealed class InstanceHolder77 { internal static bool Call(NcStreamerRemoteManager manager) { return manager.IsConnected; } }
+    internal sealed class Holder1353 { internal static MPlayerAgentManager Invoke() { return MPlayerAgentManager.Instance; } }
+    internal sealed class InstanceHolder1172 { internal static void Call(MPlayerAgentManager manager, StartGameResponseCodes code) { manager.StartGameResponseCode = code; } }
 }
