@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using ElneRex;
 using Fenberia.Data;
 using GalaSoft.MvvmLight.Messaging;
@@ -42,8 +43,7 @@ namespace Program.Tests.ElneRex
 
             Assert.Equal(-1, AppArgs.Instance.ChannelGroupIndex);
             Assert.Equal("L2", AppArgs.Instance.GameId);
-            Assert.Single(warnings);
-            Assert.Contains("ChannelGroupIndex", warnings[0]);
+            Assert.Equal(new[] { "Invalid value (two) is passed to the ChannelGroupIndex option." }, warnings.Where(w => w.EndsWith(" option.")));
         }
 
         [Fact]
