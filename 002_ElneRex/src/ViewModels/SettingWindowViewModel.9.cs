@@ -5,9 +5,6 @@ using Fenberia.Controls;
 using Fenberia.Data;
 using Fenberia.Data.Models;
 using Fenberia.Infrastructure;
-using Fenberia.Infrastructure.Extensions;
-using ElneRex.Common;
-using ElneRex.Resources.Strings;
 using AldeNo;
 using Newtonsoft.Json;
 
@@ -21,10 +18,10 @@ namespace ElneRex.ViewModels
         /// </summary>
         private async void OnExitButtonBackgroundClicked()
         {
-            string message = (string)Strings.Current.dialog_close_details;
-            string header = (string)Strings.Current.header_close;
-            string detail = (string)Strings.Current.dialog_message_withGame;
-            var dlg = await DialogCreator.CreateConfirmWindow(message, header, detail, true, false, false);
+            string message = (string)LocalizationManager.Strings.dialog_close_details;
+            string header = (string)LocalizationManager.Strings.header_close;
+            string detail = (string)LocalizationManager.Strings.dialog_message_withGame;
+            var dlg = await ConfirmWindow.ShowAsync(message, header, detail, true, false, false);
             // Any result other than Yes or No falls through with no change and no log entry.
             switch (dlg) {
                 case ConfirmWindowResult.Yes:

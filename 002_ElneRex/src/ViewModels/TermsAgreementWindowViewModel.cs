@@ -1,11 +1,8 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Fenberia.Data;
-using Fenberia.Launcher.Common.Properties;
-using ElneRex.Models.Login;
-using ElneRex.Service;
+using ElneRex.Helpers;
 using Newtonsoft.Json;
-using NP.Service;
 using System;
 using System.IO;
 using System.Windows;
@@ -13,7 +10,6 @@ using System.Windows.Input;
 
 
 using Microsoft.ApplicationInsights.DataContracts;
-using NP.Sdk.Model.Response.RestApis.V2.Game;
 using System.Windows.Documents;
 
 namespace ElneRex.ViewModels
@@ -105,16 +101,16 @@ namespace ElneRex.ViewModels
 
         protected override void OnLoaded()
         {
-            string languageCode = LauncherService.Instance.Configuration.LanguageCode;
+            string languageCode = LocalizationManager.LanguageCode;
 
             // Documents are read from Terms\<language code>\ under the current working directory,
             // not the executable's folder, so launching from another directory changes the path.
             string termsAgreementPath = Path.Combine(Environment.CurrentDirectory, string.Concat("Terms\\", languageCode, "\\TermsAgreement.xaml"));
-            LogService.Instance.Debug(string.Concat("Agreement document path : ", termsAgreementPath));
+            AldeNo.Logger.Instance.Debug(string.Concat("Agreement document path : ", termsAgreementPath));
             TermsAgreementDocument = FlowDocumentHelper.Load(termsAgreementPath, null);
 
             string personalAgreementPath = Path.Combine(Environment.CurrentDirectory, string.Concat("Terms\\", languageCode, "\\PersonalAgreement.xaml"));
-            LogService.Instance.Debug(string.Concat("Agreement document path : ", personalAgreementPath));
+            AldeNo.Logger.Instance.Debug(string.Concat("Agreement document path : ", personalAgreementPath));
             PersonalAgreementDocument = FlowDocumentHelper.Load(personalAgreementPath, null);
         }
 
