@@ -1,9 +1,9 @@
-// Stand-in for the NCDevice capture library: the broadcast quality choice that the launcher's
-// settings store as a number.
+// Stand-in for NCDevice (streaming-device library): the broadcasting quality the launcher saves as
+// its default (AppSettings.BroadcastingQuality).
 namespace NCDevice
 {
     public enum Quality
     {
-        VBR1080P_2500
+        VBR1080P_2500,
     }
 }

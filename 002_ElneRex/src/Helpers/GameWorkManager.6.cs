@@ -6,22 +6,12 @@ using ElneRex;
 using Fenberia.Data;
 using Fenberia.Data.Models.Games;
 using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Messaging;
 using GameUpdateService;
-using Fenberia.Data.GameLaunch;
-using Fenberia.Data.Repositories.Interfaces;
-using Fenberia.Data.Servers;
 using Microsoft.ApplicationInsights;
-using ElneRex.Models.GameIntegration;
 using AldeNo;
-using ElneRex.Modules.Support;
 using ElneRex.Services;
-using ElneRex.Services.Common;
-using ElneRex.Services.GameClient;
-using ElneRex.Services.UserAct;
 using ElneRex.Helpers;
-using ElneRex.Services.RedChase;
-using ElneRex.ViewModel.Modals;
-using Fenberia.Data.Models.Games.Configuration;
 
 
 namespace ElneRex.Helpers
@@ -32,7 +22,7 @@ namespace ElneRex.Helpers
 
         public async Task PauseGameWorkAsync(string gameId, bool skipNotify)
         {
-            var work = GameWorkList.FirstOrDefault(d => d.GameId == gameId);
+            var work = GameWorks.FirstOrDefault(d => d.GameProductId == gameId);
 
             if (work == null)
             {
@@ -41,7 +31,7 @@ namespace ElneRex.Helpers
 
             // Pausing also discards the job's progress, so the next report has no stale figures.
             LogWorkState("");
-            await work.Updater.PauseAsync();
+            await work.Updater.PauseCurrentActionAsync();
             work.ClearProgress();
 
             if (!skipNotify)
@@ -52,14 +42,14 @@ namespace ElneRex.Helpers
 
         public async Task CancelGameWorkAsync(string gameId, bool skipNotify)
         {
-            var work = GameWorkList.FirstOrDefault(d => d.GameId == gameId);
+            var work = GameWorks.FirstOrDefault(d => d.GameProductId == gameId);
 
             if (work == null)
             {
                 return;
             }
 
-            await work.Updater.CancelAsync();
+            await work.Updater.CancelCurrentActionAsync();
 
             if (!skipNotify)
             {
@@ -71,7 +61,7 @@ namespace ElneRex.Helpers
         {
             // Jobs are matched by updater instance, so a status change from an updater no longer
             // in the list is ignored.
-            var work = GameWorkList.FirstOrDefault(d => object.Equals(d.Updater, sender));
+            var work = GameWorks.FirstOrDefault(d => object.Equals(d.Updater, sender));
 
             if (work == null)
             {
@@ -81,23 +71,34 @@ namespace ElneRex.Helpers
             // The job is finished once the current step is the last in the list, or the updater
             // has failed or been canceled; in each case the outcome is reported instead of
             // starting another step.
-            if (work.CurrentStatus == work.UpdaterStatusList.Last()
-                || work.Updater.State == UpdaterState.Failed
-                || work.Updater.State == UpdaterState.Canceled)
+            if (work.Status == work.Statuses.Last()
+                || work.Updater.SubStatus == UpdaterSubStatus.ErrorOccurred
+                || work.Updater.SubStatus == UpdaterSubStatus.Cancelled)
             {
-                ProcessMessageAsync(work.GameId);
+                ProcessMessageAsync(work.GameProductId);
                 return;
             }
 
             // The step list is rebuilt without the current step, so the list always begins with
             // the next one. With steps A, B, C and current A, the list becomes B, C and B is the
             // new current step.
-            var statusList = work.UpdaterStatusList.ToList();
-            statusList.Remove(work.CurrentStatus);
-            work.UpdaterStatusList = statusList;
-            work.CurrentStatus = work.UpdaterStatusList.FirstOrDefault();
+            var statusList = work.Statuses.ToList();
+            statusList.Remove(work.Status);
+            work.Statuses = statusList;
+            work.Status = work.Statuses.FirstOrDefault();
 
             await StartGameWorkAsync(work);
+        }
+
+        /// <summary>
+        /// Tells the views that a job's state changed (paused, cancelled, finished): the same
+        /// "GameWorkUpdated" message a started job sends.
+        /// </summary>
+        private Task ProcessMessageAsync(string gameId)
+        {
+            LogWorkState(gameId);
+            Messenger.Default.Send("GameWorkUpdated");
+            return Task.CompletedTask;
         }
 
         #endregion

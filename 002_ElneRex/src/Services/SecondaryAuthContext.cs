@@ -5,7 +5,7 @@ namespace ElneRex.Services
     using System;
     using System.Collections.Generic;
 
-    using Fenberia.Data.Annotations;
+    using JetBrains.Annotations;
     using Fenberia.Data.Enums;
 
     #endregion
@@ -31,6 +31,16 @@ namespace ElneRex.Services
         /// Gets session id for secondary authentication service.
         /// </summary>
         public string SessionId => _sessionId;
+
+        /// <summary>
+        /// Platform user the session belongs to; a device approval is sent for this user.
+        /// </summary>
+        public string UserId { get; set; }
+
+        /// <summary>
+        /// True when the user signed in with a saved password.
+        /// </summary>
+        public bool IsPasswordSave { get; set; }
 
         public SecondaryAuthType CurrentAuth
         {

@@ -1,6 +1,5 @@
 using Fenberia.Controls;
 
-using NPSdk;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
