@@ -42,7 +42,7 @@ namespace ElneRex.Controls
             // A null or empty title collapses the caption so it takes no space.
             TitleBlock.Visibility = string.IsNullOrEmpty( Title ) ? Visibility.Collapsed : Visibility.Visible;
 
-            dynamic localized = LocalizedStrings.Instance[Title];
+            dynamic localized = LocalizationManager.GetString(Title);
             // When no localized text is found, the raw title is shown as its own caption.
             TitleBlock.Text = string.IsNullOrEmpty( localized ) ? Title : localized;
         }
