@@ -1,18 +1,12 @@
 using CefSharp;
-using Fenberia.Extensions;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using GameLogic;
-using CysaNoCommon;
-using CysaNoCommon.IPC;
 using ElneRex.Controls;
 using ElneRex.Extensions;
 using ElneRex.Models;
-using ElneRex.UserControls;
 using ElneRex.Utility;
 using AldeNo;
-using NP.Sdk.Account;
 using NP.Sdk.License;
 using System;
 using System.Linq;
@@ -102,12 +96,6 @@ namespace ElneRex.ViewModels
         {
             WindowSizeHeight = 1080.0;
             WindowSizeWidth = 1920.0;
-        }
-
-        private async void RefreshAsync()
-        {
-            this.IsWindowFocused = true;
-            await this.CloseAsync();
         }
 
         private async void SaveAsync(bool isUseNcStarter = false)
