@@ -1,26 +1,17 @@
 using Fenberia.Data;
 using Fenberia.Data.Models.NPData;
-using NP.Sdk.Core;
 
 namespace Core
 {
     /// <summary>
-    /// Proxies of a sign-in validation result's parts.
+    /// Proxies of a sign-in validation result's parts and of the empty error.
     /// </summary>
-    internal sealed class ValidationHolder
-    {
-        /// <summary>
-        /// Never assigned, so it stays null: the result when no check ran.
-        /// </summary>
-        internal static ValidateResult Validation;
-    }
-
     internal sealed class ErrorHolder
     {
         /// <summary>
         /// Never assigned, so it stays null: "no error".
         /// </summary>
-        internal static NPResponse Error;
+        internal static ErrorResult Error;
     }
 
     internal sealed class InstanceHolder128
@@ -33,9 +24,9 @@ namespace Core
 
     internal sealed class Lanterner
     {
-        internal static NPResponse Get(ValidateResult result)
+        internal static ErrorResult Get(ValidateResult result)
         {
-            return result.Error;
+            return result.ErrorResult;
         }
     }
 
