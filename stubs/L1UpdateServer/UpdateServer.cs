@@ -14,7 +14,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace L1UpdateServer
 {
@@ -44,7 +44,9 @@ namespace L1UpdateServer
             m_listener = new TcpListener(IPAddress.Loopback, port);
             m_listener.Start();
             Port = ((IPEndPoint)m_listener.LocalEndpoint).Port;
-            Task.Run(AcceptLoop);
+            // Own threads, not the thread pool: the client gives up after a 3 s receive timeout,
+            // and a pool busy with blocking work elsewhere could start the reply later than that.
+            new Thread(AcceptLoop) { IsBackground = true }.Start();
             return Port;
         }
 
@@ -53,20 +55,20 @@ namespace L1UpdateServer
             m_listener?.Stop();
         }
 
-        private async Task AcceptLoop()
+        private void AcceptLoop()
         {
             while (true)
             {
                 TcpClient client;
                 try
                 {
-                    client = await m_listener.AcceptTcpClientAsync();
+                    client = m_listener.AcceptTcpClient();
                 }
                 catch (Exception)
                 {
                     return;
                 }
-                _ = Task.Run(() => Serve(client));
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
 

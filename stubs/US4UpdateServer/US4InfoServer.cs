@@ -9,7 +9,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using System.Threading.Tasks;
 using UpdateServerToWelvelioLauncher;
 using WelvelioLauncherToUpdateServer;
 
@@ -43,25 +42,27 @@ namespace US4UpdateServer
             _Listener = new TcpListener(IPAddress.Loopback, port);
             _Listener.Start();
             Port = ((IPEndPoint)_Listener.LocalEndpoint).Port;
-            Task.Run(AcceptLoop);
+            // Own threads, not the thread pool, so a pool busy with blocking work elsewhere
+            // doesn't hold the answers back.
+            new Thread(AcceptLoop) { IsBackground = true }.Start();
         }
 
         public int Port { get; }
 
-        private async Task AcceptLoop()
+        private void AcceptLoop()
         {
             while (!_Stop.IsCancellationRequested)
             {
                 TcpClient client;
                 try
                 {
-                    client = await _Listener.AcceptTcpClientAsync(_Stop.Token);
+                    client = _Listener.AcceptTcpClient();
                 }
                 catch (Exception)
                 {
                     return;
                 }
-                _ = Task.Run(() => Serve(client));
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
 
