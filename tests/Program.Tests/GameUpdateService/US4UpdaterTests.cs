@@ -128,7 +128,9 @@ namespace Program.Tests.GameUpdateService
             using var repo = new US4Repository();
             var big = new Dictionary<string, string>(Version1) { ["big.bin"] = string.Concat(Enumerable.Range(0, 20000).Select(i => i.ToString("x5"))) };
             repo.Publish(1, big);
-            repo.Repository.ChunkDelay = System.TimeSpan.FromMilliseconds(20);
+            // Each chunk is held back long enough that the download is still running when Stop comes,
+            // however late the loaded machine runs the handler; Stop cancels the waiting read.
+            repo.Repository.ChunkDelay = System.TimeSpan.FromSeconds(30);
             var game = await repo.GetGameAsync();
 
             var run = await repo.RunAsync(game, (updater, current) => Task.Run(async () =>
