@@ -14,5 +14,9 @@ namespace Fenberia.Data
         public Exception ExceptionInfo { get; set; }
         public string ActivityId { get; set; }
         public Game Game { get; set; }
+        public long UserId { get; set; }
+        public string Info { get; set; }
+        public string Reason { get; set; }
+        public UpdaterStatus UpdaterStatus { get; set; }
     }
 }

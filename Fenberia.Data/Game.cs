@@ -19,5 +19,16 @@ namespace Fenberia.Data
         /// Other "key\value" registry paths under which an existing install may be registered.
         /// </summary>
         public IList<string> AlternativeRegistrySubKeys { get; set; }
+
+        /// <summary>
+        /// The L1 update server the game is updated from; null for a game the US4 updater serves.
+        /// </summary>
+        public Enums.L1UpdateServerNetwork? L1UpdateServerNetwork { get; set; }
+
+        /// <summary>False while the game may not be started (maintenance, service stopped).</summary>
+        public bool CanRun => ExeEnableFlag != 0;
+
+        /// <summary>The code activity logs name the game by.</summary>
+        public string GetCode() => GameId;
     }
 }

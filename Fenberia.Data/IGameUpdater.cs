@@ -66,5 +66,7 @@ namespace Fenberia.Data
         Task StandbyGameAsync();
         Task RunGameWorkAsync(UpdaterStatus todoStatus);
         bool NeedsLanguagePackageUpdateAsync();
+        Task ReportStepAsync(UpdaterStatus status);
+        void Retry();
     }
 }

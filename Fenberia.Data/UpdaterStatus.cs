@@ -13,6 +13,10 @@ namespace Fenberia.Data
         FileChecking,
         Cancelling,
         Standby,
-        End
+        End,
+        Idle,
+        Start,
+        Waitting,
+        Paused
     }
 }

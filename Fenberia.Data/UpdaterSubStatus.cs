@@ -28,6 +28,22 @@ namespace Fenberia.Data
         Interrupted,
         InstallError,
         FileCheckError,
-        ErrorOccurred
+        ErrorOccurred,
+        Error,
+        Hang,
+        Connecting,
+        FileDownloading,
+        FileDownloaded,
+        PatchFileDownloaded,
+        PatchUpdateStarted,
+        PatchUpdating,
+        PatchUpdated,
+        Checked,
+        FileUpdatedFinish,
+        DataUpdating,
+        DataUpdatingStarted,
+        SpeedTestStarted,
+        SpeedTestFinished,
+        NotPatchable
     }
 }

@@ -105,9 +105,9 @@ namespace ElneRex.Helpers
 
         private void InitializeMessaging()
         {
-            RaisePropertyChanged(GameWorkHolder.CurrentGameWork);
+            RaisePropertyChanged(nameof(GameWorkHolder.CurrentGameWork));
             Logger.Instance.Info($"Push Message");
-            Messenger.Default.Send(L.CheckStartBrowser);
+            Messenger.Default.Send(ViewModels.Constants.CheckStartBrowser);
         }
 
         private void LogWorkState(string message = null)

@@ -37,7 +37,7 @@ namespace ElneRex.Helpers
 				message = GetStatusText(message, game.UpdaterStatus.FirstOrDefault());
 				string title = LocalizationManager.Strings.GameMayBeInProgressConfirmTitle;
 				string primaryButton = LocalizationManager.Strings.ForceCloseAndReinstallGame;
-				switch (await PopupHelper.ShowConfirmWindow(message, title, primaryButton, showDialog: true, showRetryButton: false, showCancel: true))
+				switch (await PopupHelper.ShowConfirmWindow(title, message, primaryButton, showCancel: true))
 				{
 				case ConfirmWindowResult.PrimaryButton:
 					// Checked again because CurrentGameWork may have changed while the dialog was

@@ -50,7 +50,7 @@ namespace ElneRex.Helpers
                     if (GameWorks?.Count > 1)
                     {
                         Logger.Instance.Error(
-                            Constants.Constants.Message_StartGameTimer_Elapsed_OtherGroupGameStarting);
+                            ViewModels.Constants.Message_StartGameTimer_Elapsed_OtherGroupGameStarting);
                         Dispatcher.CurrentDispatcher.Invoke(
                             this.OtherGroupGameStarting);
                     }
@@ -80,7 +80,7 @@ namespace ElneRex.Helpers
             if (!GameWorks.Any() || !GameWorks.Any(work => work.IsNotRun()))
             {
                 Logger.Instance.Error(
-                    Constants.Constants.Message_StartGameTimer_Elapsed_StartedAllGames);
+                    ViewModels.Constants.Message_StartGameTimer_Elapsed_StartedAllGames);
                 InitializeMessaging();
                 return;
             }
@@ -137,12 +137,12 @@ namespace ElneRex.Helpers
                 var groups = await GroupsByExcutableGameWorks();
 
                 Logger.Instance.Error(
-                    Constants.Constants.Message_RunGame_Precheck_CheckFilePath);
+                    ViewModels.Constants.Message_RunGame_Precheck_CheckFilePath);
                 var (isPass, inValidPath) = this.CheckGameFilePath(groups);
                 if (isPass == false)
                 {
                     Logger.Instance.Error(string.Format(
-                        Constants.Constants.Message_RunGame_Precheck_Invalid_FilePath,
+                        ViewModels.Constants.Message_RunGame_Precheck_Invalid_FilePath,
                         inValidPath));
                     return false;
                 }

@@ -1,3 +1,4 @@
+using CommonServiceLocator;
 using ElneRex.Settings;
 using Fenberia.Data;
 using GalaSoft.MvvmLight;
@@ -16,7 +17,7 @@ namespace ElneRex.Helpers
         /// </summary>
         public async Task<bool> ShowAvailableGameRegardlessLastWorkConfirmAsync()
         {
-            if ((await GameManager.Current.GetGroupsAsync(false)).SelectMany(g => g.Games).Any(g => g.CanRun))
+            if ((await ServiceLocator.Current.GetInstance<ElneRex.ViewModels.ILauncherServiceProvider>().GetGameGroupAsync(false)).SelectMany(g => g.Games).Any(g => g.CanRun))
                 return true;
 
             await PopupHelper.OpenAlertWindowAsync("게임을 실행할 수 없습니다. 시스템 점검 중이거나 서비스가 중지된 상태입니다.", "", "", "");

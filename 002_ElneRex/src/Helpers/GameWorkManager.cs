@@ -70,9 +70,9 @@ namespace ElneRex.Helpers
 
             switch (status)
             {
-                case UpdaterStatus.Start: text = ApplicationLanguages.Translate("game_task_car_downloading"); break;
-                case UpdaterStatus.Waitting: text = ApplicationLanguages.Translate("game_task_car_waittintg"); break;
-                case UpdaterStatus.Paused: text = ApplicationLanguages.Translate("game_task_car_pause"); break;
+                case UpdaterStatus.Start: text = LocalizationManager.GetString("game_task_car_downloading"); break;
+                case UpdaterStatus.Waitting: text = LocalizationManager.GetString("game_task_car_waittintg"); break;
+                case UpdaterStatus.Paused: text = LocalizationManager.GetString("game_task_car_pause"); break;
                 default: break;
             }
 

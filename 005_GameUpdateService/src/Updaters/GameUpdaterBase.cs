@@ -71,6 +71,24 @@ namespace GameUpdateService.Updaters
 
 		public abstract Task RunGameWorkAsync(UpdaterStatus todoStatus);
 
+		/// <summary>
+		/// Logs the step a game work is about to run on this updater; the step itself is run by
+		/// RunGameWorkAsync.
+		/// </summary>
+		public virtual Task ReportStepAsync(UpdaterStatus status)
+		{
+			AldeNo.Logger.Instance.Info($"[{Game?.GameId}] step {status} ({Status}/{SubStatus})");
+			return Task.CompletedTask;
+		}
+
+		/// <summary>
+		/// Clears an error or hang so that the step can run again.
+		/// </summary>
+		public virtual void Retry()
+		{
+			ResetStatus();
+		}
+
 		public event EventHandler<UpdaterProgressArgs> ProgressChanged;
 
 		public event EventHandler<StatusChangedArgs> StatusChanged;

@@ -37,7 +37,22 @@ namespace Fenberia.Data.Models.Games
         public string NewVersion { get; set; }
 
         /// <summary>The step the work is at.</summary>
-        public UpdaterStatus Status { get; set; }
+        public UpdaterStatus Status { get; set; } = Fenberia.Data.UpdaterStatus.Idle;
+
+        /// <summary>The game the work runs on, as launching looks it up.</summary>
+        public string Address => GameProductId;
+
+        /// <summary>The server group whose start timer the work waits for.</summary>
+        public string ServerGroup { get; set; }
+
+        /// <summary>True while the work has not run yet.</summary>
+        public bool IsNotRun() => !IsRunning;
+
+        /// <summary>Drops the figures of a run that stopped, so the next report starts clean.</summary>
+        public void ClearProgress()
+        {
+            updater?.PropertyBag?.Clear();
+        }
 
         /// <summary>The steps the work goes through, in order.</summary>
         public IList<UpdaterStatus> Statuses

@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using Fenberia.Data;
+using Fenberia.Data.Models.Games;
+
+namespace Core
+{
+    /// <summary>
+    /// Proxies GameWorkManager.AddGameWork uses to refuse an install into a folder that cannot
+    /// hold it, and to find a work already queued.
+    /// </summary>
+    internal sealed class GameNameClosure2
+    {
+        public GameWork TargetGame;
+
+        internal bool MatchesGame(GameWork work)
+        {
+            return work.InstalledGame?.GameId == TargetGame.InstalledGame?.GameId;
+        }
+    }
+
+    internal sealed class CachedDelegates
+    {
+        internal static readonly CachedDelegates Instance3 = new CachedDelegates();
+
+        internal bool IsStatusMatch(UpdaterStatus status)
+        {
+            return status == UpdaterStatus.Install;
+        }
+    }
+
+    internal sealed class StaticHolder097
+    {
+        internal static Game Call(GameWork work)
+        {
+            return work.InstalledGame;
+        }
+    }
+
+    internal sealed class SingletonHolder083
+    {
+        internal static string Call(Game game)
+        {
+            return game?.InstallPath;
+        }
+    }
+
+    internal sealed class HollowDune
+    {
+        internal static string Call(string path)
+        {
+            return string.IsNullOrEmpty(path) ? null : Path.GetPathRoot(path);
+        }
+    }
+
+    internal sealed class InstanceHolder382
+    {
+        /// <summary>True when the drive (root) is missing.</summary>
+        internal static bool Invoke(string root)
+        {
+            return string.IsNullOrEmpty(root) || !Directory.Exists(root);
+        }
+    }
+
+    internal sealed class InstanceHolder992
+    {
+        /// <summary>True when the install path names a file, not a folder.</summary>
+        internal static bool Call(string path)
+        {
+            return !string.IsNullOrEmpty(path) && File.Exists(path);
+        }
+    }
+}
