@@ -1,6 +1,5 @@
 using System;
 using Fenberia.Data;
-using Fenberia.Data.Infrastructure;
 using ElneRex.Services;
 
 namespace Core

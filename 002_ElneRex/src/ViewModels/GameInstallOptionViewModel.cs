@@ -10,13 +10,8 @@ using GalaSoft.MvvmLight.Command;
 using Fenberia.Data;
 using Fenberia.Data.AppLanguages;
 using AldeNo;
-using ElneRex.AppAbstract;
-using ElneRex.AppUtilities;
 using ElneRex.Extensions;
-using ElneRex.Log;
 using ElneRex.Models;
-using ElneRex.Models.ServerTypes;
-using ElneRex.Notifications;
 using ElneRex.Settings;
 
 namespace ElneRex.ViewModels

@@ -2,11 +2,9 @@ using Fenberia.Data;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
-using NC.Common;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
-using ElneRex.Web;
 
 namespace ElneRex.ViewModels
 {

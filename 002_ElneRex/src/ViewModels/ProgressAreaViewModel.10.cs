@@ -2,7 +2,6 @@ using Core;
 using Fenberia.Data;
 using Fenberia.Data.Models.Games;
 using ElneRex.Enums;
-using ElneRex.Utils;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;

@@ -1,17 +1,9 @@
 namespace ElneRex.ViewModels
 {
     using Core;
-    using Fenberia.Command;
-    using Fenberia.Common;
     using Fenberia.Controls;
     using Fenberia.Data;
-    using Fenberia.Resources;
-    using ElneRex.Common;
-    using ElneRex.Common.Extensions;
-    using ElneRex.Common.Helpers;
-    using ElneRex.Devices;
     using ElneRex.Models;
-    using AldeNoNet;
     using NP.Sdk;
     using System.Runtime.CompilerServices;
     using System.Windows.Input;

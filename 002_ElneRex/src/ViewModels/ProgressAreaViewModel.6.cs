@@ -1,17 +1,10 @@
 using Fenberia.Controls;
 using Fenberia.Data;
-using ElneRex.Article;
-using ElneRex.Cache;
 using ElneRex.Controls;
-using ElneRex.Http;
-using ElneRex.Launcher;
-using ElneRex.MPlayerAgent;
-using ElneRex.Sys;
 using ElneRex.Utility;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using ElneRex.ViewModels.ActivityPop;
 
 namespace ElneRex.ViewModels
 {
