@@ -1,5 +1,6 @@
 using Fenberia.Data;
 using Fenberia.Data.Models;
+using Fenberia.Data.Models.Games;
 using GalaSoft.MvvmLight.Command;
 using ElneRex.Helpers;
 using System;
@@ -115,6 +116,26 @@ namespace ElneRex.ViewModels
 			base.MessengerInstance.Register<CultureInfo>(this, new Action<CultureInfo>(this.OnCultureChanged));
 			this.InitializeCommand = new RelayCommand(new Action(this.InitializeAsync));
 			this.StartCommand = new RelayCommand(new Action(this.StartFireAndForget));
+			// The game's buttons queue, pause, resume, cancel and launch its work through the game
+			// work manager; the work runs this view model's updater.
+			this.InstallGameCommand = new RelayCommand(() => this.AddGameWork(UpdaterStatus.Install, GameWorkType.Install));
+			this.UpdateGameCommand = new RelayCommand(() => this.AddGameWork(UpdaterStatus.Update, GameWorkType.Update));
+			this.FileCheckCommand = new RelayCommand(() => this.AddGameWork(UpdaterStatus.FileCheck, GameWorkType.Update));
+			this.StopInstallCommand = this.StopUpdateCommand = this.StopRecoverCommand = new RelayCommand(() => GameWorkManager.Instance.PauseGameWorkAsync(this.GameUpdater?.Game?.GameId, false));
+			this.ResumeInstallCommand = this.ResumeUpdateCommand = this.ResumeRecoverCommand = new RelayCommand(() => GameWorkManager.Instance.ResumeGameWorkAsync(this.GameUpdater?.Game?.GameId));
+			this.CancelInstallCommand = this.CancelFileCheckCommand = new RelayCommand(() => GameWorkManager.Instance.CancelGameWorkAsync(this.GameUpdater?.Game?.GameId, false));
+			this.CancelStandbyCommand = new RelayCommand(() => this.GameUpdater?.CancelCurrentActionAsync());
+			this.StartGameCommand = new RelayCommand(() => GameWorkManager.Instance.LaunchGameAsync(this.GameUpdater?.Game?.GameId));
+			this.FindGameCommand = new RelayCommand(() => this.GameUpdater?.CheckGame());
+		}
+
+		private void AddGameWork(UpdaterStatus status, GameWorkType type)
+		{
+			Game game = this.GameUpdater?.Game;
+			if (game == null) return;
+			var work = new GameWork { Name = game.GameName, Type = type, InstalledGame = game, GameProductId = game.GameId, Updater = this.GameUpdater };
+			work.Statuses.Add(status);
+			GameWorkManager.Instance.AddGameWork(work, false, true);
 		}
 
 		private void SelectDefaultGame()
