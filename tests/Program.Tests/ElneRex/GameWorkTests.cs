@@ -19,6 +19,7 @@ namespace Program.Tests.ElneRex
     /// Game works run the updater the launcher creates for their game (GameUpdaterRepository),
     /// against the US4 and L1 update stand-ins.
     /// </summary>
+    [Collection(Program.Tests.SelfUpdater.US4InfoClientCollection.Name)]
     public class GameWorkTests : IDisposable
     {
         private const int LocalTimestamp = 1600000000;
