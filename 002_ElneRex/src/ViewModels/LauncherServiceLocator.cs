@@ -12,14 +12,41 @@ namespace ElneRex.ViewModels
     using System.Threading.Tasks;
     using Core;
     using Fenberia.Data;
-    using Fenberia.Data.Annotations;
+    using Fenberia.Data.Models.NPData;
+    using JetBrains.Annotations;
     using Fenberia.Data.AppLanguages;
-    using Launcher;
-    using NCLogging;
-    using PathUtil;
 
     public partial class LauncherServiceLocator : ViewModelBase, ILauncherServiceProvider
     {
+        private ApiGate apiGate;
+        private AuthClient cachedLauncherService;
+        private string cachedHardwareId;
+        private ContentDownloader contentDownloader;
+        private LocalPathProvider authInfo;
+        private ExecuteArguments cachedExecuteArguments;
+        private System.Windows.Threading.DispatcherTimer statusTimer;
+        private bool isAuthenticating;
+        private EventHandler nCoinRechargedHandler;
+        private SessionChangedHandler kickedHandler;
+        private System.Collections.Generic.IList<GameGroup> gameGroups;
+
+        /// <summary>The gate of the current service (built on first use).</summary>
+        private ApiGate ApiGate => GetApiGate();
+
+        public LoginResult LoginResult { get; set; }
+
+        public ErrorResult LastError { get; set; }
+
+        public Task<System.Collections.Generic.IEnumerable<Fenberia.Data.Enums.MyRoles>> GetLauncherRolesAsync()
+        {
+            return GetMyRolesAsync();
+        }
+
+        public Task<System.Collections.Generic.IList<GameGroup>> GetGameGroupAsync(bool needRefresh = false, Predicate<Game> gamefilter = null)
+        {
+            return GetAvailableTagGroupsAsync(gamefilter, needRefresh);
+        }
+
         public ApiGate GetApiGate()
         {
             // The gate is built once and reused; later calls keep the hardware id, URL file and
@@ -164,7 +191,7 @@ namespace ElneRex.ViewModels
         /// </summary>
         public async Task<ValidateResult> LoginAsync(string loginName, string password)
         {
-            return await AccountValidator.ValidateAccountAsync(loginName, password).ConfigureAwait(true);
+            return await ValidateAsync(loginName, password).ConfigureAwait(true);
         }
 
         /// <summary>
@@ -172,7 +199,7 @@ namespace ElneRex.ViewModels
         /// </summary>
         public async Task<ValidateResult> ResumeLoginAsync()
         {
-            return await AccountValidator.ResumeValidateAccountAsync(false).ConfigureAwait(true);
+            return await ValidateAsync().ConfigureAwait(true);
         }
 
         /// <summary>
@@ -182,7 +209,7 @@ namespace ElneRex.ViewModels
         /// <param name="providerCode">인증 방식</param>
         public async Task<ValidateResult> LoginWithSocialMediaAsync(string authnToken, string providerCode = "np")
         {
-            return await AccountValidator.ValidateAccountWithAuthTokenAsync(authnToken, authProviderCode: providerCode).ConfigureAwait(true);
+            return await CreateAccountValidator().ValidateTokenLoginAccount(authnToken, providerCode, GetApiGate()).ConfigureAwait(true);
         }
 
         /// <summary>
@@ -204,6 +231,14 @@ namespace ElneRex.ViewModels
         }
 
         /// <summary>
+        /// The platform ended the session (kicked or signed in elsewhere): passed on to the Kicked subscribers.
+        /// </summary>
+        private void OnServiceError(object sender, SessionChangedEventArgs e)
+        {
+            OnKicked(e);
+        }
+
+        /// <summary>
         /// 계정 발급자를 생성한다.
         /// </summary>
         private AccountValidator CreateAccountValidator()
@@ -212,21 +247,21 @@ namespace ElneRex.ViewModels
           switch (ServiceRegionSelector.CurrentServiceRegion)
           {
             case ServiceRegionType.Staging:
-              result = new E1AccountValidator();
+              result = new NCSAccountValidator();
               break;
 
             case ServiceRegionType.Alpha:
-              result = new AlphaAccountValidator();
+              result = new NCSAccountValidator();
               break;
 
             case ServiceRegionType.Beta:
-              result = new BetaAccountValidator();
+              result = new NCSAccountValidator();
               break;
 
             // Any region other than the three test stages, including an unrecognized one, signs in
             // against production.
             default:
-              result = new ProductionAccountValidator();
+              result = new NCSAccountValidator();
               break;
           }
           return result;
@@ -239,7 +274,7 @@ namespace ElneRex.ViewModels
         {
             // Continuation may leave the UI thread, unlike the sign-in calls, so the code after
             // this must not touch UI state.
-            await AccountValidator.SignOutAsync(false).ConfigureAwait(false);
+            await GetApiGate().SignOutAsync().ConfigureAwait(false);
 
             NCLogger.Instance.Write(NCLoggingLocation.All, LogLevel.Info, "Sign out is completed successfully", this);
             return true;
