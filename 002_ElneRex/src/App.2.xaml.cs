@@ -6,7 +6,11 @@ using ElneRex.Dialogs;
 using ElneRex.Helpers;
 using ElneRex.Models.MPlayer;
 using ElneRex.Views;
-using Strings = ElneRex.Properties.Strings;
+using AldeNo;
+using GalaSoft.MvvmLight.Messaging;
+using ElneRex.CefHandlers;
+using ElneRex.MPlayerAgent;
+using Fenberia.Infrastructure;
 using System;
 using System.Configuration;
 using System.IO;
@@ -24,7 +28,7 @@ namespace ElneRex
 
         private void ShowSplash(ServiceRegion region)
         {
-            Logger.Debug("Show splash window.");
+            Logger.Instance.Debug("Show splash window.");
             // The splash is reused if one already exists; the region given here applies only on
             // first creation.
             if (_SplashWindow == null)
@@ -36,7 +40,7 @@ namespace ElneRex
 
         private static void CloseSplash()
         {
-            Logger.Debug("Close splash window.");
+            Logger.Instance.Debug("Close splash window.");
             if (App._SplashWindow != null)
             {
                 _SplashWindow.Close();
@@ -48,7 +52,7 @@ namespace ElneRex
 
         public static void NavigateView(string viewName)
         {
-            Logger.Info(viewName);
+            Logger.Instance.Info(viewName);
             if (string.IsNullOrEmpty(viewName))
                 return;
 
@@ -101,7 +105,7 @@ namespace ElneRex
                 }
                 catch (ConfigurationErrorsException ex)
                 {
-                    Logger.Error(ex);
+                    Logger.Instance.Error(ex);
                     isFarmInstall = false;
                 }
             }
@@ -113,13 +117,13 @@ namespace ElneRex
                 {
                     // The launcher file is missing from the configured install directory, so
                     // startup is refused (returns false) instead of continuing from this location.
-                    LogHelper.Warn("Can not find farm installed path. Launcher has moved to user self install mode.");
+                    Logger.Instance.Info("Can not find farm installed path. Launcher has moved to user self install mode.");
 
-                    MessageBoxResult result = MessageBox.Show(Strings.msg_already_closed);
+                    MessageBoxResult result = MessageBox.Show((string)LocalizationManager.Strings.msg_already_closed);
 
                     return false;
                 }
-                LogHelper.Info("Launcher has confirmed the farm installed registry status. Luncher has been started in farm mode.");
+                Logger.Instance.Info("Launcher has confirmed the farm installed registry status. Luncher has been started in farm mode.");
             }
 
             return true;
@@ -127,19 +131,19 @@ namespace ElneRex
 
         private void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
-            LogHelper.Info("App_DispatcherUnhandledException:");
-            Logger.Error(e.Exception);
+            Logger.Instance.Info("App_DispatcherUnhandledException:");
+            Logger.Instance.Error(e.Exception);
 
-            StatisticsHelper.TrackEvent(string.Format("UnhandledException: {0}", e.Exception), null);
+            AppInsights.TrackEvent(string.Format("UnhandledException: {0}", e.Exception), null);
             // Open socket clients get an error response before any dialog blocks this thread, so
             // they are not left waiting on a dead launcher.
-            WebSocketServer.Instance.CloseAll(StartGameResponseCodes.AppException);
+            MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.LauncherCrash;
 
             bool hasBeenHandled = false;
             if (this.IsRecoverableException(e.Exception))
             {
                 hasBeenHandled = true;
-                LogHelper.Info("The game timeout exception has been occured.");
+                Logger.Instance.Info("The game timeout exception has been occured.");
 
                 var unhandled = new UnhandledExceptionWindow();
                 unhandled.Message = "The game could not be started.";
@@ -173,15 +177,15 @@ namespace ElneRex
                 {
                     // The version lookup may throw on a partly started context; the stock string
                     // keeps the dialog usable.
-                    version = ((dynamic)LauncherContext.Current).GetApplicationVersion();
+                    version = GetVersionString();
                 }
                 catch (Exception)
                 {
-                    version = Strings.default_version;
+                    version = (string)LocalizationManager.Strings.default_version;
                 }
                 var unhandled = new UnhandledExceptionWindow();
                 unhandled.Message = version;
-                unhandled.Description = message;
+                unhandled.Desc = message;
 
                 var result = unhandled.ShowDialog();
 
@@ -191,16 +195,16 @@ namespace ElneRex
             }
 
             // 에러 발생했으므로 프로세스를 정리해준다.
-            MPlayerAgentManager.Instance.KillMPlayerAgentProcess();
+            MPlayerAgentManager.Instance.ExitAgent();
             // Logs are flushed before Environment.Exit, which ends the process without returning
             // here.
-            LogHelper.Flush();
-            MyNexonWorld.ClearTempLoginCookie();
+            AppInsights.Flush();
+            Cef.GetGlobalCookieManager()?.DeleteCookies();
 
             if (hasBeenHandled)
             {
                 // 더 처리할게 없다면 프로세스를 종료하라.
-                Logger.Debug("Exit the process.");
+                Logger.Instance.Debug("Exit the process.");
                 System.Environment.Exit(0);
             }
         }
@@ -224,7 +228,7 @@ namespace ElneRex
                 return false;
             }
 
-            if (!MPlayerAgentManager.IsGameStarting())
+            if (!MPlayerAgentManager.Instance.StartGameProcess.IsProcessing)
             {
                 return false;
             }
@@ -262,7 +266,7 @@ namespace ElneRex
         private void ConfigureCefSharp()
         {
             CefSettings settings = new CefSettings();
-            settings.CachePath = MyNexonWorld.CefSharpCacheDirectory;
+            settings.CachePath = Path.Combine(System.AppContext.BaseDirectory, "cache");
             settings.UserAgent = BuildDiagnosticsInfo();
 
             settings.CefCommandLineArgs.Add("custom-switch-1", "custom-switch-1");
@@ -284,8 +288,8 @@ namespace ElneRex
             };
             settings.RegisterScheme(xlinkScheme);
 
-            Logger.Info(string.Format("CefSharp user agent: {0}", settings.UserAgent));
-            LogHelper.Flush();
+            Logger.Instance.Info(string.Format("CefSharp user agent: {0}", settings.UserAgent));
+            AppInsights.Flush();
 
             // Cef can be initialised only once per process, so a repeat call is skipped.
             if (!Cef.IsInitialized)

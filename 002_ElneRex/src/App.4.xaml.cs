@@ -8,8 +8,12 @@ using System.Threading.Tasks;
 using System.Windows;
 using Core;
 using Fenberia.Controls;
+using Fenberia.Controls.Util;
 using Fenberia.Data;
 using AldeNo;
+using ElneRex.Helpers;
+using ElneRex.Settings;
+using GalaSoft.MvvmLight.Threading;
 
 namespace ElneRex
 {
@@ -70,43 +74,39 @@ namespace ElneRex
 		{
 			ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 			AppArgs.Instance.Parse(e);
-			ServiceRegion region = RegionConverter.ToServiceRegion(AppArgs.Instance.ServiceRegion);
+			ServiceRegion region = new ServiceRegion { Id = AppArgs.Instance.ServiceRegion };
 			ShowSplash(region);
-			BrowserHost.Initialize();
+			ConfigureCefSharp();
 			LauncherService.Instance.ServiceRegion = region;
 			LauncherService.Instance.ServerMode = AppArgs.Instance.ServiceNetwork;
 			WriteLauncherSettings();
 
-			string version = AppInfo.GetVersion(Assembly.GetExecutingAssembly());
-			Log.Instance.Info(EmbeddedStrings.Lookup(39917) + version);
+			string version = GetVersionString();
+			Logger.Instance.Info(EmbeddedStrings.ReadString(39917) + version);
 			string platform = Environment.Is64BitOperatingSystem
-				? EmbeddedStrings.Lookup(39944)
-				: EmbeddedStrings.Lookup(5419);
-			Log.Instance.Info(EmbeddedStrings.Lookup(39951) + platform);
-			Log.Instance.Info(EmbeddedStrings.Lookup(39988) + AppInfo.GetOsName());
+				? EmbeddedStrings.ReadString(39944)
+				: EmbeddedStrings.ReadString(5419);
+			Logger.Instance.Info(EmbeddedStrings.ReadString(39951) + platform);
+			Logger.Instance.Info(EmbeddedStrings.ReadString(39988) + Environment.OSVersion.VersionString);
 
 			if (!CheckStartupPrerequisites())
 			{
-				MessageBox.Show(EmbeddedStrings.Lookup(40017));
+				MessageBox.Show(EmbeddedStrings.ReadString(40017));
 				Current.Shutdown();
 				return;
 			}
 
-			DeviceMonitor.Instance.Start();
-			if (LauncherService.Instance.Environment != ServiceEnvironment.Live)
-				WebLog.SetLogger(Log.Instance.Debug);
-
-			var backgroundImage = Resources[EmbeddedStrings.Lookup(40062)] as DynamicImageResource;
+			var backgroundImage = Resources[EmbeddedStrings.ReadString(40062)] as DynamicImageResource;
 			if (backgroundImage != null)
-				backgroundImage.Load(ImageSourceFactory.FromUrl(LauncherService.Instance.ImageBaseUrl), ResourceKind.Text);
+				backgroundImage.Init(AppArgs.Instance.ServiceRegion);
 
-			var mainFont = Resources[EmbeddedStrings.Lookup(40077)] as DynamicResource;
+			var mainFont = Resources[EmbeddedStrings.ReadString(40077)] as DynamicResource;
 			if (mainFont != null)
-				mainFont.Value = FontLoader.Load(FontSettings.Current);
+				mainFont.ChangeResource(AppSettings.Locale.TwoLetterISOLanguageName);
 
 			if (!AppArgs.Instance.AllowMultiLauncher)
 			{
-				if (SingleInstance.IsAlreadyRunning())
+				if (LauncherPresence.Exists())
 				{
 					ShowUpdateAlert();
 					Process current = Process.GetCurrentProcess();
@@ -117,52 +117,72 @@ namespace ElneRex
 					{
 						ShowWindow(existing.MainWindowHandle, 9);
 						SetForegroundWindow(existing.MainWindowHandle);
-						IntPtr hWnd = WindowFinder.FindWindows(EmbeddedStrings.Lookup(7432)).FirstOrDefault(h =>
+						IntPtr hWnd = WindowFinder.FindWindows(EmbeddedStrings.ReadString(7432)).FirstOrDefault(h =>
 						{
 							uint processId;
 							GetWindowThreadProcessId(h, out processId);
 							return processId != 0u && existing.Id == processId;
 						});
 						SendMessage(hWnd, 0x0112, 0xF120, IntPtr.Zero);
-						Log.Instance.Info(EmbeddedStrings.Lookup(40086));
-						MessageBox.Show(EmbeddedStrings.Lookup(40086));
+						Logger.Instance.Info(EmbeddedStrings.ReadString(40086));
+						MessageBox.Show(EmbeddedStrings.ReadString(40086));
 						Current.Shutdown();
 						return;
 					}
 				}
-				else if (UpdateState.IsUpdating())
+				else if (Process.GetProcessesByName("SelfUpdater").Any())
 				{
 					ShowUpdateAlert();
-					Log.Instance.Info(EmbeddedStrings.Lookup(40127));
-					MessageBox.Show(EmbeddedStrings.Lookup(40127));
+					Logger.Instance.Info(EmbeddedStrings.ReadString(40127));
+					MessageBox.Show(EmbeddedStrings.ReadString(40127));
 					Current.Shutdown();
 					return;
 				}
-				else if (!SingleInstance.TryAcquire())
+				else if (!LauncherPresence.Register())
 				{
-					Log.Instance.Error(EmbeddedStrings.Lookup(40172));
-					MessageBox.Show(EmbeddedStrings.Lookup(40243));
+					Logger.Instance.Error(EmbeddedStrings.ReadString(40172));
+					MessageBox.Show(EmbeddedStrings.ReadString(40243));
 					Current.Shutdown();
 					return;
 				}
 			}
 
 			LauncherService.Instance.SessionChanged += ReportExceptionOnDispatcher;
-			Log.Instance.IsDebugEnabled = LauncherService.Instance.Environment != ServiceEnvironment.Live;
-			Log.Instance.Info(EmbeddedStrings.Lookup(40264));
+			Logger.Instance.CanWriteDebug = LauncherService.Instance.ServerMode != ServiceNetworks.Real;
+			Logger.Instance.Info(EmbeddedStrings.ReadString(40264));
 			InitializeAsync();
+		}
+
+		/// <summary>
+		/// Registers the services, view models and windows, reads texts in the saved language and
+		/// opens the sign-in window, which closes the splash.
+		/// </summary>
+		private void InitializeAsync()
+		{
+			new Bootstrapper().ConfigureDependency();
+			DynamicResource.Instance.ChangeResource(AppSettings.Locale.TwoLetterISOLanguageName);
+			NavigateView(ConstHelper.LOGIN_VIEW_NAME);
+		}
+
+		/// <summary>
+		/// A session failure raised off the UI thread is thrown again on the dispatcher, where
+		/// App_DispatcherUnhandledException reports it.
+		/// </summary>
+		private void ReportExceptionOnDispatcher(object sender, Exception e)
+		{
+			Dispatcher.BeginInvoke(new Action(() => { throw new LauncherUnhandledException(e.Message, e); }));
 		}
 
 		private void ChooseAndRunUpdate()
 		{
 			string updaterName = UpdateSettings.UpdaterName;
-			string updater = EmbeddedStrings.Lookup(6233);
+			string updater = EmbeddedStrings.ReadString(6233);
 			if (!string.IsNullOrEmpty(updaterName))
 			{
-				if (string.Equals(updaterName, EmbeddedStrings.Lookup(6429)))
-					updater = EmbeddedStrings.Lookup(6436);
-				else if (string.Equals(updaterName, EmbeddedStrings.Lookup(6537)))
-					updater = EmbeddedStrings.Lookup(6546);
+				if (string.Equals(updaterName, EmbeddedStrings.ReadString(6429)))
+					updater = EmbeddedStrings.ReadString(6436);
+				else if (string.Equals(updaterName, EmbeddedStrings.ReadString(6537)))
+					updater = EmbeddedStrings.ReadString(6546);
 			}
 			Task updateTask = UpdateRunner.RunAsync(updater);
 		}
@@ -181,7 +201,7 @@ namespace ElneRex
 			initialized = true;
 			Activated += App_Activated;
 			Deactivated += App_Deactivated;
-			System.Uri resourceLocater = new System.Uri("MainWindow.xaml", System.UriKind.Relative);
+			System.Uri resourceLocater = new System.Uri("/QuavaVel;component/app.xaml", System.UriKind.Relative);
 
 			#line 1 "..\..\..\App.xaml"
 			System.Windows.Application.LoadComponent(this, resourceLocater);

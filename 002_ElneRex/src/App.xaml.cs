@@ -14,8 +14,6 @@ using System.Windows;
 using System.Windows.Threading;
 using Fenberia.Data;
 using GalaSoft.MvvmLight.Ioc;
-using NC.Launcher;
-using NC.Launcher.Views;
 using Timer = System.Timers.Timer;
 using NP.Sdk;
 using Microsoft.Win32;
@@ -49,7 +47,6 @@ namespace ElneRex
         private static string KB2468871Url = ElneRex.Properties.Settings.Default.KB2468871Url;
 
         private static int DefaultConnectionLimit = ElneRex.Properties.Settings.Default.DefaultConnectionLimit;
-        private static Views.SplashWindow _SplashWindow = null;
 
         private bool initialized;
         
@@ -73,68 +70,6 @@ namespace ElneRex
         /// </summary>
         public static App Current =>
             (App)Application.Current;
-
-        protected override async void OnStartup(StartupEventArgs e)
-        {
-            // 게임 클라이언트 프로세스가 잘못 실행되는 현상이 있다. 클라이언트 프로세스 목록을 캐쉬 하기 전에 우선 초기화 한다.
-
-            var objActiveClient = GameServiceClient.Current as GameServiceClient;
-            // This applies only when Current is the concrete GameServiceClient. The path must be
-            // set before the kill and cache steps below use it.
-            if (null != objActiveClient)
-            {
-                objActiveClient.ActivePath = LauncherHelper.GetInstallPath();
-            }
-
-            // Stray clients are stopped before the cache is built, so the cache never lists a
-            // process that is about to end.
-            LauncherHelper.KillClientProcesses();
-
-            // 게임 클라이언트 프로세스 목록을 캐쉬 한다.
-            GameServiceClient.Current.CacheGameClient();
-            // BnS 게임을 실행한 계정은 NC런처에서 실행되는 게임이 아니다. 이를 설정 한다.  (설정을 지원하지 않는 게임은 내부에서 무시 됨)
-
-            // 다른 게임을 실행중 이면 처리 하지 않는다.
-            if (true != GameServiceClient.Current.IsRunGame())
-            {
-                // An account from another running game is never loaded over the current one.
-                GameServiceClient.Current.LoadRunningGameAccount();
-            }
-
-
-
-            
-            // A splash window is touched only through its own dispatcher, because WPF windows
-            // belong to the thread that made them. When no splash exists, the Thread comparison is
-            // against null, so this block still runs and only resets the field.
-            if (Thread.CurrentThread != App._SplashWindow?.Dispatcher?.Thread)
-            {
-                App._SplashWindow?.Dispatcher?.Invoke(() =>
-                {
-                    App._SplashWindow?.Close();
-                });
-                App._SplashWindow = null;
-            }
-
-            // Runs only when the splash belongs to a thread other than this one. Creation and Show
-            // are both marshalled to that thread's dispatcher.
-            if (Thread.CurrentThread != App._SplashWindow?.Dispatcher?.Thread)
-            {
-                App._SplashWindow = App._SplashWindow ?? App._SplashWindow?.Dispatcher?.Invoke(() => { return new Views.SplashWindow(); });
-                if (App._SplashWindow != null)
-                {
-                    App._SplashWindow?.Dispatcher?.Invoke(() => { App._SplashWindow?.Show(); });
-                }
-            }
-
-
-            // Init is awaited before base.OnStartup, so startup handlers in the base class see a
-            // finished initialisation. OnStartup is async void, so its caller doesn't wait for
-            // this, and an exception here reaches the dispatcher's unhandled handler.
-            await Init();
-
-            base.OnStartup(e);
-        }
 
         /// <summary>
         /// Warns about a missing runtime and sets the guide link that matches the service.

@@ -14,10 +14,9 @@ using Fenberia.Controls;
 using MvvmDialogs;
 using ElneRex.Views;
 using ElneRex.Dialogs;
+using ElneRex.DialogLocators;
 using ElneRex.Services;
 using ElneRex.ViewModels;
-using ElneRex.ViewModels.LauncherWindow;
-using ElneRex.ServiceRegionControllers.Extentions;
 using ElneRex.ViewModels.SecondaryAuthentication;
 using ElneRex.Controls;
 using ElneRex.Dialogs.SecondaryAuthentication;
@@ -26,7 +25,6 @@ using Fenberia.Infrastructure;
 
 using Fenberia.Data;
 using ElneRex.ServiceRegionControllers;
-using static Fenberia.Common.Extensions.EnumHelper;
 
 namespace ElneRex
 {
@@ -48,7 +46,7 @@ namespace ElneRex
             var container = SimpleIoc.Default;
 
             container.Register<ISimpleIoc>(() => SimpleIoc.Default);
-            SimpleIoc.Default.Register<IMessenger>(() => CommonMessenger.Messenger);
+            SimpleIoc.Default.Register<IMessenger>(() => Messenger.Default);
 
             // Register the web browser
             SimpleIoc.Default.Register<ILauncherWebBrowser, LauncherWebBrowser>(Core.ResourceReader.ReadInt32(852) != 0);
@@ -65,6 +63,11 @@ namespace ElneRex
 
             // Register singleton instances of viewmodels
             SimpleIoc.Default.Register<MainWindowViewModel>();
+            SimpleIoc.Default.Register<SignInWindowViewModel>();
+
+            // The sign-in state and calls the windows and holders ask for
+            SimpleIoc.Default.Register<ILauncherServiceProvider, LauncherServiceLocator>();
+            SimpleIoc.Default.Register<BRADELIOClient>();
 
             // Register instances of views
             SimpleIoc.Default.Register<MainWindow>(() => {
@@ -97,7 +100,7 @@ namespace ElneRex
 
             // Register singleton instances of services
             SimpleIoc.Default.Register<IDialogService>(
-                () => new DialogService(new SystemTrayDialogService(), new ApplicationDialogService(), null)
+                () => new DialogService(new DialogFactory(), new DialogNamingConventionTypeLocator(), null)
             );
 
             // Register the launcher instance
@@ -106,7 +109,7 @@ namespace ElneRex
             // The BRILELIN regions get the BRILELIN controller and every other region gets the NCS
             // controller. The factories read Settings.Default only when the controller is first
             // resolved, not at registration.
-            if (IsIn(ServiceRegions.BRILELIN, Properties.Settings.Default.Region))
+            if (string.Equals(ServiceRegions.BRILELIN.Id, Properties.Settings.Default.Region, StringComparison.OrdinalIgnoreCase))
             {
                 SimpleIoc.Default.Register<IServiceRegionController>(() => ServiceRegionControllerFactory.CreateBRILELINController(Properties.Settings.Default));
             }
@@ -153,17 +156,17 @@ namespace ElneRex
                 // The three registrations share the base type and differ only by key, which is the
                 // concrete view model's type name; resolving them needs the same key.
                 container.Register<SecondaryAuthServiceStatusViewModelBase>(
-                    () => SecondaryAuthDashboardServiceFromFactory<DeviceAuthStatusViewModel>(container, Enums.SecondaryAuthType.DeviceAuth),
+                    () => SecondaryAuthDashboardServiceFromFactory<DeviceAuthStatusViewModel>(container, Fenberia.Data.Enums.SecondaryAuthType.DeviceAuth),
                     nameof(DeviceAuthStatusViewModel)
                 );
 
                 container.Register<SecondaryAuthServiceStatusViewModelBase>(
-                    () => SecondaryAuthDashboardServiceFromFactory<FidoStatusViewModel>(container, Enums.SecondaryAuthType.Fido),
+                    () => SecondaryAuthDashboardServiceFromFactory<FidoStatusViewModel>(container, Fenberia.Data.Enums.SecondaryAuthType.Fido),
                     nameof(FidoStatusViewModel)
                 );
 
                 container.Register<SecondaryAuthServiceStatusViewModelBase>(
-                    () => SecondaryAuthDashboardServiceFromFactory<OtpStatusViewModel>(container, Enums.SecondaryAuthType.Otp),
+                    () => SecondaryAuthDashboardServiceFromFactory<OtpStatusViewModel>(container, Fenberia.Data.Enums.SecondaryAuthType.Otp),
                     nameof(OtpStatusViewModel)
                 );
 
@@ -181,7 +184,7 @@ namespace ElneRex
             container.Register<SecondaryAuthDashboardViewModel>();
         }
 
-        private static SecondaryAuthServiceStatusViewModelBase SecondaryAuthDashboardServiceFromFactory<TViewModel>(ISimpleIoc container, Enums.SecondaryAuthType authType)
+        private static SecondaryAuthServiceStatusViewModelBase SecondaryAuthDashboardServiceFromFactory<TViewModel>(ISimpleIoc container, Fenberia.Data.Enums.SecondaryAuthType authType)
                                                                                 where TViewModel : SecondaryAuthServiceStatusViewModelBase
         {
             // Returns null when the launcher has no secondary-authentication data or no dashboard
