@@ -1,17 +1,14 @@
 using Core;
+using AldeNo;
+using ElneRex.Settings;
 using System;
 using System.Windows;
 using System.Windows.Markup;
 using Fenberia.Data;
 using Fenberia.Infrastructure;
 using System.Management;
-using Formula.Services.ThirdPartySignIn.SignInTypes;
-using IGameService=Fenberia.Infrastructure.IGameService;
-using Formula.API;
 using GalaSoft.MvvmLight.Messaging;
-using GameUpdaterUpdateTask = Fenberia.Infrastructure.GameUpdaterUpdateTask;
 using CefSharp;
-using GameInfoService;
 using GameUpdateService;
 using CefSharp.WinForms;
 using Fenberia.Controls;
@@ -28,7 +25,7 @@ namespace ElneRex
     {
         private void App_Activated(object sender, EventArgs e)
         {
-            Logger.Log(EmbeddedStrings.ReadString(5852));
+            Logger.Instance.Info(EmbeddedStrings.ReadString(5852));
         }
 
         private void App_Deactivated(object sender, EventArgs e)
@@ -37,7 +34,7 @@ namespace ElneRex
 
         private void ContinueStartup()
         {
-            Logger.Log(EmbeddedStrings.ReadString(5879));
+            Logger.Instance.Info(EmbeddedStrings.ReadString(5879));
 
             Fenberia.API.Services.GameService.PlayGame(EmbeddedStrings.ReadString(4439));
         }
@@ -64,11 +61,11 @@ namespace ElneRex
 
         protected override void OnExit(ExitEventArgs e)
         {
-            Logger.Log(EmbeddedStrings.ReadString(5914));
+            Logger.Instance.Info(EmbeddedStrings.ReadString(5914));
             Console.WriteLine(EmbeddedStrings.ReadString(5914));
             // Settings and proxy data are saved before sessions shut down and before the main
             // window is closed.
-            SaveUserSettingsService.SaveUserSettings();
+            ElneRex.Properties.Settings.Default.Save();
             SessionDataSaver.Instance.SaveProxyServerData();
             Fenberia.API.Launcher.GameSessionService.Shutdown();
 
@@ -104,7 +101,7 @@ namespace ElneRex
             }
             catch (Exception p_Error)
             {
-                Logger.Log(p_Error);
+                Logger.Instance.Error(p_Error);
                 return EmbeddedStrings.ReadString(5972);
             }
 
@@ -130,7 +127,7 @@ namespace ElneRex
             }
             catch (Exception p_Error)
             {
-                Logger.Log(p_Error);
+                Logger.Instance.Error(p_Error);
                 return EmbeddedStrings.ReadString(5972);
             }
 
@@ -168,7 +165,7 @@ namespace ElneRex
             }
             catch (Exception p_Error)
             {
-                Logger.Log(p_Error);
+                Logger.Instance.Error(p_Error);
                 return ResourceReader.ReadInt32(1424) != 0;
             }
 

@@ -11,6 +11,7 @@ using Fenberia.Controls;
 using Fenberia.Controls.Util;
 using Fenberia.Data;
 using AldeNo;
+using ElneRex.Exceptions;
 using ElneRex.Helpers;
 using ElneRex.Settings;
 using GalaSoft.MvvmLight.Threading;
