@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Fenberia.Data;
 using Fenberia.Data.Models.NPData;
-using NP.Sdk.Core;
 using ElneRex;
 using ElneRex.ViewModels;
 
@@ -22,7 +21,7 @@ namespace Core
 
     internal sealed class KeenIngot
     {
-        internal static void Invoke(LauncherServiceLocator locator, NPResponse error)
+        internal static void Invoke(LauncherServiceLocator locator, ErrorResult error)
         {
             locator.LastError = error;
         }
