@@ -266,7 +266,7 @@ namespace ElneRex
         private void ConfigureCefSharp()
         {
             CefSettings settings = new CefSettings();
-            settings.CachePath = Path.Combine(System.AppContext.BaseDirectory, "cache");
+            settings.CachePath = CefHelper.GetCefCachePath();
             settings.UserAgent = BuildDiagnosticsInfo();
 
             settings.CefCommandLineArgs.Add("custom-switch-1", "custom-switch-1");
