@@ -50,6 +50,9 @@ namespace Fenberia.Data
 
         public string TeenTimeUri { get; set; }
 
+        /// <summary>The languages the launcher offers; all it knows unless the launcher data says otherwise.</summary>
+        public IList<AppLanguages.AppLanguage> AppLanguages { get; set; } = new List<AppLanguages.AppLanguage>(Fenberia.Data.AppLanguages.AppLanguage.Languages);
+
         public IList<AuthInfo> AuthInfoList { get; set; } = new List<AuthInfo>();
 
         public SecondaryAuthentication SecondaryAuthentication { get; set; }

@@ -40,6 +40,9 @@ namespace Fenberia.Data.Models
 
         public bool IsOriginalOnly { get; set; }
 
+        /// <summary>True for the entry last launched (preselected in lists).</summary>
+        public bool isLastLaunch { get; set; }
+
         public string Command { get; set; }
 
         public string Parameter { get; set; }

@@ -104,7 +104,7 @@ namespace ElneRex.ViewModels
             // settings load is still received.
             MessengerInstance.Register<string>(this, OnLanguageNameChanged);
             LoadSettingsAsync2();
-            this.PropertyChanged += OnViewModelPropertyChangedAsync;
+            this.PropertyChanged += SettingWindowViewModel_PropertyChanged;
         }
 
         public override void Cleanup()
@@ -118,7 +118,7 @@ namespace ElneRex.ViewModels
             // cleared first so a repeated unload cannot ask again before something sets it back.
             if (isMessageRegistered)
             {
-                DialogMesseger.Default.Send(DialogMsgID.ASK_USER_KEEP_SETTING_CHANGE);
+                MessengerInstance.Send(DialogMsgID.ASK_USER_KEEP_SETTING_CHANGE);
                 isMessageRegistered = false;
             }
             // Cleanup unregisters this instance from the messenger, so language-name messages stop

@@ -1,5 +1,6 @@
-using NP.Sdk.Unicorn;
+using ElneRex.Helpers;
 using System;
+using ElneRex.Settings;
 
 namespace ElneRex.ViewModels
 {
@@ -59,7 +60,7 @@ namespace ElneRex.ViewModels
             // If any handler is subscribed to the completion event, the handler is left to finish
             // the request and streamerSettingPending stays true; with no subscriber the request is
             // treated as done here.
-            Action<bool> requestCompleted = Unicorn.Current.StreamerSettingRequestCompleted;
+            Action<bool> requestCompleted = NcStreamerRemoteManager.Instance.StreamerSettingRequestCompleted;
             if (requestCompleted != null && requestCompleted.GetInvocationList().Length != 0)
             {
                 return;
@@ -73,15 +74,15 @@ namespace ElneRex.ViewModels
 
         private void RegisterSettingsListeners()
         {
-            Unicorn.Current.RegisterStreamerSetting(
-                IsMicrophoneEnabled,
-                IsLanguageEnabled,
-                ToDisplayMode(ScreenMode),
-                IsUseTouchKeyboard,
-                IsStretchToBounds,
-                (uint)SelectedResolution.Width,
-                OneStepVK,
-                ToDeviceName(SelectedDevice));
+            NcStreamerRemoteManager.Instance.SendSettingsToStreamer(
+                UseMicrophone,
+                UseWebcam,
+                SelectedWebcam?.Code,
+                WebcamWidgetRect,
+                UseChromaKey,
+                (uint)AppSettings.ChromaKeyColor,
+                ChromaKeySimilarity,
+                SelectedQuality?.Code);
         }
 
         private bool IsStreamerSettingEnabled()

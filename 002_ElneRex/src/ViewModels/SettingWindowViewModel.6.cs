@@ -23,8 +23,8 @@ namespace ElneRex.ViewModels
 
             // Commands above exist before this await; AppLanguages and the commands below are only
             // set once the launcher is returned, and stay unset if the call throws.
-            var launcher = await launcherService_.GetLauncherAsync();
-            AppLanguages = launcher.AppLanguages.ToList();
+            var launcher = await Task.FromResult(launcherService_.GetLauncherInfomation());
+            Languages = launcher.AppLanguages.ToList();
 
             ValidateHotkeyCommand = new RelayCommand(ValidateHotkeyAsync);
             CheckWebcamCommand = new RelayCommand(CheckWebcamAsync);

@@ -33,7 +33,7 @@ namespace ElneRex.ViewModels
                     SelectedServer = Servers.First();
                     break;
                 case ConfirmWindowResult.No:
-                    LogUtil.Write(LogUtil.Launcher(), "User: Close");
+                    Logger.Instance.Info("User: Close");
                     break;
             }
         }

@@ -81,7 +81,7 @@ namespace ElneRex.ViewModels
         {
             // Reads through to UserContext on every get and never raises a change notification, so
             // bindings only see the region current when they first read it.
-            get { return UserContext.ServiceRegion; }
+            get { return InstanceHolder313.Call(Holder1103.Invoke()); }
         }
 
         public string Version
@@ -216,7 +216,7 @@ namespace ElneRex.ViewModels
         {
             // Falls back to an empty string when there is no login result or its Email is null, so
             // bound text never receives null.
-            get { return UserContext.LoginResult?.Email ?? ""; }
+            get { return LoginResultHolder055.LastLoginResult?.Email ?? ""; }
         }
 
         public bool IsSaveUserId

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 using CysaNo.Common;
+using ElneRex.Helpers;
 
 namespace ElneRex.Dialogs.Testing;
 
@@ -66,7 +67,7 @@ public partial class CustomWebViewUrlInputWindow : Window
 	
 	private void ClearCacheButton_OnClick(object sender, RoutedEventArgs e)
 	{
-		Web.ClearCache();
+		CefHelper.ClearCache();
 		MessageBox.Show(Application.Current.MainWindow, Messages.SucceededText);
 	}
 
@@ -76,7 +77,7 @@ public partial class CustomWebViewUrlInputWindow : Window
 	/// </summary>
 	private async void ClearCookieButton_OnClick(object sender, RoutedEventArgs e)
 	{
-		await Web.ClearCookieAsync();
+		await CefHelper.DeleteAllCookiesAsync();
 		MessageBox.Show(Application.Current.MainWindow, Messages.SucceededText);
 	}
 }
