@@ -17,7 +17,7 @@ namespace ElneRex.ViewModels
     public class WebBrowserViewModel : DialogViewModelBase, IWebBrowserTaskSource
     {
 
-        private readonly string _defaultUri = ConfigProgramConf.Read().IndexUrl;
+        private readonly string _defaultUri = Launcher.Instance?.Settings?.HomeUrl;
 
         private readonly Size _defaultViewSize =
             new Size(ResourceWeb.WebMainWidth, ResourceWeb.WebMainHeight);
@@ -37,7 +37,7 @@ namespace ElneRex.ViewModels
         {
             // Reassigned here so this constructor uses the WebWidth/WebHeight default instead of
             // the WebMain one set by the field initializer.
-            _defaultUri = ConfigProgramConf.Read().IndexUrl;
+            _defaultUri = Launcher.Instance?.Settings?.HomeUrl;
             _defaultViewSize = new Size(ResourceWeb.WebWidth, ResourceWeb.WebHeight);
             Initialize(size.Width, size.Height, uri, needSso);
         }
@@ -133,7 +133,7 @@ namespace ElneRex.ViewModels
 
             // The context is stored before DialogResult is set, so whoever reacts to the close
             // already sees it.
-            DispatcherOperation op = Invoke(new Action(() =>
+            DispatcherOperation op = System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 RequestContext = context;
                 DialogResult = true;
@@ -178,7 +178,7 @@ namespace ElneRex.ViewModels
         
         private void OnCustomSchemeUrlMessage(CustomSchemeUrlMessage message)
         {
-            Logger?.Debug($"[WebBrowserViewModel.OnCustomSchemeUrlMessage] {message}");
+            AldeNo.Logger.Instance.Debug($"[WebBrowserViewModel.OnCustomSchemeUrlMessage] {message}");
         }
 
         /*
