@@ -84,7 +84,7 @@ namespace ElneRex.Validator
                     // The formatted text, with the region and the rating filled in, is the key for
                     // the localized lookup. It is not shown to the user.
                     var tempString = string.Format(ServiceRegionFilter, serviceRegion, attributeValue);
-                    string filter = LocalizationManager.Strings[tempString];
+                    string filter = LocalizationManager.GetString(tempString);
                     filtersForgameRatingAge.Add(attributeValue, filter);
                 }
             }
