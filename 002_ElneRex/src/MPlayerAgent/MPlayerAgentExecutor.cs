@@ -1,6 +1,5 @@
 using Fenberia.Data.Enums;
-using Fenberia.Logging;
-using GameInfoService;
+using AldeNo;
 using MPlayerAgentRemoteNet;
 using ElneRex.Common;
 using System;
@@ -45,7 +44,7 @@ namespace ElneRex.MPlayerAgent
             ProcessStartInfo info = new ProcessStartInfo();
             info.FileName = nclauncherAgentPath;
             info.Arguments = arguments;
-            info.WorkingDirectory = GameFileLocationHelper.GetAppWorkingDirectory();
+            info.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
             info.UseShellExecute = false;
 
             try
@@ -54,8 +53,8 @@ namespace ElneRex.MPlayerAgent
             }
             catch (Exception e)
             {
-                Task.Run(async () => {
-                    await AppLogger.Fatal(NCLauncherError.ExcutePlayerAgentFailed, "", true, e.StackTrace);
+                Task.Run(() => {
+                    Logger.Instance.Error($"{NCLauncherError.ExcutePlayerAgentFailed} {e.StackTrace}");
                 });
                 return false;
             }

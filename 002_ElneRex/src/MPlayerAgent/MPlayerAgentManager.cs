@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Fenberia.Data.Models.NPData;
 using AldeNo;
 using Fenberia.Data;
-using Fenberia.Extensions;
 using ElneRex.Models.MPlayer;
 using GalaSoft.MvvmLight.Messaging;
 using GameInfoService;
@@ -27,6 +26,9 @@ namespace ElneRex.MPlayerAgent
         private StartGameProcess _startGameProcess;
         private bool _isConnected;
         private readonly string GAME_SERVICE_CLIENT = "LAU5a99dbd00e9dfa4ed33b2f";
+
+        /// <summary>The local agent's port.</summary>
+        public static int AgentPort { get; set; } = 5440;
         #endregion
 
         #region [생성자]
@@ -170,7 +172,7 @@ namespace ElneRex.MPlayerAgent
             // The remote is created once and reused, including after ExitAgent has disposed it.
             if (_mplayerAgentRemote == null)
             {
-                _mplayerAgentRemote = new MPlayerAgentRemote(5440);
+                _mplayerAgentRemote = new MPlayerAgentRemote(AgentPort);
             }
 
             return _mplayerAgentRemote;

@@ -1,5 +1,7 @@
 using Fenberia.Controls;
 using Fenberia.Data;
+using ElneRex.Helpers;
+using AldeNo;
 using GameUpdateService.Updaters;
 using System;
 using System.Collections.Generic;
@@ -24,7 +26,7 @@ namespace ElneRex.Models
         {
             if (needUpdate)
             {
-                Logger.Info("[SelfUpdateChecker] NeedSelfUpdate");
+                Logger.Instance.Info("[SelfUpdateChecker] NeedSelfUpdate");
             }
 
             // The local game process is killed before applying the update, whether or not an
@@ -71,14 +73,14 @@ namespace ElneRex.Models
             }
             else
             {
-                var title = LanguageDefs.Lang.COMMON_INFORMATION;
+                var title = LocalizationManager.GetString("COMMON_INFORMATION");
                 string message = null;
-                var button = LanguageDefs.Lang.COMMON_OK;
+                var button = LocalizationManager.GetString("COMMON_OK");
                 var launcher = LauncherManager.Instance.SelectedGame.Launcher;
                 // Without a launcher version the message stays null.
                 if (!String.IsNullOrEmpty(launcher?.Version))
                 {
-                    message = LanguageDefs.Lang.LAUNCHER_INFORM_RESTARTAFTER_SELFUPDATE;
+                    message = LocalizationManager.GetString("LAUNCHER_INFORM_RESTARTAFTER_SELFUPDATE");
                 }
                 var result = await PopupHelper.ShowConfirmWindow(title, message, button);
                 if (result == ConfirmWindowResult.OK)
