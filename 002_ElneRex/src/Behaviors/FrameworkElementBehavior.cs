@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
-using CongLib.Ex;
 using ElneRex.Extensions;
-using ElneRex.CLUpdater.Extensions;
 
 namespace ElneRex.Behaviors
 {
@@ -60,7 +58,7 @@ namespace ElneRex.Behaviors
         protected override void OnAttached()
         {
             // In the designer no handler is attached, so key presses do nothing there.
-            if (DependencyPropertyExt.IsInDesignMode(this))
+            if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(this))
             {
                 return;
             }
