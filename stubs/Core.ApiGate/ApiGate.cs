@@ -10,7 +10,7 @@ namespace Core
     public partial class ApiGate
     {
         private PlatformSession session;
-        private NPResponse lastError;
+        private ErrorResult lastError;
 
         /// <summary>The connection values are kept only as given; the stand-in talks to no server.</summary>
         public ApiGate(string serviceName, object serviceRegion, int regionType, string hardwareId, string apiGateUrlFile, string sdkVersion, int flags, string appName, object launcherVersion, object options)
@@ -26,14 +26,14 @@ namespace Core
         /// <summary>Gets every failed call of the gate.</summary>
         public ErrorHandlerBase ErrorHandler { get; set; }
 
-        public NPResponse GetLastError()
+        public ErrorResult GetLastError()
         {
             return lastError;
         }
 
         private bool Fail(NCPlatformErrorCodes code, [System.Runtime.CompilerServices.CallerMemberName] string api = null)
         {
-            lastError = new NPResponse((int)code, code.ToString());
+            lastError = new ErrorResult((NPErrorCode)code, code.ToString());
             ErrorHandler?.Handle(new ErrorResultContext(api, new ErrorResult((NPErrorCode)code, code.ToString()), ErrorViewLevel.Log));
             return false;
         }
@@ -51,6 +51,12 @@ namespace Core
                 return null;
             }
             return session.Account;
+        }
+
+        /// <summary>True while the session of the last sign-in through this gate is still signed in; otherwise the error is kept.</summary>
+        public Task<bool> CheckAsync(string value)
+        {
+            return Task.FromResult(SignedInAccount() != null);
         }
 
         /// <summary>Ends the session of the last sign-in through this gate.</summary>

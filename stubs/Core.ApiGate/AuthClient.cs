@@ -12,7 +12,7 @@ namespace Core
     {
         private readonly string givenSessionId;
         private PlatformSession session;
-        private NPResponse lastError;
+        private ErrorResult lastError;
 
         /// <summary>An empty session id means the session the client holds now.</summary>
         public AuthClient(string host, string port, string sessionId, int userAccountType, int timeout)
@@ -44,13 +44,13 @@ namespace Core
             var s = Session;
             if (s == null || !s.IsSignedIn)
             {
-                lastError = new NPResponse((int)NCPlatformErrorCodes.InvalidSession, NCPlatformErrorCodes.InvalidSession.ToString());
+                lastError = new ErrorResult((NPErrorCode)NCPlatformErrorCodes.InvalidSession, NCPlatformErrorCodes.InvalidSession.ToString());
                 return null;
             }
             return s.Account;
         }
 
-        public NPResponse GetLastError()
+        public ErrorResult GetLastError()
         {
             return lastError;
         }

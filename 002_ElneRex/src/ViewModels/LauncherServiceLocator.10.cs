@@ -14,7 +14,7 @@ namespace ElneRex.ViewModels
         {
             // The signed-in account's token is fetched first. Without one the mission log cannot
             // be authorized, so the method returns false and makes no request.
-            TokenResult authTokenData = await GetTokenAsync(CurrentAccount.Email, "");
+            TokenResult authTokenData = await GetTokenAsync(LoginResult.Email, "");
 
             if (authTokenData == null)
             {
@@ -50,7 +50,7 @@ namespace ElneRex.ViewModels
         private async Task<IList<Game>> GetMyGameList()
         {
             // Only installed games are kept, taken from every group and flattened in group order.
-            IList<GameGroup> gameGroups = await GetGameGroupList(false, SingletonHolder0892.Filter);
+            IList<GameGroup> gameGroups = await GetGameGroupAsync(false, SingletonHolder0892.Filter);
             IList<Game> games = gameGroups
                 .SelectMany(gg => gg.Games)
                 .Select(g => new { game = g, installed = g.IsInstalled })

@@ -129,7 +129,7 @@ namespace ElneRex.ViewModels
                 arg.Token = launcher.Token.ToString();
                 // Enum.GetName returns null when ServiceNetwork has no named member in
                 // ServiceNetworksType.
-                arg.ServiceNetwork = Enum.GetName(typeof(ServiceNetworksType), ServiceNetwork);
+                arg.ServiceNetwork = Enum.GetName(typeof(ServiceNetworks), ServiceNetwork);
                 arg.PlayKey = UserAccount;
                 cachedExecuteArguments = arg;
             }

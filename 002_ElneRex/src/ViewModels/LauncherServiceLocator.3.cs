@@ -67,16 +67,16 @@ namespace ElneRex.ViewModels
 				switch (baseResponseResult.HttpCode)
 				{
 					case HttpStatusCode.OK:
-						AldeNo.Logger.Info("RequestAuthenticateFidoAsync Logger - Authenticate succeed");
+						AldeNo.Logger.Instance.Info("RequestAuthenticateFidoAsync Logger - Authenticate succeed");
 						return SecAuthResult.Authenticated;
 					case HttpStatusCode.RequestTimeout:
-						AldeNo.Logger.Info("RequestAuthenticateFidoAsync Logger - Authenticate timeout");
+						AldeNo.Logger.Instance.Info("RequestAuthenticateFidoAsync Logger - Authenticate timeout");
 						return SecAuthResult.AuthenticationTimeout;
 					case HttpStatusCode.Forbidden:
-						AldeNo.Logger.Info("RequestAuthenticateFidoAsync Logger - Authenticate declined");
+						AldeNo.Logger.Instance.Info("RequestAuthenticateFidoAsync Logger - Authenticate declined");
 						return SecAuthResult.AuthenticationFail;
 					default:
-						AldeNo.Logger.Info("RequestAuthenticateFidoAsync Logger - Authenticate failed");
+						AldeNo.Logger.Instance.Info("RequestAuthenticateFidoAsync Logger - Authenticate failed");
 						return SecAuthResult.AuthenticationFail;
 				}
 			}, ctsToken);
@@ -155,7 +155,7 @@ namespace ElneRex.ViewModels
 						return;
 					}
 				}
-				AldeNo.Logger.Warn("Warning_Auth");
+				AldeNo.Logger.Instance.Info("Warning_Auth");
 			}
 		}
 
@@ -170,7 +170,7 @@ namespace ElneRex.ViewModels
 					AccountManager.DeleteAccount(this.LoginResult.PlayPcClientSessionId);
 					return;
 				}
-				AldeNo.Logger.Warn("Error_Misc_Integrity");
+				AldeNo.Logger.Instance.Error("Error_Misc_Integrity");
 			}
 		}
 

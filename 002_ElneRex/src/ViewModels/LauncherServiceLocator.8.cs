@@ -43,7 +43,7 @@ namespace ElneRex.ViewModels
                 return string.Empty;
             }
 
-            if (LoginData == null)
+            if (LoginResult == null)
             {
                 return defaultValue;
             }
@@ -105,7 +105,7 @@ namespace ElneRex.ViewModels
             }
 
             // LoginData must be set before this call.
-            var loginData = await gpid.GetVirtualCurrencyAsync(LoginData.UserId, currencyGroups);
+            var loginData = await gpid.GetVirtualCurrencyAsync(LoginResult.UserId, currencyGroups);
             if (loginData == null)
             {
                 LastError = gpid.GetLastError();
@@ -117,7 +117,7 @@ namespace ElneRex.ViewModels
         public async Task<GetUserProfileResult> GetUserProfileInfo()
         {
             var npapi = ApiGate;
-            var loginData = await npapi.GetUserProfileAsync(LoginUserId);
+            var loginData = await npapi.GetUserProfileAsync(LoginResult?.UserId);
             // A failed profile load re-enables the button and does not record LastError.
             if (loginData == null)
             {

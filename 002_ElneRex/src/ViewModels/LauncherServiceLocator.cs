@@ -35,6 +35,18 @@ namespace ElneRex.ViewModels
 
         public LoginResult LoginResult { get; set; }
 
+        /// <summary>The last ban check's answer; null when it failed.</summary>
+        public BanResult BanData { get; set; }
+
+        /// <summary>Cleared while a profile load runs; set again when it fails.</summary>
+        public bool BtnEnable { get; set; }
+
+        /// <summary>The play key handed to the game on start.</summary>
+        public string UserAccount { get; set; }
+
+        /// <summary>The service network the launcher runs against.</summary>
+        public ServiceNetworks ServiceNetwork { get; set; }
+
         public ErrorResult LastError { get; set; }
 
         public Task<System.Collections.Generic.IEnumerable<Fenberia.Data.Enums.MyRoles>> GetLauncherRolesAsync()
@@ -55,7 +67,7 @@ namespace ElneRex.ViewModels
                 return apiGate;
 
             string localIpAddress = SystemNetworkInfo.GetLocalIpAddress();
-            NCLogger.WriteInfo("Read Api Gate URL File", localIpAddress);
+            AldeNo.Logger.Instance.Info("Read Api Gate URL File " + localIpAddress);
 
             cachedHardwareId = SystemNetworkInfo.GetHardwareId();
             // This handler is added again on every first creation of the gate and it only accepts
@@ -153,9 +165,9 @@ namespace ElneRex.ViewModels
             }
             catch (Exception e)
             {
-                NCLogger.Instance.Write(e);
+                AldeNo.Logger.Instance.Error(e);
 
-                NCLogger.WriteDebug("LauncherServiceLocator.CancelPreviousIpAuthVerifying() End Debug Location");
+                AldeNo.Logger.Instance.Debug("LauncherServiceLocator.CancelPreviousIpAuthVerifying() End Debug Location");
             }
 
             cachedLauncherService = null;
@@ -276,7 +288,7 @@ namespace ElneRex.ViewModels
             // this must not touch UI state.
             await GetApiGate().SignOutAsync().ConfigureAwait(false);
 
-            NCLogger.Instance.Write(NCLoggingLocation.All, LogLevel.Info, "Sign out is completed successfully", this);
+            AldeNo.Logger.Instance.Info("Sign out is completed successfully");
             return true;
         }
     }

@@ -89,7 +89,7 @@ namespace ElneRex.ViewModels
 
         public VerifyIpAuthCodeWindowViewModel()
         {
-            CloseCommand = new RelayCommand(() => this.Close());
+            CloseCommand = new RelayCommand(() => this.CloseView());
             SendIpAuthCodeCommand = new RelayCommand(OnSendIpAuthCode, CanSendIpAuthCode);
             VerifyIpAuthCodeCommand = new RelayCommand(OnVerifyIpAuthCode, CanVerifyIpAuthCode);
         }
@@ -247,7 +247,7 @@ namespace ElneRex.ViewModels
                         }
                         // The window closes whatever the validate outcome is. The caller reads
                         // that outcome from LoginResult.
-                        this.Close();
+                        this.CloseView();
                         break;
                     }
             }
@@ -301,6 +301,12 @@ namespace ElneRex.ViewModels
                 return false;
             }
             return true;
+        }
+
+        /// <summary>The text of a resource name in the chosen language.</summary>
+        private static string L(string name)
+        {
+            return LocalizationManager.GetString(name);
         }
 
         /// <summary>
