@@ -21,7 +21,7 @@ namespace ElneRex.ViewModels
                 return false;
             }
 
-            string gameCode = CurrentGame.GameCode;
+            string gameCode = ContextGame.GetCode();
             // The result is whatever the path provider reports and is passed through unchanged.
             bool isValid = await GetOrCreatePathProvider().AddStampMissionLog(authTokenData?.Token, gameCode, firstText, secondText);
 

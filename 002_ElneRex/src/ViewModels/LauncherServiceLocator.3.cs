@@ -275,9 +275,9 @@ namespace ElneRex.ViewModels
 				{
 					// Contains is a substring match, so any game code appearing anywhere inside
 					// ClientCode is replaced by the GameCode setting.
-					if (clientCode.Contains(game.GameCode))
+					if (clientCode.Contains(game.GetCode()))
 					{
-						game.GameCode = ConfigurationManager.AppSettings["GameCode"];
+						game.GameId = ConfigurationManager.AppSettings["GameCode"];
 					}
 				}
 			}

@@ -38,7 +38,7 @@ namespace ElneRex.ViewModels
         {
             // Empty is returned, not defaultValue, when there is nothing to build from or no game
             // is selected.
-            if (string.IsNullOrEmpty(defaultValue) || SelectedGame == null)
+            if (string.IsNullOrEmpty(defaultValue) || ContextGame == null)
             {
                 return string.Empty;
             }
@@ -83,7 +83,7 @@ namespace ElneRex.ViewModels
             CurrencyGroups currencyGroups;
             // Taiwan is the only region where useAlternate matters; it picks Covenant over
             // Alliance.
-            switch (ServiceInfo.RegionType)
+            switch (ContextGame.ServiceRegion.Type)
             {
                 case ServiceRegionType.Taiwan:
                     currencyGroups = useAlternate ? CurrencyGroups.Covenant : CurrencyGroups.Alliance;

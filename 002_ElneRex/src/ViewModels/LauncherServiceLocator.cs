@@ -35,6 +35,9 @@ namespace ElneRex.ViewModels
 
         public LoginResult LoginResult { get; set; }
 
+        /// <summary>The game the launcher's service calls are made for.</summary>
+        public Game ContextGame { get; set; }
+
         /// <summary>The last ban check's answer; null when it failed.</summary>
         public BanResult BanData { get; set; }
 
@@ -77,7 +80,7 @@ namespace ElneRex.ViewModels
 
             string apiGateUrlFile = Path.Combine(GetRootPath(), ContextGame.ServiceName + "URL.txt");
 
-            apiGate = new ApiGate(ContextGame.ServiceName, ContextGame.ServiceRegion, (int)ContextGame.RegionType, cachedHardwareId, apiGateUrlFile, "1_6_1_0", 0, "ElneRex", LauncherSetting.Instance.Version, null);
+            apiGate = new ApiGate(ContextGame.ServiceName, ContextGame.ServiceRegion, (int)ContextGame.ServiceRegion.Type, cachedHardwareId, apiGateUrlFile, "1_6_1_0", 0, "ElneRex", LauncherSetting.Instance.Version, null);
             return apiGate;
         }
 
@@ -131,7 +134,7 @@ namespace ElneRex.ViewModels
             // the language picked by GetGameLanguage; every other type comes from the repository.
             IGameUpdater gameUpdater = game.GameType != 0 ? GameUpdaterRepository.CreateGameUpdaterInstance(game) : new LocalizableGamePatcher(game, game.DefaultAppLanguage.AppLanguageCode, game.DefaultAppLanguage.CustomSoundLanguageCode);
             gameUpdater.RunOnSite = LauncherInfo.RunOnSiteCode != 0;
-            gameUpdater.PatchPath = GameSetting.GetPatchPath(game.GameCode);
+            gameUpdater.PatchPath = GameSetting.GetPatchPath(game.GetCode());
             gameUpdater.InstanceId = LauncherInfo.InstanceId;
             gameUpdater.LauncherGameId = ContextGame.GameId;
             gameUpdater.AccountId = LauncherSetting.Instance.AccountId.ToString();

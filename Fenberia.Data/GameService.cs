@@ -1,0 +1,43 @@
+using System.Collections.Generic;
+using System.Linq;
+using Fenberia.Data.AppLanguages;
+
+namespace Fenberia.Data
+{
+    /// <summary>How a game's service is granted to the account (e.g. a trial).</summary>
+    public enum ServiceKind
+    {
+        None,
+        Trial,
+    }
+
+    /// <summary>The grant of a game's service: what kind of service the account gets.</summary>
+    public class GrantServiceType
+    {
+        public ServiceKind ServiceType { get; set; }
+    }
+
+    /// <summary>The game as the launcher's service calls see it: its group, service, languages and install state.</summary>
+    public partial class Game
+    {
+        /// <summary>The id of the game group the platform keeps roles for.</summary>
+        public string AppGroupId { get; set; }
+
+        /// <summary>The name of the service the game's sign-in gate serves.</summary>
+        public string ServiceName { get; set; }
+
+        /// <summary>0 for a game patched per language; any other type is updated through the updater repository.</summary>
+        public int GameType { get; set; }
+
+        public GrantServiceType GrantServiceType { get; set; }
+
+        public IList<AppLanguage> AppLanguages { get; set; } = new List<AppLanguage>();
+
+        public AppLanguage DefaultAppLanguage { get; set; }
+
+        /// <summary>True when the game offers more than one language.</summary>
+        public bool IsMultiLanguage => AppLanguages != null && AppLanguages.Count > 1;
+
+        public bool IsInstalled { get; set; }
+    }
+}
