@@ -71,7 +71,7 @@ namespace ElneRex.ViewModels
 
         public string GetFullPath(string path)
         {
-            return AppUtil.GetFullPath(RootPath,  path);
+            return System.IO.Path.GetFullPath(path, GetRootPath());
         }
 
         public async Task<InternetCafeResult> GetICafeAsync()

@@ -38,6 +38,12 @@ namespace ElneRex.ViewModels
         /// <summary>The game the launcher's service calls are made for.</summary>
         public Game ContextGame { get; set; }
 
+        /// <summary>The service region of the game the calls are made for; null before one is set.</summary>
+        public ServiceRegion GetServiceRegion()
+        {
+            return ContextGame?.ServiceRegion;
+        }
+
         /// <summary>The last ban check's answer; null when it failed.</summary>
         public BanResult BanData { get; set; }
 
