@@ -35,6 +35,27 @@ namespace ElneRex.ViewModels
 
         public LoginResult LoginResult { get; set; }
 
+        /// <summary>The game the launcher's service calls are made for.</summary>
+        public Game ContextGame { get; set; }
+
+        /// <summary>The service region of the game the calls are made for; null before one is set.</summary>
+        public ServiceRegion GetServiceRegion()
+        {
+            return ContextGame?.ServiceRegion;
+        }
+
+        /// <summary>The last ban check's answer; null when it failed.</summary>
+        public BanResult BanData { get; set; }
+
+        /// <summary>Cleared while a profile load runs; set again when it fails.</summary>
+        public bool BtnEnable { get; set; }
+
+        /// <summary>The play key handed to the game on start.</summary>
+        public string UserAccount { get; set; }
+
+        /// <summary>The service network the launcher runs against.</summary>
+        public ServiceNetworks ServiceNetwork { get; set; }
+
         public ErrorResult LastError { get; set; }
 
         public Task<System.Collections.Generic.IEnumerable<Fenberia.Data.Enums.MyRoles>> GetLauncherRolesAsync()
@@ -55,7 +76,7 @@ namespace ElneRex.ViewModels
                 return apiGate;
 
             string localIpAddress = SystemNetworkInfo.GetLocalIpAddress();
-            NCLogger.WriteInfo("Read Api Gate URL File", localIpAddress);
+            AldeNo.Logger.Instance.Info("Read Api Gate URL File " + localIpAddress);
 
             cachedHardwareId = SystemNetworkInfo.GetHardwareId();
             // This handler is added again on every first creation of the gate and it only accepts
@@ -65,7 +86,7 @@ namespace ElneRex.ViewModels
 
             string apiGateUrlFile = Path.Combine(GetRootPath(), ContextGame.ServiceName + "URL.txt");
 
-            apiGate = new ApiGate(ContextGame.ServiceName, ContextGame.ServiceRegion, (int)ContextGame.RegionType, cachedHardwareId, apiGateUrlFile, "1_6_1_0", 0, "ElneRex", LauncherSetting.Instance.Version, null);
+            apiGate = new ApiGate(ContextGame.ServiceName, ContextGame.ServiceRegion, (int)ContextGame.ServiceRegion.Type, cachedHardwareId, apiGateUrlFile, "1_6_1_0", 0, "ElneRex", LauncherSetting.Instance.Version, null);
             return apiGate;
         }
 
@@ -119,7 +140,7 @@ namespace ElneRex.ViewModels
             // the language picked by GetGameLanguage; every other type comes from the repository.
             IGameUpdater gameUpdater = game.GameType != 0 ? GameUpdaterRepository.CreateGameUpdaterInstance(game) : new LocalizableGamePatcher(game, game.DefaultAppLanguage.AppLanguageCode, game.DefaultAppLanguage.CustomSoundLanguageCode);
             gameUpdater.RunOnSite = LauncherInfo.RunOnSiteCode != 0;
-            gameUpdater.PatchPath = GameSetting.GetPatchPath(game.GameCode);
+            gameUpdater.PatchPath = GameSetting.GetPatchPath(game.GetCode());
             gameUpdater.InstanceId = LauncherInfo.InstanceId;
             gameUpdater.LauncherGameId = ContextGame.GameId;
             gameUpdater.AccountId = LauncherSetting.Instance.AccountId.ToString();
@@ -153,9 +174,9 @@ namespace ElneRex.ViewModels
             }
             catch (Exception e)
             {
-                NCLogger.Instance.Write(e);
+                AldeNo.Logger.Instance.Error(e);
 
-                NCLogger.WriteDebug("LauncherServiceLocator.CancelPreviousIpAuthVerifying() End Debug Location");
+                AldeNo.Logger.Instance.Debug("LauncherServiceLocator.CancelPreviousIpAuthVerifying() End Debug Location");
             }
 
             cachedLauncherService = null;
@@ -276,7 +297,7 @@ namespace ElneRex.ViewModels
             // this must not touch UI state.
             await GetApiGate().SignOutAsync().ConfigureAwait(false);
 
-            NCLogger.Instance.Write(NCLoggingLocation.All, LogLevel.Info, "Sign out is completed successfully", this);
+            AldeNo.Logger.Instance.Info("Sign out is completed successfully");
             return true;
         }
     }
