@@ -98,7 +98,7 @@ namespace ElneRex.ViewModels
 
             var region = ServiceInfoProvider.ServiceInfo.Region;
             var networkType = ServiceInfoProvider.ServiceInfo.NetType;
-            var regionType = region.RegionType;
+            var regionType = region.Type;
 
             // For regions other than KR and TW, HyperlinkText and HyperlinkUri stay null.
             if (regionType == ServiceRegionType.KR)
