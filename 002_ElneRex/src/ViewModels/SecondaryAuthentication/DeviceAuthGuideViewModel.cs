@@ -7,9 +7,7 @@ using Fenberia.Data;
 using JetBrains.Annotations;
 using GalaSoft.MvvmLight.Command;
 using MvvmDialogs;
-using ElneRex.BasicServices.Main;
 using ElneRex.CefHandlers;
-using ElneRex.Utils;
 
 namespace ElneRex.ViewModels.SecondaryAuthentication
 {

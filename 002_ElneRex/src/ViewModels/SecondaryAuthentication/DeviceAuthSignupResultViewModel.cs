@@ -5,13 +5,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using ElneRex.ApiManagers;
 using ElneRex.Helpers;
-using ElneRex.Infrastructure;
-using ElneRex.Interfaces;
 using ElneRex.Models;
 using ElneRex.Properties;
-using ElneRex.Utils;
 
 namespace ElneRex.ViewModels.SecondaryAuthentication
 {

@@ -6,7 +6,6 @@ using Fenberia.Controls.Infrastructure;
 using Fenberia.Data;
 using JetBrains.Annotations;
 using Fenberia.Infrastructure;
-using Fenberia.Infrastructure.Logging;
 using QuavaVel.ApplicationUtilities;
 using AldeNo;
 using QuavaVel.LauncherEventSource;
