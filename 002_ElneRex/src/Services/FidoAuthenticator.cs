@@ -39,7 +39,7 @@ namespace ElneRex.Services
         {
             try
             {
-                MessageBoxWindow.ShowDialog(LocalizeHelper.Instance.GetApi(ErrorCodes.GUEST_USER_CORRECTT));
+                MessageBoxWindow.ShowDialog((string)LocalizationManager.Strings.GUEST_USER_CORRECTT);
                 // A fresh key is requested on every call. If no window is resolved, the step fails
                 // without showing anything.
                 var fidoControl = ServiceLocator.Current.GetInstance<FidoWindow>(Guid.NewGuid().ToString());

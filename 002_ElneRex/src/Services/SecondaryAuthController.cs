@@ -7,6 +7,7 @@ using JetBrains.Annotations;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
 using Fenberia.Infrastructure;
+using ElneRex.ViewModels;
 
 namespace ElneRex.Services
 {
@@ -15,10 +16,12 @@ namespace ElneRex.Services
         private readonly SecondaryAuthService _secondaryAuthService;
         private readonly IAuthenticatorFactory _authenticatorFactory;
         private readonly IAppInsights _appInsights;
+        private readonly ILauncherServiceProvider _launcherServiceProvider;
 
         public SecondaryAuthController([NotNull] SecondaryAuthService secondaryAuthService, [NotNull] IAuthenticatorFactory authenticatorFactory,
-            [NotNull] IAppInsights appInsights)
+            [NotNull] IAppInsights appInsights, [NotNull] ILauncherServiceProvider launcherServiceProvider)
         {
+            _launcherServiceProvider = launcherServiceProvider ?? throw new ArgumentNullException(nameof(launcherServiceProvider));
             _secondaryAuthService = secondaryAuthService ?? throw new ArgumentNullException(nameof(secondaryAuthService));
             _authenticatorFactory = authenticatorFactory ?? throw new ArgumentNullException(nameof(authenticatorFactory));
             _appInsights = appInsights ?? throw new ArgumentNullException(nameof(appInsights));
@@ -62,6 +65,8 @@ namespace ElneRex.Services
                 }
 
                 var authContext = new SecondaryAuthContext(sessionId, availableAuthTypes);
+                // The signed-in user the sign-in flow stored; a device approval is sent for this user.
+                authContext.UserId = _launcherServiceProvider.LoginResult?.UserId;
 
 
                 foreach (var authMethod in availableAuthTypes)

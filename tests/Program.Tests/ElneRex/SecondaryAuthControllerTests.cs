@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Core;
 using ElneRex.Services;
+using ElneRex.ViewModels;
+using Fenberia.Data;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
+using Fenberia.Data.Models.NPData.DeviceAuth;
 using Fenberia.Infrastructure;
 using NP.Sdk;
 using Xunit;
@@ -51,8 +54,18 @@ namespace Program.Tests.ElneRex
             }
         }
 
+        /// <summary>What the sign-in flow stored of the signed-in user.</summary>
+        private class SignedIn : ILauncherServiceProvider
+        {
+            public LoginResult LoginResult { get; set; }
+            public Task<IEnumerable<MyRoles>> GetLauncherRolesAsync() => throw new NotSupportedException();
+            public Task<IList<GameGroup>> GetGameGroupAsync(bool needRefresh = false, Predicate<Game> gamefilter = null) => throw new NotSupportedException();
+            public Task<string> tokenConvert(string sid) => throw new NotSupportedException();
+        }
+
         private readonly SecondaryAuthService _service = new DefaultSecondaryAuthService();
         private readonly Events _events = new Events();
+        private readonly SignedIn _signedIn = new SignedIn();
 
         public SecondaryAuthControllerTests()
         {
@@ -75,7 +88,7 @@ namespace Program.Tests.ElneRex
 
         private SecondaryAuthController Controller(params IAuthenticator[] authenticators)
         {
-            return new SecondaryAuthController(_service, new AuthenticatorFactory(authenticators), _events);
+            return new SecondaryAuthController(_service, new AuthenticatorFactory(authenticators), _events, _signedIn);
         }
 
         [Fact]
@@ -166,6 +179,36 @@ namespace Program.Tests.ElneRex
             var session = SignIn("DeviceSecondaryAuth");
 
             await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => Controller().AuthenticateAsync(session.Id));
+        }
+
+        /// <summary>Approval given on the account's registered device, sent for the user of the context.</summary>
+        private class DeviceApproval : IAuthenticator
+        {
+            private readonly DeviceAuthService _device = new DefaultDeviceAuthService();
+            public SecondaryAuthType AuthType => SecondaryAuthType.DeviceSecondaryAuth;
+            public bool CanNext => false;
+
+            public async Task<bool> AuthenticateAsync(SecondaryAuthContext context)
+            {
+                var state = await _device.GetCurrentAuthenticationStateAsync();
+                var detail = new DeviceAuthDetail { AuthType = AuthType, FromDeviceId = _device.FromDeviceId, AuthRequest = state.Data };
+                return await _device.ApproveSecondaryAuthAsync(context.UserId, detail) != null;
+            }
+        }
+
+        [Fact]
+        public async Task DeviceApprovalIsSentForTheSignedInUser()
+        {
+            var session = SignIn("DeviceSecondaryAuth");
+            session.Account.Devices.Add(StandInPlatform.DeviceId);
+            session.Account.DeviceApproved = true;
+            var controller = Controller(new DeviceApproval());
+
+            Assert.False(await controller.AuthenticateAsync(session.Id));
+
+            _signedIn.LoginResult = new LoginResult { SessionId = session.Id, UserId = session.Account.UserId };
+            Assert.True(await controller.AuthenticateAsync(session.Id));
+            Assert.True(session.IsSignedIn);
         }
     }
 }
