@@ -10,25 +10,17 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 
 using Fenberia.Controls;
-using Fenberia.Respoding;
-using Fenberia.Respoding.Context;
 using Fenberia.Data.Enums;
-using Fenberia.Data.Models.GameData;
 using Fenberia.Data.Models.NPData;
-using Fenberia.Log;
 
 using Core;
 
 using ElneRex.Dialogs.SecondaryAuthentication;
 using ElneRex.Helpers;
 using ElneRex.Models.MPlayer;
-using ElneRex.Services.SecondaryAuthentication;
-using ElneRex.Services.NCLogger;
 
-using ElneRex.ViewModels.Events;
-using ElneRex.ViewModels.Interfaces;
 
-using static ElneRex.Helpers.ResourceResolver;
+using static ElneRex.LocalizationManager;
 
 namespace ElneRex.ViewModels
 {

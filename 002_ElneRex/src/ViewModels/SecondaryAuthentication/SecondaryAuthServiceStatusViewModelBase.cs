@@ -6,12 +6,9 @@ using Fenberia.Controls.Infrastructure;
 using Fenberia.Data;
 using JetBrains.Annotations;
 using Fenberia.Infrastructure;
-using QuavaVel.ApplicationUtilities;
 using AldeNo;
-using QuavaVel.LauncherEventSource;
 using ElneRex;
 using ElneRex.ViewModels;
-using ElneRex.Views.Launcher;
 
 
 namespace ElneRex.ViewModels.SecondaryAuthentication
@@ -176,7 +173,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
         {
             // This only hides the dashboard on the main window view model and leaves other state
             // alone.
-            AppViewModelLocator.Resolve(MainWindowViewModel, dv => dv.IsDashBoardVisible = false);
+            MainWindowViewModel.IsDashBoardVisible = false;
         }
 
         protected virtual async Task OpenAuthService(UriInfo uriInfo)
@@ -186,21 +183,19 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
 
         protected async Task ShowAuthService(UriInfo uriInfo)
         {
-            CysaNoApplication.Logger.Info(nameof(ShowAuthService) + LogService.IN);
+            Logger.Instance.Info(nameof(ShowAuthService) + LogService.IN);
             
-            // The loading UI stays up for as long as the awaited dialog is open. If the dialog
+            // The loading UI stays up for as long as the modal dialog is open. If the dialog
             // throws, HideLoadingUI is never reached.
             MainWindowViewModel.ShowLoadingUI();
             
-            var dialogResult = await Views.Launcher.AuthenticationDialog.ShowDialog(
-                MainWindowViewModel.DialogService,
-                AuthInfo.WindowTitle,
-                uriInfo,
-                LauncherEventDispatcher.LauncherEventSource);
+            var dialogResult = MainWindowViewModel.DialogService.ShowDialog(
+                MainWindowViewModel,
+                new WebBrowserViewModel(uriInfo.Value) { Title = AuthInfo.WindowTitle });
             
             MainWindowViewModel.HideLoadingUI();
             
-            CysaNoApplication.Logger.Info(nameof(ShowAuthService) + LogService.OUT);
+            Logger.Instance.Info(nameof(ShowAuthService) + LogService.OUT);
         }
 
         /// <summary>
