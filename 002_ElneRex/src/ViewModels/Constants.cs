@@ -9,5 +9,10 @@ namespace ElneRex.ViewModels
         /// Asks the view to close its window.
         /// </summary>
         public const string CLOSING_WINDOW = "CLOSING_WINDOW";
+
+        /// <summary>
+        /// Gives the focus back to the main view.
+        /// </summary>
+        public const string MainViewFocus = "MainViewFocus";
     }
 }

@@ -14,6 +14,7 @@ using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
 
 using Core;
+using AldeNo;
 
 using ElneRex.Dialogs.SecondaryAuthentication;
 using ElneRex.Helpers;
@@ -96,6 +97,11 @@ namespace ElneRex.ViewModels
         public SecondaryAuthService SecondaryAuthService => GetService<SecondaryAuthService>();
 
         /// <summary>
+        /// The sign-in services; they wait for the security key's answer.
+        /// </summary>
+        private LauncherServiceLocator Locator => (LauncherServiceLocator)GetService<ILauncherServiceProvider>();
+
+        /// <summary>
         /// 重新發送認證請求的處理方式。
         /// </summary>
         private async void ResendRequestAuthenticationHandler()
@@ -117,7 +123,7 @@ namespace ElneRex.ViewModels
             }
             else
             {
-                AldeNoService.EventLog(AldeNoEvent.SecondaryAuthForFidoU2F, "獲取認證Token碼" + authRequestResult?.Token);
+                Logger.Instance.Info("獲取認證Token碼" + authRequestResult?.Token);
                 MessengerInstance.Send<string>(Constants.MainViewFocus);
             }
         }
@@ -139,7 +145,7 @@ namespace ElneRex.ViewModels
             // Only the Esc key asks for cancel confirmation; every other key is ignored.
             if (obj is System.Windows.Input.KeyEventArgs ex)
             {
-                if (ex.IsEscDown())
+                if (ex.Key == Key.Escape)
                 {
                     await ConfirmCancelAuthentication();
                 }
@@ -169,11 +175,10 @@ namespace ElneRex.ViewModels
                 {
                     case ConfirmWindowResult.Yes:
                         StopWarnSecondaryAuthTimeOutTimer();
-                        Messenger.Default.Send(StartGameResponseCodes.SecondaryAuthCanceled);
-                        FidoAuthenticator.Instance.Cancel();
+                        Messenger.Default.Send(StartGameResponseCodes.SecondaryAuthFIDOCancel);
 
                         // _isCancel is set only when the service confirms the cancel.
-                        if (await SecondaryAuthService.CancelSecAuth(Token))
+                        if (await SecondaryAuthService.CancelSecAuth(SessionId))
                         {
                             _isCancel = true;
                             MessengerInstance.Send<string>(Constants.MainViewFocus);
@@ -182,7 +187,7 @@ namespace ElneRex.ViewModels
                         {
                             // After a failed cancel, _isCancel stays false, so the cancelled
                             // attempt's outcome is reported as well.
-                            ErrorResult error = FidoAuthenticator.Instance.LastError;
+                            ErrorResult error = Locator.LastError;
                             await PopupHelper.ShowErrorPopup(NCLauncherError.SecondaryAuthCancelFailed, error?.ErrorCode.ToString(), ResourceReader.ReadInt32(24492) != 0, null);
                             MessengerInstance.Send<string>(Constants.MainViewFocus);
                         }
@@ -237,14 +242,14 @@ namespace ElneRex.ViewModels
                 // The token from _maxTimeCancellation lets a confirmed cancel or a resend end the
                 // wait. When that surfaces as TaskCanceledException, it is folded into the same
                 // Canceled outcome.
-                authResult = await FidoAuthenticator.Instance.Authenticate(token, ResourceReader.ReadInt32(10796), _maxTimeCancellation.Token);
+                authResult = await Locator.RequestAuthenticateFidoAsync(token, ResourceReader.ReadInt32(10796), _maxTimeCancellation.Token);
             }
             catch (TaskCanceledException)
             {
                 authResult = SecAuthResult.Canceled;
             }
 
-            AldeNoService.EventLog(AldeNoEvent.SecondaryAuthForFidoU2F, string.Format(EmbeddedStrings.ReadString(42887), authResult));
+            Logger.Instance.Info(string.Format(EmbeddedStrings.ReadString(42887), authResult));
 
             // The outcome is handled only after the FIDO child window has closed, so failure
             // popups and the focus message do not compete with it.
@@ -263,11 +268,12 @@ namespace ElneRex.ViewModels
             {
                 case SecAuthResult.DeviceNotFound:
                     StopWarnSecondaryAuthTimeOutTimer();
-                    Messenger.Default.Send(StartGameResponseCodes.FidoDeviceNotFound);
-                    await PopupHelper.ShowMessage(Strings.FidoDeviceNotFound);
+                    Messenger.Default.Send(StartGameResponseCodes.SecondaryAuthFIDOConnectError);
+                    await PopupHelper.ShowMessageAsync(Strings.FidoDeviceNotFound);
                     MessengerInstance.Send<string>(Constants.MainViewFocus);
                     break;
                 case SecAuthResult.Timeout:
+                case SecAuthResult.AuthenticationTimeout:
                     StopWarnSecondaryAuthTimeOutTimer();
                     // A timeout that still has at least the configured number of seconds left on
                     // the countdown gets only a messenger notice and no failure popup. The timer
@@ -278,20 +284,20 @@ namespace ElneRex.ViewModels
                         MessengerInstance.Send<string>(EmbeddedStrings.ReadString(10444));
                         break;
                     }
-                    Messenger.Default.Send(StartGameResponseCodes.FidoTimeout);
-                    await PopupHelper.ShowMessage(Strings.FidoAuthenticationFailed);
+                    Messenger.Default.Send(StartGameResponseCodes.SecondaryAuthFIDOError);
+                    await PopupHelper.ShowMessageAsync(Strings.FidoAuthenticationFailed);
                     MessengerInstance.Send<string>(Constants.MainViewFocus);
                     break;
                 case SecAuthResult.InvalidDevice:
                     StopWarnSecondaryAuthTimeOutTimer();
-                    Messenger.Default.Send(StartGameResponseCodes.FidoInvalidDevice);
-                    await PopupHelper.ShowMessage(Strings.FidoInvalidDevice);
+                    Messenger.Default.Send(StartGameResponseCodes.SecondaryAuthFIDOReject);
+                    await PopupHelper.ShowMessageAsync(Strings.FidoInvalidDevice);
                     MessengerInstance.Send<string>(Constants.MainViewFocus);
                     break;
                 case SecAuthResult.DeviceError:
                     StopWarnSecondaryAuthTimeOutTimer();
-                    Messenger.Default.Send(StartGameResponseCodes.FidoDeviceError);
-                    await PopupHelper.ShowMessage(Strings.FidoAuthenticationFailed);
+                    Messenger.Default.Send(StartGameResponseCodes.SecondaryAuthFIDOError);
+                    await PopupHelper.ShowMessageAsync(Strings.FidoAuthenticationFailed);
                     MessengerInstance.Send<string>(Constants.MainViewFocus);
                     break;
                 case SecAuthResult.Canceled:
@@ -301,17 +307,18 @@ namespace ElneRex.ViewModels
                         break;
                     }
                     StopWarnSecondaryAuthTimeOutTimer();
-                    Messenger.Default.Send(StartGameResponseCodes.FidoCanceled);
-                    await PopupHelper.ShowMessage(Strings.FidoCanceled);
+                    Messenger.Default.Send(StartGameResponseCodes.SecondaryAuthFIDOCancel);
+                    await PopupHelper.ShowMessageAsync(Strings.FidoCanceled);
                     MessengerInstance.Send<string>(Constants.MainViewFocus);
                     Interlocked.Decrement(ref _countOfResentAuthRequest);
                     break;
                 case SecAuthResult.Success:
+                case SecAuthResult.Authenticated:
                     break;
                 default:
-                    ErrorResult error = FidoAuthenticator.Instance.LastError;
+                    ErrorResult error = Locator.LastError;
                     StopWarnSecondaryAuthTimeOutTimer();
-                    Messenger.Default.Send(StartGameResponseCodes.FidoFailed);
+                    Messenger.Default.Send(StartGameResponseCodes.SecondaryAuthFIDOServiceError);
                     await PopupHelper.ShowErrorPopup(NCLauncherError.SecondaryAuthFailed, error == null ? string.Empty : error.ErrorCode.ToString(), ResourceReader.ReadInt32(11380) != 0, null);
                     MessengerInstance.Send<string>(Constants.MainViewFocus);
                     break;
@@ -365,13 +372,13 @@ namespace ElneRex.ViewModels
         {
             // Authentication starts only when a token was set before loading. Without one, the
             // attempt is logged and focus returns to the main window.
-            if (!string.IsNullOrEmpty(Token))
+            if (!string.IsNullOrEmpty(SessionId))
             {
-                StartAuthentication(Token);
+                StartAuthentication(SessionId);
                 return;
             }
 
-            AldeNoService.EventLog(AldeNoEvent.SecondaryAuthForFidoU2F, "獲取認證Token碼" + Token);
+            Logger.Instance.Info("獲取認證Token碼" + SessionId);
             MessengerInstance.Send<string>(Constants.MainViewFocus);
         }
 

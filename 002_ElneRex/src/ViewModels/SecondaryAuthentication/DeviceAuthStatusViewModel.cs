@@ -181,9 +181,9 @@ namespace ElneRex.ViewModels.SecondaryAuthentication {
 
         private async Task<bool> ShowRegisterDeviceConfirmWindow() {
 
-            // A restricted environment blocks registration before the device count is even
+            // An internet cafe PC (a restricted environment) blocks registration before the device count is even
             // considered.
-            if (DeviceEnvironment.IsRegistrationRestricted) {
+            if (ElneRex.Settings.AppSettings.IsInternetCafe) {
 
                 await ConfirmWindow.ShowAsync((string)LocalizationManager.Strings.DeviceAuthRegistrationUnavailable, "", "", "");
                 return false;
