@@ -83,7 +83,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
             // browser.
             var learnMoreUrl = await BasicServiceEnvironment.UrlProvider
                 .GetAuthorizedUrlAsync(LearnMoreUriInfo.Value, true);
-            await BrowserHelper.OpenUrlAsync(learnMoreUrl);
+            LauncherHelpers.LaunchUrl(learnMoreUrl);
         }
 
         protected override Task Ok()

@@ -68,7 +68,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
                 return;
             }
 
-            await BrowserHelper.OpenUrlAsync(downloadLink);
+            ElneRex.CefHandlers.LauncherHelpers.LaunchUrl(downloadLink);
         }
 
         public bool IsSuccess
