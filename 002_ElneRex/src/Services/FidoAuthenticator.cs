@@ -61,7 +61,7 @@ namespace ElneRex.Services
             {
                 // Any exception is shown as a system error with a retry hint and reported as a
                 // failed step rather than rethrown.
-                MessageBoxWindow.ShowDialog(AppContext.Host.Language.System_Error, AppContext.Host.Language.Retry);
+                MessageBoxWindow.ShowDialog((string)LocalizationManager.Strings.System_Error, (string)LocalizationManager.Strings.Retry);
                 return false;
             }
         }

@@ -13,7 +13,6 @@ namespace ElneRex.Services
     using GalaSoft.MvvmLight.Messaging;
 
     using ElneRex.Common;
-    using ElneRex.Common.Extensions;
     using ElneRex.Dialogs.SecondaryAuthentication;
 
     #endregion
@@ -58,7 +57,7 @@ namespace ElneRex.Services
             {
                 // Failures, including from the service call, show a retry message and return false
                 // instead of propagating.
-                MessageBoxWindow.ShowDialog(AppContext.Host.Language.System_Error, AppContext.Host.Language.Retry);
+                MessageBoxWindow.ShowDialog((string)LocalizationManager.Strings.System_Error, (string)LocalizationManager.Strings.Retry);
                 return false;
             }
         }
