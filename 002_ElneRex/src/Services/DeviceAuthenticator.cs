@@ -10,6 +10,7 @@ using DeviceAuth = Fenberia.Data.Models.NPData.DeviceAuth;
 using Fenberia.Infrastructure;
 using GalaSoft.MvvmLight.Messaging;
 using ElneRex.Messaging;
+using ElneRex.Helpers;
 
 namespace ElneRex.Services
 {
