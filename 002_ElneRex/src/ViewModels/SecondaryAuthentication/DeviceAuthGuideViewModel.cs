@@ -7,9 +7,7 @@ using Fenberia.Data;
 using JetBrains.Annotations;
 using GalaSoft.MvvmLight.Command;
 using MvvmDialogs;
-using ElneRex.BasicServices.Main;
 using ElneRex.CefHandlers;
-using ElneRex.Utils;
 
 namespace ElneRex.ViewModels.SecondaryAuthentication
 {
@@ -85,7 +83,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
             // browser.
             var learnMoreUrl = await BasicServiceEnvironment.UrlProvider
                 .GetAuthorizedUrlAsync(LearnMoreUriInfo.Value, true);
-            await BrowserHelper.OpenUrlAsync(learnMoreUrl);
+            LauncherHelpers.LaunchUrl(learnMoreUrl);
         }
 
         protected override Task Ok()
