@@ -39,7 +39,7 @@ namespace ElneRex.Services
         {
             try
             {
-                MessageBoxWindow.ShowDialog(LocalizeHelper.Instance.GetApi(ErrorCodes.GUEST_USER_CORRECTT));
+                MessageBoxWindow.ShowDialog((string)LocalizationManager.Strings.GUEST_USER_CORRECTT);
                 // A fresh key is requested on every call. If no window is resolved, the step fails
                 // without showing anything.
                 var fidoControl = ServiceLocator.Current.GetInstance<FidoWindow>(Guid.NewGuid().ToString());
@@ -61,7 +61,7 @@ namespace ElneRex.Services
             {
                 // Any exception is shown as a system error with a retry hint and reported as a
                 // failed step rather than rethrown.
-                MessageBoxWindow.ShowDialog(AppContext.Host.Language.System_Error, AppContext.Host.Language.Retry);
+                MessageBoxWindow.ShowDialog((string)LocalizationManager.Strings.System_Error, (string)LocalizationManager.Strings.Retry);
                 return false;
             }
         }
