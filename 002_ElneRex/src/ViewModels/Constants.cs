@@ -9,7 +9,6 @@ namespace ElneRex.ViewModels
         /// Asks the view to close its window.
         /// </summary>
         public const string CLOSING_WINDOW = "CLOSING_WINDOW";
-<<<<<<< HEAD
 
         /// <summary>
         /// Sent by GameWorkManager once no queued game work is left to start.
@@ -20,13 +19,10 @@ namespace ElneRex.ViewModels
         public const string Message_StartGameTimer_Elapsed_StartedAllGames = "Start timer elapsed: every game has started";
         public const string Message_RunGame_Precheck_CheckFilePath = "Run game precheck: checking game file paths";
         public const string Message_RunGame_Precheck_Invalid_FilePath = "Run game precheck: invalid game file path {0}";
-||||||| merged common ancestors
-=======
 
         /// <summary>
         /// Gives the focus back to the main view.
         /// </summary>
         public const string MainViewFocus = "MainViewFocus";
->>>>>>> hS
     }
 }
