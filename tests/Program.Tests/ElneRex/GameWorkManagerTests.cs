@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using ElneRex.Helpers;
+using ElneRex.ViewModels;
+using Fenberia.Data;
+using Fenberia.Data.Enums;
+using Fenberia.Data.Models.Games;
+using GalaSoft.MvvmLight.Messaging;
+using L1UpdateServer;
+using Xunit;
+
+namespace Program.Tests.ElneRex
+{
+    /// <summary>
+    /// GameWorkManager queues game works and runs them on the updater the launcher creates,
+    /// against the L1 update stand-in.
+    /// </summary>
+    public class GameWorkManagerTests : IDisposable
+    {
+        private const int LocalTimestamp = 1600000000;
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+
+        private readonly string m_root = Path.Combine(Path.GetTempPath(), "gwm-" + Guid.NewGuid().ToString("N"));
+        private readonly UpdateServer m_server;
+
+        public GameWorkManagerTests()
+        {
+            m_server = new UpdateServer(Path.Combine(m_root, "server"));
+            m_server.Start();
+            for (int i = 1; i <= 3; i++)
+            {
+                string path = Path.Combine(m_root, "server", "main", "data", i + ".txt");
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, "file " + i);
+                File.SetLastWriteTimeUtc(path, DateTimeOffset.FromUnixTimeSeconds(LocalTimestamp + i).UtcDateTime);
+            }
+        }
+
+        public void Dispose()
+        {
+            m_server.Dispose();
+            try { Directory.Delete(m_root, true); } catch (IOException) { }
+        }
+
+        private GameWork CreateWork(string gameId)
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(m_root, gameId)).FullName;
+            foreach (var name in new[] { "time.dat", "restime.dat" })
+                File.WriteAllBytes(Path.Combine(folder, name), BitConverter.GetBytes(LocalTimestamp));
+            File.WriteAllBytes(Path.Combine(folder, "serverid.dat"), BitConverter.GetBytes(0));
+            var game = new Game { GameId = gameId, GameName = gameId, InstallPath = folder, L1UpdateServerNetwork = L1UpdateServerNetwork.LIVE_KOREA, UpdateServerAddress = "127.0.0.1:" + m_server.Port };
+            var work = new GameWork { Name = gameId, Type = GameWorkType.Update, InstalledGame = game, GameProductId = gameId, Updater = GameUpdaterRepository.CreateGameUpdaterInstance(game) };
+            work.Statuses.Add(UpdaterStatus.Update);
+            return work;
+        }
+
+        private static Task WhenSubStatus(GameWork work, Func<StatusChangedArgs, bool> reached)
+        {
+            var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            work.StatusChanged += (s, e) => { if (reached(e)) done.TrySetResult(true); };
+            return done.Task.WaitAsync(Timeout);
+        }
+
+        private static int Timestamp(GameWork work) => BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(work.InstalledGame.InstallPath, "time.dat")), 0);
+
+        [Fact]
+        public async Task AddedWorkBecomesCurrentAndRunsItsFirstStepToEnd()
+        {
+            var manager = new GameWorkManager();
+            var work = CreateWork("A");
+            var ended = WhenSubStatus(work, e => e.Status == UpdaterStatus.End);
+
+            manager.AddGameWork(work, false, true);
+            await ended;
+
+            Assert.Same(work, manager.CurrentGameWork);
+            Assert.Equal(new[] { work }, manager.GameWorks);
+            Assert.Equal(UpdaterStatus.Update, work.Status);
+            Assert.Equal(LocalTimestamp + 3, Timestamp(work));
+        }
+
+        [Fact]
+        public async Task SecondWorkIsQueuedBehindTheCurrentOne()
+        {
+            var manager = new GameWorkManager();
+            var first = CreateWork("A");
+            var second = CreateWork("B");
+            var ended = Task.WhenAll(WhenSubStatus(first, e => e.Status == UpdaterStatus.End), WhenSubStatus(second, e => e.Status == UpdaterStatus.End));
+
+            manager.AddGameWork(first, false, true);
+            manager.AddGameWork(second, false, true);
+            manager.AddGameWork(second, false, true);
+            await ended;
+
+            Assert.Same(first, manager.CurrentGameWork);
+            Assert.Equal(new[] { first, second }, manager.GameWorks);
+        }
+
+        [Fact]
+        public async Task PausedWorkIsReportedAndResumesToEnd()
+        {
+            var manager = new GameWorkManager();
+            var work = CreateWork("A");
+            int updates = 0;
+            Messenger.Default.Register<string>(this, m => { if (m == "GameWorkUpdated") updates++; });
+            var paused = WhenSubStatus(work, e => e.SubStatus == UpdaterSubStatus.Paused);
+            Task pausing = null;
+            work.StatusChanged += (s, e) => { if (e.SubStatus == UpdaterSubStatus.Download && pausing == null) pausing = manager.PauseGameWorkAsync("A", false); };
+            manager.AddGameWork(work, false, true);
+            await paused;
+            await pausing;
+            Assert.Equal(2, updates);
+            Assert.Equal(LocalTimestamp, Timestamp(work));
+
+            var ended = WhenSubStatus(work, e => e.Status == UpdaterStatus.End);
+            await manager.ResumeGameWorkAsync("A");
+            await ended;
+            Assert.Equal(LocalTimestamp + 3, Timestamp(work));
+            Messenger.Default.Unregister(this);
+        }
+
+        [Fact]
+        public async Task CancelledWorkEndsInterruptedAndLeavesTheGameAsItWas()
+        {
+            var manager = new GameWorkManager();
+            var work = CreateWork("A");
+            var interrupted = WhenSubStatus(work, e => e.SubStatus == UpdaterSubStatus.Interrupted);
+            work.StatusChanged += (s, e) => { if (e.SubStatus == UpdaterSubStatus.Download) manager.CancelGameWorkAsync("A", true); };
+            manager.AddGameWork(work, false, true);
+            await interrupted;
+
+            Assert.Equal(UpdaterStatus.None, work.Updater.Status);
+            Assert.Equal(LocalTimestamp, Timestamp(work));
+        }
+    }
+}
