@@ -19,5 +19,10 @@ namespace ElneRex.ViewModels
         public const string Message_StartGameTimer_Elapsed_StartedAllGames = "Start timer elapsed: every game has started";
         public const string Message_RunGame_Precheck_CheckFilePath = "Run game precheck: checking game file paths";
         public const string Message_RunGame_Precheck_Invalid_FilePath = "Run game precheck: invalid game file path {0}";
+
+        /// <summary>
+        /// Gives the focus back to the main view.
+        /// </summary>
+        public const string MainViewFocus = "MainViewFocus";
     }
 }
