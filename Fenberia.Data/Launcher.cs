@@ -50,6 +50,9 @@ namespace Fenberia.Data
 
         public string TeenTimeUri { get; set; }
 
+        /// <summary>The address told when the launcher is closed from an error; none when empty.</summary>
+        public string StopUrl { get; set; }
+
         /// <summary>The languages the launcher offers; all it knows unless the launcher data says otherwise.</summary>
         public IList<AppLanguages.AppLanguage> AppLanguages { get; set; } = new List<AppLanguages.AppLanguage>(Fenberia.Data.AppLanguages.AppLanguage.Languages);
 
@@ -62,5 +65,7 @@ namespace Fenberia.Data
         public SecondaryAuthentication GetSecondaryAuth() => SecondaryAuthentication;
 
         public Profile GetProfileUris() => ProfileUris;
+
+        public string GetStopUrl() => StopUrl;
     }
 }

@@ -5,6 +5,10 @@ namespace ElneRex.Controls
 {
     using Fenberia.Data;
     using Fenberia.Data.Models;
+    using CommonServiceLocator;
+    using ElneRex.Common;
+    using ElneRex.ViewModels;
+    using Formula.Services.ThirdPartySignIn;
     using System.Windows.Controls;
     using System.Windows.Input;
 
@@ -35,7 +39,7 @@ namespace ElneRex.Controls
                 this.detailsGrid.Visibility = Visibility.Hidden;
             }
 
-            this.Owner = data.Owner;
+            this.Owner = (Window)data.Owner;
 
             // ShowRestartPanel must be set before SetParam, because only SetParam reads it to
             // choose which button row is visible; both rows share grid row 2.
@@ -53,6 +57,18 @@ namespace ElneRex.Controls
 
         public bool ShowRestartPanel { get; set; }
 
+        /// <summary>
+        /// Shows an error PopupHelper built: CommonData1 is the message, CommonData2 the details and
+        /// CommonData3 whether the restart row is offered.
+        /// </summary>
+        public void SetErrorInfo(CommonData data)
+        {
+            this.ShowRestartPanel = data.CommonData3;
+            data.Title = data.CommonData1 ?? string.Empty;
+            data.Message = data.CommonData2;
+            this.SetParam(data);
+        }
+
         private void ButtonBase_OnClick(object sender, RoutedEventArgs e)
         {
             var tag = (sender as Button)?.Tag?.ToString();
@@ -60,7 +76,7 @@ namespace ElneRex.Controls
             switch (tag)
             {
                 case "MAIN":
-                    Configure.Instance.OpenMainPage();
+                    MessagesHelper.Instance.Send<OpenUrlMessage>(new OpenUrlMessage { Url = Launcher.Instance?.Settings?.HomeUrl });
                     this.Close();
                     break;
 
@@ -74,7 +90,7 @@ namespace ElneRex.Controls
                     // else branch only closes the window.
                     if (this.ShowRestartPanel)
                     {
-                        Configure.Instance.Logout(true);
+                        this.Logout(true);
                         this.Close();
                     }
                     else
@@ -85,7 +101,7 @@ namespace ElneRex.Controls
 
                 case "LOGOUT":
                     {
-                        Configure.Instance.Logout(false);
+                        this.Logout(false);
                         this.Close();
                     }
                     break;
@@ -99,7 +115,7 @@ namespace ElneRex.Controls
         /// </summary>
         private async void CloseApp()
         {
-            var l = await Configure.Instance.GetLauncher();
+            var l = await LauncherService.Instance.GetLauncherAsync();
             var url = l?.GetStopUrl() ?? string.Empty;
             if (string.IsNullOrEmpty(url))
             {
@@ -108,10 +124,10 @@ namespace ElneRex.Controls
 
             // Only Korea signs the stop address before the request; the listed other regions send
             // it unchanged, and any other region throws.
-            switch (Configure.Instance.ServiceInfo.RegionType)
+            switch (ServiceInfoProvider.ServiceInfo.RegionType)
             {
                 case ServiceRegionType.Korea:
-                    url = await Configure.Instance.GetAuthorizedUrl(url, true);
+                    url = await ThirdPartySignInUrlFactory.GetGgsIndexUrl(url, true);
                     break;
 
                 case ServiceRegionType.Taiwan:
@@ -129,7 +145,19 @@ namespace ElneRex.Controls
                 return;
             }
 
-            await Utility.RequestAsync(url);
+            using var http = new System.Net.Http.HttpClient();
+            await http.GetAsync(url);
+        }
+
+        /// <summary>Signs the session out; with restart, the launcher then starts again.</summary>
+        private async void Logout(bool restart)
+        {
+            var locator = (LauncherServiceLocator)ServiceLocator.Current.GetInstance<ILauncherServiceProvider>();
+            await locator.SignOutAsync();
+            if (restart)
+            {
+                locator.RestartApp();
+            }
         }
 
         private void UserControl_PreviewKeyDown(object sender, KeyEventArgs e)
@@ -143,7 +171,7 @@ namespace ElneRex.Controls
             // window.
             if (this.ShowRestartPanel)
             {
-                Configure.Instance.Logout(true);
+                this.Logout(true);
                 this.Close();
             }
             else

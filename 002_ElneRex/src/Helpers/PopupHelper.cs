@@ -24,11 +24,12 @@ namespace ElneRex.Helpers
 
         #region Alert Window Methods
 
-        public static async Task<ConfirmWindowResult> OpenAlertWindowAsync(string message, string okButtonText = "", string hyperlinkText = "", string hyperlinkUri = "")
+        public static async Task<ConfirmWindowResult> OpenAlertWindowAsync(string message, string okButtonText = "", string hyperlinkText = "", string hyperlinkUri = "", string title = "")
         {
             AlertWindow confirmWindow = ServiceLocator.Current.GetInstance<AlertWindow>(Guid.NewGuid().ToString());
 
             confirmWindow.SetMessage(message);
+            confirmWindow.txtTitle.Text = title;
 
             // An empty okButtonText shows the literal OK; any other value is treated as a
             // translation key.
@@ -88,6 +89,13 @@ namespace ElneRex.Helpers
         public static Task<ConfirmWindowResult> ShowConfirmResult(string title, string message, string detail) => ConfirmWindow.ShowAsync(title, message, detail, true, false, false);
 
         public static Task<ConfirmWindowResult> ShowMessageAsync(string message) => OpenAlertWindowAsync(message);
+
+        public static Task<ConfirmWindowResult> ShowAsync(string message) => OpenAlertWindowAsync(message);
+
+        /// <summary>An alert with a title whose button shows the given text; the address is offered as a link.</summary>
+        public static Task<ConfirmWindowResult> ShowAsync(string title, string message, string button, string url) => OpenAlertWindowAsync(message, button, url, url, title);
+
+        public static Task ShowErrorPopup(NCLauncherError error, string extErrorMessage, bool needRestart, FrameworkElement parent) => ShowLauncherErrorAsync(error, extErrorMessage, needRestart, parent);
 
         public static Task<ConfirmWindowResult> ShowMessageAsync(object owner, string title, string message) => ConfirmWindow.ShowAsync(title, message, string.Empty, false, false, false);
 
