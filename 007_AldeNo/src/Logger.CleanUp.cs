@@ -14,7 +14,8 @@ namespace AldeNo
         /// </summary>
         public void CleanUp(DateTime date)
         {
-            foreach (var appender in log4net.LogManager.GetRepository(typeof(Logger).Assembly).GetAppenders().OfType<FileAppender>())
+            // An appender that another logger instance is still configuring has no file yet.
+            foreach (var appender in log4net.LogManager.GetRepository(typeof(Logger).Assembly).GetAppenders().OfType<FileAppender>().Where(a => !string.IsNullOrEmpty(a.File)))
             {
                 CleanUp(Path.GetDirectoryName(appender.File), LogFileName, GetLogFileExtension(), date);
             }
