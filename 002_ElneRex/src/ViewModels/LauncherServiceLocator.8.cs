@@ -38,12 +38,12 @@ namespace ElneRex.ViewModels
         {
             // Empty is returned, not defaultValue, when there is nothing to build from or no game
             // is selected.
-            if (string.IsNullOrEmpty(defaultValue) || SelectedGame == null)
+            if (string.IsNullOrEmpty(defaultValue) || ContextGame == null)
             {
                 return string.Empty;
             }
 
-            if (LoginData == null)
+            if (LoginResult == null)
             {
                 return defaultValue;
             }
@@ -83,7 +83,7 @@ namespace ElneRex.ViewModels
             CurrencyGroups currencyGroups;
             // Taiwan is the only region where useAlternate matters; it picks Covenant over
             // Alliance.
-            switch (ServiceInfo.RegionType)
+            switch (ContextGame.ServiceRegion.Type)
             {
                 case ServiceRegionType.Taiwan:
                     currencyGroups = useAlternate ? CurrencyGroups.Covenant : CurrencyGroups.Alliance;
@@ -105,7 +105,7 @@ namespace ElneRex.ViewModels
             }
 
             // LoginData must be set before this call.
-            var loginData = await gpid.GetVirtualCurrencyAsync(LoginData.UserId, currencyGroups);
+            var loginData = await gpid.GetVirtualCurrencyAsync(LoginResult.UserId, currencyGroups);
             if (loginData == null)
             {
                 LastError = gpid.GetLastError();
@@ -117,7 +117,7 @@ namespace ElneRex.ViewModels
         public async Task<GetUserProfileResult> GetUserProfileInfo()
         {
             var npapi = ApiGate;
-            var loginData = await npapi.GetUserProfileAsync(LoginUserId);
+            var loginData = await npapi.GetUserProfileAsync(LoginResult?.UserId);
             // A failed profile load re-enables the button and does not record LastError.
             if (loginData == null)
             {

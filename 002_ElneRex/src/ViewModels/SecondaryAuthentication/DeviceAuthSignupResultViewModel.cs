@@ -5,13 +5,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using ElneRex.ApiManagers;
 using ElneRex.Helpers;
-using ElneRex.Infrastructure;
-using ElneRex.Interfaces;
 using ElneRex.Models;
 using ElneRex.Properties;
-using ElneRex.Utils;
 
 namespace ElneRex.ViewModels.SecondaryAuthentication
 {
@@ -72,7 +68,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
                 return;
             }
 
-            await BrowserHelper.OpenUrlAsync(downloadLink);
+            ElneRex.CefHandlers.LauncherHelpers.LaunchUrl(downloadLink);
         }
 
         public bool IsSuccess
