@@ -11,6 +11,9 @@ namespace Fenberia.Data
     {
         public string InstallPath { get; set; }
 
+        /// <summary>Games served under this one; listed in its group after it.</summary>
+        public IList<Game> SubGames { get; set; } = new List<Game>();
+
         public AppLanguage SelectedLanguage { get; set; }
 
         public ServiceRegion ServiceRegion { get; set; }

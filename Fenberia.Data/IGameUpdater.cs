@@ -50,6 +50,12 @@ namespace Fenberia.Data
         bool ShouldCreateShortcut { get; set; }
         string LauncherId { get; set; }
         string CurrentActivityId { get; }
+        bool RunOnSite { get; set; }
+        string PatchPath { get; set; }
+        string InstanceId { get; set; }
+        string LauncherGameId { get; set; }
+        string AccountId { get; set; }
+        string Memo { get; set; }
 
         bool CheckInstalled();
         Task<GameUpdateStatus> CheckUpdateAsync();

@@ -41,6 +41,11 @@ namespace Fenberia.Data.AppLanguages
             get { return Code?.Split('-')[0]; }
         }
 
+        /// <summary>
+        /// Locale code of the game's voice pack when it differs from Code; empty otherwise.
+        /// </summary>
+        public string CustomSoundLanguageCode { get; set; }
+
         public AppLanguages.LCID GetLCID() => (AppLanguages.LCID)LCID;
 
         public override string ToString() => Code;

@@ -143,6 +143,22 @@ namespace Core
             return a == null ? null : PlatformAnswers.Agreement(a, appId);
         }
 
+        /// <summary>The id of the stand-in session the given id names; null for an unknown one.</summary>
+        public Task<string> tokenConvert(string sid)
+        {
+            return Task.FromResult(StandInPlatform.FindSession(sid)?.Id);
+        }
+
+        public Task<GamePlayAgreementResult> GamePlayAgreement(string appId)
+        {
+            return Task.Run(() => GetGamePlayAgreement(appId));
+        }
+
+        public ErrorResult GetLastFriendlyState()
+        {
+            return lastError;
+        }
+
         private void OnSessionEnded(PlatformSession ended)
         {
             if (ended != null && ended == session)

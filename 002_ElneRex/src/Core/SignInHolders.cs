@@ -29,11 +29,35 @@ namespace Core
 
     internal sealed class SingletonHolder34
     {
-        internal static Task<ValidateResult> Get(AccountValidator validator, string authnToken, string providerCode, ApiGate apiGate)
+        internal static Task<ValidateResult> Get(AccountValidator validator, TokenResult authnToken, string providerCode, ApiGate apiGate)
         {
-            return validator.ValidateTokenLoginAccount(authnToken, providerCode, apiGate);
+            return validator.ValidateTokenLoginAccount(authnToken.Token, providerCode, apiGate);
         }
     }
+    internal sealed class InstanceHolder1107
+    {
+        internal static Game Invoke(LauncherServiceLocator locator)
+        {
+            return locator.ContextGame;
+        }
+    }
+
+    internal sealed class EagerDune
+    {
+        internal static string Get(Game game)
+        {
+            return game.AppId;
+        }
+    }
+
+    internal sealed class IvoryCanvas
+    {
+        internal static ApiGate Invoke(LauncherServiceLocator locator)
+        {
+            return locator.GetApiGate();
+        }
+    }
+
     internal sealed class SingletonHolder1193
     {
         internal static Task<GetUserProfileResult> Call(LauncherServiceLocator locator)

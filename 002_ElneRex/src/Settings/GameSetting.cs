@@ -12,6 +12,12 @@ namespace ElneRex.Settings
 
         public GameSetting() { }
 
+        /// <summary>The folder a game's patches are downloaded to: its code under the download path.</summary>
+        public static string GetPatchPath(string gameCode)
+        {
+            return System.IO.Path.Combine(AppSettings.DownloadPath, gameCode);
+        }
+
         public string GameId
         {
             get { return _gameId; }

@@ -23,7 +23,7 @@ namespace ElneRex.ViewModels
 
             string gameCode = ContextGame.GetCode();
             // The result is whatever the path provider reports and is passed through unchanged.
-            bool isValid = await GetOrCreatePathProvider().AddStampMissionLog(authTokenData?.Token, gameCode, firstText, secondText);
+            bool isValid = await Task.Run(() => GetOrCreateService().AddStampMissionLog(firstText, secondText));
 
             return isValid;
         }

@@ -63,7 +63,7 @@ namespace ElneRex.ViewModels
                                    MainGame = list.First(),
                                    SelectedGame = list.First(),
                                    DisplayGame = list.First(),
-                                   IsPlayable = list.Any(t => GameStatus.IsPlayable(t.Status)),
+                                   IsPlayable = list.Any(t => t.CanRun),
                                }).ToList();
 
             return this.gameGroups;

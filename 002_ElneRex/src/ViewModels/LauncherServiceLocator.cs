@@ -108,7 +108,7 @@ namespace ElneRex.ViewModels
             // The saved choice is read before the multi-language check so an unknown game id still
             // yields null settings instead of failing.
             var s = LauncherSetting.Instance.GameSettings.GetOrDefault(g.GameId);
-            string lookupLanguageCode = s?.SelectedAppLanguage;
+            string lookupLanguageCode = s?.Language;
             if (!g.IsMultiLanguage)
             {
                 return null;
@@ -116,7 +116,7 @@ namespace ElneRex.ViewModels
 
             if (!string.IsNullOrEmpty(lookupLanguageCode))
             {
-                var language = g.AppLanguages.FirstOrDefault(l => l.AppLanguageCode == lookupLanguageCode);
+                var language = g.AppLanguages.FirstOrDefault(l => l.Code == lookupLanguageCode);
 
                 if (!(language is null))
                 {
@@ -138,7 +138,7 @@ namespace ElneRex.ViewModels
 
             // Game type zero gets a localizable patcher in the game's default language rather than
             // the language picked by GetGameLanguage; every other type comes from the repository.
-            IGameUpdater gameUpdater = game.GameType != 0 ? GameUpdaterRepository.CreateGameUpdaterInstance(game) : new LocalizableGamePatcher(game, game.DefaultAppLanguage.AppLanguageCode, game.DefaultAppLanguage.CustomSoundLanguageCode);
+            IGameUpdater gameUpdater = game.GameType != 0 ? GameUpdaterRepository.CreateGameUpdaterInstance(game) : new LocalizableGamePatcher(game, game.DefaultAppLanguage.Code, game.DefaultAppLanguage.CustomSoundLanguageCode);
             gameUpdater.RunOnSite = LauncherInfo.RunOnSiteCode != 0;
             gameUpdater.PatchPath = GameSetting.GetPatchPath(game.GetCode());
             gameUpdater.InstanceId = LauncherInfo.InstanceId;
@@ -265,7 +265,7 @@ namespace ElneRex.ViewModels
         private AccountValidator CreateAccountValidator()
         {
           AccountValidator result;
-          switch (ServiceRegionSelector.CurrentServiceRegion)
+          switch (ServiceRegionProvider.GetServiceRegionType(GetServiceRegion()))
           {
             case ServiceRegionType.Staging:
               result = new NCSAccountValidator();

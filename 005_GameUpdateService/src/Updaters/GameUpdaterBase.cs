@@ -304,6 +304,18 @@ namespace GameUpdateService.Updaters
 
 		public string LauncherId { get; set; }
 
+		public bool RunOnSite { get; set; }
+
+		public string PatchPath { get; set; }
+
+		public string InstanceId { get; set; }
+
+		public string LauncherGameId { get; set; }
+
+		public string AccountId { get; set; }
+
+		public string Memo { get; set; }
+
 		public virtual bool NeedsLanguagePackageUpdateAsync() { return false; }
 
 		/// <summary>
