@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Core;
-using Fenberia.Data;
 using ElneRex.Settings;
 
 namespace ElneRex
