@@ -18,6 +18,9 @@ namespace Fenberia.Data
 
         public ServiceRegion ServiceRegion { get; set; }
 
+        /// <summary>The updater that installs and updates this game.</summary>
+        public IGameUpdater Updater { get; set; }
+
         /// <summary>
         /// Other "key\value" registry paths under which an existing install may be registered.
         /// </summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Fenberia.Data;
+using Fenberia.Data.Models;
 
 namespace ElneRex
 {
@@ -15,6 +16,11 @@ namespace ElneRex
         public ServiceNetworks ServerMode { get; set; }
 
         public GameGroup SelectedGameGroup { get; private set; }
+
+        /// <summary>The publishing region the signed-in user chose; the settings window reads its language.</summary>
+        public static PublishContinentData SelectedPublishingContinent { get; set; }
+
+        public static LauncherSetting LauncherSetting => LauncherSetting.Instance;
 
         /// <summary>
         /// Raised with the failure when the session in use ends in an error.

@@ -12,6 +12,8 @@ namespace Fenberia.Data.Models
 
         public string ChineseName { get; set; }
 
+        public string LanguageID { get; set; }
+
         /// <summary>The continent, under the name some callers read it by.</summary>
         [JsonIgnore]
         public PublishContinent Id

@@ -48,12 +48,4 @@ namespace Core
             return locator.GetServiceRegion();
         }
     }
-
-    internal sealed class InstanceHolder075
-    {
-        internal static string Invoke()
-        {
-            return App.GetVersionString();
-        }
-    }
 }

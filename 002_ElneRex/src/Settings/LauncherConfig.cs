@@ -48,6 +48,9 @@ namespace ElneRex
 
         public bool IsTestMode => ServiceRegionProvider.IsTestMode;
 
+        /// <summary>The help page the settings window opens (the HelpPageUrl setting); none when unset.</summary>
+        public string HelpPageUrl => ConfigurationManager.AppSettings["HelpPageUrl"];
+
         public class GameSettingList
         {
             /// <summary>The saved settings of the game; null when none are saved.</summary>

@@ -1,0 +1,15 @@
+using ElneRex;
+
+namespace Core
+{
+    /// <summary>
+    /// Proxy of App's version string (apart from AppHolders: builds once App does).
+    /// </summary>
+    internal sealed class InstanceHolder075
+    {
+        internal static string Invoke()
+        {
+            return App.GetVersionString();
+        }
+    }
+}
