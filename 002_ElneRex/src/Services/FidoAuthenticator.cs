@@ -16,8 +16,9 @@ namespace ElneRex.Services
     using CommonServiceLocator;
 
     using ElneRex.Common;
-    using ElneRex.Common.Extensions;
+    using ElneRex.Helpers;
     using ElneRex.Dialogs.SecondaryAuthentication;
+    using ElneRex.ViewModels;
 
     #endregion
 
@@ -53,7 +54,7 @@ namespace ElneRex.Services
 
                 // Only an explicit true from the page counts as success. Both false and null, such
                 // as a dialog closed without a result, report failure.
-                var result = await this.NewPage(fidoControl, null);
+                var result = await PopupHelper.OpenDialogOnMainAsync(typeof(FidoWindow), null, fidoControl);
 
                 return result == true;
             }
