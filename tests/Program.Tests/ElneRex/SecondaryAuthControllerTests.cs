@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Core;
+using ElneRex.Common;
 using ElneRex.Services;
 using ElneRex.ViewModels;
 using Fenberia.Data;
@@ -9,6 +10,7 @@ using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
 using Fenberia.Data.Models.NPData.DeviceAuth;
 using Fenberia.Infrastructure;
+using GalaSoft.MvvmLight.Messaging;
 using NP.Sdk;
 using Xunit;
 
@@ -114,6 +116,25 @@ namespace Program.Tests.ElneRex
             var tracked = Assert.Single(_events.Tracked);
             Assert.Equal("SecondaryAuthController-attempted", tracked.Name);
             Assert.Equal("GoogleOTP", tracked.Properties["Auth Method"]);
+        }
+
+        [Fact]
+        public async Task OtpAccountPassesThroughTheOtpAuthenticatorWithTheCodeEnteredOnItsPage()
+        {
+            var session = SignIn("GoogleOTP");
+            var page = new object();
+            // The user enters the code once the authenticator raises the second-factor view.
+            Messenger.Default.Register<SecondaryAuthMessage>(page, m => _service.SendSecondaryAuthResult("482913", new SecondaryAuthDetail { SecondaryAuthType = SecondaryAuthType.GoogleOTP }).Wait());
+            try
+            {
+                Assert.True(await Controller(new GoogleOtpAuthenticator(_service)).AuthenticateAsync(session.Id));
+            }
+            finally
+            {
+                Messenger.Default.Unregister<SecondaryAuthMessage>(page);
+            }
+
+            Assert.True(session.IsSignedIn);
         }
 
         [Fact]
