@@ -12,37 +12,11 @@ using Xunit;
 
 namespace Program.Tests.Lineage1
 {
-    public class L1GameUpdaterTests : IDisposable
+    public class L1GameUpdaterTests : L1ServerTestBase
     {
-        private const int LocalTimestamp = 1600000000;
-        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
-
-        private readonly string m_root = Path.Combine(Path.GetTempPath(), "l1g-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_game;
-        private readonly UpdateServer m_server;
-
-        public L1GameUpdaterTests()
-        {
-            m_game = Directory.CreateDirectory(Path.Combine(m_root, "game")).FullName;
-            File.WriteAllBytes(Path.Combine(m_game, "time.dat"), BitConverter.GetBytes(LocalTimestamp));
-            File.WriteAllBytes(Path.Combine(m_game, "restime.dat"), BitConverter.GetBytes(LocalTimestamp));
-            File.WriteAllBytes(Path.Combine(m_game, "serverid.dat"), BitConverter.GetBytes(0));
-            m_server = new UpdateServer(Path.Combine(m_root, "server"));
-            m_server.Start();
-        }
-
-        public void Dispose()
-        {
-            m_server.Dispose();
-            try { Directory.Delete(m_root, true); } catch (IOException) { }
-        }
-
         private void Serve(string name, string text, int timestamp)
         {
-            string path = Path.Combine(m_root, "server", "main", "data", name);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
-            File.SetLastWriteTimeUtc(path, DateTimeOffset.FromUnixTimeSeconds(timestamp).UtcDateTime);
+            Serve("main", Path.Combine("data", name), text, timestamp);
         }
 
         private IGameUpdater CreateUpdater()

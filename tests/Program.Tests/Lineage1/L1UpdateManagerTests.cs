@@ -10,39 +10,9 @@ using Xunit;
 
 namespace Program.Tests.Lineage1
 {
-    public class L1UpdateManagerTests : IDisposable
+    public class L1UpdateManagerTests : L1ServerTestBase
     {
-        private const int LocalTimestamp = 1600000000;
-        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
-
-        private readonly string m_root = Path.Combine(Path.GetTempPath(), "l1-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_game;
-        private readonly UpdateServer m_server;
         private L1UpdateResult m_doneResult;
-
-        public L1UpdateManagerTests()
-        {
-            m_game = Directory.CreateDirectory(Path.Combine(m_root, "game")).FullName;
-            File.WriteAllBytes(Path.Combine(m_game, "time.dat"), BitConverter.GetBytes(LocalTimestamp));
-            File.WriteAllBytes(Path.Combine(m_game, "restime.dat"), BitConverter.GetBytes(LocalTimestamp));
-            File.WriteAllBytes(Path.Combine(m_game, "serverid.dat"), BitConverter.GetBytes(0));
-            m_server = new UpdateServer(Path.Combine(m_root, "server"));
-            m_server.Start();
-        }
-
-        public void Dispose()
-        {
-            m_server.Dispose();
-            try { Directory.Delete(m_root, true); } catch (IOException) { }
-        }
-
-        private void Serve(string list, string name, string text, int timestamp)
-        {
-            string path = Path.Combine(m_root, "server", list, name);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
-            File.SetLastWriteTimeUtc(path, DateTimeOffset.FromUnixTimeSeconds(timestamp).UtcDateTime);
-        }
 
         private int ReadTimestamp(string fileName)
         {
