@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Core;
+using Fenberia.Data;
 using Fenberia.Controls;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models;
