@@ -274,8 +274,8 @@ namespace ElneRex
 
             var syhtScheme = new CefCustomScheme()
             {
-                SchemeName = ConstHelper.CommunityEventLinkPrefix,
-                SchemeHandlerFactory = new CefSharpSyhtProtocolSchemeHandlerFactory(MyObjectManager.Instance)
+                SchemeName = AuthenticatorSchemeHandlerFactory.CustomScheme = ConstHelper.CommunityEventLinkPrefix,
+                SchemeHandlerFactory = new AuthenticatorSchemeHandlerFactory(Messenger.Default)
             };
             // Custom schemes must be registered before Cef.Initialize; changing them later has no
             // effect.
@@ -283,8 +283,8 @@ namespace ElneRex
 
             var xlinkScheme = new CefCustomScheme()
             {
-                SchemeName = ConstHelper.XLinkPrefix,
-                SchemeHandlerFactory = new CefSharpXLinkProtocolSchemeHandlerFactory(MyObjectManager.Instance)
+                SchemeName = SignUpSchemeHandlerFactory.CustomScheme = ConstHelper.XLinkPrefix,
+                SchemeHandlerFactory = new SignUpSchemeHandlerFactory(Messenger.Default)
             };
             settings.RegisterScheme(xlinkScheme);
 

@@ -15,6 +15,8 @@ using Fenberia.Controls;
 using Microsoft.Win32;
 using System.Diagnostics;
 using ElneRex.Dialogs;
+using ElneRex.Helpers;
+using ElneRex.MPlayerAgent;
 
 namespace ElneRex
 {
@@ -36,7 +38,7 @@ namespace ElneRex
         {
             Logger.Instance.Info(EmbeddedStrings.ReadString(5879));
 
-            Fenberia.API.Services.GameService.PlayGame(EmbeddedStrings.ReadString(4439));
+            InitializeAsync();
         }
 
         private void ShowUpdateDialog()
@@ -45,8 +47,8 @@ namespace ElneRex
 
             updaterDialog.UpdatesNeeded = true;
             updaterDialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            // Closing the dialog, for any reason, always leads to ContinueStartup and so to
-            // PlayGame.
+            // Closing the dialog, for any reason, always leads to ContinueStartup and so to the
+            // sign-in window.
             updaterDialog.Closed += UpdateDialog_Closed;
             updaterDialog.Width = ResourceReader.ReadDouble(1348);
             // Show is modeless, so this method returns before the dialog closes; startup resumes
@@ -63,11 +65,11 @@ namespace ElneRex
         {
             Logger.Instance.Info(EmbeddedStrings.ReadString(5914));
             Console.WriteLine(EmbeddedStrings.ReadString(5914));
-            // Settings and proxy data are saved before sessions shut down and before the main
-            // window is closed.
+            // Settings are saved, this launcher's presence is released and the agent is turned
+            // off before the main window is closed.
             ElneRex.Properties.Settings.Default.Save();
-            SessionDataSaver.Instance.SaveProxyServerData();
-            Fenberia.API.Launcher.GameSessionService.Shutdown();
+            LauncherPresence.Clear();
+            MPlayerAgentManager.Instance.ExitAgent();
 
             Window mainWindow = MainWindow;
             // MainWindow can be null during exit if no window was ever assigned.
@@ -144,7 +146,7 @@ namespace ElneRex
             bool? result = alert.ShowDialog();
 
             // Set regardless of the dialog result.
-            AppSettings.Instance.IsAlertShown = ResourceReader.ReadInt32(1416) != 0;
+            AppSettings.SetSetting("IsAlertShown", ResourceReader.ReadInt32(1416) != 0);
         }
 
         private bool IsRegistryFlagSet()

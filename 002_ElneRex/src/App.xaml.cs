@@ -48,6 +48,11 @@ namespace ElneRex
 
         private static int DefaultConnectionLimit = ElneRex.Properties.Settings.Default.DefaultConnectionLimit;
 
+        public static bool IsInHouse = ElneRex.Properties.Settings.Default.IsInHouse;
+
+        /// <summary>The folder the launcher runs from; its shipped resources lie under it.</summary>
+        public static string ExecutableFolder = AppDomain.CurrentDomain.BaseDirectory;
+
         private bool initialized;
         
         public App()

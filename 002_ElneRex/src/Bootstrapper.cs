@@ -107,15 +107,15 @@ namespace ElneRex
             SimpleIoc.Default.Register(() => Properties.Settings.Default.Launcher);
 
             // The BRILELIN regions get the BRILELIN controller and every other region gets the NCS
-            // controller. The factories read Settings.Default only when the controller is first
-            // resolved, not at registration.
+            // controller; the container builds it over the registered ILauncherServiceProvider when
+            // it is first resolved.
             if (string.Equals(ServiceRegions.BRILELIN.Id, Properties.Settings.Default.Region, StringComparison.OrdinalIgnoreCase))
             {
-                SimpleIoc.Default.Register<IServiceRegionController>(() => ServiceRegionControllerFactory.CreateBRILELINController(Properties.Settings.Default));
+                SimpleIoc.Default.Register<IServiceRegionController, BRILELINController>();
             }
             else
             {
-                SimpleIoc.Default.Register<IServiceRegionController>(() => ServiceRegionControllerFactory.CreateNCSController(Properties.Settings.Default));
+                SimpleIoc.Default.Register<IServiceRegionController, NCSController>();
             }
         }
 

@@ -2,7 +2,8 @@ namespace ElneRex
 {
     /// <summary>
     /// Names the start shares: the views App.NavigateView opens, and the app.config key and
-    /// launcher file of an install made by a farm (a fixed folder set by the operator).
+    /// launcher file of an install made by a farm (a fixed folder set by the operator), and the
+    /// custom schemes the browser hands to the app.
     /// </summary>
     public static class ConstHelper
     {
@@ -13,5 +14,11 @@ namespace ElneRex
         public const string FARM_INSTALL_LOCATION = "FarmInstallLocation";
 
         public const string FARM_LAUNCHER_FILE_NAME = "QuavaVel.exe";
+
+        /// <summary>Custom scheme of links from web pages that the app's views handle (CustomSchemeUrlMessage).</summary>
+        public const string CommunityEventLinkPrefix = "elnerex-link";
+
+        /// <summary>Custom scheme the sign-up pages return to (scheme://signup_callback?result=…).</summary>
+        public const string XLinkPrefix = "elnerex-signup";
     }
 }

@@ -208,5 +208,13 @@ namespace ElneRex.Properties
         {
             get { return ((int)(this["DefaultConnectionLimit"])); }
         }
+
+        /// <summary>The build runs for the maker's own staff (in-house).</summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool IsInHouse
+        {
+            get { return ((bool)(this["IsInHouse"])); }
+        }
     }
 }

@@ -64,12 +64,13 @@ namespace ElneRex.Sevice
         {
             // Outside this region nothing changes, so existing picks and promotion flags stay as
             // they were.
-            if (AuthorizationManager.AccountInfo.ServiceRegion != ServiceRegions.NCS)
+            if (LauncherService.Instance.ServiceRegion != ServiceRegions.NCS)
             {
                 return;
             }
 
-            if (game.Language == 0)
+            // Promoted only while the game runs in its default language.
+            if (game.SelectedLanguage == game.DefaultAppLanguage)
             {
                 // Not awaited; the method returns before the per-service checks finish.
                 ShowThirdPartyPromotionAsync();

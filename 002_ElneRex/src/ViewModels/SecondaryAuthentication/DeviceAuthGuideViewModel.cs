@@ -8,6 +8,9 @@ using JetBrains.Annotations;
 using GalaSoft.MvvmLight.Command;
 using MvvmDialogs;
 using ElneRex.CefHandlers;
+using ElneRex.Messaging;
+using Formula.Services.ThirdPartySignIn;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace ElneRex.ViewModels.SecondaryAuthentication
 {
@@ -81,17 +84,19 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
 
             // The help URL is passed through the authorizing provider before it is opened in the
             // browser.
-            var learnMoreUrl = await BasicServiceEnvironment.UrlProvider
-                .GetAuthorizedUrlAsync(LearnMoreUriInfo.Value, true);
+            var learnMoreUrl = await ThirdPartySignInUrlFactory.GetGgsIndexUrl(LearnMoreUriInfo.Value, true);
             LauncherHelpers.LaunchUrl(learnMoreUrl);
         }
 
         protected override Task Ok()
         {
-            var browserDialogUi = new WebBrowserViewModel(PopupFeatures.BackupAuthSize, BackupUri, true);
+            var browserDialogUi = new WebBrowserViewModel(BackupUri, true);
             browserDialogUi.Title = string.Empty;
-            browserDialogUi.RegisterFinishHandler(new DialogCloseHandler());
+            // The page finishes on the app's custom scheme; that address closes the dialog and is
+            // kept as its RequestContext.
+            Messenger.Default.Register<CustomSchemeUrlMessage>(browserDialogUi, m => browserDialogUi.SetResult(m.Context));
             var result = _dialogService.ShowDialog(this, browserDialogUi);
+            Messenger.Default.Unregister<CustomSchemeUrlMessage>(browserDialogUi);
 
             // ShowDialog returns a nullable bool; cancel, close and null all count as not
             // completed and leave the token unset.
@@ -100,7 +105,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
 
             // The passcode is read from the query string of the browser's final address, so the
             // token must be stored before base.Ok completes the dialog.
-            BackupToken = browserDialogUi.Address.GetQueryValue("passcode");
+            BackupToken = browserDialogUi.RequestContext.GetParameter("passcode");
             return base.Ok();
         }
     }

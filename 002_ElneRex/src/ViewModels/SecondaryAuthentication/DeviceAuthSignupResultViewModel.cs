@@ -59,7 +59,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
 
         private async Task OpenWebToResolveErrorViewModel()
         {
-            var downloadLink = await CysaNoServiceAPIManager.Instance.GetAppDownloadLinkAsync(_abortErrorCode, false);
+            var downloadLink = await ServiceInfoProvider.ServiceInfo.GetUrlAsync(_abortErrorCode, false);
 
             // A blank or missing link ends the command quietly: no browser opens and no error is
             // shown.
