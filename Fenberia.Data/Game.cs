@@ -36,5 +36,11 @@ namespace Fenberia.Data
 
         /// <summary>The code activity logs name the game by.</summary>
         public string GetCode() => GameId;
+
+        /// <summary>The name of the game's process: its program file without the extension.</summary>
+        public string ProcessName => System.IO.Path.GetFileNameWithoutExtension(ExeFileName ?? string.Empty);
+
+        /// <summary>True while the game's process runs (kept by the launcher's running-game monitor).</summary>
+        public bool IsRunning { get; set; }
     }
 }

@@ -1,10 +1,5 @@
-using Fenberia.Extension;
 using Fenberia.Infrastructure;
-using L1UpdaterLib;
 using Microsoft.Win32;
-using ElneRex.Constants;
-using ElneRex.UserSettings;
-using ElneRex.Utilities;
 using ElneRex.ViewModels;
 using AldeNo;
 using System.Windows;
@@ -25,7 +20,7 @@ namespace ElneRex.Dialogs
         {
             // Reads through DataContext, so it returns whatever was last assigned, including a
             // DataContext set in XAML or inherited from a parent.
-            get => DataContext.As<GameInstallOptionViewModel>();
+            get => DataContext as GameInstallOptionViewModel;
             set => DataContext = value;
         }
     }

@@ -1,12 +1,7 @@
-using Fenberia.Extension;
-using ElneRex.Constants;
 using ElneRex.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
-using ElneRex.Utilities;
 using GameUpdateService;
-using L1UpdaterLib;
-using Fenberia.Utils;
 using Fenberia.Infrastructure;
 using AldeNo;
 
@@ -30,7 +25,7 @@ namespace ElneRex.Dialogs
         /// </summary>
         public InstallGameAgreementViewModel ViewModel
         {
-            get => DataContext.As<InstallGameAgreementViewModel>();
+            get => DataContext as InstallGameAgreementViewModel;
             set => DataContext = value;
         }
     }

@@ -1,10 +1,7 @@
-using Fenberia.Extension;
-using ElneRex.Constants;
 using ElneRex.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 using GameInfoService;
-using ElneRex.ViewModels.Abstract;
 
 namespace ElneRex.Dialogs
 {
@@ -28,7 +25,7 @@ namespace ElneRex.Dialogs
         /// </summary>
         public InstalledGameDetectionWindowViewModel ViewModel
         {
-            get => DataContext.As<InstalledGameDetectionWindowViewModel>();
+            get => DataContext as InstalledGameDetectionWindowViewModel;
             // Assigning replaces DataContext, so every binding in the window switches to the new
             // view model at once.
             set => DataContext = value;

@@ -1,12 +1,14 @@
 using Fenberia.Data;
 using Fenberia.Data.Common;
 using Fenberia.Data.Enums;
+using ElneRex.Settings;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using ElneRex.Services.GameActivity;
 using AldeNo;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -106,9 +108,9 @@ namespace ElneRex.Helpers
             {
                 return false;
             }
-            // Stored GameIDs are converted with transferGameID before comparing, so gameId must
+            // Stored games are compared by their code (GetCode), so gameId must
             // already be in that converted form.
-            return (runningGames.Any(d => GameNetHelper.transferGameID(d.GameID) == gameId));
+            return (runningGames.Any(d => d.GetCode() == gameId));
         }
 
         private void initRunningGames()
@@ -130,7 +132,7 @@ namespace ElneRex.Helpers
             }
             // The game leaves the pending list as it joins the running list, so the monitor's "no
             // pending games" check sees the hand-over complete.
-            ReleasePendingGame(GameNetHelper.transferGameID(game.GameID));
+            ReleasePendingGame(game.GetCode());
             runningGames.Add(game);
             onRunningGamesChanged(runningGames);
         }
@@ -213,7 +215,7 @@ namespace ElneRex.Helpers
 
         public async Task<bool> ConfirmGameStart(string gameId)
         {
-            Game game = gameGroups.SelectMany(d => d.Games).FirstOrDefault(d => GameNetHelper.transferGameID(d.GameID) == gameId);
+            Game game = gameGroups.SelectMany(d => d.Games).FirstOrDefault(d => d.GetCode() == gameId);
             // Only a game already flagged IsRunning can be confirmed; anything else throws rather
             // than returning false.
             if (game == null || !game.IsRunning)
@@ -233,15 +235,15 @@ namespace ElneRex.Helpers
             {
                 DispatcherHelper.RunAsync(async () =>
                 {
-                    await MessageBoxHelper.ShowErrorAsync(NCLauncherError.NCLAUNCHER_ERROR_GAME_ALREADY_RUNNING, "", false, null);
+                    await PopupHelper.ShowLauncherErrorAsync(NCLauncherError.NCLAUNCHER_ERROR_GAME_ALREADY_RUNNING, "", false, null);
                 });
-                AldeNo.Logger.TestLogger.DebugFormat("Game start refused-->{0}, running-->{1}",
+                AldeNo.Logger.Instance.Debug(string.Format("Game start refused-->{0}, running-->{1}",
                     game?.ProcessName,
-                    runningGames.Any(d => d.ProcessName == (game?.ProcessName ?? string.Empty)));
+                    runningGames.Any(d => d.ProcessName == (game?.ProcessName ?? string.Empty))));
                 return false;
             }
 
-            gameActivityLogger.Log(NCLauncherGameActivity.GameStart, GameNetHelper.transferGameID(game.GameID), game, null);
+            gameActivityLogger.Log(NCLauncherGameActivity.GameStart, game.GetCode(), game, null);
 
             // The running list is updated only after a 3 second delay on a separate thread; until
             // then isStartingGame makes IsRunningAnyGame report false, so callers do not treat the
@@ -261,7 +263,7 @@ namespace ElneRex.Helpers
         {
             // StartMode is stored as an int; values other than these three leave the window as it
             // is.
-            switch (Global.NCData.GetInstance().StartMode)
+            switch (AppSettings.StateAfterGameStart)
             {
                 case (int)StartMode.Minimize:
                     DispatcherHelper.RunAsync(() =>
@@ -313,7 +315,7 @@ namespace ElneRex.Helpers
                 }
                 //1.running games whose process is gone
                 List<Game> stoppedGames = runningGames
-                    .Select(d => new Tuple<Game, bool>(d, GameNetHelper.IsProcessRunning(d?.ProcessName ?? string.Empty)))
+                    .Select(d => new Tuple<Game, bool>(d, IsProcessRunning(d?.ProcessName ?? string.Empty)))
                     .Where(d => !d.Item2)
                     .Select(d => d.Item1).ToList();
                 //no stopped games, continue
@@ -323,21 +325,21 @@ namespace ElneRex.Helpers
                     continue;
                 }
 
-                AldeNo.Logger.TestLogger.DebugFormat("Game name-->{0}", stoppedGames.First().ProcessName);
+                AldeNo.Logger.Instance.Debug(string.Format("Game name-->{0}", stoppedGames.First().ProcessName));
 
                 //2.handle the stopped games.
                 foreach (var gameItem in stoppedGames)
                 {
                     onIsNotRunningGame(gameItem);
                     gameActivityLogger.Log(NCLauncherGameActivity.GameStop,
-                    GameNetHelper.transferGameID(gameItem.GameID), gameItem, null);
+                    gameItem.GetCode(), gameItem, null);
                     // IsRunning and the refresh message are changed on the UI dispatcher, since
                     // bound views observe them; the running list itself is updated on this thread.
                     DispatcherHelper.RunAsync(() =>
                     {
                         gameItem.IsRunning = false;
                         Messenger.Default.Send(NCLauncherClientMessages.REFRESH_RUNNING_GAME_TIME);
-                        AldeNo.Logger.TestLogger.DebugFormat("Game stopped-->{0}", GameNetHelper.transferGameID(gameItem.GameID));
+                        AldeNo.Logger.Instance.Debug(string.Format("Game stopped-->{0}", gameItem.GetCode()));
                     });
                 }
 
@@ -359,7 +361,7 @@ namespace ElneRex.Helpers
         {
             // QuitMode is stored as an int; any other value takes no action when the last game
             // exits.
-            switch(Global.NCData.GetInstance().QuitMode)
+            switch(AppSettings.StateAfterGameEnd)
             {
                 case (int)QuitMode.ExitNCClient:
                     DispatcherHelper.RunAsync(() =>
@@ -396,9 +398,9 @@ namespace ElneRex.Helpers
             // A game counts as running at startup only if it is installed and a process with its
             // ProcessName exists; those games are marked IsRunning.
             var runningGames = gameGroups.SelectMany(x => x.Games)
-                .Select(x => new Tuple<Game, bool>(x, GameNetHelper.IsInstalled(x.GameID)))
+                .Select(x => new Tuple<Game, bool>(x, x.IsInstalled))
                 .Where(x => x.Item2)
-                .Select(x => new Tuple<Tuple<Game, bool>, bool>(x, GameNetHelper.IsProcessRunning(x.Item1.ProcessName)))
+                .Select(x => new Tuple<Tuple<Game, bool>, bool>(x, IsProcessRunning(x.Item1.ProcessName)))
                 .Where(x => x.Item2)
                 .Select(x => x.Item1.Item1)
                 .ToList();
@@ -409,6 +411,11 @@ namespace ElneRex.Helpers
             }
 
             return runningGames;
+        }
+
+        private static bool IsProcessRunning(string processName)
+        {
+            return Process.GetProcessesByName(processName).Any();
         }
         #endregion
     }

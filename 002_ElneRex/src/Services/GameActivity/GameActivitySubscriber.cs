@@ -8,7 +8,7 @@ using System.Linq;
 namespace ElneRex.Services.GameActivity
 {
     /// <summary>
-    /// Keeps status and error handlers attached to each tracked game's service and routes them to
+    /// Keeps status and error handlers attached to each tracked game's updater and routes them to
     /// the configured activity specifications and logger.
     /// </summary>
     public class GameActivitySubscriber
@@ -29,9 +29,9 @@ namespace ElneRex.Services.GameActivity
 
         public GameActivitySubscriber(IGameAcitivityConfiguration configuration)
         {
-            subProcessSpecifications = configuration.GetSubProcessActivitySpecifications();
+            subProcessSpecifications = configuration.Specifications;
             games = new List<Fenberia.Data.Game>();
-            logger = configuration.GetLogger();
+            logger = configuration.Logger;
         }
 
         #endregion
@@ -59,10 +59,10 @@ namespace ElneRex.Services.GameActivity
             foreach (var game in games.Except(Subjects))
             {
                 //Subscribe events for each game
-                game.Service.StatusChanged += OnGameStatusChanged;
+                game.Updater.StatusChanged += OnGameStatusChanged;
                 // Except skips games already tracked, so a game is never subscribed twice and
                 // never fires its handlers twice.
-                game.Service.ServiceErrorOccurred += OnGameServicedErrorOccurred;
+                game.Updater.ErrorDataEvent += OnGameServicedErrorOccurred;
                 this.games.Add(game);
             }
         }
@@ -85,8 +85,8 @@ namespace ElneRex.Services.GameActivity
                 }
 
                 //Unsubscribe all events
-                game.Service.StatusChanged -= OnGameStatusChanged;
-                game.Service.ServiceErrorOccurred -= OnGameServicedErrorOccurred;
+                game.Updater.StatusChanged -= OnGameStatusChanged;
+                game.Updater.ErrorDataEvent -= OnGameServicedErrorOccurred;
 
                 return true;
             });
@@ -98,7 +98,7 @@ namespace ElneRex.Services.GameActivity
 
         private void OnGameServicedErrorOccurred(object sender, ErrorData e)
         {
-            GameActivityHandler.LogError(logger, e);
+            logger.ErrorLog(e);
         }
 
         private void OnGameStatusChanged(object sender, StatusChangedArgs e)
@@ -107,9 +107,9 @@ namespace ElneRex.Services.GameActivity
             // activities, in specification order.
             foreach (var eventSpecification in subProcessSpecifications)
             {
-                if (eventSpecification.Specification.IsSatisfiedBy(e))
+                if (eventSpecification.Condition(e))
                 {
-                    GameActivityHandler.Handle(logger, eventSpecification.SubProcessActivity, e.ProcessInfo, e.SubProcess, e.Dispatcher);
+                    logger.Log(eventSpecification.ActionName, e.ActivityId, e.Game, e.Properties);
                 }
             }
         }
