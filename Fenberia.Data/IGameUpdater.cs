@@ -74,5 +74,8 @@ namespace Fenberia.Data
         bool NeedsLanguagePackageUpdateAsync();
         Task ReportStepAsync(UpdaterStatus status);
         void Retry();
+
+        /// <summary>The kind of server (test or live) the game is installed from; set by the install dialog.</summary>
+        string ServerType { get; set; }
     }
 }

@@ -29,6 +29,9 @@ namespace ElneRex.Models
 
         public long Size => size;
 
+        /// <summary>Free space on the drive, for the current user.</summary>
+        public long AvailableFreeSpace => new System.IO.DriveInfo(RootPath).AvailableFreeSpace;
+
         /// <summary>
         /// Summation of a volume structures
         /// </summary>

@@ -34,5 +34,8 @@ namespace ElneRex.Settings
             get { return _is32Bit; }
             set { _is32Bit = value; }
         }
+
+        /// <summary>True when the language was chosen for the game (install dialog), not taken from the launcher's.</summary>
+        public bool IsLanguageChanged { get; set; }
     }
 }

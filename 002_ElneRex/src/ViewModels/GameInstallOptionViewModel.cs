@@ -11,6 +11,7 @@ using Fenberia.Data;
 using Fenberia.Data.AppLanguages;
 using AldeNo;
 using ElneRex.Extensions;
+using ElneRex.Helpers;
 using ElneRex.Models;
 using ElneRex.Settings;
 
@@ -33,7 +34,7 @@ namespace ElneRex.ViewModels
         private IReadOnlyList<AppLanguage> _GameLanguages;
         private AppLanguage _SelectedGameLanguage;
 
-        private readonly string _gameFolderName = CommonServiceLocator.ServiceLocator.Current.GetInstance<MainViewModel>().SelectedGame.FolderName;
+        private readonly string _gameFolderName = LauncherManager.Instance.SelectedGame.GameName;
 
         public GameInstallOptionViewModel()
         {
@@ -76,7 +77,7 @@ namespace ElneRex.ViewModels
             }
         }
 
-        public Game SelectedGame => CommonServiceLocator.ServiceLocator.Current.GetInstance<MainViewModel>().SelectedGame;
+        public Game SelectedGame => LauncherManager.Instance.SelectedGame;
 
         public string DownloadGameSize
         {
@@ -140,7 +141,7 @@ namespace ElneRex.ViewModels
             set
             {
                 Set(() => CanInstallGame, ref _CanInstallGame, value);
-                InstallGameCommand.RaiseCanExecuteChanged();
+                ((RelayCommand)InstallGameCommand).RaiseCanExecuteChanged();
             }
         }
 
@@ -154,11 +155,11 @@ namespace ElneRex.ViewModels
             set
             {
                 Set(() => CanDownloadGame, ref _CanDownloadGame, value);
-                InstallGameCommand.RaiseCanExecuteChanged();
+                ((RelayCommand)InstallGameCommand).RaiseCanExecuteChanged();
             }
         }
 
-        public string GameTitle => SelectedGame.Title;
+        public string GameTitle => SelectedGame.GameName;
 
         public bool IsMakeShortcut
         {
@@ -246,16 +247,16 @@ namespace ElneRex.ViewModels
         /// </summary>
         private void SetDefaultOptions()
         {
-            MessageManager.Instance.ShowSystemLog(EmbeddedStrings.ReadString(10310));
+            Logger.Instance.Debug(EmbeddedStrings.ReadString(10310));
 
             if (string.IsNullOrEmpty(DownloadFilePath) || string.IsNullOrEmpty(InstallFilePath))
             {
                 return;
             }
 
-            GameFolderSpace installSpace = new GameFolderSpace(InstallFilePath, (long)SelectedGame.Updater.InstallSize);
+            GameFolderSpace installSpace = new GameFolderSpace(InstallFilePath, (long)SelectedGame.Updater.FileSizeBeforeInstallation);
 
-            GameFolderSpace downloadSpace = new GameFolderSpace(DownloadFilePath, SelectedGame.DownloadSize);
+            GameFolderSpace downloadSpace = new GameFolderSpace(DownloadFilePath, SelectedGame.FullDownloadSize);
 
             // On one drive the install and download needs are added and checked against a single
             // free-space figure. Both flags then get the same value, so the command's can-execute
@@ -263,11 +264,11 @@ namespace ElneRex.ViewModels
             if (installSpace.IsSameDrive(downloadSpace))
             {
                 double freeSpace = Convert.ToDouble(installSpace.AvailableFreeSpace);
-                GameFolderSpace combinedSpace = installSpace.Combine(downloadSpace);
+                GameFolderSpace combinedSpace = installSpace.Sum(downloadSpace);
 
                 // The comparison is strict: free space exactly equal to the required space
                 // disables installing.
-                CanInstallGame = CanDownloadGame = freeSpace > combinedSpace.RequiredSpace;
+                CanInstallGame = CanDownloadGame = freeSpace > combinedSpace.Size;
             }
             else
             {
@@ -276,19 +277,19 @@ namespace ElneRex.ViewModels
                 double installFreeSpace = Convert.ToDouble(installSpace.AvailableFreeSpace);
                 double downloadFreeSpace = Convert.ToDouble(downloadSpace.AvailableFreeSpace);
 
-                CanInstallGame = (installFreeSpace > installSpace.RequiredSpace);
-                CanDownloadGame = (downloadFreeSpace > downloadSpace.RequiredSpace);
+                CanInstallGame = (installFreeSpace > installSpace.Size);
+                CanDownloadGame = (downloadFreeSpace > downloadSpace.Size);
             }
 
-            InstalledGameSize = CustomTools.ConvertSizeToString(SelectedGame.Updater.InstallSize, ResourceReader.ReadInt32(2596));
-            DownloadGameSize = CustomTools.ConvertSizeToString(SelectedGame.DownloadSize, ResourceReader.ReadInt32(2600));
+            InstalledGameSize = CustomTools.ConvertSizeToString(SelectedGame.Updater.FileSizeBeforeInstallation, ResourceReader.ReadInt32(2596));
+            DownloadGameSize = CustomTools.ConvertSizeToString(SelectedGame.FullDownloadSize, ResourceReader.ReadInt32(2600));
 
-            MessageManager.Instance.ShowSystemLog(EmbeddedStrings.ReadString(10373));
+            Logger.Instance.Debug(EmbeddedStrings.ReadString(10373));
         }
 
         private async Task RefreshGameSizeAsync()
         {
-            MessageManager.Instance.ShowSystemLog(EmbeddedStrings.ReadString(43273));
+            Logger.Instance.Debug(EmbeddedStrings.ReadString(43273));
 
             // Must be created before any path setter runs: CanInstallGame and CanDownloadGame call
             // RaiseCanExecuteChanged on it, which would throw on null.
@@ -298,23 +299,23 @@ namespace ElneRex.ViewModels
 
             // A non-positive total (for example 0 from an empty size map) falls back to the game's
             // DownloadSize.
-            SelectedGame.Updater.TotalFileSize = totalSize <= 0 ? SelectedGame.DownloadSize : totalSize;
+            SelectedGame.Updater.FileSizeBeforeInstallation = totalSize <= 0 ? SelectedGame.FullDownloadSize : totalSize;
             // Each path setter appends the game folder and reruns SetDefaultOptions. After the
             // install path only, the download path is still empty, so that first call returns
             // early; the space check runs on the second assignment.
-            InstallFilePath = GameSelectionViewModel.GameSelectionInstPath;
-            DownloadFilePath = GameSelectionViewModel.GameSelectionDLPath;
+            InstallFilePath = AppSettings.InstallPath;
+            DownloadFilePath = AppSettings.DownloadPath;
             IsDeleteInstallFiles = ResourceReader.ReadInt32(11432) != 0;
             IsMakeShortcut = ResourceReader.ReadInt32(11436) != 0;
 
             if (SelectedGame.IsMultiLanguage)
             {
-                GameLanguages = SelectedGame.GetAvailableLanguages().ToList();
+                GameLanguages = SelectedGame.AppLanguages.ToList();
                 // First() throws if the game reports no languages; the exception reaches the
                 // blocking Wait in the constructor.
                 SelectedGameLanguage = GameLanguages.First();
 
-                MessageManager.Instance.ShowSystemLog(EmbeddedStrings.ReadString(43336));
+                Logger.Instance.Debug(EmbeddedStrings.ReadString(43336));
             }
         }
 
@@ -334,11 +335,11 @@ namespace ElneRex.ViewModels
 
             try
             {
-                MessageManager.Instance.ShowSystemLog(EmbeddedStrings.ReadString(43395));
+                Logger.Instance.Debug(EmbeddedStrings.ReadString(43395));
 
-                if (SelectedGame.Updater.FileList == null || SelectedGame.Updater.FileList.Count == 0)
+                if (SelectedGame.Updater.FullDownloadUrlList == null || SelectedGame.Updater.FullDownloadUrlList.Count == 0)
                 {
-                    return SelectedGame.DownloadSize;
+                    return SelectedGame.FullDownloadSize;
                 }
 
                 IsCheckingFileSize = true;
@@ -350,7 +351,7 @@ namespace ElneRex.ViewModels
                 // the completion source, not the summed value itself.
                 Task<long> sizeTask = await Task.Run<Task<long>>(async () =>
                 {
-                    Dictionary<string, long> fileSizes = await GameFileSizeChecker.Instance.GetFileSizesAsync(SelectedGame.Updater.FileList, cancellationSource.Token);
+                    Dictionary<string, long> fileSizes = await GameFileSizeChecker.Instance.GetFileSizesAsync(SelectedGame.Updater.FullDownloadUrlList, cancellationSource.Token);
                     // The sum is written to totalSize as a side effect, and that variable is what
                     // the method returns. The awaited task's result is not read.
                     completionSource.TrySetResult(totalSize = fileSizes.Values.Sum(size => size));
@@ -370,7 +371,7 @@ namespace ElneRex.ViewModels
             }
             catch (Exception ex)
             {
-                MessageManager.Instance.ShowExceptionLog(ex);
+                Logger.Instance.Error(ex);
                 return await GetInstalledGameSizeAsync();
             }
             finally
@@ -378,7 +379,7 @@ namespace ElneRex.ViewModels
                 // Runs on every exit, including the early DownloadSize return taken before the
                 // flag was set to true.
                 IsCheckingFileSize = false;
-                MessageManager.Instance.ShowSystemLog(EmbeddedStrings.ReadString(43452));
+                Logger.Instance.Debug(EmbeddedStrings.ReadString(43452));
             }
 
             return totalSize;
@@ -394,7 +395,7 @@ namespace ElneRex.ViewModels
 
             try
             {
-                MessageManager.Instance.ShowSystemLog(EmbeddedStrings.ReadString(43505));
+                Logger.Instance.Debug(EmbeddedStrings.ReadString(43505));
 
                 TaskCompletionSource<long> completionSource = new TaskCompletionSource<long>();
                 CancellationTokenSource cancellationSource = new CancellationTokenSource();
@@ -404,8 +405,8 @@ namespace ElneRex.ViewModels
                     // A new handler is attached on each call and never removed, so repeated calls
                     // leave earlier handlers subscribed. TrySetResult makes any extra raise a
                     // no-op for this call's source.
-                    SelectedGame.Updater.InstalledSizeCalculated += (sender, size) => completionSource.TrySetResult(installedSize = size);
-                    await SelectedGame.Updater.CalculateInstalledSizeAsync();
+                    SelectedGame.Updater.GameInstallerSizeChecked += (sender, size) => completionSource.TrySetResult(installedSize = size);
+                    await SelectedGame.Updater.CheckInstallerSize();
                     return completionSource.Task;
                 }, cancellationSource.Token);
 
@@ -421,8 +422,8 @@ namespace ElneRex.ViewModels
             }
             catch (Exception ex)
             {
-                MessageManager.Instance.ShowExceptionLog(ex);
-                return SelectedGame.DownloadSize;
+                Logger.Instance.Error(ex);
+                return SelectedGame.FullDownloadSize;
             }
 
             return installedSize;
@@ -434,29 +435,29 @@ namespace ElneRex.ViewModels
         /// </summary>
         private void InstallGame()
         {
-            SelectedGame.Updater.IsMakeShortcut = IsMakeShortcut;
-            SelectedGame.Updater.IsDeleteInstallFiles = IsDeleteInstallFiles;
-            // Enum.ToObject accepts any numeric value, even one that is not a defined
-            // ServiceNetworks member.
-            SelectedGame.Updater.ServiceNetwork = (ServiceNetworks)Enum.ToObject(typeof(ServiceNetworks), ServerSettings.Current.ServiceNetwork);
+            SelectedGame.Updater.ShouldCreateShortcut = IsMakeShortcut;
+            SelectedGame.Updater.IsDeleteFilesAfterInstallation = IsDeleteInstallFiles;
+            LauncherServiceLocator locator = (LauncherServiceLocator)CommonServiceLocator.ServiceLocator.Current.GetInstance<ILauncherServiceProvider>();
+            // Enum.GetName gives null for a value that is not a defined ServiceNetworks member.
+            SelectedGame.Updater.ServiceNetwork = Enum.GetName(typeof(ServiceNetworks), locator.ServiceNetwork);
 
             IGameUpdater gameUpdater = SelectedGame.Updater;
-            string serverType = ServerSettings.Current.IsTestServer ? EmbeddedStrings.ReadString(10437) : EmbeddedStrings.ReadString(10432);
+            string serverType = locator.ServiceNetwork == ServiceNetworks.Test ? EmbeddedStrings.ReadString(10437) : EmbeddedStrings.ReadString(10432);
             gameUpdater.ServerType = serverType;
 
             // SelectedGameLanguage stays null for single-language games, so no language is set or
             // saved for them.
             if (SelectedGameLanguage != null)
             {
-                SelectedGame.Updater.GameLanguage = SelectedGameLanguage;
+                SelectedGame.Updater.AppLanguage = SelectedGameLanguage;
 
                 // A setting for this game code is saved with the chosen language before
                 // installation starts.
                 Settings.GameSetting gameSetting = new Settings.GameSetting();
-                gameSetting.GameCode = SelectedGame.Updater.GameInfo.GameCode;
+                gameSetting.GameId = SelectedGame.GetCode();
                 gameSetting.Language = SelectedGameLanguage.Code;
                 gameSetting.IsLanguageChanged = ResourceReader.ReadInt32(2620) != 0;
-                gameSetting.Save();
+                AppSettings.SaveGameSetting(gameSetting);
             }
 
             MessengerInstance.Send<string>(EmbeddedStrings.ReadString(10444));

@@ -1,3 +1,5 @@
+using Core;
+using ElneRex.Helpers;
 using Fenberia.Data;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -31,7 +33,7 @@ namespace ElneRex.ViewModels
         {
             get
             {
-                return this.SelectedGame.Name;
+                return this.SelectedGame.GameName;
             }
         }
 
@@ -39,7 +41,7 @@ namespace ElneRex.ViewModels
         {
             get
             {
-                return Current.SelectedGame;
+                return LauncherManager.Instance.SelectedGame;
             }
         }
 
@@ -58,7 +60,7 @@ namespace ElneRex.ViewModels
         {
             // Both choices reach the rest of the launcher only as a localized string sent through
             // the default messenger; receivers match on that text.
-            Messenger.Default.Send(Globalization.GetLocalizedString(10285));
+            Messenger.Default.Send(EmbeddedStrings.ReadString(10285));
         }
 
         private void InstallAgreementCommand_Execute()
@@ -66,20 +68,20 @@ namespace ElneRex.ViewModels
             // Acceptance is recorded as the launcher's current time on the selected game itself,
             // before the message goes out, so listeners already see the new value.
             this.SelectedGame.AcceptedEula = Current.CurrentTime;
-            Messenger.Default.Send(Globalization.GetLocalizedString(10444));
+            Messenger.Default.Send(EmbeddedStrings.ReadString(10444));
         }
 
         protected override void OnLoaded()
         {
             //Get the path to the eula file for the selected game.
-            ServiceRegion region = Current.SelectedGame.Region;
+            ServiceRegion region = SelectedGame.ServiceRegion;
             string publisher = AppConfig.Publisher;
             string gameId = Current.SelectedGame.InternalTitle;
             // The address depends on region, publisher and game together, so a game served in
             // several regions can show a different agreement in each.
             string url = ServiceConfiguration.GetEULALink(region, publisher, gameId);
 
-            var docFormat = Globalization.GetLocalizedString(2660);
+            var docFormat = EmbeddedStrings.ReadString(2660);
             var eulaToInsert = EulaBuilder.FormatEula(url, docFormat);
 
             this.InstallAgreementDocument = eulaToInsert;

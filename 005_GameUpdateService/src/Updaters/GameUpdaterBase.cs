@@ -394,5 +394,7 @@ namespace GameUpdateService.Updaters
 		{
 			GameInstallerSizeChecked?.Invoke(this, totalSize);
 		}
+
+		public string ServerType { get; set; }
 	}
 }
