@@ -42,5 +42,8 @@ namespace Fenberia.Data
 
         /// <summary>True while the game's process runs (kept by the launcher's running-game monitor).</summary>
         public bool IsRunning { get; set; }
+
+        /// <summary>When the user last accepted the game's install agreement.</summary>
+        public System.DateTime AcceptedEula { get; set; }
     }
 }

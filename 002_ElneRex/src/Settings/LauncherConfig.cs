@@ -19,6 +19,9 @@ namespace ElneRex
 
         /// <summary>Empty before a sign-in: the session client then takes the session it holds.</summary>
         public static string SessionId => LoginResultHolder055.LastLoginResult?.SessionId ?? string.Empty;
+
+        /// <summary>The publisher the launcher is set up for; with region and game it picks a game's agreement.</summary>
+        public static string Publisher => ConfigurationManager.AppSettings["Publisher"];
     }
 
     /// <summary>What the launcher process is: where it runs from, its version and its instance.</summary>

@@ -3,7 +3,10 @@ using ElneRex.Helpers;
 using Fenberia.Data;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
+using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
+using ElneRex.Settings;
+using System;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
@@ -67,7 +70,7 @@ namespace ElneRex.ViewModels
         {
             // Acceptance is recorded as the launcher's current time on the selected game itself,
             // before the message goes out, so listeners already see the new value.
-            this.SelectedGame.AcceptedEula = Current.CurrentTime;
+            this.SelectedGame.AcceptedEula = DateTime.Now;
             Messenger.Default.Send(EmbeddedStrings.ReadString(10444));
         }
 
@@ -75,8 +78,8 @@ namespace ElneRex.ViewModels
         {
             //Get the path to the eula file for the selected game.
             ServiceRegion region = SelectedGame.ServiceRegion;
-            string publisher = AppConfig.Publisher;
-            string gameId = Current.SelectedGame.InternalTitle;
+            string publisher = Config.Publisher;
+            string gameId = SelectedGame.GameId;
             // The address depends on region, publisher and game together, so a game served in
             // several regions can show a different agreement in each.
             string url = ServiceConfiguration.GetEULALink(region, publisher, gameId);
@@ -96,8 +99,8 @@ namespace ElneRex.ViewModels
 
         protected override void OnUnloaded()
         {
-            // Hands this instance back to the asset library whenever the view unloads.
-            AssetLibrary.UnloadViewModel<InstallGameAgreementViewModel>(this);
+            // Hands this instance back to the container whenever the view unloads.
+            SimpleIoc.Default.Unregister<InstallGameAgreementViewModel>(this);
         }
     }
 }
