@@ -109,7 +109,7 @@ namespace ElneRex.Helpers
                 return false;
             }
             // Stored games are compared by their code (GetCode), so gameId must
-            // already be in that converted form.
+            // be a game code too.
             return (runningGames.Any(d => d.GetCode() == gameId));
         }
 
