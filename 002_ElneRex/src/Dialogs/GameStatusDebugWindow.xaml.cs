@@ -9,7 +9,6 @@ using Fenberia.Data;
 using JetBrains.Annotations;
 using Fenberia.Data.Models.Games;
 using ElneRex.Services;
-using ElneRex.Utilities;
 using ElneRex.ViewModels;
 
 namespace ElneRex.Dialogs {
