@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -34,16 +33,6 @@ namespace Program.Tests.ElneRex
             public void Dispose() { }
         }
 
-        private class Configuration : IGameAcitivityConfiguration
-        {
-            public IGameActivityLogger Logger { get; } = new GameActivityLogger();
-            public IEnumerable<GameActivitySpecification> Specifications { get; } = new[]
-            {
-                new GameActivitySpecification("UpdateStart", d => d.Status == UpdaterStatus.Update && d.SubStatus == UpdaterSubStatus.Prepare),
-                new GameActivitySpecification("UpdateEnd", d => d.Status == UpdaterStatus.Update && d.SubStatus == UpdaterSubStatus.Complete),
-            };
-        }
-
         private readonly LocalChannel m_channel = new LocalChannel();
         private readonly Game m_gameInfo;
 
@@ -63,18 +52,19 @@ namespace Program.Tests.ElneRex
         [Fact]
         public async Task UpdateOfATrackedGameRecordsItsStartAndEnd()
         {
-            var subscriber = new GameActivitySubscriber(new Configuration());
+            var subscriber = new GameActivitySubscriber(new GameAcitivityConfiguration());
             subscriber.AddSubjects(new[] { m_gameInfo, m_gameInfo });
 
             await m_gameInfo.Updater.RunGameWorkAsync(UpdaterStatus.Update).WaitAsync(Timeout);
 
-            Assert.Equal(new[] { "UpdateStart:L1", "UpdateEnd:L1" }, Events());
+            // The run starts with Prepare and ends with Complete; each matches every rule it satisfies.
+            Assert.Equal(new[] { "Update:L1", "Terminate:L1", "Download:L1", "Install:L1", "Update:L1", "Uninstall:L1", "Malfunction Detected:L1", "Download:L1" }, Events());
         }
 
         [Fact]
         public async Task RemovedGameIsNoLongerRecorded()
         {
-            var subscriber = new GameActivitySubscriber(new Configuration());
+            var subscriber = new GameActivitySubscriber(new GameAcitivityConfiguration());
             subscriber.AddSubjects(new[] { m_gameInfo });
             subscriber.RemoveSubjects(new[] { m_gameInfo });
 

@@ -16,18 +16,20 @@ namespace ElneRex.Services.GameActivity {
 
             // Several names appear twice, so one action name can match through more than one
             // condition. Some conditions test only the status, so a single status change can
-            // satisfy several rules at once.
+            // satisfy several rules at once. An action is the updater's status (uninstall has none
+            // of its own: None; launch: Start; terminate: End), started and completed are its
+            // Prepare and Complete sub-statuses.
             var specifications = new List<GameActivitySpecification> {
-                new GameActivitySpecification("Install", d => d.Action == GameAction.Install && d.Status == GameStatus.Started),
-                new GameActivitySpecification("Install", d => d.Status == GameStatus.Completed),
-                new GameActivitySpecification("Update", d => d.Action == GameAction.Update && d.Status == GameStatus.Started),
-                new GameActivitySpecification("Update", d => d.Status == GameStatus.Completed),
-                new GameActivitySpecification("Uninstall", d => d.Action == GameAction.Uninstall && d.Status == GameStatus.Started),
-                new GameActivitySpecification("Uninstall", d => d.Status == GameStatus.Completed),
-                new GameActivitySpecification("Terminate", d => d.Status == GameStatus.Started),
-                new GameActivitySpecification("Malfunction Detected", d => d.Status == GameStatus.Completed && d.Action != GameAction.Terminate),
-                new GameActivitySpecification("Launch", d => d.Action == GameAction.Launch && (d.Status == GameStatus.Started || d.Status == GameStatus.Completed) && d.Action != GameAction.Terminate),
-                new GameActivitySpecification("Download", d => (d.Status == GameStatus.Started || d.Status == GameStatus.Completed) && (d.Action == GameAction.Install || d.Action == GameAction.Update))
+                new GameActivitySpecification("Install", d => d.Status == UpdaterStatus.Install && d.SubStatus == UpdaterSubStatus.Prepare),
+                new GameActivitySpecification("Install", d => d.SubStatus == UpdaterSubStatus.Complete),
+                new GameActivitySpecification("Update", d => d.Status == UpdaterStatus.Update && d.SubStatus == UpdaterSubStatus.Prepare),
+                new GameActivitySpecification("Update", d => d.SubStatus == UpdaterSubStatus.Complete),
+                new GameActivitySpecification("Uninstall", d => d.Status == UpdaterStatus.None && d.SubStatus == UpdaterSubStatus.Prepare),
+                new GameActivitySpecification("Uninstall", d => d.SubStatus == UpdaterSubStatus.Complete),
+                new GameActivitySpecification("Terminate", d => d.SubStatus == UpdaterSubStatus.Prepare),
+                new GameActivitySpecification("Malfunction Detected", d => d.SubStatus == UpdaterSubStatus.Complete && d.Status != UpdaterStatus.End),
+                new GameActivitySpecification("Launch", d => d.Status == UpdaterStatus.Start && (d.SubStatus == UpdaterSubStatus.Prepare || d.SubStatus == UpdaterSubStatus.Complete) && d.Status != UpdaterStatus.End),
+                new GameActivitySpecification("Download", d => (d.SubStatus == UpdaterSubStatus.Prepare || d.SubStatus == UpdaterSubStatus.Complete) && (d.Status == UpdaterStatus.Install || d.Status == UpdaterStatus.Update))
             };
 
             // The list is built once per instance and exposed as it is, so callers can replace the
