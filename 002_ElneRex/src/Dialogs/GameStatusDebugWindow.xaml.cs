@@ -9,6 +9,8 @@ using Fenberia.Data;
 using JetBrains.Annotations;
 using Fenberia.Data.Models.Games;
 using ElneRex.Services;
+using ElneRex.Helpers;
+using GameInfoService;
 using ElneRex.ViewModels;
 
 namespace ElneRex.Dialogs {
@@ -25,6 +27,9 @@ namespace ElneRex.Dialogs {
             set => Set(nameof(Gwm), ref _gwm, value);
         }
 
+        /// <summary>The launcher's game work manager, whose works this window lists and adds to.</summary>
+        private static GameWorkManager Mwm => GameWorkManager.Instance;
+
         public ProgressAreaViewModel ProgressViewModel {
             get => _progressViewModel;
             set => Set(nameof(ProgressViewModel), ref _progressViewModel, value);
@@ -35,14 +40,13 @@ namespace ElneRex.Dialogs {
         }
 
         private async void GameStatusDebugWindow_OnLoaded(object sender, RoutedEventArgs e) {
-            var list = await GameServiceUtil.ReadServerConfigWithOffline();
-            // The query is lazy, so GetUpdater runs again each time the list view enumerates it
+            var list = await GameInfoManager.Instance.GetGameGroupsAsync(false, GameGroupFilter.All);
+            // The query is lazy, so Updater is read again each time the list view enumerates it
             // rather than once here.
-            gameListView.ItemsSource = list.SelectMany(d => d.Games).Select(d => d.GetUpdater());
-            statusListBox.ItemsSource = Mwm.Widgets;
-            // The status text binds to the Gwm property of Mwm, not to this window's own Gwm
-            // property.
-            statusTextBlock.SetBinding(TextBlock.TextProperty, new Binding(nameof(Gwm)) { Source = Mwm });
+            gameListView.ItemsSource = list.SelectMany(d => d.Games).Select(d => d.Updater);
+            statusListBox.ItemsSource = Mwm.GameWorks;
+            // The status text shows the status of the manager's current work.
+            statusTextBlock.SetBinding(TextBlock.TextProperty, new Binding("CurrentGameWork.Status") { Source = Mwm });
         }
 
         [NotifyPropertyChangedInvocator]
@@ -70,28 +74,28 @@ namespace ElneRex.Dialogs {
             var name = ((Button) sender).Content.ToString();
             switch (name) {
                 case "ButtonViewServerConfig":
-                    GameServiceUtil.RequireForceLocalServerConfig(this, Mwm);
+                    gameListView.ItemsSource = (await GameInfoManager.Instance.GetGameGroupsAsync(true, GameGroupFilter.All)).SelectMany(d => d.Games).Select(d => d.Updater);
                     break;
                 case "ButtonApplyServerConfig":
                 {
                     // Without a selected game both apply buttons do nothing.
                     if (gameListView.SelectedItem == null) return;
-                    await GameServiceUtil.ApplyServerConfig((IGameUpdater) gameListView.SelectedItem);
+                    await ((IGameUpdater) gameListView.SelectedItem).CheckUpdateAsync();
                     break;
                 }
                 case "ButtonApplySyntheticConfig": {
                     if (gameListView.SelectedItem == null) return;
                     var updater = (IGameUpdater) gameListView.SelectedItem;
 
-                    // The synthetic job carries a single Unspecified status for the selected
+                    // The synthetic job carries a single None status for the selected
                     // updater.
                     var gw = new GameWork {
                         GameUpdater = updater,
-                        UpdaterStatuses = new List<UpdaterStatus> { UpdaterStatus.Unspecified }
+                        UpdaterStatuses = new List<UpdaterStatus> { UpdaterStatus.None }
                     };
 
-                    // The job is queued with fastInitModified and fastMd5Hash set to true.
-                    Mwm.Add(gw, fastInitModified: true, fastMd5Hash: true);
+                    // The job is queued confirmed and with a forced refresh.
+                    Mwm.AddGameWork(gw, isConfirmed: true, forceRefresh: true);
                     break;
                 }
             }

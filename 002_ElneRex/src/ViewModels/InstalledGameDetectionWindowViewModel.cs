@@ -1,5 +1,9 @@
 using Fenberia.Controls;
 using Fenberia.Data;
+using ElneRex.Helpers;
+using ElneRex.Settings;
+using Core;
+using GameInfoService;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;
@@ -15,8 +19,8 @@ using System.Windows.Input;
 namespace ElneRex.ViewModels
 {
     /// <summary>
-    /// View model for pointing at an existing install: the chosen folder is expected to hold a
-    /// "MapleStory2" subfolder, which becomes the stored install path.
+    /// View model for pointing at an existing install: the chosen folder is expected to hold the
+    /// game's folder, which becomes the stored install path.
     /// </summary>
     public class InstalledGameDetectionWindowViewModel : WindowViewModelBase
     {
@@ -32,7 +36,7 @@ namespace ElneRex.ViewModels
         #region Private Fields
         private static string SoftwareWelveLio = @"SOFTWARE\WelveLio";
 
-        private static string DefaultInstallFolderName = "MapleStory2";
+        private string DefaultInstallFolderName => FoundGame?.GameName;
         #endregion
 
         #region Public Properties
@@ -74,7 +78,7 @@ namespace ElneRex.ViewModels
 
         private string GetNonSteamPath()
         {            
-            var nonSteamPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "MapleStory2");
+            var nonSteamPath = AppSettings.InstallPath;
             return nonSteamPath;
         }
 
@@ -90,14 +94,14 @@ namespace ElneRex.ViewModels
                 {
                     // Only the first package group is checked; with no groups FoundGame becomes
                     // null and the pick is silently ignored.
-                    var foundGame = GameList.GamePackageGroups?.FirstOrDefault();
+                    var foundGame = GameInfoManager.Instance.GameGroups?.FirstOrDefault();
                     FoundGame = foundGame == null ? null : foundGame.Game;
                     if (FoundGame != null)
                     {                           
                            if (IsValidGameFolder(selectedPath, FoundGame))
                             {
                             IsGameFound = true; 
-                            // The stored path is the MapleStory2 subfolder, not the folder the
+                            // The stored path is the game's subfolder, not the folder the
                             // user picked, matching what IsValidGameFolder checked.
                             FindGamePath = System.IO.Path.Combine(selectedPath, DefaultInstallFolderName);
                         }
@@ -105,11 +109,11 @@ namespace ElneRex.ViewModels
                         {
                             // On a failed check FindGamePath keeps any earlier value; answering
                             // Yes leaves this screen for the play UI.
-                            var result = await PopupHelper.ShowConfirm((string)Languages.find_game_could_not_locate_game, "", "", "");
+                            var result = await PopupHelper.ShowConfirm((string)LocalizationManager.Strings.find_game_could_not_locate_game, "", "", "");
                             if (result == ConfirmWindowResult.Yes)
                             {
-                                ViewSelect();
-                                Messenger.Default.Send(ElneRex.Constants.SHOW_PLAY_UI_MESSAGE);
+                                ExecuteCancelCommand();
+                                Messenger.Default.Send(Constants.MainViewFocus);
                                 return;
                             }
                         }
@@ -119,7 +123,7 @@ namespace ElneRex.ViewModels
         }
 
         /// <summary>
-        /// A folder passes when "&lt;d&gt;\MapleStory2\&lt;SubPath&gt;" exists and, for Interlink
+        /// A folder passes when "&lt;d&gt;\&lt;game folder&gt;\&lt;executable's folder&gt;" exists and, for Interlink
         /// games, its package_manifest.json names the same game.
         /// </summary>
         private bool IsValidGameFolder(string d, Game validGame)
@@ -131,12 +135,12 @@ namespace ElneRex.ViewModels
                 return false;
             }
 
-            if (!System.IO.Directory.Exists(System.IO.Path.Combine(d, DefaultInstallFolderName, validGame.SubPath)))
+            if (!System.IO.Directory.Exists(System.IO.Path.Combine(d, DefaultInstallFolderName, Path.GetDirectoryName(validGame.ExeFileName) ?? string.Empty)))
             {
                 return false;
             }
 
-            if (validGame.Type == GameType.Interlink)
+            if (validGame.GameType == (int)GameType.Interlink)
             {
                 var manifestPath = System.IO.Path.Combine(d, DefaultInstallFolderName, "package_manifest.json");
                 if (!System.IO.File.Exists(manifestPath))
@@ -149,7 +153,7 @@ namespace ElneRex.ViewModels
                 try
                 {
                     var manifest = JsonConvert.DeserializeObject<PackageManifest>(File.ReadAllText(manifestPath, Encoding.UTF8));
-                    if (manifest.Name != validGame.Name)
+                    if (manifest.Name != validGame.GameName)
                     {
                         return false;
                     }
@@ -176,21 +180,21 @@ namespace ElneRex.ViewModels
 
             // FindGamePath may still be null here when Confirm is pressed before a folder passed
             // the check.
-            if (!GameFileValidator.IsValid(FoundGame.Name, FoundGame.Executable.FileName, FindGamePath))
+            if (string.IsNullOrEmpty(FindGamePath) || !File.Exists(Path.Combine(FindGamePath, FoundGame.ExeFileName ?? string.Empty)))
             {
-                await PopupHelper.ShowAlert(Languages.find_game_invalid_game_files);
+                await PopupHelper.ShowAlert(LocalizationManager.Strings.find_game_invalid_game_files);
             }
 
-            GameInstallManager.SetInstallPath(FoundGame, FindGamePath);
+            FoundGame.InstallPath = FindGamePath;
 
-            // Notifies the launcher only after SetInstallPath returns, so listeners see the new
+            // Notifies the launcher only after the path is set, so listeners see the new
             // path.
-            MessengerInstance.Send(ElneRex.Constants.NTF_INSTALL_PATH);
+            MessengerInstance.Send(EmbeddedStrings.ReadString(10444));
         }
 
         private void OnCancel()
         {
-            MessengerInstance.Send(ElneRex.Constants.CLOSE_FIND_GAME_MESSAGE);
+            MessengerInstance.Send(EmbeddedStrings.ReadString(10285));
         }
         #endregion
     }
