@@ -36,7 +36,7 @@ namespace ElneRex.ViewModels
         #region Private Fields
         private static string SoftwareWelveLio = @"SOFTWARE\WelveLio";
 
-        private string DefaultInstallFolderName => FoundGame?.GameName;
+        private string DefaultInstallFolderName => FoundGame?.GameName ?? string.Empty;
         #endregion
 
         #region Public Properties
@@ -182,7 +182,7 @@ namespace ElneRex.ViewModels
             // the check.
             if (string.IsNullOrEmpty(FindGamePath) || !File.Exists(Path.Combine(FindGamePath, FoundGame.ExeFileName ?? string.Empty)))
             {
-                await PopupHelper.ShowAlert(LocalizationManager.Strings.find_game_invalid_game_files);
+                await PopupHelper.ShowAlert((string)LocalizationManager.Strings.find_game_invalid_game_files);
             }
 
             FoundGame.InstallPath = FindGamePath;
