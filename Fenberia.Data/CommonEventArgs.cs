@@ -22,6 +22,17 @@ namespace Fenberia.Data
         SaveFileInfoMap,
         ShowProgressIndicatorCommonParameter,
         UpdateProgressCommonParameter,
-        CanPlayGameCommonParameter
+        CanPlayGameCommonParameter,
+        None,
+        Language,
+        Ready,
+        Completed,
+        UpdateCompleted,
+        UpdateError,
+        NewServerSsr,
+        GameUpdateEndError,
+        CommonParamaeterTypeUnknown,
+        CommonParameterTypeNew,
+        CommonParameterTypeCancelled
     }
 }

@@ -17,6 +17,10 @@ namespace Fenberia.Data
         Idle,
         Start,
         Waitting,
-        Paused
+        Paused,
+        Interrupted,
+        NoRepair,
+        GeneratingCache,
+        Failed
     }
 }

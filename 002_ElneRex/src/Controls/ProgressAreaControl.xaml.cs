@@ -91,7 +91,7 @@ namespace ElneRex.Controls
             await ViewModel.HideUpdateInProgressControltAsync();
         }
 
-        public void HideAllTooltips()
+        public void ReleaseHoveringItemIfActive()
         {
             TooltipPopup.IsOpen = false;
         }
@@ -104,14 +104,14 @@ namespace ElneRex.Controls
                 return;
             }
 
-            // Items that are not a GameRegion are ignored rather than raising an error.
-            var region = e.AddedItems[0] as GameRegion;
+            // Items that are not a region entry are ignored rather than raising an error.
+            var region = e.AddedItems[0] as Fenberia.Data.Models.CommonData;
             if (region == null)
             {
                 return;
             }
 
-            ViewModel.ShowGameMessagingGroupStart(region.Id);
+            ViewModel.SelectedPlayServer = region;
         }
 
         #endregion

@@ -62,7 +62,7 @@ namespace ElneRex.Helpers
                 });
             }
         }
-        private string GetStatusText(string gameId, UpdaterStatus status)
+        internal string GetStatusText(string gameId, UpdaterStatus status)
         {
             if (string.IsNullOrEmpty(gameId)) return string.Empty;
 

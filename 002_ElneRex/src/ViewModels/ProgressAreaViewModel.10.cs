@@ -2,6 +2,10 @@ using Core;
 using Fenberia.Data;
 using Fenberia.Data.Models.Games;
 using ElneRex.Enums;
+using ElneRex.Helpers;
+using ElneRex.Settings;
+using AldeNo;
+using System.Windows.Input;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -24,58 +28,58 @@ namespace ElneRex.ViewModels
                 {
                     return;
                 }
-                Log.Instance.Info(EmbeddedStrings.ReadString(48762));
-                this.IsProgressVisible = this.RefreshDownloadState();
+                Logger.Instance.Info(EmbeddedStrings.ReadString(48762));
+                this.ShowProgressRing = this.RefreshDownloadState();
                 this.DownloadProgress = this.GameUpdater.Progress;
-                this.DownloadSpeed = this.GameUpdater.Speed;
+                this.DownloadSpeed = this.GameUpdater.DownloadSpeed.ToString();
                 // The main button is refreshed only after the task finishes, so it reflects the
                 // state left by that task.
-                await this.RunTaskAsync();
+                await this.UpdateStatusAsync();
                 this.RefreshMainButton();
             }
             else if (text == EmbeddedStrings.ReadString(48609))
             {
-                if (this.SelectedGame == null)
+                if (this.SelectedGameGroup?.SelectedGame == null)
                 {
                     return;
                 }
                 // Returns without changing anything when the selection matches no game in the
                 // group.
-                Game game = this.GameGroup.Games.FirstOrDefault(this.IsCurrentGame);
+                Game game = this.SelectedGameGroup.Games.FirstOrDefault(this.IsCurrentGame);
                 if (game == null)
                 {
                     return;
                 }
-                this.GameGroup.CurrentGame = game;
+                this.SelectedGameGroup.CurrentGame = game;
                 this.RefreshCurrentGame();
-                GameGroup gameGroup = this.GameGroup;
-                string gamePath = game.GamePath;
+                GameGroup gameGroup = this.SelectedGameGroup;
+                string gamePath = game.InstallPath;
                 // The path is saved to user settings and to the group, so both keep the same last
                 // game.
-                UserSettings.SetLastGamePath(gamePath);
+                AppSettings.LastSelectedGameId = game.GameId;
                 gameGroup.LastGamePath = gamePath;
-                this.CurrentGameName = game.Name;
-                this.RefreshStatusAsync();
+                this.CurrentGameName = game.GameName;
+                this.RefreshAsync();
                 // Recomputed after the status refresh starts because the parameter name depends on
                 // the updater for the new game.
                 this.CommonParameterName = this.GetCommonParameterName(this.GameUpdater);
-                await this.LoadAsync();
+                await this.UpdateStatusAsync();
             }
             else if (text == EmbeddedStrings.ReadString(48646))
             {
-                this.MainButtonCommand.RaiseCanExecuteChanged();
+                CommandManager.InvalidateRequerySuggested();
             }
             else if (text == EmbeddedStrings.ReadString(48673))
             {
-                this.MainButtonCommand.RaiseCanExecuteChanged();
+                CommandManager.InvalidateRequerySuggested();
             }
             else if (text == EmbeddedStrings.ReadString(48692))
             {
-                Log.Instance.Info(string.Format(EmbeddedStrings.ReadString(48833), (object)this.InstallStatus));
+                Logger.Instance.Info(string.Format(EmbeddedStrings.ReadString(48833), (object)this.Status));
             }
             else if (text == EmbeddedStrings.ReadString(48729))
             {
-                if (this.IsUpdating)
+                if (GameWorkManager.Instance.IsWorking)
                 {
                     // Cancel is allowed only while updating, and only when the stored resource
                     // value is nonzero.
@@ -88,67 +92,64 @@ namespace ElneRex.ViewModels
         {
             // Stops the running updater before the button goes to waiting, so its progress no
             // longer changes the state while the status is checked again.
-            this.GameUpdater.Stop();
-            this.MainButtonStatus = MainButtonStatus.BTN_WAITING;
+            await this.GameUpdater.CancelCurrentActionAsync();
+            this.CurrentButton = MainButtonStatus.None;
             await this.UpdateStatusAsync();
         }
 
         public async Task UpdateStatusAsync()
         {
             // Captured before the await so the path can be compared once the status arrives.
-            string lastGamePath = this.GameUpdater.Game.GamePath;
-            // Only when nothing is launching or the launch is ready is the update status queried;
+            string lastGamePath = this.GameUpdater.Game.InstallPath;
+            // Only while the game is not being played is the update status queried;
             // otherwise the button is rebuilt from current state.
-            if (this.LaunchState == LaunchState.None || this.LaunchState == LaunchState.Ready)
+            if (this.CurrentPlayGameStatusButton != MainGameButtonStatus.PlayingGame)
             {
-                this.MainGameButtonStatus = MainGameButtonStatus.BTN_WAITING;
-                GameUpdateStatus gameUpdateStatus = await this.GameUpdater.GetUpdateStatusAsync();
-                Log.Instance.Info(string.Format(EmbeddedStrings.ReadString(48882), (object)gameUpdateStatus));
+                this.CurrentPlayGameStatusButton = MainGameButtonStatus.None;
+                GameUpdateStatus gameUpdateStatus = await this.GameUpdater.CheckUpdateAsync();
+                Logger.Instance.Info(string.Format(EmbeddedStrings.ReadString(48882), (object)gameUpdateStatus));
                 // The await can outlast a game switch; if the updater now points at another game
                 // path, this result is stale and must not overwrite the button state.
-                if (this.GameUpdater.Game.GamePath != lastGamePath)
+                if (this.GameUpdater.Game.InstallPath != lastGamePath)
                 {
                     return;
                 }
                 this.CommonParameterName = this.GetCommonParameterName(this.GameUpdater);
                 switch (gameUpdateStatus)
                 {
-                    case GameUpdateStatus.Ready:
-                        this.MainButtonStatus = MainButtonStatus.BTN_START;
-                        break;
-                    case GameUpdateStatus.Updatable:
+                    case GameUpdateStatus.Update:
                         // Other updater statuses leave the main button as it was.
-                        switch (this.UpdaterStatus)
+                        switch (this.Status)
                         {
-                            case UpdaterStatus.DOWNLOAD_AVAILABLE:
-                                this.MainButtonStatus = MainButtonStatus.BTN_DOWNLOAD;
+                            case UpdaterStatus.UpdateNeeded:
+                                this.CurrentButton = MainButtonStatus.StartUpdate;
                                 break;
-                            case UpdaterStatus.UPDATE_COMPLETE:
-                            case UpdaterStatus.UPDATE_DOWNLOAD_CANCELLED:
-                                this.MainButtonStatus = MainButtonStatus.BTN_INSTALL;
+                            case UpdaterStatus.End:
+                            case UpdaterStatus.Cancelling:
+                                this.CurrentButton = MainButtonStatus.StartInstall;
                                 break;
-                            case UpdaterStatus.INTEGRATING_BLOCK_PROGRESS:
-                                this.MainButtonStatus = MainButtonStatus.BTN_UPDATING;
+                            case UpdaterStatus.Updating:
+                                this.CurrentButton = MainButtonStatus.StopUpdate;
                                 break;
                         }
                         break;
-                    case GameUpdateStatus.UpToDate:
-                        this.MainButtonStatus = MainButtonStatus.BTN_START;
+                    case GameUpdateStatus.Latest:
+                        this.CurrentButton = MainButtonStatus.Stable;
                         break;
-                    case GameUpdateStatus.Unknown:
-                        this.MainButtonStatus = MainButtonStatus.BTN_WAITING;
-                        // An unknown status clears the parameter name so no stale one stays shown.
+                    case GameUpdateStatus.Standby:
+                        this.CurrentButton = MainButtonStatus.None;
+                        // A standby status clears the parameter name so no stale one stays shown.
                         this.CommonParameterName = CommonParameterType.None.ToString();
                         break;
-                    case GameUpdateStatus.Downloading:
+                    case GameUpdateStatus.Install:
                         this.UpdateButtonState();
-                        if (this.InstallState == 0)
+                        if (!this.GameUpdater.CheckInstalled())
                         {
                             this.RefreshMainButton();
                         }
                         else
                         {
-                            this.MainButtonStatus = MainButtonStatus.BTN_PLAY;
+                            this.CurrentButton = MainButtonStatus.Stable;
                         }
                         break;
                 }

@@ -1,5 +1,6 @@
 using Core;
 using Fenberia.Data;
+using ElneRex.Helpers;
 
 namespace ElneRex.ViewModels
 {
@@ -14,30 +15,28 @@ namespace ElneRex.ViewModels
         {
             if (gameName == EmbeddedStrings.ReadString(48941))
             {
-                await ApplyPendingGameAsync();
+                await RestartUpdateCheckAsync();
             }
             else if (gameName == EmbeddedStrings.ReadString(46601))
             {
-                await ResumePendingGameAsync();
+                await GameWorkManager.Instance.ResumeGameWorkAsync(GameUpdater?.Game?.GameId);
             }
             else if (gameName == EmbeddedStrings.ReadString(24219))
             {
-                SetPendingGameState(ResourceReader.ReadInt32(17124) != 0);
+                UpdateProgressRing(ResourceReader.ReadInt32(17124) != 0);
             }
             else if (gameName == EmbeddedStrings.ReadString(24118))
             {
-                SetPendingGameState(ResourceReader.ReadInt32(17128) != 0);
+                UpdateProgressRing(ResourceReader.ReadInt32(17128) != 0);
             }
         }
 
         private async void ReceiveGameGroup(GameGroup obj)
         {
-            // A null group is ignored, keeping the current group and model.
+            // A null group is ignored, keeping the current group.
             if (obj != null)
             {
-                CurrentGameGroup = obj;
-                // The install model is rebuilt before default selection, which may depend on it.
-                GameInstallModel = GameInstallModelService.FromGames(CurrentGameGroup.GetGames());
+                SelectedGameGroup = obj;
                 SelectDefaultGame();
             }
         }

@@ -4,6 +4,7 @@ namespace ElneRex.ViewModels
     using Fenberia.Controls;
     using Fenberia.Data;
     using ElneRex.Models;
+    using ElneRex.Helpers;
     using NP.Sdk;
     using System.Runtime.CompilerServices;
     using System.Windows.Input;
@@ -262,14 +263,14 @@ namespace ElneRex.ViewModels
         }
 
         /// <summary>
-        /// Chooses the presenter from the updater's runtime type. An NC2GameUpdater gets a
+        /// Chooses the presenter from the updater's runtime type. A US4GameUpdater gets a
         /// DownloadProgressPresenter, and every other updater, including null, falls through to
         /// GameProgressPresenter. Subclasses may override this to add kinds, and the check order
-        /// matters only if a new type derives from NC2GameUpdater.
+        /// matters only if a new type derives from US4GameUpdater.
         /// </summary>
         protected virtual ElneRex.Services.IGameProgressPresenter CreateProgressPresenter(Fenberia.Data.IGameUpdater gameUpdater)
         {
-            if (gameUpdater is NC2GameUpdater)
+            if (gameUpdater is GameUpdateService.US4GameUpdater)
                 return new DownloadProgressPresenter(gameUpdater);
             return new GameProgressPresenter(gameUpdater);
         }
@@ -286,5 +287,73 @@ namespace ElneRex.ViewModels
             else
                 this.ShowProgressRing = RefreshDownloadState();
         }
+
+        /// <summary>
+        /// True while the updater shows download progress; false without an updater.
+        /// </summary>
+        private bool RefreshDownloadState()
+        {
+            return GameUpdater != null && GameUpdater.ShowProgressIndicator;
+        }
+
+        /// <summary>
+        /// Hides the progress ring of a running update.
+        /// </summary>
+        public System.Threading.Tasks.Task HideUpdateInProgressControltAsync()
+        {
+            UpdateProgressRing(false);
+            return System.Threading.Tasks.Task.CompletedTask;
+        }
+
+        private async void InitializeAsync()
+        {
+            if (GameUpdater != null)
+                await UpdateStatusAsync();
+        }
+
+        private void StartFireAndForget()
+        {
+            GameWorkManager.Instance.LaunchGameAsync(GameUpdater?.Game?.GameId);
+        }
+
+        /// <summary>
+        /// The saved code of a region; null for None.
+        /// </summary>
+        private static string ConvertToRegionCode(GameRegionCode gameRegionCode)
+        {
+            return gameRegionCode == GameRegionCode.None ? null : gameRegionCode.ToString();
+        }
+
+        private string languageParameter, gameUpdateEndMessage, startGameButtonString, updateState, startLauncherButtonStatus, currentGameName, commonParameterName;
+        private bool isEnableMainBtn, isFullReinstallation, isEqualGameStatus, hasUpdateError, canCancel;
+        private float downloadProgress;
+
+        public string LanguageParameter { get => languageParameter; set => Set(() => LanguageParameter, ref languageParameter, value); }
+        public string GameUpdateEndMessage { get => gameUpdateEndMessage; set => Set(() => GameUpdateEndMessage, ref gameUpdateEndMessage, value); }
+        public string StartGameButtonString { get => startGameButtonString; set => Set(() => StartGameButtonString, ref startGameButtonString, value); }
+        public string UpdateState { get => updateState; set => Set(() => UpdateState, ref updateState, value); }
+        public string StartLauncherButtonStatus { get => startLauncherButtonStatus; set => Set(() => StartLauncherButtonStatus, ref startLauncherButtonStatus, value); }
+        public string CurrentGameName { get => currentGameName; set => Set(() => CurrentGameName, ref currentGameName, value); }
+        public string CommonParameterName { get => commonParameterName; set => Set(() => CommonParameterName, ref commonParameterName, value); }
+        public bool IsEnableMainBtn { get => isEnableMainBtn; set => Set(() => IsEnableMainBtn, ref isEnableMainBtn, value); }
+        public bool IsFullReinstallation { get => isFullReinstallation; set => Set(() => IsFullReinstallation, ref isFullReinstallation, value); }
+        public bool IsEqualGameStatus { get => isEqualGameStatus; set => Set(() => IsEqualGameStatus, ref isEqualGameStatus, value); }
+        public bool HasUpdateError { get => hasUpdateError; set => Set(() => HasUpdateError, ref hasUpdateError, value); }
+        public bool CanCancel { get => canCancel; set => Set(() => CanCancel, ref canCancel, value); }
+        public float DownloadProgress { get => downloadProgress; set => Set(() => DownloadProgress, ref downloadProgress, value); }
+
+        public System.Windows.Input.ICommand InitializeCommand { get; set; }
+        public System.Windows.Input.ICommand StartCommand { get; set; }
+        /// <summary>
+        /// Commands the hosting window hands over by key (see ExecuteCommand).
+        /// </summary>
+        public System.Windows.Input.ICommand KillGameGuardCommand { get; set; }
+        public System.Windows.Input.ICommand KillNgrvGuardCommand { get; set; }
+        public System.Windows.Input.ICommand GoTargetGameCommand { get; set; }
+        public System.Windows.Input.ICommand CreateProcessCommand { get; set; }
+        public System.Windows.Input.ICommand CreateMassiveCommand { get; set; }
+        public System.Windows.Input.ICommand ExitCommand { get; set; }
+        public System.Windows.Input.ICommand OpenSettingCommand { get; set; }
+        public System.Windows.Input.ICommand OpenChangeRaceCommand { get; set; }
     }
 }

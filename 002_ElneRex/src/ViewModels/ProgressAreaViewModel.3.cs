@@ -3,6 +3,7 @@ using Fenberia.Data.Models;
 using Fenberia.Data.Models.Games;
 using GalaSoft.MvvmLight.Command;
 using ElneRex.Helpers;
+using AldeNo;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -16,54 +17,54 @@ namespace ElneRex.ViewModels
 	{
 		private Enums.MainGameButtonStatus GetMainGameButtonStatus(UpdaterStatus status, bool startable, bool isLinux)
 		{
-			// Only the Owari, Interrupted and NoRepair states can enable the button; every other
+			// Only the End, Interrupted and NoRepair states can enable the button; every other
 			// state returns Disabled before startable is checked.
-			if (status != UpdaterStatus.Owari && status != UpdaterStatus.Interrupted && status != UpdaterStatus.NoRepair)
+			if (status != UpdaterStatus.End && status != UpdaterStatus.Interrupted && status != UpdaterStatus.NoRepair)
 			{
-				return Enums.MainGameButtonStatus.Disabled;
+				return Enums.MainGameButtonStatus.None;
 			}
-			// Stays Disabled in those three states unless the game is startable.
-			Enums.MainGameButtonStatus mainGameButtonStatus = Enums.MainGameButtonStatus.Disabled;
+			// Stays None in those three states unless the game is startable.
+			Enums.MainGameButtonStatus mainGameButtonStatus = Enums.MainGameButtonStatus.None;
 			if (startable)
 			{
 				if (isLinux)
 				{
-					mainGameButtonStatus = Enums.MainGameButtonStatus.LaunchForLinux;
+					mainGameButtonStatus = Enums.MainGameButtonStatus.StartGame;
 				}
 				else
 				{
-					mainGameButtonStatus = Enums.MainGameButtonStatus.Launch;
+					mainGameButtonStatus = Enums.MainGameButtonStatus.StartGame;
 				}
 			}
-			LogHelper.Logger.Error("获取主按钮状态 -> " + "UpdaterStatus {status} Startable {startable} IsLinux {linux} GameBtnStatus {mBtnStatus}", new object[]
+			Logger.Instance.Error(string.Format("获取主按钮状态 -> " + "UpdaterStatus {0} Startable {1} IsLinux {2} GameBtnStatus {3}", new object[]
 			{
 				status,
 				startable,
 				isLinux,
 				mainGameButtonStatus
-			});
+			}));
 			return mainGameButtonStatus;
 		}
 
 		private void OnProgressChanged(object sender, UpdaterProgressArgs e)
 		{
-			Func<double, string> formatSpeed = this.gameProgressPresenter.UpdateGameSpeedUnit(e);
-			// Both speeds go through the same formatter built from this event, so they share one
+			Func<double, string> formatSpeed = this.gameProgressPresenter.GetDisplayTextConverter(e);
+			// Progress and speed go through the same formatter built from this event, so they share one
 			// unit.
-			this.Progress = string.Format("{0} {1}", formatSpeed(e.Speed), formatSpeed(e.RecoveryVelocity));
+			this.ProgressText = string.Format("{0} {1}", formatSpeed(this.GameUpdater.Progress), formatSpeed(this.GameUpdater.DownloadSpeed));
 		}
 
 		private void RefreshCurrentGame()
 		{
-			Game game = base.RootViewModel.SelectedGame;
+			Game game = this.SelectedGameGroup?.SelectedGame;
 			// No selected game means there is no updater to query, so the status texts keep their
 			// previous values.
 			if (game == null)
 			{
 				return;
 			}
-			this.CurrentStatusText = game.Updater.GetStatusText(game.TargetSite.Region);
-			game.StatusText = game.Updater.GetShortStatusText(game.TargetSite.Region);
+			this.StatusMessage = GameWorkManager.Instance.GetStatusText(game.GameName, game.Updater.Status);
+			game.StatusText = GameWorkManager.Instance.GetStatusText(game.GameId, game.Updater.Status);
 		}
 
 		private void ResetActionFlags()
@@ -75,7 +76,7 @@ namespace ElneRex.ViewModels
 
 		private void ApplySubStatus(UpdaterSubStatus subStatus)
 		{
-			LogHelper.Logger.Error(subStatus.ToString());
+			Logger.Instance.Error(subStatus.ToString());
 			switch (subStatus)
 			{
 			case UpdaterSubStatus.PreDelete:
@@ -108,10 +109,10 @@ namespace ElneRex.ViewModels
 
 		private void RegisterMessages()
 		{
-			this.PropertyChanged += new PropertyChangedEventHandler(this.HandlePropertyChanged);
+			this.PropertyChanged += new PropertyChangedEventHandler(this.OnViewModelPropertyChanged);
 			this.LanguageParameter = CommonParameterType.Language.ToString();
-			base.MessengerInstance.Register<string>(this, new Action<string>(this.StartProcessAsync));
-			base.MessengerInstance.Register<GameGroup>(this, new Action<GameGroup>(this.HandleGroupAsync));
+			base.MessengerInstance.Register<string>(this, new Action<string>(this.HandlePendingGame));
+			base.MessengerInstance.Register<GameGroup>(this, new Action<GameGroup>(this.ReceiveGameGroup));
 			base.MessengerInstance.Register<KeyValuePair<string, ICommand>>(this, new Action<KeyValuePair<string, ICommand>>(this.ExecuteCommand));
 			base.MessengerInstance.Register<CultureInfo>(this, new Action<CultureInfo>(this.OnCultureChanged));
 			this.InitializeCommand = new RelayCommand(new Action(this.InitializeAsync));
@@ -140,36 +141,36 @@ namespace ElneRex.ViewModels
 
 		private void SelectDefaultGame()
 		{
-			this.AvailableContries = base.RootViewModel.AvailableGames.Select((Game it) => new CommonData
+			this.PlayServers = this.SelectedGameGroup.Games.Select((Game it) => new CommonData
 			{
-				DisplayName = it.DisplayName,
+				DisplayName = it.GameName,
 				Tag = it.TargetSite.Region,
 				TargetSite = it.TargetSite
 			}).ToList<CommonData>();
 			string currentSystemRegion = RegionInfo.CurrentRegion.TwoLetterISORegionName;
 			// Regions are matched against the two-letter ISO code of the current system region.
-			if (this.AvailableContries.Any((CommonData it) => it.TargetSite.Region.Equals(currentSystemRegion, StringComparison.OrdinalIgnoreCase)))
+			if (this.PlayServers.Any((CommonData it) => it.TargetSite.Region.Equals(currentSystemRegion, StringComparison.OrdinalIgnoreCase)))
 			{
 				// First is safe here because the Any check above proved a match exists; the region
 				// compare ignores case, so "cn" and "CN" match.
-				this.SelectedContry = this.AvailableContries.First((CommonData it) => it.TargetSite.Region.Equals(currentSystemRegion, StringComparison.OrdinalIgnoreCase));
+				this.SelectedPlayServer = this.PlayServers.First((CommonData it) => it.TargetSite.Region.Equals(currentSystemRegion, StringComparison.OrdinalIgnoreCase));
 				return;
 			}
-			if (this.AvailableContries.Any((CommonData it) => it.TargetSite.Region.Equals(TargetSite.CHN.Region)))
+			if (this.PlayServers.Any((CommonData it) => it.TargetSite.Region.Equals(TargetSite.CHN.Region)))
 			{
-				this.SelectedContry = this.AvailableContries.First((CommonData it) => it.TargetSite.Region.Equals(TargetSite.CHN.Region));
+				this.SelectedPlayServer = this.PlayServers.First((CommonData it) => it.TargetSite.Region.Equals(TargetSite.CHN.Region));
 				return;
 			}
-			if (!base.RootViewModel.GameManager.IsEnableRegio)
+			if (this.PlayServers.Select((CommonData it) => it.TargetSite.Region).Distinct().Count() <= 1)
 			{
 				// First throws InvalidOperationException when no entry carries the GBL region,
 				// unlike the FirstOrDefault fallback below.
-				this.SelectedContry = this.AvailableContries.First((CommonData it) => it.TargetSite.Region.Equals(TargetSite.GBL.Region));
+				this.SelectedPlayServer = this.PlayServers.First((CommonData it) => it.TargetSite.Region.Equals(TargetSite.GBL.Region));
 				return;
 			}
 			// Reached only when regions are enabled and neither the system region nor CHN is
 			// offered; leaves null when no games are available.
-			this.SelectedContry = this.AvailableContries.FirstOrDefault<CommonData>();
+			this.SelectedPlayServer = this.PlayServers.FirstOrDefault<CommonData>();
 		}
 	}
 }

@@ -1,20 +1,20 @@
 using Fenberia.Data;
 using AldeNo;
 using ElneRex.Enums;
+using System;
 
 namespace ElneRex.ViewModels
 {
     public partial class ProgressAreaViewModel : LauncherViewModelBase
     {
         /// <summary>
-        /// Returns the New parameter only when all three hold: the game is installed, it needs an
-        /// update, and the updater status is NeedToUpdate. Any other combination gives the Unknown
+        /// Returns the New parameter only when both hold: the game is installed and the updater
+        /// status is UpdateNeeded. Any other combination gives the Unknown
         /// value.
         /// </summary>
         private string GetCommonParameterName(IGameUpdater gameUpdater)
         {
-            if (!gameUpdater.IsGameInstalled() || !gameUpdater.IsNeedToUpdateGame()
-                                     || gameUpdater.UpdaterStatus != UpdaterStatus.NeedToUpdate)
+            if (!gameUpdater.CheckInstalled() || gameUpdater.Status != UpdaterStatus.UpdateNeeded)
             {
                 return CommonParameterType.CommonParamaeterTypeUnknown.ToString();
             }
@@ -26,10 +26,9 @@ namespace ElneRex.ViewModels
 
         private void UpdateButtonState()
         {
-            var game = GameUpdater.Game;
-            // The main game button depends on the updater status, the update flag and whether the
-            // game process is running. Game must not be null here.
-            MainGameButtonStatus = GetMainGameButtonStatus(GameUpdater.UpdaterStatus, GameUpdater.IsNeedToUpdateGame(), game.IsRunning);
+            // The main game button depends on the updater status, whether the game can start and
+            // the system it runs on.
+            CurrentPlayGameStatusButton = GetMainGameButtonStatus(GameUpdater.Status, GameUpdater.CanStartGame, OperatingSystem.IsLinux());
         }
 
         private void RefreshMainButton()
@@ -40,84 +39,84 @@ namespace ElneRex.ViewModels
 
             // Logged before the buttons change. The closing log reads the same values again, so
             // the two lines bracket one refresh.
-            LogManager.Instance.Info(string.Format("updater status: {0}, {1}", GameUpdater.UpdaterStatus, GameUpdater.UpdaterSubStatus));
-            // MainGameButtonStatus is cleared before the switch. Only the Idle, UpToDate, Updating
-            // and GeneratingCache cases recompute it through UpdateButtonState. NeedToUpdate,
-            // Paused and Failed leave it at NONE, and so does any status with no case.
-            MainGameButtonStatus = MainGameButtonStatus.NONE;
+            Logger.Instance.Info(string.Format("updater status: {0}, {1}", GameUpdater.Status, GameUpdater.SubStatus));
+            // CurrentPlayGameStatusButton is cleared before the switch. Only the Idle, End, Updating
+            // and GeneratingCache cases recompute it through UpdateButtonState. UpdateNeeded,
+            // Paused and Failed leave it at None, and so does any status with no case.
+            CurrentPlayGameStatusButton = MainGameButtonStatus.None;
 
-            switch (GameUpdater.UpdaterStatus)
+            switch (GameUpdater.Status)
             {
                 case UpdaterStatus.Idle:
                     {
                         UpdateButtonState();
                         break;
                     }
-                case UpdaterStatus.NeedToUpdate:
+                case UpdaterStatus.UpdateNeeded:
                     {
-                        switch (GameUpdater.UpdaterSubStatus)
+                        switch (GameUpdater.SubStatus)
                         {
                             case UpdaterSubStatus.NeedToInstall:
-                                MainButtonStatus = MainButtonStatus.GAME_INSTALL;
+                                CurrentButton = MainButtonStatus.StartInstall;
                                 break;
                             case UpdaterSubStatus.NeedToDownloadHotfix:
                             case UpdaterSubStatus.NeedToDownloadSome:
                             case UpdaterSubStatus.NeedToDownloadMajority:
                             case UpdaterSubStatus.Downloading:
-                            case UpdaterSubStatus.Downloaded:
-                            case UpdaterSubStatus.Updating:
+                            case UpdaterSubStatus.FileDownloaded:
+                            case UpdaterSubStatus.PatchUpdating:
                             case UpdaterSubStatus.UpdateFinishedNeedReVerify:
-                                MainButtonStatus = MainButtonStatus.GAME_UPDATE;
+                                CurrentButton = MainButtonStatus.StartUpdate;
                                 break;
-                            case UpdaterSubStatus.DownloadPaused:
-                                MainButtonStatus = MainButtonStatus.GAME_UPDATE_PAUSE;
+                            case UpdaterSubStatus.Paused:
+                                CurrentButton = MainButtonStatus.ResumeUpdate;
                                 break;
                             case UpdaterSubStatus.GeneratingCache:
-                                MainButtonStatus = MainButtonStatus.GAME_UPDATE_CACHE;
+                                CurrentButton = MainButtonStatus.StopUpdate;
                                 break;
-                            // VerifyFailed has no case in this switch, so under NeedToUpdate it
-                            // lands here and gives GAME_UNINSTALL. Under UpToDate the same
-                            // substatus gives GAME_UPDATE.
+                            // FileCheckError has no case in this switch, so under UpdateNeeded it
+                            // lands here and gives StartInstall. Under End the same
+                            // substatus gives StartUpdate.
                             default:
-                                MainButtonStatus = MainButtonStatus.GAME_UNINSTALL;
+                                CurrentButton = MainButtonStatus.StartInstall;
                                 break;
                         }
                         break;
                     }
-                case UpdaterStatus.UpToDate:
+                case UpdaterStatus.End:
                     {
-                        switch (GameUpdater.UpdaterSubStatus)
+                        switch (GameUpdater.SubStatus)
                         {
                             case UpdaterSubStatus.NeedToInstall:
-                                MainButtonStatus = MainButtonStatus.GAME_INSTALL;
+                                CurrentButton = MainButtonStatus.StartInstall;
                                 break;
                             case UpdaterSubStatus.NeedToDownloadHotfix:
                             case UpdaterSubStatus.NeedToDownloadSome:
                             case UpdaterSubStatus.NeedToDownloadMajority:
                             case UpdaterSubStatus.Downloading:
-                            case UpdaterSubStatus.Downloaded:
-                            case UpdaterSubStatus.Updating:
+                            case UpdaterSubStatus.FileDownloaded:
+                            case UpdaterSubStatus.PatchUpdating:
                             case UpdaterSubStatus.UpdateFinishedNeedReVerify:
-                            case UpdaterSubStatus.VerifyFailed:
-                                MainButtonStatus = MainButtonStatus.GAME_UPDATE;
+                            case UpdaterSubStatus.FileCheckError:
+                                CurrentButton = MainButtonStatus.StartUpdate;
                                 break;
-                            case UpdaterSubStatus.DownloadPaused:
-                                MainButtonStatus = MainButtonStatus.GAME_UPDATE_PAUSE;
+                            case UpdaterSubStatus.Paused:
+                                CurrentButton = MainButtonStatus.ResumeUpdate;
                                 // The cancelled end message is set only when a paused download is
-                                // seen under UpToDate and the game is installed. A paused first
+                                // seen under End and the game is installed. A paused first
                                 // install leaves GameUpdateEndMessage unchanged.
-                                if (GameUpdater.IsGameInstalled())
+                                if (GameUpdater.CheckInstalled())
                                 {
                                     GameUpdateEndMessage = CommonParameterType.CommonParameterTypeCancelled.ToString();
                                 }
                                 break;
                             case UpdaterSubStatus.GeneratingCache:
-                                MainButtonStatus = MainButtonStatus.GAME_GENERATING_CACHE;
+                                CurrentButton = MainButtonStatus.StopUpdate;
                                 break;
-                            // Any substatus not listed above, VerifyFailed excluded, counts as
-                            // ready to play under UpToDate and shows GAME_START.
+                            // Any substatus not listed above, FileCheckError excluded, counts as
+                            // ready to play under End and shows Stable.
                             default:
-                                MainButtonStatus = MainButtonStatus.GAME_START;
+                                CurrentButton = MainButtonStatus.Stable;
                                 break;
                         }
                         UpdateButtonState();
@@ -125,28 +124,28 @@ namespace ElneRex.ViewModels
                     }
                 case UpdaterStatus.Updating:
                     {
-                        switch (GameUpdater.UpdaterSubStatus)
+                        switch (GameUpdater.SubStatus)
                         {
                             case UpdaterSubStatus.NeedToInstall:
-                                MainButtonStatus = MainButtonStatus.GAME_INSTALL;
+                                CurrentButton = MainButtonStatus.StartInstall;
                                 break;
                             case UpdaterSubStatus.Downloading:
-                            case UpdaterSubStatus.Downloaded:
-                            case UpdaterSubStatus.Updating:
+                            case UpdaterSubStatus.FileDownloaded:
+                            case UpdaterSubStatus.PatchUpdating:
                             case UpdaterSubStatus.UpdateFinishedNeedReVerify:
-                                MainButtonStatus = MainButtonStatus.GAME_UPDATE_PROCESSING;
+                                CurrentButton = MainButtonStatus.StopUpdate;
                                 break;
-                            case UpdaterSubStatus.DownloadPaused:
-                                MainButtonStatus = MainButtonStatus.GAME_UPDATE_PAUSE;
+                            case UpdaterSubStatus.Paused:
+                                CurrentButton = MainButtonStatus.ResumeUpdate;
                                 break;
                             case UpdaterSubStatus.GeneratingCache:
-                                MainButtonStatus = MainButtonStatus.GAME_UPDATE_GENERATE_CACHE_PROCESSING;
+                                CurrentButton = MainButtonStatus.StopUpdate;
                                 break;
                             // While the updater is Updating, unlisted substatuses such as
                             // NeedToDownloadHotfix still show as processing rather than offering a
                             // new action.
                             default:
-                                MainButtonStatus = MainButtonStatus.GAME_UPDATE_PROCESSING;
+                                CurrentButton = MainButtonStatus.StopUpdate;
                                 break;
                         }
                         UpdateButtonState();
@@ -154,24 +153,24 @@ namespace ElneRex.ViewModels
                     }
                 case UpdaterStatus.GeneratingCache:
                     {
-                        MainButtonStatus = MainButtonStatus.GAME_UPDATE_GENERATE_CACHE;
+                        CurrentButton = MainButtonStatus.StopUpdate;
                         UpdateButtonState();
                         break;
                     }
                 case UpdaterStatus.Paused:
                     {
-                        MainButtonStatus = MainButtonStatus.GAME_UPDATE_PAUSE;
+                        CurrentButton = MainButtonStatus.ResumeUpdate;
                         break;
                     }
                 case UpdaterStatus.Failed:
                     {
-                        MainButtonStatus = MainButtonStatus.GAME_UPDATE_RETRY;
+                        CurrentButton = MainButtonStatus.StartUpdate;
                         GameUpdateEndMessage = CommonParameterType.GameUpdateEndError.ToString();
                         break;
                     }
             }
 
-            LogManager.Instance.Info(string.Format("status: {0}, {1}", GameUpdater.UpdaterStatus, GameUpdater.UpdaterSubStatus));
+            Logger.Instance.Info(string.Format("status: {0}, {1}", GameUpdater.Status, GameUpdater.SubStatus));
         }
     }
 }

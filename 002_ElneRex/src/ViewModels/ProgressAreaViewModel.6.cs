@@ -17,30 +17,30 @@ namespace ElneRex.ViewModels
         private async void Launcher_GameUpdateStatusChanged(object sender, StatusChangedArgs e)
         {
             // Events raised for any launcher other than this game's are ignored.
-            if (Game.Launcher != e.Launcher)
+            if (GameUpdater?.Game?.Launcher != e.Game?.Launcher)
             {
                 return;
             }
-            // Status and message are stored before the reload is awaited, so they are current even
-            // while LoadAsync is still running.
-            UpdateStatusRaw = e.Status;
-            UpdateStatusMessage = e.Message;
-            await LoadAsync();
+            // Status and sub-status are stored before the reload is awaited, so they are current even
+            // while UpdateStatusAsync is still running.
+            Status = e.Status;
+            SubStatus = e.SubStatus;
+            await UpdateStatusAsync();
         }
 
         private async void Launcher_GameUpdateProgressChanged(object sender, CommonEventArgs e)
         {
-            string text = GameId;
-            CommonParameterType commonParameterType = e.Parameter;
-            if (text != commonParameterType.ToString())
+            string text = GameUpdater?.Game?.GameId;
+            CommonParameterType commonParameterType = e.What;
+            if (text != e.GameId)
             {
                 return;
             }
-            commonParameterType = e.Parameter;
+            commonParameterType = e.What;
             switch (commonParameterType)
             {
-            case CommonParameterType.UpdateReady:
-                // UpdateState stores the name of Ready, not of UpdateReady.
+            case CommonParameterType.CanPlayGameCommonParameter:
+                // UpdateState stores the name of Ready, not of CanPlayGameCommonParameter.
                 UpdateState = CommonParameterType.Ready.ToString();
                 UpdateButtonState();
                 break;
@@ -50,7 +50,7 @@ namespace ElneRex.ViewModels
                 break;
             case CommonParameterType.UpdateError:
             {
-                string message = StringResources.Current.GameUpdateErrorEmptyVersion;
+                string message = LocalizationManager.Strings.GameUpdateErrorEmptyVersion;
                 // The three empty strings are passed as the remaining arguments.
                 await ConfirmWindow.ShowAsync(message, "", "", "");
                 break;
@@ -64,7 +64,7 @@ namespace ElneRex.ViewModels
         private async Task RefreshAsync()
         {
             UpdateButtonState();
-            DownloadState = RefreshDownloadState();
+            ShowProgressRing = RefreshDownloadState();
         }
     }
 }

@@ -23,31 +23,31 @@ namespace ElneRex.ViewModels
 
             // A status or sub-state with no matching case leaves the earlier progress text and
             // button state unchanged. Each branch therefore sets only the fields it needs.
-            switch (Updater.UpdaterStatus)
+            switch (GameUpdater.Status)
             {
                 #region NotReady
-                case UpdaterStatus.NotReady:
+                case UpdaterStatus.None:
                     {
                         // NotReady never looks at the sub-state, so the progress text keeps
                         // whatever it last held.
-                        ProgressAreaStatus = MainProgressStatus.NotReady;
-                        ButtonStatus = MainButtonStatus.PlayButtonStatus1;
+                        CurrentProgressBar = MainProgressStatus.None;
+                        CurrentButton = MainButtonStatus.None;
                     }
                     break;
                 #endregion
 
                 #region Ready
-                case UpdaterStatus.Ready:
+                case UpdaterStatus.Idle:
                     {
-                        ProgressAreaStatus = MainProgressStatus.Ready;
+                        CurrentProgressBar = MainProgressStatus.None;
 
-                        switch (Updater.UpdaterSubStatus)
+                        switch (GameUpdater.SubStatus)
                         {
                             case UpdaterSubStatus.None:
                                 {
                                     // Only the idle Ready state sets the login caption. The other
                                     // Ready sub-states keep the caption they already had.
-                                    Button1Text = Updater.Language.GetText((int)StaticTextKey.ButtonLogin);
+                                    StartGameButtonString = LocalizationManager.Strings.Login;
                                     ProgressText = String.Empty;
                                 }
                                 break;
@@ -55,33 +55,33 @@ namespace ElneRex.ViewModels
                             // The same sub-state shows different text depending on the outer
                             // status. ChangeChildGame shows ParentUpdaterSubStatus1 here,
                             // ParentUpdaterSubStatus2 while Updating, and ParentUpdaterSubStatus7
-                            // in Error.
+                            // in Failed.
                             case UpdaterSubStatus.ChangeChildGame:
-                                ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus1;
+                                ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus1;
                                 break;
 
                             case UpdaterSubStatus.ChildUpdating:
-                                ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus4;
+                                ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus4;
                                 break;
 
                             case UpdaterSubStatus.ParentAndThenServerChange:
-                                ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus3;
+                                ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus3;
                                 break;
 
-                            case UpdaterSubStatus.DirIntegrityExamine:
-                                ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus6;
+                            case UpdaterSubStatus.RecoverFileCheck:
+                                ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus6;
                                 break;
 
                             case UpdaterSubStatus.DoneParentAndThenChildUpdate:
                                 // This overrides the Ready progress state set above, so the area
                                 // shows Updating even though the outer status is Ready.
-                                ProgressAreaStatus = MainProgressStatus.Updating;
-                                ButtonStatus = MainButtonStatus.PlayButtonStatus2;
+                                CurrentProgressBar = MainProgressStatus.UpdateProgress;
+                                CurrentButton = MainButtonStatus.StopUpdate;
                                 break;
 
                             // Both exception sub-states clear the text but leave the button as it
-                            // was. The Error branch, by contrast, also sets PlayButtonStatus4.
-                            case UpdaterSubStatus.UpdaterException:
+                            // was. The Failed branch, by contrast, also sets StartUpdate.
+                            case UpdaterSubStatus.ErrorOccurred:
                             case UpdaterSubStatus.ChildUpdaterException:
                                 ProgressText = String.Empty;
                                 break;
@@ -93,9 +93,9 @@ namespace ElneRex.ViewModels
                 #region Updating
                 case UpdaterStatus.Updating:
                     {
-                        ProgressAreaStatus = MainProgressStatus.Updating;
+                        CurrentProgressBar = MainProgressStatus.UpdateProgress;
 
-                        switch (Updater.UpdaterSubStatus)
+                        switch (GameUpdater.SubStatus)
                         {
                             case UpdaterSubStatus.None:
                                 {
@@ -107,7 +107,7 @@ namespace ElneRex.ViewModels
                             case UpdaterSubStatus.ServerChangingAndThenParentUpdating:
                             case UpdaterSubStatus.AfterAdminUpdateCheckAndThenParentUpdating:
                                 {
-                                    ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus1;
+                                    ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus1;
                                 }
                                 break;
 
@@ -115,13 +115,13 @@ namespace ElneRex.ViewModels
                             case UpdaterSubStatus.ChildUpdating:
                             case UpdaterSubStatus.ParentAndThenChildUpdating:
                                 {
-                                    ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus2;
+                                    ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus2;
                                 }
                                 break;
 
                             case UpdaterSubStatus.ParentAndThenServerChange:
                                 {
-                                    ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus3;
+                                    ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus3;
                                     // Only this sub-state writes StartLauncherButtonStatus. It
                                     // stores the enum member's name as a string, so renaming
                                     // NewServerSsr changes the stored value.
@@ -131,15 +131,15 @@ namespace ElneRex.ViewModels
 
                             case UpdaterSubStatus.SuccessRetryCheck:
                                 {
-                                    ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus5;
+                                    ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus5;
                                 }
                                 break;
 
-                            // The text is left unchanged here, unlike the Error case for this
+                            // The text is left unchanged here, unlike the Failed case for this
                             // sub-state, which also sets ParentUpdaterSubStatus9.
                             case UpdaterSubStatus.DoneParentAndThenChildUpdate:
                                 {
-                                    ButtonStatus = MainButtonStatus.PlayButtonStatus3;
+                                    CurrentButton = MainButtonStatus.StartUpdate;
                                 }
                                 break;
                         }
@@ -148,11 +148,11 @@ namespace ElneRex.ViewModels
                 #endregion
 
                 #region Pause
-                case UpdaterStatus.Pause:
+                case UpdaterStatus.Paused:
                     {
-                        ProgressAreaStatus = MainProgressStatus.Pause;
+                        CurrentProgressBar = MainProgressStatus.UpdateProgress;
 
-                        switch (Updater.UpdaterSubStatus)
+                        switch (GameUpdater.SubStatus)
                         {
                             case UpdaterSubStatus.None:
                                 {
@@ -161,21 +161,21 @@ namespace ElneRex.ViewModels
                                 break;
 
                             case UpdaterSubStatus.ChangeChildGame:
-                                ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus1;
+                                ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus1;
                                 break;
 
                             case UpdaterSubStatus.ChildUpdating:
-                                ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus7;
+                                ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus7;
                                 break;
 
                             case UpdaterSubStatus.ParentAndThenServerChange:
-                                ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus3;
+                                ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus3;
                                 break;
 
                             // Only the button changes. The progress text stays as it was before
                             // the pause.
                             case UpdaterSubStatus.PauseAndStandByRetryUpdate:
-                                ButtonStatus = MainButtonStatus.PlayButtonStatus5;
+                                CurrentButton = MainButtonStatus.CancelStandby;
                                 break;
                         }
                     }
@@ -183,11 +183,11 @@ namespace ElneRex.ViewModels
                 #endregion
 
                 #region Error
-                case UpdaterStatus.Error:
+                case UpdaterStatus.Failed:
                     {
-                        ProgressAreaStatus = MainProgressStatus.Error;
+                        CurrentProgressBar = MainProgressStatus.None;
 
-                        switch (Updater.UpdaterSubStatus)
+                        switch (GameUpdater.SubStatus)
                         {
                             case UpdaterSubStatus.None:
                                 {
@@ -201,7 +201,7 @@ namespace ElneRex.ViewModels
                             case UpdaterSubStatus.ServerChangingAndThenParentUpdating:
                             case UpdaterSubStatus.AfterAdminUpdateCheckAndThenParentUpdating:
                                 {
-                                    ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus5;
+                                    ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus5;
                                 }
                                 break;
 
@@ -209,31 +209,31 @@ namespace ElneRex.ViewModels
                             case UpdaterSubStatus.ChildUpdating:
                             case UpdaterSubStatus.ParentAndThenChildUpdating:
                                 {
-                                    ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus7;
+                                    ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus7;
                                 }
                                 break;
 
                             case UpdaterSubStatus.ParentAndThenServerChange:
                                 {
-                                    ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus8;
+                                    ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus8;
                                 }
                                 break;
 
                             case UpdaterSubStatus.DoneParentAndThenChildUpdate:
                                 {
-                                    ProgressText = LanguageHelper.Strings.ParentUpdaterSubStatus9;
-                                    ButtonStatus = MainButtonStatus.PlayButtonStatus3;
+                                    ProgressText = LocalizationManager.Strings.ParentUpdaterSubStatus9;
+                                    CurrentButton = MainButtonStatus.StartUpdate;
                                 }
                                 break;
 
-                            // Cancel and exception both end with empty text and PlayButtonStatus4.
+                            // Cancel and exception both end with empty text and StartUpdate.
                             // ChildUpdaterException is not listed here, so it leaves both
                             // unchanged.
-                            case UpdaterSubStatus.UpdaterCanceled:
-                            case UpdaterSubStatus.UpdaterException:
+                            case UpdaterSubStatus.Cancelled:
+                            case UpdaterSubStatus.ErrorOccurred:
                                 {
                                     ProgressText = String.Empty;
-                                    ButtonStatus = MainButtonStatus.PlayButtonStatus4;
+                                    CurrentButton = MainButtonStatus.StartUpdate;
                                 }
                                 break;
                         }
@@ -242,13 +242,13 @@ namespace ElneRex.ViewModels
                 #endregion
 
                 #region Complete
-                case UpdaterStatus.Complete:
+                case UpdaterStatus.End:
                     {
-                        this.ProgressAreaStatus = MainProgressStatus.Complete;
+                        this.CurrentProgressBar = MainProgressStatus.None;
 
                         // Any sub-state other than None keeps the previous progress text on
                         // completion.
-                        if (Updater.UpdaterSubStatus == UpdaterSubStatus.None)
+                        if (GameUpdater.SubStatus == UpdaterSubStatus.None)
                         {
                             this.ProgressText = String.Empty;
                         }
@@ -260,7 +260,7 @@ namespace ElneRex.ViewModels
             // The sub-state is applied only after the status refresh finishes. The sub-state is
             // read again at that point, so it may differ from the value the switch used.
             await UpdateStatusAsync();
-            ApplySubStatus(Updater.UpdaterSubStatus);
+            ApplySubStatus(GameUpdater.SubStatus);
         }
     }
 }

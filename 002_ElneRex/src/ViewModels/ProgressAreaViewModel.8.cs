@@ -8,6 +8,7 @@ using Fenberia.Data.Models.Games;
 using Fenberia.Data.Models.NPData;
 using GalaSoft.MvvmLight.Command;
 using Newtonsoft.Json;
+using ElneRex.Helpers;
 
 namespace ElneRex.ViewModels
 {
@@ -18,11 +19,11 @@ namespace ElneRex.ViewModels
     {
         private async void MetroClick(object sender, MouseButtonEventArgs e)
         {
-            var game = this.GameInfoService.CurrentSelectedGame;
+            var game = this.GameUpdater?.Game;
 
             // The install check runs before the flag is taken, so an uninstalled game never marks
             // an update as in progress.
-            if (!await game.IsInstalledAsync())
+            if (!this.GameUpdater.CheckInstalled())
             {
                 return;
             }
@@ -31,12 +32,12 @@ namespace ElneRex.ViewModels
             // and start two updates.
             lock (this)
             {
-                if (this.IsUpdateInProgress)
+                if (this.IsBusy)
                 {
                     return;
                 }
 
-                this.IsUpdateInProgress = true;
+                this.IsBusy = true;
             }
 
             // Cleared before the refresh so an error from an earlier attempt does not stay shown.
@@ -45,38 +46,38 @@ namespace ElneRex.ViewModels
             if (!this.RefreshDownloadState())
             {
                 var result = await ConfirmWindow.ShowAsync((string)LocalizationManager.Strings.UpdateUnavailableMessage, string.Empty, string.Empty, string.Empty);
-                this.IsUpdateInProgress = false;
+                this.IsBusy = false;
                 return;
             }
 
-            if (await GameUpdateManager.Instance.IsUpdatingAsync())
+            if (GameWorkManager.Instance.IsWorking)
             {
                 // Each early exit clears the flag so a later click can start again.
-                this.IsUpdateInProgress = false;
+                this.IsBusy = false;
                 return;
             }
 
-            if (await game.IsRunningAsync())
+            if (GameRunningManager.Instance.IsRunningGame(game.GameId))
             {
-                this.IsUpdateInProgress = false;
+                this.IsBusy = false;
                 return;
             }
 
-            if (game.UpdateInfo == null)
+            if (game.Updater == null)
             {
                 return;
             }
 
             var work = new GameWork
             {
-                UpdateInfo = game.UpdateInfo,
+                InstalledGame = game, GameProductId = game.GameId, Type = GameWorkType.Update, Updater = game.Updater,
                 Statuses = new UpdaterStatus[] { UpdaterStatus.Update }
             };
 
-            GameUpdateManager.Instance.Enqueue(work, true, false);
+            GameWorkManager.Instance.AddGameWork(work, true, false);
             // Once the work is queued, repeat starts are blocked by the manager's updating check
             // instead.
-            this.IsUpdateInProgress = false;
+            this.IsBusy = false;
         }
     }
 }

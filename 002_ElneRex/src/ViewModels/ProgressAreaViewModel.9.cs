@@ -7,6 +7,10 @@ using Fenberia.Data;
 using ElneRex.Enums;
 using ElneRex.Helpers;
 using ElneRex.Settings;
+using AldeNo;
+using Fenberia.Controls;
+using Fenberia.Data.Models;
+using Fenberia.Data.Models.NPData;
 
 namespace ElneRex.ViewModels
 {
@@ -19,10 +23,10 @@ namespace ElneRex.ViewModels
 
             // Leaves RegionArea unchanged when there are fewer regions than the threshold read
             // from resources.
-            if (NPData.Game.GameRegions.Count < ResourceReader.ReadInt32(16912))
+            if (PlayServers.Count < ResourceReader.ReadInt32(16912))
                 return;
 
-            IList<GameRegionSetting> regionSettings = RegionAreaSelectionHelper.GetGameRegionDisplays();
+            IList<GameRegionSetting> regionSettings = AppSettings.GameRegionSettings;
             // With no display list, the held RegionSetting is used directly instead of a match.
             context.SelectedRegion = regionSettings == null
                 ? InstanceHolder148.RegionSetting
@@ -30,38 +34,38 @@ namespace ElneRex.ViewModels
 
             if (context.SelectedRegion != null)
             {
-                var regionAreaByName = NPData.Game.GameRegions.FirstOrDefault(context.MatchesGameRegion);
+                var regionAreaByName = PlayServers.FirstOrDefault(context.MatchesGameRegion);
 
                 if (regionAreaByName != null)
                 {
-                    NPData.Game.RegionArea = regionAreaByName;
+                    SelectedPlayServer = regionAreaByName;
                     // A saved setting that names a known region wins, so the geolocation request
                     // is skipped.
                     return;
                 }
             }
 
-            var geoResponse = await NPService.Instance.GeolocationAsync();
+            var geoResponse = await ((LauncherServiceLocator)GetService<ILauncherServiceProvider>()).GetGeolocationAsync();
             context.GeolocationInfo = geoResponse;
 
-            var regionAreaByGeo = NPData.Game.GameRegions.FirstOrDefault(context.IsGeolocatedRegion);
+            var regionAreaByGeo = PlayServers.FirstOrDefault(context.IsGeolocatedRegion);
 
             // Falls back to the first region when no region matches the geolocation; throws if
             // GameRegions is empty, which the count check only rules out when the threshold is at
             // least one.
-            NPData.Game.RegionArea = regionAreaByGeo ?? NPData.Game.GameRegions.First();
+            SelectedPlayServer = regionAreaByGeo ?? PlayServers.First();
         }
 
         private async void ConfirmUpdateStatus()
         {
             // A null result (dialog dismissed) never equals the bool on the right, so nothing is
             // reset.
-            bool? result = await Singletons.Instance.DialogService.ShowConfirmAsync(null, ViewHolder.CurrentView);
+            bool? result = await PopupHelper.ShowConfirmWindow(null, null, null) == ConfirmWindowResult.PrimaryButton;
 
             if (result == (ResourceReader.ReadInt32(16944) != 0))
             {
-                MainButtonStatus = (MainButtonStatus)ResourceReader.ReadInt32(16948);
-                NPData.Game.UpdateProgress.Reset();
+                CurrentButton = (MainButtonStatus)ResourceReader.ReadInt32(16948);
+                GameUpdater.ResetStatus();
 
                 try
                 {
@@ -69,7 +73,7 @@ namespace ElneRex.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    NPLog.Instance.LogError(ex);
+                    Logger.Instance.Error(ex);
                     // Errors are logged before rethrowing; in this async void method the rethrow
                     // reaches the synchronization context.
                     throw ex;
@@ -77,12 +81,29 @@ namespace ElneRex.ViewModels
             }
         }
 
+        /// <summary>
+        /// The state the region matchers of SelectGeolocatedRegion share: the saved region setting
+        /// and the geolocation answer.
+        /// </summary>
+        private sealed class RegionContext
+        {
+            public ProgressAreaViewModel ViewModel;
+            public GameRegionSetting SelectedRegion;
+            public GeolocationResponse GeolocationInfo;
+
+            public bool MatchesRegionSetting(GameRegionSetting setting) => ViewModel.MatchesCurrentRegion(setting);
+
+            public bool MatchesGameRegion(CommonData region) => region.TargetSite?.Region == SelectedRegion.GameRegionCode;
+
+            public bool IsGeolocatedRegion(CommonData region) => string.Equals(region.TargetSite?.Region, GeolocationInfo?.CountryCode, StringComparison.OrdinalIgnoreCase);
+        }
+
         async Task ExecuteVerifyAsync()
         {
-            if (UpdaterStatus == default(UpdaterStatus) || (int)UpdaterStatus == ResourceReader.ReadInt32(16972))
+            if (Status == default(UpdaterStatus) || (int)Status == ResourceReader.ReadInt32(16972))
             {
-                CancelVerify.Invoke();
-                MainButtonStatus = (MainButtonStatus)ResourceReader.ReadInt32(16976);
+                CancelFileCheckCommand.Execute(null);
+                CurrentButton = (MainButtonStatus)ResourceReader.ReadInt32(16976);
             }
         }
     }

@@ -139,8 +139,8 @@ namespace ElneRex.ViewModels
                 // status, messages and progress into this view model after being replaced.
                 if (updater != null)
                 {
-                    updater.StatusChanged -= OnStatusChangedAsync;
-                    updater.GameMessageChanged -= updater_MessageChanged;
+                    updater.StatusChanged -= Launcher_GameUpdateStatusChanged;
+                    updater.CommonEvent -= Launcher_GameUpdateProgressChanged;
                     updater.ProgressChanged -= OnProgressChanged;
                 }
 
@@ -149,12 +149,12 @@ namespace ElneRex.ViewModels
                 this.Set(() => this.GameUpdater, ref updater, value);
 
                 if (updater == null) return;
-                updater.StatusChanged += OnStatusChangedAsync;
-                updater.GameMessageChanged += updater_MessageChanged;
+                updater.StatusChanged += Launcher_GameUpdateStatusChanged;
+                updater.CommonEvent += Launcher_GameUpdateProgressChanged;
                 updater.ProgressChanged += OnProgressChanged;
                 // A new presenter is built for every non-null updater, so it always refers to the
                 // updater currently assigned.
-                gameProgressPresenter = new NGamePPU(this, updater);
+                gameProgressPresenter = CreateProgressPresenter(updater);
             }
         }
 
@@ -172,10 +172,10 @@ namespace ElneRex.ViewModels
             get { return visualState; }
             set
             {
-                Logger log = LogEx.Logger();
+                Logger log = Logger.Instance;
                 // The field still holds the old state here, so the log shows the transition from
                 // old to new before Set stores it.
-                log.Info(@"Set ProgressAreaVisualState:" + Selected?.Game?.IntAppName + @":" + visualState + @" -> " + value);
+                log.Info(@"Set ProgressAreaVisualState:" + SelectedGameGroup?.Game?.GameName + @":" + visualState + @" -> " + value);
 
                 this.Set(() => this.ProgressAreaVisualState, ref visualState, value);
             }
@@ -190,9 +190,9 @@ namespace ElneRex.ViewModels
                 // when the value is equal.
                 if (buttonStatus != value)
                 {
-                    // Unlike the visual-state log, this dereferences Selected and Game without
+                    // Unlike the visual-state log, this dereferences SelectedGameGroup and Game without
                     // null checks, so both must be set before the status changes.
-                    LogEx.Logger().Info(string.Format(@"Set CurrentButton {0}:{1} -> {2}", Selected.Game.IntAppName, buttonStatus, value));
+                    Logger.Instance.Info(string.Format(@"Set CurrentButton {0}:{1} -> {2}", SelectedGameGroup.Game.GameName, buttonStatus, value));
                 }
 
                 this.Set(() => this.CurrentButton, ref buttonStatus, value);
