@@ -36,11 +36,5 @@ namespace Fenberia.Data
 
         /// <summary>The code activity logs name the game by.</summary>
         public string GetCode() => GameId;
-
-        /// <summary>The site the game is served from; the global site unless another is set.</summary>
-        public TargetSite TargetSite { get; set; } = TargetSite.GBL;
-
-        /// <summary>Short text of the game's updater status, as the game list shows it.</summary>
-        public string StatusText { get; set; }
     }
 }

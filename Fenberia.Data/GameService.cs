@@ -39,5 +39,11 @@ namespace Fenberia.Data
         public bool IsMultiLanguage => AppLanguages != null && AppLanguages.Count > 1;
 
         public bool IsInstalled { get; set; }
+
+        /// <summary>The site the game is served from; the global site unless another is set.</summary>
+        public TargetSite TargetSite { get; set; } = TargetSite.GBL;
+
+        /// <summary>Short text of the game's updater status, as the game list shows it.</summary>
+        public string StatusText { get; set; }
     }
 }

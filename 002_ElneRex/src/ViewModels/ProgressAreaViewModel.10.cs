@@ -126,7 +126,7 @@ namespace ElneRex.ViewModels
                                 break;
                             case UpdaterStatus.End:
                             case UpdaterStatus.Cancelling:
-                                this.CurrentButton = MainButtonStatus.StartInstall;
+                                this.CurrentButton = MainButtonStatus.StartUpdate;
                                 break;
                             case UpdaterStatus.Updating:
                                 this.CurrentButton = MainButtonStatus.StopUpdate;

@@ -18,7 +18,7 @@ namespace ElneRex.ViewModels
 		private Enums.MainGameButtonStatus GetMainGameButtonStatus(UpdaterStatus status, bool startable, bool isLinux)
 		{
 			// Only the End, Interrupted and NoRepair states can enable the button; every other
-			// state returns Disabled before startable is checked.
+			// state returns None before startable is checked.
 			if (status != UpdaterStatus.End && status != UpdaterStatus.Interrupted && status != UpdaterStatus.NoRepair)
 			{
 				return Enums.MainGameButtonStatus.None;
