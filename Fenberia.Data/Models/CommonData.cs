@@ -83,5 +83,8 @@ namespace Fenberia.Data.Models
         public static string GetApplicationId() => applicationId;
 
         public static string GetSupportToken() => supportToken;
+
+        /// <summary>The launcher address of the server this entry names (sign-in window).</summary>
+        public string NCSLauncherUrl { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace ElneRex.Dialogs
     /// <summary>
     ///     Interaction logic for SelectAccountWindow.xaml
     /// </summary>
-    public partial class SelectAccountWindow : IParams
+    public partial class SelectAccountWindow : Window, IParams
     {
         public SelectAccountWindow()
         {
@@ -21,7 +21,7 @@ namespace ElneRex.Dialogs
             // account type's ToString, so each value needs a matching state.
             VisualStateManager.GoToState(this, ViewModel.AccountType.ToString(), true);
             if (SubTabControl != null)
-                VisualStateManager.GoToState(SubTabControl, SubTabControl.AllItems[ViewModel.RandomAccountType].Key.ToString(), ConstOption.UseStoryboard);
+                VisualStateManager.GoToState(SubTabControl, SubTabControl.AllItems[ViewModel.RandomAccountType].Key.ToString(), true);
         }
 
         /// <summary>

@@ -7,7 +7,11 @@ using ElneRex.Models;
 using ElneRex.Views;
 using System;
 using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Markup;
 using System.Windows.Threading;
+using ElneRex.CefHandlers;
+using Fenberia.Data;
 
 namespace ElneRex.Services
 {
@@ -30,6 +34,9 @@ namespace ElneRex.Services
         /// 객체 삭제 여부를 가져오거나 설정합니다.
         /// </summary>
         private bool _disposed;
+
+        /// <summary>The window SignUpAsync shows; closed when the result arrives.</summary>
+        private WebContentWindow _window;
 
         /// <summary>
         /// <see cref="SignUpService"/> 클래스의 새 인스턴스를 초기화합니다.
@@ -64,16 +71,17 @@ namespace ElneRex.Services
         public Task<SignUpResult> SignUpAsync()
         {
             // Each read of WebContentWindow builds a new browser and window, so the value is read
-            // once and kept in a local.
-            var window = WebContentWindow;
+            // once and kept for the result to close.
+            var window = _window = WebContentWindow;
 
             // 닫기 이벤트 처리
             window.Dispatcher.InvokeAsync(() => window.ShowDialog()).Task.ContinueWith((task) =>
             {
-                // ShowDialog returns false when the dialog is closed without a true result, and
-                // the subscription is released then.
+                // ShowDialog returns false when the dialog is closed without a true result; a
+                // sign-up without a result then counts as cancelled and the subscription is released.
                 if (task.Result == false)
                 {
+                    SetCanceledForCompletion();
                     Dispose();
                 }
             });
@@ -106,14 +114,14 @@ namespace ElneRex.Services
                     return;
                 }
 
-                // A cancelled message keeps its own result code, while any other message counts as
-                // Completed and carries its text.
-                var result = message.IsCanceled
-                    ? new SignUpResult(message.ResultCode)
-                    : new SignUpResult(SignUpResultCode.Completed, message.ResultMessage);
+                // A message without a token keeps its error text as a failure, while any other
+                // message counts as completed and carries its token.
+                var result = !message.IsSuccess
+                    ? new SignUpResult(SignUpResultCode.Failed, message.Error)
+                    : new SignUpResult(message.Token);
 
-                WebContentWindow.Close();
                 _completion.SetResult(result);
+                _window?.Close();
 
                 // Dispose runs after the result is set, so the awaiting caller sees the result
                 // even though the subscription is gone.
@@ -125,14 +133,14 @@ namespace ElneRex.Services
         {
             var webBrowser = new CefSharp.WinForms.ChromiumWebBrowser();
             // The browser gets this custom context menu handler.
-            webBrowser.MenuHandler = new MyMenuHandler();
+            webBrowser.MenuHandler = new MainContextMenuHandler();
 
             var window = new WebContentWindow(webBrowser);
             // With no close button, the dialog is meant to end through a result message.
-            window.ShowCloseButton = false;
-            window.WebContentUrl = HomepageUrls.CreateSignUpUrl(_signUpSession);
-            window.SetLanguage(AppResources.CurrentCulture);
-            window.SetStringResources(AppResources.GetCultureResource());
+            window.CloseButton.Visibility = Visibility.Collapsed;
+            window.WebContentUrl = Launcher.Instance.Settings.SignUpUrl + Uri.EscapeDataString(_signUpSession);
+            window.Language = XmlLanguage.GetLanguage(LocalizationManager.LanguageCode ?? string.Empty);
+            window.Resources[nameof(LocalizationManager.Strings)] = LocalizationManager.Strings;
 
             return window;
         }
@@ -186,5 +194,13 @@ namespace ElneRex.Services
         }
 
         #endregion
+    }
+
+    /// <summary>The error codes of a sign-up that ended without a token.</summary>
+    public static class SignUpResultCode
+    {
+        public const int Canceled = 1;
+
+        public const int Failed = 2;
     }
 }

@@ -5,6 +5,7 @@ using GalaSoft.MvvmLight.Messaging;
 using Fenberia.Data.Models;
 using GalaSoft.MvvmLight.CommandWpf;
 using Fenberia.Data.Models.Login;
+using ElneRex.Helpers;
 
 namespace ElneRex.ViewModels
 {
@@ -12,7 +13,7 @@ namespace ElneRex.ViewModels
     {
         public SelectAccountWindowViewModel() : base()
         {
-            var test = StartupCommand.GetInstance().UseSample();
+            var test = IsInDesignModeStatic;
             // In test mode SetupEvents is skipped, so the commands stay null and the list shows
             // only the three sample accounts.
             if (test)
@@ -20,17 +21,17 @@ namespace ElneRex.ViewModels
                 this.SavedIds = new List<SavedUserId>() {  
                     new SavedUserId
                     {
-                        userId = SampleOptions.SampleLogin,
+                        userId = "SavedUserId1",
                         accountType = (int) AccountType.Formula
                     },
                     new SavedUserId
                     {
-                        userId = SampleOptions.SampleLogin2,
+                        userId = "SavedUserId2",
                         accountType = (int) AccountType.Formula
                     },
                     new SavedUserId
                     {
-                        userId = SampleOptions.SampleLogin3,
+                        userId = "SavedUserId3",
                         accountType = (int) AccountType.Formula
                     },
                 };
@@ -119,7 +120,7 @@ namespace ElneRex.ViewModels
             }
 
             var msg = Messenger.Default;
-            var com = CommonDataFactory.GetInstance();
+            var com = new CommonData();
 
             // The page key is set before the sender reads the shared data, so the chosen ID goes
             // to the sign-in page.
@@ -147,7 +148,7 @@ namespace ElneRex.ViewModels
         private void OnEnter()
         {
             var msg = Messenger.Default;
-            var com = CommonDataFactory.GetInstance();
+            var com = new CommonData();
 
             com[StaticValues.Substance.Page] = StaticValues.Page.SignInWindow;
             // Sends SelectedId as it stands, which can be null if nothing was picked.
@@ -166,14 +167,14 @@ namespace ElneRex.ViewModels
                 return;
             }
 
-            if (!mailAddressEqual(savedId.userId))
+            if (!AccountManager.DeleteAccount(savedId.AccessTokenOrAccountKey))
             {
                 return;
             }
 
             // The list is reloaded from the saved store rather than trimmed in place, so it shows
             // whatever remains stored.
-            SavedIds = SavedUserIdManager.GetSavedIds();
+            SavedIds = AccountManager.GetSavedAccountIds();
 
             // While any saved ID remains, the dialog stays open.
             if (SavedIds != null && SavedIds.Any())
@@ -183,7 +184,7 @@ namespace ElneRex.ViewModels
 
             {
                 var msg = Messenger.Default;
-                var com = CommonDataFactory.GetInstance();
+                var com = new CommonData();
                 // With no IDs left, only the sign-in page is requested, with no account attached,
                 // before the dialog closes.
                 com[StaticValues.Substance.Page] = StaticValues.Page.SignInWindow;
@@ -194,7 +195,39 @@ namespace ElneRex.ViewModels
 
         private void OnLoaded()
         {
-            SavedIds = SavedUserIdManager.GetSavedIds();
+            SavedIds = AccountManager.GetSavedAccountIds();
         }
+
+        /// <summary>The kind of account the window lists; its name is the window's visual state.</summary>
+        public AccountType AccountType { get; set; }
+
+        /// <summary>The index of the sub tab shown first.</summary>
+        public int RandomAccountType { get; set; }
+
+        /// <summary>Keys and values of the messages this window sends the sign-in window.</summary>
+        private static class StaticValues
+        {
+            internal static class Command
+            {
+                internal const string CloseWindow = Constants.CLOSING_WINDOW;
+            }
+
+            internal static class Substance
+            {
+                internal const string Page = nameof(Page);
+                internal const string SelectAccountWindowViewModel = nameof(SavedUserId);
+            }
+
+            internal static class Page
+            {
+                internal const string SignInWindow = ConstHelper.LOGIN_VIEW_NAME;
+            }
+        }
+    }
+
+    /// <summary>The kinds of account a remembered id belongs to.</summary>
+    public enum AccountType
+    {
+        Formula
     }
 }

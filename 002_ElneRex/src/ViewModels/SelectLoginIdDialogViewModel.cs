@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Fenberia.Data.Models;
 using Fenberia.Data.Models.Login;
+using ElneRex.Helpers;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -79,7 +80,7 @@ namespace ElneRex.ViewModels
                 {
                     // Enter pressed on the window sends the window-close message, not the
                     // dialog-close message that EnterCommand sends.
-                    Messenger.Default.Send(Constants.MessageCloseWindow);
+                    Messenger.Default.Send(Constants.CLOSING_WINDOW);
                     e.Handled = true;
                 }
             }
@@ -107,21 +108,20 @@ namespace ElneRex.ViewModels
 
         private void ExecuteSelectionChangeCommand(object d)
         {
-            // Nothing happens without a data context, or when no mouse press has set the flag.
-            if (this.DataContext == null || !SkipSelectionChange)
+            // Nothing happens without a selected id, or when no mouse press has set the flag.
+            if (this.SelectedId == null || !SkipSelectionChange)
             {
                 return;
             }
             var msgr = Messenger.Default;
-            var msg = DefaultMessages.Default;
+            var msg = new CommonData();
             msg.Message = MessageValues.SetAccountDropDownLeaveCommand;
-            // The payload is this dialog's data context, not SelectedId.
-            msg.AddtionalParam = this.DataContext;
+            msg[nameof(SavedUserId)] = this.SelectedId;
 
             msgr.Send(msg);
             // The flag is cleared so that a later selection change needs another mouse press.
             this.SkipSelectionChange = false;
-            Messenger.Default.Send(Constants.MessageCloseDialog);
+            Messenger.Default.Send(Constants.CLOSING_WINDOW);
         }
 
         public virtual void SetParam(object parameter)
@@ -136,12 +136,12 @@ namespace ElneRex.ViewModels
         private void ExecuteConfirmCommand()
         {
             var msgr = Messenger.Default;
-            var msg = DefaultMessages.Default;
+            var msg = new CommonData();
 
             msg.Message = MessageValues.SetAccountDropDownLeaveCommand;
-            msg.AddtionalParam = this.DataContext;
+            msg[nameof(SavedUserId)] = this.SelectedId;
             msgr.Send(msg);
-            Messenger.Default.Send(Constants.MessageCloseDialog);
+            Messenger.Default.Send(Constants.CLOSING_WINDOW);
         }
 
         private void ExecuteDeleteIdCommand(object d)
@@ -152,31 +152,39 @@ namespace ElneRex.ViewModels
                 return;
             }
             // If the store does not report a deletion, the list and dialog stay as they are.
-            if (!SavedIdStore.DeleteSavedId(id.UserId))
+            if (!AccountManager.DeleteAccount(id.AccessTokenOrAccountKey))
             {
                 return;
             }
             // The list is read back from the store instead of being edited in place, so it shows
             // what the store now holds.
-            SavedIds = SavedIdStore.GetSavedIds();
+            SavedIds = AccountManager.GetSavedAccountIds();
             if (SavedIds.Any())
             {
                 return;
             }
             var msgr = Messenger.Default;
-            var msg = DefaultMessages.Default;
+            var msg = new CommonData();
 
             // Once the last ID is gone, the sign-in window is told the list is empty and the
             // window is closed.
             msg.Message = MessageValues.SavedIdListEmpty;
             msgr.Send(msg);
-            Messenger.Default.Send(Constants.MessageCloseWindow);
+            Messenger.Default.Send(Constants.CLOSING_WINDOW);
         }
 
         private void ExecuteLoadedCommand()
         {
             // The list is read from the store each time the view loads.
-            this.SavedIds = SavedIdStore.GetSavedIds();
+            this.SavedIds = AccountManager.GetSavedAccountIds();
+        }
+
+        /// <summary>The messages (CommonData.Message) this dialog sends the sign-in window.</summary>
+        private static class MessageValues
+        {
+            internal const string Domain = nameof(Domain);
+            internal const string SetAccountDropDownLeaveCommand = nameof(SetAccountDropDownLeaveCommand);
+            internal const string SavedIdListEmpty = nameof(SavedIdListEmpty);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace ElneRex.ViewModels
         /// <summary>
         /// ゲームに応じて表示可能な地域のリスト.
         /// </summary>
-        List<PublishContinentData> GetPublishContinentsForGame(Game game)
+        static List<PublishContinentData> GetPublishContinentsForGame(Game game)
         {
             // A new list is built on each call, so removing entries here never affects another
             // caller's list.
@@ -48,7 +48,7 @@ namespace ElneRex.ViewModels
                 // Checked against the game Id, not ApplicationCode, and before the Global/Japan
                 // checks, so for this game every non-International region is dropped whatever its
                 // application code.
-                if ("mya-jp" == game.Id)
+                if ("mya-jp" == game.GameId)
                 {
                     return true;
                 }
@@ -57,9 +57,9 @@ namespace ElneRex.ViewModels
                 {
                     // Japanese application codes hide Worldwide; any other code, including null,
                     // keeps it.
-                    if ("jp" == game.ApplicationCode 
-                    || "integrate_jp" == game.ApplicationCode
-                    || "mya-jp" == game.ApplicationCode
+                    if ("jp" == game.AppId 
+                    || "integrate_jp" == game.AppId
+                    || "mya-jp" == game.AppId
                     )
                     {
                         return true;
@@ -70,9 +70,9 @@ namespace ElneRex.ViewModels
                 {
                     // Global, integrated and Myanmar application codes hide Japan; any other code,
                     // including null, keeps it.
-                    if ("global" == game.ApplicationCode
-                    || "integrate" == game.ApplicationCode
-                    || "location_mya" == game.ApplicationCode
+                    if ("global" == game.AppId
+                    || "integrate" == game.AppId
+                    || "location_mya" == game.AppId
                     )
                     {
                         return true;
@@ -92,7 +92,7 @@ namespace ElneRex.ViewModels
         /// <summary>
         /// 地域のリストを返す.
         /// </summary>
-        List<PublishContinentData> BuildPublishContinentList()
+        static List<PublishContinentData> BuildPublishContinentList()
         {
             List<PublishContinentData> res = new List<PublishContinentData>();
 

@@ -36,7 +36,7 @@ namespace ElneRex.ViewModels
                 IsAutoSaveCheckBoxShow = false;
                 return;
             }
-            var list = _savedUserIdService.GetSavedUserIds();
+            var list = AccountManager.GetSavedAccountIds();
             // A null list leaves the fields as they are, while an empty list clears UserId
             // explicitly.
             if (list == null)
@@ -53,18 +53,18 @@ namespace ElneRex.ViewModels
             var item = list.Last();
             // Server names are matched ignoring case, so a stored name differing only in case
             // still selects its server; no match leaves Servers null.
-            Servers = CommonData.FirstOrDefault((CommonData d) => string.Compare(d.Name, item.ServerName, StringComparison.OrdinalIgnoreCase) == 0);
-            var publishContinentData = PublishContinentDatas.FirstOrDefault((PublishContinentData d) => d.ChineseName.Equals(item.PublishContinentName));
+            SelectedAccountType = AccountTypes.FirstOrDefault((CommonData d) => string.Compare(d.Name, item.ServerName, StringComparison.OrdinalIgnoreCase) == 0);
+            var publishContinentData = PublishContinents.FirstOrDefault((PublishContinentData d) => d.ChineseName.Equals(item.PublishContinentName));
             // An unknown or renamed region falls back to the first region, so PublishContinentData
             // is never left unset here.
             if (publishContinentData == null)
             {
-                publishContinentData = PublishContinentDatas.First();
+                publishContinentData = PublishContinents.First();
             }
 
-            PublishContinentData = publishContinentData;
-            UserId = item.Id;
-            IsSaved = true;
+            SelectedPublishContinent = publishContinentData;
+            UserId = item.AccessTokenOrAccountKey;
+            IsSaveUserId = true;
             // With exactly one saved account there is nothing to choose between, so focus moves to
             // validation instead of running the asynchronous initialization.
             if (list.Count == 1)
@@ -84,6 +84,18 @@ namespace ElneRex.ViewModels
 
         private void OnCommonDataReceived(CommonData commonData)
         {
+            // Sent by SelectLoginIdDialog / SelectAccountWindow: the remembered id picked there,
+            // or none when the last one was deleted.
+            if (commonData.Name == null)
+            {
+                if (commonData.TryGetValue(nameof(SavedUserId), out var picked) && picked is SavedUserId savedId)
+                {
+                    UserId = savedId.AccessTokenOrAccountKey;
+                    LoginName = savedId.AccessTokenOrAccountKey;
+                }
+                return;
+            }
+
             // Only names containing "-pre-" trigger reselection; "-test-" and "-正式-" names are
             // ignored even when they also contain "-pre-".
             if (commonData.Name.Contains("-test-"))
@@ -98,13 +110,13 @@ namespace ElneRex.ViewModels
 
             if (commonData.Name.Contains("-pre-"))
             {
-                var savedUserId = SavedUserIdHelper.GetSavedUserId(commonData.ServerList);
+                var savedUserId = AccountManager.GetSavedAccountIds()?.FirstOrDefault(d => d.ServerName != null && commonData.ServerList?.Contains(d.ServerName) == true);
                 if (savedUserId == null) return;
                 // Unlike the load path, this match is case-sensitive.
-                Servers = CommonData.FirstOrDefault(d => d.Name.Equals(savedUserId.ServerName));
-                var publishContinentData = PublishContinentDatas.FirstOrDefault(d => d.ChineseName.Equals(savedUserId.PublishContinentName)) ?? PublishContinentDatas.First();
-                PublishContinentData = publishContinentData;
-                UserId = savedUserId.Id;
+                SelectedAccountType = AccountTypes.FirstOrDefault(d => d.Name.Equals(savedUserId.ServerName));
+                var publishContinentData = PublishContinents.FirstOrDefault(d => d.ChineseName.Equals(savedUserId.PublishContinentName)) ?? PublishContinents.First();
+                SelectedPublishContinent = publishContinentData;
+                UserId = savedUserId.AccessTokenOrAccountKey;
                 MessengerInstance.Send(NPMessenger.ValidateSetFocusMessage);
             }
         }
@@ -138,19 +150,19 @@ namespace ElneRex.ViewModels
             switch (num)
             {
                 case NCPlatformErrorCodes.AccountIsFreezed:
-                    TrackSignInEvent((string)Res.Fenberia_Common_ExceptionMessage_UserFreezingTip, text);
+                    TrackSignInEvent((string)LocalizationManager.Strings.Fenberia_Common_ExceptionMessage_UserFreezingTip, text);
                     handled = true;
                     break;
 
                 case NCPlatformErrorCodes.AccountQQViaUsernameKick:
-                    TrackSignInEvent((string)Res.Fenberia_Common_ExceptionMessage_CommonTip, text);
+                    TrackSignInEvent((string)LocalizationManager.Strings.Fenberia_Common_ExceptionMessage_CommonTip, text);
                     handled = true;
                     break;
 
                 case NCPlatformErrorCodes.UserIdNameWordComplianceCheckFailed:
                 case NCPlatformErrorCodes.UserIdNameHamardCheckFailed:
                 case NCPlatformErrorCodes.UserIdNameUseExistUserIdName:
-                    TrackSignInEvent((string)Res.Fenberia_SignUp_UserIdNameWordComplianceCheckFailed, text);
+                    TrackSignInEvent((string)LocalizationManager.Strings.Fenberia_SignUp_UserIdNameWordComplianceCheckFailed, text);
                     handled = true;
                     break;
             }
@@ -161,7 +173,7 @@ namespace ElneRex.ViewModels
         private void ResetMessageState()
         {
             UserId = string.Empty;
-            IsWarning = false;
+            IsShowErrorMessage = false;
         }
 
         private void OnValidateResult(ValidateResult d)
@@ -192,8 +204,29 @@ namespace ElneRex.ViewModels
             // Editing the user id removes any stale error tip from the previous attempt.
             if (PropertyChangedEventArgs_0.PropertyName == nameof(UserId))
             {
-                ClearErrorTip();
+                IDErrorPopup.Hide();
             }
+        }
+
+        /// <summary>The placeholder shown while the QQ variant signs in by itself.</summary>
+        private static readonly string QQ_AUTO_LOGIN_TEXT = string.Empty;
+        private bool isAutoLogining;
+        private string placeholder;
+        private bool showPlacehoderIcon = true;
+        private bool isAutoSaveCheckBoxShow = true;
+
+        public bool IsAutoLogining { get => isAutoLogining; set => Set(() => IsAutoLogining, ref isAutoLogining, value); }
+
+        public string Placeholder { get => placeholder; set => Set(() => Placeholder, ref placeholder, value); }
+
+        public bool ShowPlacehoderIcon { get => showPlacehoderIcon; set => Set(() => ShowPlacehoderIcon, ref showPlacehoderIcon, value); }
+
+        public bool IsAutoSaveCheckBoxShow { get => isAutoSaveCheckBoxShow; set => Set(() => IsAutoSaveCheckBoxShow, ref isAutoSaveCheckBoxShow, value); }
+
+        /// <summary>The launcher's build variant, as app.config names it ("IsQQVersion").</summary>
+        private static class INTEGRATION_SDK
+        {
+            internal static bool GetIsQQVersion() => bool.TryParse(System.Configuration.ConfigurationManager.AppSettings["IsQQVersion"], out var isQQ) && isQQ;
         }
     }
 }

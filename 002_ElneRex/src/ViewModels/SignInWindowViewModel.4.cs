@@ -4,6 +4,7 @@ using GalaSoft.MvvmLight.Command;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ElneRex.Settings;
 using ElneRex.Utility;
 
 namespace ElneRex.ViewModels
@@ -20,63 +21,62 @@ namespace ElneRex.ViewModels
             // OnViewModelPropertyChanged.
             PropertyChanged += OnViewModelPropertyChanged;
 
-            var gameGroups = await DataService.Instance.LoadAvailableGames(true, GameFilters.Default);
+            var gameGroups = await Locator.GetGameGroupAsync(true);
 
             // Takes the first game in any group whose ID matches the saved selection; with no
             // match, game is null and the general continent list is used.
             var game = gameGroups
                         .SelectMany(g => g.Games)
-                        .FirstOrDefault(g => g.ID == ConfigurationAccessor.GetValue(ConfigConst.SelectedGameID));
+                        .FirstOrDefault(g => g.GameId == AppSettings.LastSelectedGameId);
 
             if (game != null)
             {
-                GameServicePath = game.ServicePath;
-                Launcher.CurrentGameId = game.ID;
+                Locator.ContextGame = game;
+                Launcher.CurrentGameId = game.GameId;
                 PublishContinents = GetPublishContinentsForGame(game);
-                password = game.Name;
+                password = game.GameName;
             }
             else
             {
                 PublishContinents = BuildPublishContinentList();
             }
 
-            Hosts = ConfigurationAccessor.GetHosts();
-            MinimizeCommand = new RelayCommand(MinimizeWindow);
-            CloseCommand = new RelayCommand(CloseWindow);
-            HostComboBoxChangedCommand = new RelayCommand<object>(HandleNavigatedAsync, CanSignIn);
-            SNSLoginCommand = new RelayCommand(SignInWithPrimaryProvider, CanExecuteSNSLoginCommand);
+            ServiceRegion = LauncherService.Instance.ServiceRegion;
+            MinimizeCommand = new RelayCommand(OnRefreshRequested);
+            CloseCommand = new RelayCommand(OnSelectionCleared);
+            LoginCommand = new RelayCommand<object>(loadFromSaveWithPassword, CanSelectItem);
+            FacebookLoginCommand = new RelayCommand(ExecuteSnsLoginA, CanExecuteSNSLoginCommand);
             // All three provider commands share one can-execute check, so they are enabled and
             // disabled together.
-            GoogleLoginCommand = new RelayCommand(SignInWithSecondaryProvider, CanExecuteSNSLoginCommand);
-            LineLoginCommand = new RelayCommand(SignInWithTertiaryProvider, CanExecuteSNSLoginCommand);
-            KeepSignedInCommand = new RelayCommand(EnableKeepSignedIn);
-            OptionalConnectionCommand = new RelayCommand<bool>(SetKeepSignedIn);
+            GoogleLoginCommand = new RelayCommand(ExecuteSnsLoginB, CanExecuteSNSLoginCommand);
+            AppleLoginCommand = new RelayCommand(ExecuteSnsLoginC, CanExecuteSNSLoginCommand);
+            HideErrorMessageCommand = new RelayCommand(OnSignInRequested);
+            PasswordChangedCommand = new RelayCommand<bool>(OnBusyChanged);
 
             var commonDataList = new List<CommonData>();
             commonDataList.Add(new CommonData { Key = "", Value = (string)LocalizationManager.Strings.Text1 });
             commonDataList.Add(new CommonData { Key = "", Value = (string)LocalizationManager.Strings.Text2 });
             commonDataList.Add(new CommonData { Key = "", Value = (string)LocalizationManager.Strings.Text3 });
-            CommonDataList = commonDataList;
+            AccountTypes = commonDataList;
 
-            CommonData = CommonDataList.First();
+            SelectedAccountType = AccountTypes.First();
             // First() throws if PublishContinents is empty, so both continent sources must return
             // at least one entry.
-            Continent = PublishContinents.First();
-            NavigateCommand = new RelayCommand(InitializeAsync, IsSignedIn);
-            SignInCommand = new RelayCommand(TryStartSignIn);
-            Account = DataService.Instance.Account;
+            SelectedPublishContinent = PublishContinents.First();
+            OpenSavedIdsCommand = new RelayCommand(InitializeAsync, CanNavigate);
+            NavigateErrorUrlCommand = new RelayCommand(OnCloseRequested);
 
-            // A null launcher returns early, leaving SubmitCommand, LoadGameGroupsCommand and
-            // WindowTitle unset.
-            Launcher = await DataService.Instance.GetLauncherAsync();
+            // A null launcher returns early, leaving CreateAccountCommand, FindAccountCommand and
+            // Title unset.
+            Launcher = await LauncherService.Instance.GetLauncherAsync();
             if (Launcher == null)
             {
                 return;
             }
 
-            SubmitCommand = new RelayCommand(SubmitCredentials);
-            LoadGameGroupsCommand = new RelayCommand(LoadGameGroups);
-            WindowTitle = (string)LocalizationManager.Strings.Text4;
+            CreateAccountCommand = new RelayCommand(OnLauncherReady);
+            FindAccountCommand = new RelayCommand(OnLauncherUpdated);
+            Title = (string)LocalizationManager.Strings.Text4;
         }
     }
 }

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using ElneRex.Helpers;
 
 namespace ElneRex.ViewModels
 {
@@ -31,7 +32,7 @@ namespace ElneRex.ViewModels
 			{
 				if (d.Id != PublishContinent.None)
 				{
-					return !Game.Region.IsPublishedIn(d.Id);
+					return !GetPublishContinentsForGame(Game).Exists(c => c.Continent == d.Id);
 				}
 				return false;
 			}
@@ -39,20 +40,20 @@ namespace ElneRex.ViewModels
 
 		private async void Loaded()
 		{
-			IList<SavedUserId> savedUserIds = PersistedAccountsManager.GetSavedUserIds();
+			IList<SavedUserId> savedUserIds = AccountManager.GetSavedAccountIds();
 			if (savedUserIds != null)
 			{
-				base.IsOtherAccountSigningInVisible = savedUserIds.Any();
-				bool? success = await loadFromSave(TransactionScheduler.ExecutionPriority.Speed);
+				IsOtherAccountSigningInVisible = savedUserIds.Any();
+				bool? success = await HandleLoginValidationAsync(await Locator.ResumeLoginAsync());
 				MessengerInstance.Send<string>("Busy_Waiting_Done");
 				// Re-read after the saved sign-in attempt, since that attempt can change the saved
 				// list.
-				IList<SavedUserId> enumerable = PersistedAccountsManager.GetSavedUserIds();
+				IList<SavedUserId> enumerable = AccountManager.GetSavedAccountIds();
 				if (enumerable == null)
 				{
 					Properties.Settings.Default.LastSignedInAccount = string.Empty;
 					MessengerInstance.Send<string>("Turn_On_Sign_In_Mode");
-					base.IsOtherAccountSigningInVisible = false;
+					IsOtherAccountSigningInVisible = false;
 				}
 				else
 				{
@@ -64,9 +65,9 @@ namespace ElneRex.ViewModels
 						Properties.Settings.Default.LastSignedInAccount = string.Empty;
 						MessengerInstance.Send<string>("Turn_On_Sign_In_Mode");
 						// First() throws if no continents are installed.
-						this.SelectedContinent = base.InstalledContinents.First();
+						this.SelectedPublishContinent = PublishContinents.First();
 					}
-					base.IsOtherAccountSigningInVisible = enumerable.Any();
+					IsOtherAccountSigningInVisible = enumerable.Any();
 				}
 			}
 		}
@@ -75,17 +76,17 @@ namespace ElneRex.ViewModels
 		{
 			// A different account from the last one signed in starts the full sign-in flow
 			// instead.
-			if (!string.Equals(Properties.Settings.Default.LastSignedInAccount, Email))
+			if (!string.Equals(Properties.Settings.Default.LastSignedInAccount, LoginName))
 			{
-				Sign_In(Platform.SignInStartPressed);
+				SignInBtnClicked(LoginType.Normal, p as PasswordBox, LoginName, null);
 				MessengerInstance.Send<string>("Busy_Authenticating_Credentials");
 				return;
 			}
 			PasswordBox passwordBox = p as PasswordBox;
 			ResetMessageState();
-			base.IsSigningInTo2Steps = false;
+			IsSigningInTo2Steps = false;
 			await Task.Delay(500);
-			Username = Platform.Username;
+			LoginName = Properties.Settings.Default.LastSignedInAccount;
 			// An empty or missing password clears the box and leaves loading, the same as a failed
 			// check.
 			if (!(await CheckSignInAsync()) || passwordBox == null || string.IsNullOrEmpty(passwordBox.Password))
@@ -98,6 +99,23 @@ namespace ElneRex.ViewModels
 				return;
 			}
 			LoginAsync(LoginType.Email, passwordBox, null, "TwoStepLoading_Reason_SignInAttempt");
+		}
+
+		private bool isOtherAccountSigningInVisible;
+		private bool isSigningInTo2Steps;
+
+		/// <summary>True while remembered ids exist, so signing in with another account is offered.</summary>
+		public bool IsOtherAccountSigningInVisible
+		{
+			get => isOtherAccountSigningInVisible;
+			set => Set(() => IsOtherAccountSigningInVisible, ref isOtherAccountSigningInVisible, value);
+		}
+
+		/// <summary>True while a sign-in waits for its second step.</summary>
+		public bool IsSigningInTo2Steps
+		{
+			get => isSigningInTo2Steps;
+			set => Set(() => IsSigningInTo2Steps, ref isSigningInTo2Steps, value);
 		}
 	}
 }

@@ -6,6 +6,7 @@ using Fenberia.Data.Models;
 using Fenberia.Data.Models.Login;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Threading;
+using Fenberia.Infrastructure;
 
 namespace ElneRex.ViewModels
 {
@@ -18,11 +19,11 @@ namespace ElneRex.ViewModels
         /// </summary>
         private async void SignInBtnClicked(LoginType loginType, PasswordBox passwordBox, string userName, string password)
         {
-            Logger.Debug("Start Sign in, type =");
+            AldeNo.Logger.Instance.Debug("Start Sign in, type =");
             switch (loginType)
             {
                 case LoginType.Normal:
-                    bool signInSucceed = await ValidateCredentialsAsync(UserName, passwordBox.Password);
+                    bool signInSucceed = await ValidateCredentialsAsync(LoginName, passwordBox.Password);
                     // The field is cleared after validation whether it succeeded or not, so the
                     // typed password never stays in the box.
                     passwordBox.Password = string.Empty;
@@ -33,8 +34,8 @@ namespace ElneRex.ViewModels
 
                     // Usage is tracked only after a successful Normal sign-in, never for Auto or
                     // social sign-ins.
-                    GameLauncher.Track.TrackApps(PlatformManager.GetControlDescription(_signInBtn));
-                    GameLauncher.Track.TrackUserAttribute(_userName);
+                    AppInsights.TrackEvent(nameof(SignInBtnClicked));
+                    AppInsights.SetAuthenticatedId(LoginName);
                     break;
                 case LoginType.Auto:
                     if (!await ValidatePasswordAsync(userName, password))
@@ -60,15 +61,15 @@ namespace ElneRex.ViewModels
             // Blank input throws instead of returning false.
             if (string.IsNullOrEmpty(userName))
             {
-                throw new InputException("SignInUserNameIsBlank");
+                throw new ArgumentException("SignInUserNameIsBlank");
             }
 
             if (string.IsNullOrEmpty(password))
             {
-                throw new InputException("SignInPasswordIsBlank");
+                throw new ArgumentException("SignInPasswordIsBlank");
             }
 
-            ValidateResult validateResult = await GameLauncher.GetValidateResultAsync(userName, password);
+            ValidateResult validateResult = await Locator.LoginAsync(userName, password);
             // A canceled validation returns false without passing through the result handler.
             if (validateResult.ResultType == ValidateResultType.Canceled)
             {

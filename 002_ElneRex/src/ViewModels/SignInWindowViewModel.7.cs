@@ -7,6 +7,7 @@ using ElneRex.Services;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
+using GalaSoft.MvvmLight.Messaging;
 
 namespace ElneRex.ViewModels
 {
@@ -26,20 +27,20 @@ namespace ElneRex.ViewModels
             if(string.IsNullOrEmpty(password))
                 throw new ArgumentException("無法登入![密碼欄為空]");
 
-            var preCheckAccountPasswordResult = await GameAgentService.ValidateNPAccountPassword(userName, password);
+            var preCheckAccountPasswordResult = await Locator.LoginAsync(userName, password);
 
             // Only a succeeded validation result reaches the login event; any other code goes to
             // the failure handling, which may register the account.
-            if (preCheckAccountPasswordResult.ResultCode == ValidateResultCode.Succeed)
+            if (preCheckAccountPasswordResult.Status == ValidateResultStatus.Succeed)
             {
                 // The login event needs the reply code to succeed as well, but true is returned
                 // for any succeeded validation.
-                if (preCheckAccountPasswordResult.SignInInfo.Reply.ResultCode == NPResultCode.Succeed)
+                if (preCheckAccountPasswordResult.LoginResult?.Error == null)
                 {
                     //發送登入完成事件
                     var networkLoginRetAction = new Action(() =>
                     {
-                        NetworkLoginRetEvent.Instance().Publish(preCheckAccountPasswordResult);
+                        Messenger.Default.Send(preCheckAccountPasswordResult);
                     });
 
                     // Publish runs on a thread-pool thread and is awaited, so this method returns
@@ -85,18 +86,22 @@ namespace ElneRex.ViewModels
             if (string.IsNullOrEmpty(email))
                 throw new ArgumentException("無法註冊![帳號欄為空]");
 
-            var signUpResult = await GameAgentService.NPSignUp(email);
-
-            if (signUpResult.IsSucceeded)
+            SignUpResult signUpResult;
+            using (var signUpService = new SignUpService(email))
             {
-                // Signs in with the new account's NPGUID. If that again reports an unregistered
+                signUpResult = await signUpService.SignUpAsync();
+            }
+
+            if (signUpResult.IsSuccess)
+            {
+                // Signs in with the new account's token. If that again reports an unregistered
                 // account with an email, sign-up runs again.
-                return await ValidatePasswordAsync(signUpResult.NPGUID, "<default-password>");
+                return await ValidatePasswordAsync(signUpResult.Token, "<default-password>");
             }
             else
             {
                 // The result code's name is the text shown to the user.
-                ShowMessageAsync(signUpResult.NPResultCode.ToString(), ValidateMessageType.SignInError);
+                ShowMessageAsync(signUpResult.Error.ToString(), ValidateMessageType.SignInError);
 
                 return false;
             }

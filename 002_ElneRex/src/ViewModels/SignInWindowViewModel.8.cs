@@ -18,7 +18,7 @@ namespace ElneRex.ViewModels
         {
             if (validateResult == null)
             {
-                throw new Exception(CurrentConfigManager.CurrentConfig.LauncherSignIn.MandatoryField);
+                throw new Exception(nameof(validateResult));
             }
 
             if (validateResult.Status != ValidateResultStatus.Succeeded)
@@ -46,16 +46,17 @@ namespace ElneRex.ViewModels
             window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             window.ShowDialog();
 
-            // A null DataContext after the dialog closes means no verified result came back, so
+            // A missing result after the dialog closes means no verified result came back, so
             // sign-in is cancelled.
-            if (window.DataContext == null)
+            var verifiedResult = (window.DataContext as VerifyIpAuthCodeWindowViewModel)?.LoginResult;
+            if (verifiedResult == null)
             {
                 CancelSignIn();
                 return false;
             }
 
             // The dialog's result re-enters validation, which may ask for another step.
-            return await HandleLoginValidationAsync((ValidateResult)window.DataContext);
+            return await HandleLoginValidationAsync(verifiedResult);
         }
 
         private async void SetLoadingStateAsync(bool requiresAuth, bool requiresConfirm)
@@ -64,19 +65,28 @@ namespace ElneRex.ViewModels
             // reset.
             if (requiresAuth)
             {
-                if (!await SignInService.Instance.AuthorizeAsync())
+                if (!await Locator.CheckValidation())
                 {
-                    Logger.Instance.Warning("Authorization after sign-in failed.");
+                    AldeNo.Logger.Instance.Info("Authorization after sign-in failed.");
                 }
 
                 if (requiresConfirm)
                 {
-                    await LauncherService.ConfirmAsync();
+                    SignInAsync();
                 }
             }
 
-            IsLoading = false;
-            Title = CurrentConfigManager.CurrentConfig.SignInTitle;
+            IsBusy = false;
+            Title = (string)LocalizationManager.Strings.Text4;
+        }
+
+        private string title;
+
+        /// <summary>The window's title.</summary>
+        public string Title
+        {
+            get => title;
+            set => Set(() => Title, ref title, value);
         }
     }
 }

@@ -28,13 +28,13 @@ namespace ElneRex.ViewModels
             // marker, the code below handles it instead.
             if (SignInPageUrl.IndexOf("2.4.3.125", StringComparison.Ordinal) < 0)
             {
-                switch (ServiceRegionManager.GetServiceRegion(this).RegionType)
+                switch (ServiceRegionProvider.GetServiceRegionType(ServiceRegion))
                 {
                     case ServiceRegionType.Default:
                         {
-                            // Falls back to the default server URL when CommonData or its launcher
+                            // Falls back to the default server URL when SelectedAccountType or its launcher
                             // URL is null.
-                            string serverUrl = (CommonData?.NCSLauncherUrl) ?? "https://ncs-dev.cysano.com";
+                            string serverUrl = (SelectedAccountType?.NCSLauncherUrl) ?? "https://ncs-dev.cysano.com";
 
                             // This is an exact ordinal match, so the same host with a scheme or
                             // trailing slash takes the final else branch.
@@ -71,24 +71,24 @@ namespace ElneRex.ViewModels
                 return true;
             }
 
-            if (ServiceRegionManager.GetServiceRegion(this) == ServiceRegions.NCS)
+            if (ServiceRegion == ServiceRegions.NCS)
             {
                 SignInAddress = SignInPageUrl;
                 return true;
             }
 
-            string url = (CommonData?.NCSLauncherUrl) ?? "https://ncs-dev.cysano.com";
+            string url = (SelectedAccountType?.NCSLauncherUrl) ?? "https://ncs-dev.cysano.com";
 
             if (url == "qa.ncs.pelrolin.jp" || url == "stg.ncs.pelrolin.jp")
             {
-                string title = NclUiData.Body_FromNCL_Ncicity;
-                string message = NclUiData.Body_IntroParticipationNciti;
+                string title = (string)LocalizationManager.Strings.Body_FromNCL_Ncicity;
+                string message = (string)LocalizationManager.Strings.Body_IntroParticipationNciti;
 
                 // Awaited, so the default record is picked only after the notice closes.
                 await ConfirmWindow.ShowAsync(title, message, null, true, false, false);
 
-                // Yields null when CommonDataList is empty.
-                SelectedCommonData = CommonDataList.FirstOrDefault();
+                // Yields null when AccountTypes is empty.
+                SelectedAccountType = AccountTypes.FirstOrDefault();
             }
 
             SignInAddress = SignInPageUrl;
@@ -100,7 +100,19 @@ namespace ElneRex.ViewModels
         /// </summary>
         private async void RefreshSession()
         {
-            await RefreshSessionAsync();
+            await Locator.ResumeLoginAsync();
+        }
+
+        private string signInAddress;
+
+        /// <summary>The sign-in page of the launcher (its base address).</summary>
+        private string SignInPageUrl => Launcher?.BaseUri ?? string.Empty;
+
+        /// <summary>The sign-in page address picked for the region and server.</summary>
+        public string SignInAddress
+        {
+            get => signInAddress;
+            set => Set(() => SignInAddress, ref signInAddress, value);
         }
     }
 }

@@ -51,14 +51,14 @@ namespace ElneRex.ViewModels
         {
             // The bool is turned into 1 or 0 and compared with NormalGameUpdate, so the command is
             // enabled only when the update state matches that value.
-            return (GetPro(MainWindowModel.Variables.IsGameUpdate) ? 1 : 0) == ElneRex.Models.MainWindowModel.NormalGameUpdate;
+            return (IsBusy ? 1 : 0) == ValueOff;
         }
 
         void StartThirdPartySignIn(ThirdPartyKind kind)
         {
             // Standby stays on until OnThirdPartySignInResult clears it in the Success, Failure or
             // Cancel branch.
-            SetPro(SignInWindowModel.Variables.IsLoginStandby, ValueOn);
+            IsBusy = true;
             // Clears the state left by any earlier attempt so this attempt starts with no error
             // shown.
             errorDialogShown = false;
@@ -67,7 +67,6 @@ namespace ElneRex.ViewModels
             // The handler is registered before the dialog opens so a result sent while it is open
             // is not lost.
             Messenger.Default.Register<ThirdPartySignInResultParam>(this, OnThirdPartySignInResult);
-            Fenberia.OCX.NProtectGameGuard.Restore();
             // This call blocks until the waiting window closes, and the provider's result arrives
             // through the handler during that time.
             DialogManager.ShowDialog(typeof(ThirdPartyAuthWaitingWindowViewModel), kind, ViewHolder.CurrentView);
@@ -78,7 +77,7 @@ namespace ElneRex.ViewModels
         }
         void OnThirdPartySignInResult(ThirdPartySignInResultParam param)
         {
-            var resultKind = ToEntity(param);
+            var resultKind = param.Result;
             switch (resultKind)
             {
                 case ThirdPartySignInResultKind.Success:
@@ -101,16 +100,16 @@ namespace ElneRex.ViewModels
                     }
                     // Standby is cleared right after this call starts, without waiting for the
                     // login to finish.
-                    LoginAsync(LoginType.SocialNetwork, null, param.Email, section);
-                    SetPro(SignInWindowModel.Variables.IsLoginStandby, ValueOff);
+                    LoginAsync(LoginType.SocialNetwork, null, param.Token, section);
+                    IsBusy = false;
                     break;
                 case ThirdPartySignInResultKind.Failure:
-                    int code = param.Code;
+                    int code = param.Error;
                     ShowMessageAsync(code.ToString(), ValidateMessageType.ERR_E2002);
-                    SetPro(SignInWindowModel.Variables.IsLoginStandby, ValueOff);
+                    IsBusy = false;
                     break;
                 case ThirdPartySignInResultKind.Cancel:
-                    SetPro(SignInWindowModel.Variables.IsLoginStandby, ValueOff);
+                    IsBusy = false;
                     break;
                 default:
                     // Any result kind not listed here is rejected instead of being ignored.
@@ -131,18 +130,18 @@ namespace ElneRex.ViewModels
             // A null or empty message closes the popup instead of showing an empty one.
             if (string.IsNullOrEmpty(message))
             {
-                SetPro(SignInWindowModel.Variables.IsErrorPopupOpen, ValueOff);
+                IsShowErrorMessage = false;
                 return;
             }
 
 
-            Log.E(message);
+            AldeNo.Logger.Instance.Error(message);
 
-            SetPro(SignInWindowModel.Variables.IsErrorPopupOpen, ValueOn);
-            SetPro(SignInWindowModel.Variables.ErrorText, message);
+            IsShowErrorMessage = true;
+            ErrorMessage = message;
             // The link button can be selected only when a URL was given.
-            SetPro(SignInWindowModel.Variables.LinkButtonSelectable, (!string.IsNullOrEmpty(buttonUrl) ?1:0) == ValueOn);
-            SetPro(SignInWindowModel.Variables.ErrorButtonUrl, buttonUrl);
+            IsShowErrorButton = (!string.IsNullOrEmpty(buttonUrl) ?1:0) == ValueOn;
+            NavigateErrorUrl = buttonUrl;
 
             // The field popups are hidden so that only the top error is visible.
             DetachPropertyHandlers();
@@ -155,6 +154,57 @@ namespace ElneRex.ViewModels
             dct.Add("ACCOUNTPW", pw);
             dct.Add("CHOSENKIND", currentThirdPartyKind.ToString());
             DialogManager.ShowDialog(typeof(NotConnectMessageWindowViewModel), dct, ViewHolder.CurrentView);
+        }
+
+        private const int ValueOn = 1;
+        private const int ValueOff = 0;
+
+        /// <summary>The field error tips of the window (id, password, policy).</summary>
+        public ErrorTip IDErrorPopup { get; } = new ErrorTip();
+        public ErrorTip PWErrorPopup { get; } = new ErrorTip();
+        public ErrorTip PolicyErrorPopup { get; } = new ErrorTip();
+
+        /// <summary>The social sign-in values the launcher is configured with (app.config).</summary>
+        private static string GetPro(string name) => System.Configuration.ConfigurationManager.AppSettings[name];
+
+        /// <summary>A field error tip: open with its text until hidden.</summary>
+        public sealed class ErrorTip : GalaSoft.MvvmLight.ObservableObject
+        {
+            private bool isOpen;
+            public bool IsOpen { get => isOpen; set => Set(() => IsOpen, ref isOpen, value); }
+            public void Hide() => IsOpen = false;
+        }
+
+        private static class SignInWindowModel
+        {
+            internal static class Variables
+            {
+                internal const string FaceBookSignInId = nameof(FaceBookSignInId);
+                internal const string FaceBookSignInPw = nameof(FaceBookSignInPw);
+                internal const string NpSocialFacebookFlag = nameof(NpSocialFacebookFlag);
+            }
+
+            internal static class Visual_SocialSignIn
+            {
+                internal const string ALL = nameof(ALL);
+                internal const string FACEBOOK_ONLY = nameof(FACEBOOK_ONLY);
+                internal const string TWITTER_ONLY = nameof(TWITTER_ONLY);
+                internal const string GOOGLE_ONLY = nameof(GOOGLE_ONLY);
+            }
+        }
+
+        /// <summary>Shows the window of a dialog view model (found by the naming convention) modally over the owner view.</summary>
+        private static class DialogManager
+        {
+            internal static bool? ShowDialog(Type viewModelType, object parameter, System.Windows.FrameworkElement owner)
+            {
+                var viewModel = (System.ComponentModel.INotifyPropertyChanged)Activator.CreateInstance(viewModelType);
+                var window = (System.Windows.Window)Activator.CreateInstance(new ElneRex.DialogLocators.DialogNamingConventionTypeLocator().Locate(viewModel));
+                window.DataContext = viewModel;
+                (viewModel as IParams)?.SetParam(parameter);
+                window.Owner = owner == null ? null : System.Windows.Window.GetWindow(owner);
+                return window.ShowDialog();
+            }
         }
     }
 }

@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using Core;
+using ElneRex.Helpers;
 using Fenberia.Data;
 using Fenberia.Data.Models;
 using Formula.Services.ThirdPartySignIn.Data;
@@ -228,6 +231,94 @@ namespace ElneRex.ViewModels
             // At run time the account types, regions and selections are not set here. They stay
             // null until RunSignInFlow or later code fills them.
             RunSignInFlow();
+        }
+
+        private string selectedGameTitle;
+
+        /// <summary>The page opened to create an account; when empty, the launcher's sign-up page is opened.</summary>
+        public string SelectedGameTitle
+        {
+            get { return selectedGameTitle; }
+            set { Set(() => SelectedGameTitle, ref selectedGameTitle, value); }
+        }
+
+        private LauncherServiceLocator Locator => (LauncherServiceLocator)GetService<ILauncherServiceProvider>();
+
+        /// <summary>
+        /// The run-time start: takes the launcher the start read, then loads the lists and builds
+        /// the commands (LoadingGameData).
+        /// </summary>
+        private async void RunSignInFlow()
+        {
+            Launcher = LauncherService.Instance.GetLauncherInfomation();
+            await LoadingGameData();
+        }
+
+        /// <summary>
+        /// Signs in: a third-party kind with the token (email) from its provider (section), any
+        /// other kind with the id (email, else the typed LoginName) and the password box's
+        /// password. The result goes on to HandleLoginValidationAsync.
+        /// </summary>
+        private async void LoginAsync(LoginType loginType, PasswordBox passwordBox, string email, string section)
+        {
+            IsBusy = true;
+            var result = loginType == LoginType.SocialNetwork
+                ? await Locator.LoginWithSocialMediaAsync(email, section)
+                : await Locator.LoginAsync(string.IsNullOrEmpty(email) ? LoginName : email, passwordBox?.Password);
+            if (passwordBox != null)
+            {
+                passwordBox.Password = string.Empty;
+            }
+            IsBusy = false;
+            await HandleLoginValidationAsync(result);
+        }
+
+        /// <summary>
+        /// A failed validation shows its message and gives false; any other goes on to SignIn
+        /// (the second step if one is asked for, then the main window).
+        /// </summary>
+        private async Task<bool> HandleLoginValidationAsync(ValidateResult validateResult)
+        {
+            if (validateResult != null && validateResult.Status == ValidateResultStatus.Failed)
+            {
+                OnValidateResult(validateResult);
+                return false;
+            }
+            return await SignIn(validateResult);
+        }
+
+        /// <summary>Shows a sign-in message at the top of the window.</summary>
+        private void ShowMessageAsync(string message, ValidateMessageType messageType)
+        {
+            ShowTopErrorMessage(message);
+        }
+
+        /// <summary>A second step was not completed: the half-made session is ended.</summary>
+        private async void CancelSignIn()
+        {
+            IsBusy = false;
+            await Locator.SignOutAsync();
+        }
+
+        /// <summary>Lets the user pick one of several remembered ids (SelectLoginIdDialog).</summary>
+        private void InitializeAsync()
+        {
+            DialogManager.ShowDialog(typeof(SelectLoginIdDialogViewModel), this, ViewHolder.CurrentView);
+        }
+
+        /// <summary>
+        /// Finishes a sign-in: remembers the id when asked to, keeps the chosen region and opens
+        /// the main window in place of this one.
+        /// </summary>
+        private void SignInAsync()
+        {
+            if (IsSaveUserId && !string.IsNullOrEmpty(LoginName))
+            {
+                AccountManager.AddAccount(SelectedAccountType?.Id, LoginName, SelectedPublishContinent);
+            }
+            LauncherService.SelectedPublishingContinent = SelectedPublishContinent;
+            App.NavigateView(ConstHelper.MAIN_VIEW_NAME);
+            CloseView();
         }
     }
 }

@@ -31,7 +31,7 @@ namespace ElneRex.Views
             }
             catch (Exception ex)
             {
-                Logger.Error(LogManager.GetCurrentClassLogger(), ex);
+                Logger.Instance.Error(ex);
             }
 
             InitializeComponent();
@@ -56,7 +56,7 @@ namespace ElneRex.Views
         private void SignInWindow_Loaded(object sender, RoutedEventArgs e)
         {
             Debug.WriteLine("SignInWindow_Loaded");
-            Logger.Info(LogManager.GetCurrentClassLogger(), "[Pin] SignInWindow_Loaded");
+            Logger.Instance.Info("[Pin] SignInWindow_Loaded");
 
             // This centres the window on the primary screen using ActualHeight and ActualWidth,
             // which are only valid once layout has run, so it is done in Loaded.
@@ -66,12 +66,12 @@ namespace ElneRex.Views
             // it is loaded.
             Messenger.Default.Register<string>(this, UpdateStatusMessage);
 
-            bool res = VisualStateManager.GoToElementState(contentGrid, ViewModel.CurrentState, false);
+            bool res = VisualStateManager.GoToElementState(contentGrid, ViewModel.SocialLoginVisualState, false);
         }
         
         private void SignInWindow_Activated(object sender, EventArgs e)
         {
-            Logger.Info(LogManager.GetCurrentClassLogger(), "[Pin] SignInWindow_Activated");
+            Logger.Instance.Info("[Pin] SignInWindow_Activated");
 
             SetActiveInputBox(true);
         }
