@@ -4,6 +4,7 @@ namespace ElneRex.Dialogs
     using System.Windows.Controls;
 
     using Fenberia.Data;
+    using GalaSoft.MvvmLight.Messaging;
 
     /// <summary>
     /// SelectLoginIdDialog.xaml에 대한 상호 작용 논리
@@ -39,6 +40,24 @@ namespace ElneRex.Dialogs
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
+        private void SelectLoginIdDialog_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            // The view model asks for the close through the messenger (Constants.CLOSING_WINDOW).
+            Messenger.Default.Register<string>(this, m => { if (m == ViewModels.Constants.CLOSING_WINDOW) this.Close(); });
+            this.Closed += (o, args) => Messenger.Default.Unregister<string>(this);
+            this.ViewModel?.LoadedCommand?.Execute(null);
+        }
+
+        private void IdsListView_OnPreviewMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            this.ViewModel?.PreviewMouseLeftDownCommand?.Execute(null);
+        }
+
+        private void IdsListView_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            this.ViewModel?.SelectionChangedCommand?.Execute(null);
+        }
+
         private void IdsListView_OnLostFocus(object sender, RoutedEventArgs e)
         {
             this.IdsListView?.UnselectAll();

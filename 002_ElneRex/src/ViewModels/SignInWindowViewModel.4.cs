@@ -1,6 +1,6 @@
 using Fenberia.Data;
 using Fenberia.Data.Models;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

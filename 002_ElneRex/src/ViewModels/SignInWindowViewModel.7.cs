@@ -64,8 +64,8 @@ namespace ElneRex.ViewModels
         private async Task<bool> HandleValidateResultAsync(ValidateResult validation)
         {
             // Registration is tried only for an unregistered account that comes with an email; the
-            // null-conditional covers a missing Detail.
-            if (validation.ErrorResult.ErrorCode == NPErrorCode.AccountNotFound
+            // null-conditionals cover a passed validation (no error) and a missing Detail.
+            if (validation.ErrorResult?.ErrorCode == NPErrorCode.AccountNotFound
                 && !string.IsNullOrEmpty(validation.ErrorResult.Detail?.Email))
             {
                 return await CheckSessionAsync(validation.ErrorResult.Detail.Email);

@@ -252,6 +252,8 @@ namespace ElneRex.ViewModels
         {
             Launcher = LauncherService.Instance.GetLauncherInfomation();
             await LoadingGameData();
+            // The commands are built after the view has bound them, so every binding is read again.
+            RaisePropertyChanged(string.Empty);
         }
 
         /// <summary>

@@ -65,6 +65,7 @@ namespace ElneRex.Views
             // Registration is undone in Unloaded, so string messages only reach this window while
             // it is loaded.
             Messenger.Default.Register<string>(this, UpdateStatusMessage);
+            ViewModel.LoadedCommand.Execute(null);
 
             bool res = VisualStateManager.GoToElementState(contentGrid, ViewModel.SocialLoginVisualState, false);
         }
@@ -137,6 +138,12 @@ namespace ElneRex.Views
         private void SignInWindow_OnUnloaded(object sender, RoutedEventArgs e)
         {
             Messenger.Default.Unregister<string>(this, UpdateStatusMessage);
+            ViewModel.UnloadedCommand.Execute(null);
+        }
+
+        private void UserPasswordBox_OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ViewModel.PasswordChangedCommand?.Execute(userPasswordBox.Password.Length > 0);
         }
 
         private void UserPasswordBox_OnKeyDown(object sender, KeyEventArgs e)
