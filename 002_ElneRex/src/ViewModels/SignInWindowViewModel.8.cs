@@ -48,7 +48,7 @@ namespace ElneRex.ViewModels
 
             // A missing result after the dialog closes means no verified result came back, so
             // sign-in is cancelled.
-            var verifiedResult = (window.DataContext as VerifyIpAuthCodeWindowViewModel)?.LoginResult;
+            var verifiedResult = window.LoginResult;
             if (verifiedResult == null)
             {
                 CancelSignIn();
