@@ -65,6 +65,7 @@ namespace ElneRex.ViewModels
             SelectedPublishContinent = PublishContinents.First();
             OpenSavedIdsCommand = new RelayCommand(InitializeAsync, CanNavigate);
             NavigateErrorUrlCommand = new RelayCommand(OnCloseRequested);
+            Account = Locator.LoginResult;
 
             // A null launcher returns early, leaving CreateAccountCommand, FindAccountCommand and
             // Title unset.
@@ -78,5 +79,8 @@ namespace ElneRex.ViewModels
             FindAccountCommand = new RelayCommand(OnLauncherUpdated);
             Title = (string)LocalizationManager.Strings.Text4;
         }
+
+        /// <summary>The sign-in the launcher's service layer holds (its last login result).</summary>
+        public Fenberia.Data.Models.NPData.LoginResult Account { get; set; }
     }
 }

@@ -49,8 +49,8 @@ namespace ElneRex.ViewModels
 
         protected bool CanExecuteSNSLoginCommand()
         {
-            // The bool is turned into 1 or 0 and compared with NormalGameUpdate, so the command is
-            // enabled only when the update state matches that value.
+            // The busy flag is turned into 1 or 0 and compared with ValueOff, so the command is
+            // enabled only while no sign-in runs.
             return (IsBusy ? 1 : 0) == ValueOff;
         }
 
@@ -67,6 +67,7 @@ namespace ElneRex.ViewModels
             // The handler is registered before the dialog opens so a result sent while it is open
             // is not lost.
             Messenger.Default.Register<ThirdPartySignInResultParam>(this, OnThirdPartySignInResult);
+            Fenberia.OCX.NProtectGameGuard.Restore();
             // This call blocks until the waiting window closes, and the provider's result arrives
             // through the handler during that time.
             DialogManager.ShowDialog(typeof(ThirdPartyAuthWaitingWindowViewModel), kind, ViewHolder.CurrentView);
