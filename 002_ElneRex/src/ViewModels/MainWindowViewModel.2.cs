@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using Fenberia.Data;
+using Fenberia.Controls.Infrastructure;
 using ElneRex.Models.MPlayer;
 using GameActivitySubscriber = ElneRex.Services.GameActivity.GameActivitySubscriber;
 
@@ -114,22 +115,22 @@ namespace ElneRex.ViewModels
         /// </summary>
         private StartGameResponseCodes ResolveStartGameResponse(Game selectedGame)
         {
-            if (selectedGame.Status.IsInstalled == false)
+            if (selectedGame.IsInstalled == false)
             {
-                return StartGameResponseCodes.NotInstalled;
+                return StartGameResponseCodes.NotInstalledGame;
             }
 
             // The updater state comes from SelectedGameGroup, not from selectedGame. When
             // SelectedGameGroup is null, updaterStatus is null, matches neither updating state and
             // so gives Ok.
-            var updaterStatus = SelectedGameGroup?.Game.Status.UpdaterStatus;
+            var updaterStatus = SelectedGameGroup?.Game.Updater?.Status;
 
-            if (updaterStatus == UpdaterStatus.CheckingGame || updaterStatus == UpdaterStatus.PatchingGame)
+            if (updaterStatus == UpdaterStatus.FileChecking || updaterStatus == UpdaterStatus.Updating)
             {
-                return StartGameResponseCodes.Updating;
+                return StartGameResponseCodes.GameStatusUpdate;
             }
 
-            return StartGameResponseCodes.Ok;
+            return StartGameResponseCodes.Success;
         }
 
         private void OnWatchedPropertyChanged(object _, PropertyChangedEventArgs e)
@@ -177,8 +178,8 @@ namespace ElneRex.ViewModels
             GoForwardCommand = new RelayCommand(GoForward, CanGoForward);
             GameSelectionChangedCommand = new RelayCommand(RefreshGameSelectionState);
             BuffToonCommand = new RelayCommand(RefreshBuffToonState);
-            RefreshRequestedCommand = new AsyncRelayCommand(OnRefreshRequestedAsync);
-            GameGroupChangedCommand = new AsyncRelayCommand<GameGroup>(OnGameGroupChangedAsync);
+            RefreshRequestedCommand = new AsyncRelayCommand(OnRefreshRequested);
+            GameGroupChangedCommand = new AsyncRelayCommand<GameGroup>(SelectGameGroup);
 
             gameActivitySubscriber = new GameActivitySubscriber()
                 .Subscribe();

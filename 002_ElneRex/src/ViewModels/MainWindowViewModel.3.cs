@@ -37,53 +37,53 @@ namespace ElneRex.ViewModels
                 return false;
             }
 
-            outsideOffset.Left = clientRect.Left + clientControl.ActualWidth;
+            outsideOffset.HorizontalOffset = clientRect.Left + clientControl.ActualWidth;
             // Top is the window height minus y minus x, so the x argument shifts the result
             // vertically, not horizontally. With ActualHeight 1080, y 40 and x 10, Top is 1030.
             // Left ignores both arguments and is the client area's left edge plus its width.
-            outsideOffset.Top = (mainWindow.ActualHeight - y) - x;
+            outsideOffset.VerticalOffset = (mainWindow.ActualHeight - y) - x;
             return true;
         }
 
         private bool CanGoBack()
         {
-            return NavigationBrowser == null ? false : NavigationBrowser.CanGoBack;
+            return WebBrowser == null ? false : WebBrowser.CanGoBack;
         }
 
         private bool CanGoForward()
         {
-            return NavigationBrowser == null ? false : NavigationBrowser.CanGoForward;
+            return WebBrowser == null ? false : WebBrowser.CanGoForward;
         }
 
         private void GoForward()
         {
-            if (NavigationBrowser == null)
+            if (WebBrowser == null)
             {
                 return;
             }
 
-            if (NavigationBrowser.CanGoForward)
+            if (WebBrowser.CanGoForward)
             {
-                NavigationBrowser.GoForward();
+                WebBrowser.GoForward();
             }
         }
 
         private void GoBack()
         {
-            if (NavigationBrowser == null)
+            if (WebBrowser == null)
             {
                 return;
             }
 
-            if (NavigationBrowser.CanGoBack)
+            if (WebBrowser.CanGoBack)
             {
-                NavigationBrowser.GoBack();
+                WebBrowser.GoBack();
             }
         }
 
         private void RefreshBrowser()
         {
-            NavigationWebBrowser browser = NavigationBrowser;
+            NavigationWebBrowser browser = WebBrowser;
             if (browser == null)
             {
                 return;
@@ -119,7 +119,7 @@ namespace ElneRex.ViewModels
                 string empty = string.Empty;
                 if (string.IsNullOrEmpty(ServerInfo.FlightServer))
                 {
-                    Logger.Error(this, "The flight server is null or empty.");
+                    Logger.Instance.Error("The flight server is null or empty.");
                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                 }
@@ -137,11 +137,11 @@ namespace ElneRex.ViewModels
                     DataManager.Instance.RemoveUpdatedData();
                     DataManager.Instance.UpdateLastLauncherUpgradeWhenLauncherStart();
                     GameCommon game = DataManager.Instance.GetCurrentGameDataFromCultureInfo();
-                    Logger.Info(this, "Retrieved GameData for GameCode: " + game.GameCode);
+                    Logger.Instance.Info("Retrieved GameData for GameCode: " + game.GameCode);
                     if (game.IsValidGameExePath())
                     {
                         LauncherPath = game.GameInstallFullPath;
-                        Logger.Info(this, "Using existing game path: " + LauncherPath);
+                        Logger.Instance.Info("Using existing game path: " + LauncherPath);
                         bool skipDownload = true;
                         // A game that IsSupportedGoogleDriveGame always goes through the directory
                         // check and the update path, even when its exe path is already valid.
@@ -163,7 +163,7 @@ namespace ElneRex.ViewModels
                             // directory check. That value, not the one set above, decides the
                             // empty-path branch below.
                             LauncherPath = (await game.CheckGameDirectory(ServerInfo.FlightServer, DataManager.Instance.CultureInfo)).GameInstallFullPath;
-                            Logger.Info(this, "LauncherPath after CheckGameDirectory: " + LauncherPath);
+                            Logger.Instance.Info("LauncherPath after CheckGameDirectory: " + LauncherPath);
                             bool hasUpdates = false;
                             GameUpdater cysaNo = null;
                             // Game code 38 skips creating a GameUpdater and is treated as having
@@ -172,7 +172,7 @@ namespace ElneRex.ViewModels
                             if (game.GameCode == 38)
                             {
                                 hasUpdates = true;
-                                Logger.Info(this, "Sc5g is detected!");
+                                Logger.Instance.Info("Sc5g is detected!");
                             }
                             else
                             {
@@ -183,7 +183,7 @@ namespace ElneRex.ViewModels
                                 {
                                     cysaNo = new GameUpdater(game, ServerInfo.FlightServer);
                                     await cysaNo.CheckForUpdates();
-                                    Logger.Info(this, "hasUpdates: " + cysaNo.HasUpdates);
+                                    Logger.Instance.Info("hasUpdates: " + cysaNo.HasUpdates);
                                     hasUpdates = cysaNo.HasUpdates;
                                     if (hasUpdates)
                                     {
@@ -211,9 +211,9 @@ namespace ElneRex.ViewModels
                                 }
                                 catch (Exception error)
                                 {
-                                    Logger.Error(this, error.Message);
-                                    Logger.Debug(this, error.StackTrace);
-                                    Logger.Debug(this, error.Source);
+                                    Logger.Instance.Error(error.Message);
+                                    Logger.Instance.Debug(error.StackTrace);
+                                    Logger.Instance.Debug(error.Source);
                                     RetryCctv();
                                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                                     cysaNo = null;
@@ -226,10 +226,10 @@ namespace ElneRex.ViewModels
                             // check. Any other game stops here.
                             if (string.IsNullOrEmpty(LauncherPath))
                             {
-                                Logger.Error(this, "LauncherPath is null or empty");
+                                Logger.Instance.Error("LauncherPath is null or empty");
                                 if (game.GameCode == 36)
                                 {
-                                    Logger.Info(this, "This is Neptunia X Senran Kagura, skipping game path validation for now");
+                                    Logger.Instance.Info("This is Neptunia X Senran Kagura, skipping game path validation for now");
                                     StartGame(isUseNcStarter);
                                 }
                                 else
@@ -245,7 +245,7 @@ namespace ElneRex.ViewModels
                             {
                                 // A valid path is not enough to start. The member auth check and
                                 // the minimum-version check must both pass first.
-                                Logger.Info(this, "LauncherPath is valid - IsValidGameExePath(): " + game.IsValidGameExePath());
+                                Logger.Instance.Info("LauncherPath is valid - IsValidGameExePath(): " + game.IsValidGameExePath());
                                 bool authResult = await Authorization.CheckMemberAuth();
                                 if (!authResult)
                                 {
@@ -308,7 +308,7 @@ namespace ElneRex.ViewModels
                                     return;
                                 }
 
-                                Logger.Info(this, "About to call StartGame(isUseNcStarter)");
+                                Logger.Instance.Info("About to call StartGame(isUseNcStarter)");
                                 StartGame(isUseNcStarter);
                                 cysaNo = null;
                                 game = null;
@@ -316,7 +316,7 @@ namespace ElneRex.ViewModels
                             }
                             else
                             {
-                                Logger.Error(this, "LauncherPath is invalid - IsValidGameExePath() returned false");
+                                Logger.Instance.Error("LauncherPath is invalid - IsValidGameExePath() returned false");
                                 Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                                 Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                                 cysaNo = null;
@@ -329,9 +329,9 @@ namespace ElneRex.ViewModels
                     {
                         // The failure animation is requested twice on this path, and the same
                         // popup is shown as on the other invalid-path branch.
-                        Logger.Error(this, string.Format("The main game folder is null or invalid. Game code : {0}", game.GameCode));
+                        Logger.Instance.Error(string.Format("The main game folder is null or invalid. Game code : {0}", game.GameCode));
                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
-                        Logger.Error(this, "LauncherPath is invalid - IsValidGameExePath() returned false");
+                        Logger.Instance.Error("LauncherPath is invalid - IsValidGameExePath() returned false");
                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                         game = null;
@@ -341,7 +341,7 @@ namespace ElneRex.ViewModels
             }
             catch (Exception error2)
             {
-                Logger.Error(this, error2.Message.ToString());
+                Logger.Instance.Error(error2.Message.ToString());
                 DispatcherHelper.RunAsync(delegate()
                 {
                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
@@ -380,7 +380,7 @@ namespace ElneRex.ViewModels
                 }
 
                 Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowAdbeeLogo", false, true);
-                Logger.Info(this, "Timer NP Ticket Start.");
+                Logger.Instance.Info("Timer NP Ticket Start.");
                 this.npTicketTimer.Start();
                 if (Reflection.ReflectionUtils.DoCallMethodSafe<bool>(this, "IsAutoStartAfterProductInit", false, false))
                 {
@@ -422,7 +422,7 @@ namespace ElneRex.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.Error(this, ex.Message);
+                Logger.Instance.Error(ex.Message);
             }
         }
     }

@@ -22,11 +22,14 @@ namespace ElneRex.ViewModels
             // throws during construction before any handler is attached.
             trayIcon = new NotifyIcon
             {
-                ContextMenu = new ContextMenu(new[]
+                ContextMenuStrip = new ContextMenuStrip
                 {
-                    new System.Windows.Forms.MenuItem("show", OnExitMenuClick),
-                    new System.Windows.Forms.MenuItem("hide", OnAutoStartClick)
-                }),
+                    Items =
+                    {
+                        new ToolStripMenuItem("show", null, OnExitMenuClick),
+                        new ToolStripMenuItem("hide", null, OnAutoStartClick)
+                    }
+                },
                 Icon = new Icon(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Resources\nabi_favicon.ico")),
                 Visible = true,
                 Text = "My Application"

@@ -7,6 +7,8 @@ namespace ElneRex.ViewModels
 	using ElneRex.Helpers;
 	using System.Linq;
 	using System.Windows;
+	using ElneRex.Controls;
+	using ElneRex.Settings;
 
 	public partial class MainWindowViewModel : LauncherViewModelBase
 	{
@@ -21,19 +23,19 @@ namespace ElneRex.ViewModels
 			// Handlers are matched by menu position, so the exit item must stay at index 0 and
 			// auto-start at index 1.
 			using (var menuList = trayIcon
-				.ContextMenu.MenuItems
-				.Cast<System.Windows.Forms.MenuItem>()
+				.ContextMenuStrip.Items
+				.Cast<System.Windows.Forms.ToolStripMenuItem>()
 				.GetEnumerator())
 			{
 				while (menuList.MoveNext())
 				{
 					var item = menuList.Current;
-					if (item.Index == 0)
+					if (trayIcon.ContextMenuStrip.Items.IndexOf(item) == 0)
 					{
 						item.Click -= OnExitMenuClick;
 					}
 
-					if (item.Index == 1)
+					if (trayIcon.ContextMenuStrip.Items.IndexOf(item) == 1)
 					{
 						item.Click -= OnAutoStartClick;
 					}
@@ -56,16 +58,16 @@ namespace ElneRex.ViewModels
 			}
 
 			// Games that report server status get no update prompt or automatic update here.
-			if (IsEnabledSendServerStatus(e.ShortGameCode))
+			if (IsEnabledSendServerStatus(e.GetCode()))
 			{
 				return;
 			}
 
-			if (sender is IGameUpdater game && game.IsUpdateAvailable)
+			if (sender is IGameUpdater game && game.Status == UpdaterStatus.UpdateNeeded)
 			{
-				if (IsEnabledUpdateAutomatic(e))
+				if (AppSettings.AutoUpdate != 0)
 				{
-					UpdateLauncherForGame(e.ShortGameCode);
+					game.UpdateGameAsync();
 					return;
 				}
 
@@ -101,14 +103,14 @@ namespace ElneRex.ViewModels
 
 		private void UpdateMargin(string strTargetUrl)
 		{
-			var firstMenu = Menus.FirstOrDefault(IsMenuItemEnabled);
+			var firstMenu = GameMenuItems?.FirstOrDefault(IsMenuItemEnabled);
 			// The home margin is used when no menu is enabled or the target is the first enabled
 			// menu's page. Any other URL gets the sub-page margin.
-			var deffaultWebMargin = firstMenu != null && firstMenu.ControlUrl != strTargetUrl
+			var deffaultWebMargin = firstMenu != null && firstMenu.Url != strTargetUrl
 				? MarginForSubPage
 				: MarginForHome;
 
-			WebMargin = deffaultWebMargin;
+			BrowserMargin = deffaultWebMargin;
 		}
 
 		private void OnFrameLoadEnd(object sender, FrameLoadEndEventArgs e)
@@ -133,8 +135,8 @@ namespace ElneRex.ViewModels
 					return;
 				}
 
-				LogHelper.Instance.Write(string.Format(EmbeddedStrings.ReadString(11377), e.Url, e.HttpStatusCode));
-				ErrorMessage = string.Format(EmbeddedStrings.ReadString(11440), e.HttpStatusCode);
+				LogService.WriteLog(string.Format(EmbeddedStrings.ReadString(11377), e.Url, e.HttpStatusCode));
+				BrowserLoadErrorTooltipText = string.Format(EmbeddedStrings.ReadString(11440), e.HttpStatusCode);
 
 				if (e.HttpStatusCode == ResourceReader.ReadInt32(3220) || e.HttpStatusCode == ResourceReader.ReadInt32(3224))
 				{
@@ -143,20 +145,20 @@ namespace ElneRex.ViewModels
 						return;
 					}
 
-					IsErrorPage = ResourceReader.ReadInt32(3228) != 0;
+					ShowErrorRefreshButton = ResourceReader.ReadInt32(3228) != 0;
 					backgroundImageSource = e.Url;
 				}
 				else
 				{
-					IsErrorPage = ResourceReader.ReadInt32(3232) != 0;
+					ShowErrorRefreshButton = ResourceReader.ReadInt32(3232) != 0;
 				}
 
-				IsErrorVisible = ResourceReader.ReadInt32(3236) != 0;
+				ShowErrorText = ResourceReader.ReadInt32(3236) != 0;
 				IsLoading = ResourceReader.ReadInt32(3240) != 0;
 				return;
 			}
 
-			LogHelper.Instance.Write(string.Format(EmbeddedStrings.ReadString(11481), e.Url, e.HttpStatusCode));
+			LogService.WriteLog(string.Format(EmbeddedStrings.ReadString(11481), e.Url, e.HttpStatusCode));
 		}
 
 		private void ApplyFrameUrl(FrameLoadEndEventArgs e)
@@ -166,28 +168,27 @@ namespace ElneRex.ViewModels
 				return;
 			}
 
-			var navigationUrl = Browser.FindNavigationUrl(e.Url);
+			var navigationUrl = WebBrowser.GetNavigationUrl(e.Url);
 			if (navigationUrl != null)
 			{
 				navigationUrl.IsLoaded = ResourceReader.ReadInt32(3244) != 0;
 			}
 
-			Browser.UpdateNavigationState();
+			WebBrowser.UpdateNavigationState();
 		}
 
 		private void InitializeViewState()
 		{
-			Menus = MenuSource.Items.ToMenuCollection();
+			GameMenuItems = SelectedGameGroup.Game.MenuItems.ToList();
 
 			// This reads the flag's earlier value, because it is reassigned at the end of this
 			// method.
 			if (hasSubMenu)
 			{
-				SelectedMenu = Menus.FirstOrDefault();
+				SelectedGameMenuItem = GameMenuItems.FirstOrDefault();
 			}
 
-			MenuSource.Select(MenuSource.Items);
-			HasMultipleMenus = Menus.Count > ResourceReader.ReadInt32(3256);
+			HasMultipleMenus = GameMenuItems.Count > ResourceReader.ReadInt32(3256);
 			hasSubMenu = ResourceReader.ReadInt32(3260) != 0;
 		}
 
@@ -198,10 +199,42 @@ namespace ElneRex.ViewModels
 			// The tray icon is removed before the browser is disposed; a missing icon is allowed.
 			DetachTrayMenu();
 
-			if (Browser != null)
+			if (WebBrowser != null)
 			{
-				Browser.Dispose();
+				WebBrowser.Dispose();
 			}
+		}
+
+		private bool isLoading;
+		public bool IsLoading
+		{
+			get => isLoading;
+			set => Set(() => IsLoading, ref isLoading, value);
+		}
+
+		private bool hasMultipleMenus;
+		public bool HasMultipleMenus
+		{
+			get => hasMultipleMenus;
+			set => Set(() => HasMultipleMenus, ref hasMultipleMenus, value);
+		}
+
+		/// <summary>Games whose update state the server reports (web updating) are not prompted here.</summary>
+		private bool IsEnabledSendServerStatus(string gameCode)
+		{
+			return GameGroups?.SelectMany(g => g.Games).Any(g => g.GetCode() == gameCode && g.WebUpdating) == true;
+		}
+
+		/// <summary>A menu the browser shows inside the launcher (not opened outside).</summary>
+		private static bool IsMenuItemEnabled(MenuItem item)
+		{
+			return !item.IsMenuExternal;
+		}
+
+		/// <summary>An error on a blank page (nothing was asked for) is not shown.</summary>
+		private static bool IsIgnorableLoadError(int httpStatusCode, string url)
+		{
+			return NavigationWebBrowser.IsEmptyOrBlank(url);
 		}
 	}
 }

@@ -89,7 +89,7 @@ namespace ElneRex.ViewModels
 
                 // Subscribing happens before the field is assigned, so every game in every group
                 // is already registered when bindings react to the GameGroups change. If
-                // SubscribeGame throws, the previous list stays in place.
+                // AddSubjects throws, the previous list stays in place.
                 UpdateGameActivity(value);
 
                 Set(() => GameGroups, ref gameGroups, value);
@@ -105,11 +105,11 @@ namespace ElneRex.ViewModels
 
         /// <summary>
         /// Flattens every group into one sequence of games, so a game listed in two groups is
-        /// passed to SubscribeGame twice.
+        /// passed to AddSubjects twice.
         /// </summary>
         private void UpdateGameActivity(IEnumerable<GameGroup> source)
         {
-            gameActivitySubscriber.SubscribeGame(source.SelectMany(sm => sm.Games));
+            gameActivitySubscriber.AddSubjects(source.SelectMany(sm => sm.Games));
         }
 
         private GameGroup selectedGameGroup;
@@ -272,19 +272,19 @@ namespace ElneRex.ViewModels
             // The designer gets one sample group holding two games, and nothing is subscribed. At
             // runtime no groups are set here, so GameGroups and SelectedGameGroup stay null until
             // assigned.
-            if (IsDesignMode)
+            if (IsInDesignMode)
             {
                 var gameGroups = new List<Game>();
                 gameGroups.Add(new Game()
                 {
-                    DisplayName = "Game1",
+                    GameName = "Game1",
                     Icon = string.Empty,
                     IconHigh = string.Empty,
                     Link = @"http://www.naver.com"
                 });
                 gameGroups.Add(new Game()
                 {
-                    DisplayName = "Game 2",
+                    GameName = "Game 2",
                     Icon = string.Empty,
                     IconHigh = string.Empty,
                     Link = @"http://www.naver.com"

@@ -1,0 +1,16 @@
+namespace Fenberia.Data
+{
+    /// <summary>
+    /// What the main window shows of a game: its icons and the page it links to.
+    /// </summary>
+    public partial class Game
+    {
+        public string Icon { get; set; }
+
+        /// <summary>The icon for high-resolution screens.</summary>
+        public string IconHigh { get; set; }
+
+        /// <summary>The page the game's card opens.</summary>
+        public string Link { get; set; }
+    }
+}
