@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Fenberia.Data
 {
     /// <summary>
@@ -12,5 +14,11 @@ namespace Fenberia.Data
 
         /// <summary>The page the game's card opens.</summary>
         public string Link { get; set; }
+
+        /// <summary>The game's menu: the web pages the launcher shows for it.</summary>
+        public IList<MenuItem> MenuItems { get; set; } = new List<MenuItem>();
+
+        /// <summary>Files and folders to delete from the install folder.</summary>
+        public IList<Models.Games.Game.DeleteFileInfo> DeleteFileInfo { get; set; }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Fenberia.Data;
@@ -28,41 +29,41 @@ namespace ElneRex.ViewModels
         {
             ResetState();
             _SetProperty("IsTextLarge", Properties.Settings.Default.TextLargeMode != 0);
-            this.Register<CommonData>(this, OnCommonDataReceived);
-            this.Register<string>(this, OnStringMessageReceived);
-            this.Register<OpenSecondaryDashboardMessage>(this, OnOpenSecondaryDashboard);
-            this.Register<StartGame>(this, OnStartGameMessage);
+            MessengerInstance.Register<CommonData>(this, HandleCommonData);
+            MessengerInstance.Register<string>(this, FilterAndStartGame);
+            MessengerInstance.Register<OpenSecondaryDashboardMessage>(this, OnOpenSecondaryDashboard);
+            MessengerInstance.Register<StartGame>(this, OnStartGameMessage);
             // Initialisation runs on a thread-pool task and this method blocks the UI thread for
             // up to 10 seconds; a timeout throws instead of continuing with a half-initialised
             // view model.
-            if (!Task.Run(NavigateAsync).Wait(TimeSpan.FromSeconds(10))) throw new InvalidOperationException("The default runtime is out of order.");
+            if (!Task.Run(() => NavigateAsync()).Wait(TimeSpan.FromSeconds(10))) throw new InvalidOperationException("The default runtime is out of order.");
             // Each command is published as a name/command pair; receivers match on the key string,
             // so renaming a key breaks the binding on the receiving side.
-            this.Send(new KeyValuePair<string, ICommand>("OpenTermsOfServicePopup", new RelayCommand(() => RefreshAsync())));
-            this.Send(new KeyValuePair<string, ICommand>("ManualSoundCommand", new RelayCommand(GetRefreshAction(), CanUpdate)));
-            this.Send(new KeyValuePair<string, ICommand>("ManualSoundStopCommand", new RelayCommand(GetRetryAction(), IsWindowMaximized)));
-            this.Send(new KeyValuePair<string, ICommand>("SimpleRegisterCommand", new RelayCommand(InitializeAsync2, CanExecuteCommand)));
-            this.Send(new KeyValuePair<string, ICommand>("HelpMenuCommand", new RelayCommand(GetRefreshAction(), CanExecuteCommand)));
-            this.Send(new KeyValuePair<string, ICommand>("SecondaryDashboardCommand", new RelayCommand(GetRetryAction(), CanExecuteCommand)));
-            this.Send(new KeyValuePair<string, ICommand>("RebootSoundCommand", new RelayCommand(GetRefreshAction(), CanExecuteCommand)));
-            this.Send(new KeyValuePair<string, ICommand>("OpenHelpCenterCommand", new RelayCommand(GetRetryAction())));
+            MessengerInstance.Send(new KeyValuePair<string, ICommand>("OpenTermsOfServicePopup", new RelayCommand(() => RefreshAsync())));
+            MessengerInstance.Send(new KeyValuePair<string, ICommand>("ManualSoundCommand", new RelayCommand(GetRefreshAction(), CanUpdate)));
+            MessengerInstance.Send(new KeyValuePair<string, ICommand>("ManualSoundStopCommand", new RelayCommand(GetRetryAction(), IsWindowMaximized)));
+            MessengerInstance.Send(new KeyValuePair<string, ICommand>("SimpleRegisterCommand", new RelayCommand(InitializeAsync2, CanExecuteCommand)));
+            MessengerInstance.Send(new KeyValuePair<string, ICommand>("HelpMenuCommand", new RelayCommand(GetRefreshAction(), CanExecuteCommand)));
+            MessengerInstance.Send(new KeyValuePair<string, ICommand>("SecondaryDashboardCommand", new RelayCommand(GetRetryAction(), CanExecuteCommand)));
+            MessengerInstance.Send(new KeyValuePair<string, ICommand>("RebootSoundCommand", new RelayCommand(GetRefreshAction(), CanExecuteCommand)));
+            MessengerInstance.Send(new KeyValuePair<string, ICommand>("OpenHelpCenterCommand", new RelayCommand(GetRetryAction())));
             // The play command can execute only while downloadState is 0, so it is disabled during
             // a download.
-            this.Send(new KeyValuePair<string, ICommand>("ShowDirectChannelCommand", new RelayCommand(OnPlayRequested, IsIdle)));
-            this.Send(new KeyValuePair<string, ICommand>("CancelCommand", new RelayCommand(GetCancelAction(), CanExecuteCommand)));
-            this.Send(new KeyValuePair<string, ICommand>("ForceCancelCommand", new RelayCommand(GetCancelAction())));
+            MessengerInstance.Send(new KeyValuePair<string, ICommand>("ShowDirectChannelCommand", new RelayCommand(OnPlayRequested, IsIdle)));
+            MessengerInstance.Send(new KeyValuePair<string, ICommand>("CancelCommand", new RelayCommand(GetCancelAction(), CanExecuteCommand)));
+            MessengerInstance.Send(new KeyValuePair<string, ICommand>("ForceCancelCommand", new RelayCommand(GetCancelAction())));
             // The extra load step runs only when a debugger is attached.
-            if (CommonTools.IsDebuggerAttached()) OnLoadedAsync();
+            if (System.Diagnostics.Debugger.IsAttached) WaitForReadyAsync();
             // These three tasks are started without being awaited, so OnLoaded returns before they
             // finish and their exceptions are not observed here.
-            InitializeAsync();
+            SetupAppAsync();
             RefreshGameListAsync();
             StartBackgroundWorkAsync();
         }
 
         private Task StartBackgroundWorkAsync()
         {
-            return Task.Run(InitializeAsync3);
+            return Task.Run(LogAppStartCompleted);
         }
 
         private string GetInstallPath()
@@ -90,12 +91,12 @@ namespace ElneRex.ViewModels
 
         private Task RefreshGameListAsync()
         {
-            return Task.Run(RefreshAsync2);
+            return Task.Run(SetGameUpdateStatusAsync);
         }
 
         private void OnStartGameMessage(StartGame message)
         {
-            HandleStartGameAsync(message.AppId);
+            OnStartGame(GameGroups.SelectMany(g => g.Games).FirstOrDefault(g => g.AppId == message.AppId));
         }
 
         private void OnOpenSecondaryDashboard(OpenSecondaryDashboardMessage msg)
@@ -108,6 +109,23 @@ namespace ElneRex.ViewModels
         private bool IsIdle()
         {
             return downloadState == 0;
+        }
+
+        /// <summary>Sets the property of this name, where this view model has one.</summary>
+        private void _SetProperty(string propertyName, object value)
+        {
+            GetType().GetProperty(propertyName)?.SetValue(this, value);
+        }
+
+        /// <summary>Game updates may start while no game work is running.</summary>
+        private bool CanUpdate()
+        {
+            return !Helpers.GameWorkManager.Instance.IsWorking;
+        }
+
+        private bool CanExecuteCommand()
+        {
+            return !IsBusy;
         }
     }
 }

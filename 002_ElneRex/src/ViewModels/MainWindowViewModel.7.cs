@@ -32,7 +32,7 @@ namespace ElneRex.ViewModels
         private Task<bool> VerifySecondaryAuthAsync(string message)
         {
             // The second argument is always 0 here.
-            return this.GetService<SecondaryAuthController>().ShowLoginPage(message, 0);
+            return this.GetService<SecondaryAuthController>().AuthenticateAsync(message, 0);
         }
 
         /// <summary>
@@ -42,9 +42,9 @@ namespace ElneRex.ViewModels
         {
             var eventName = "EXIT";
             var args = new KeyValuePair<string, string>[1];
-            args[0] = new KeyValuePair<string, string>("gameCode", game.GameCode);
+            args[0] = new KeyValuePair<string, string>("gameCode", game.GameId);
 
-            LauncherLogger.LogInformation(eventName, args);
+            LogService.WriteLine("{0} {1}", eventName, string.Join(",", args));
         }
 
         /// <summary>
@@ -56,23 +56,23 @@ namespace ElneRex.ViewModels
             if (game == null)
                 return false;
 
-            if (string.IsNullOrEmpty(game.InstallDir))
+            if (string.IsNullOrEmpty(game.InstallPath))
                 return false;
 
             var files = new Dictionary<string, string>();
-            var mapPath = Path.Combine(game.InstallDir, string.Concat("update_", game.GameCode, ".map"));
+            var mapPath = Path.Combine(game.InstallPath, string.Concat("update_", game.GameId, ".map"));
             if (!File.Exists(mapPath))
                 return false;
 
             var fileInfoMap = new FileInfoMap();
-            fileInfoMap.Load(mapPath);
+            fileInfoMap.ParseInfoMap(mapPath);
 
-            foreach (var pair in fileInfoMap.Files.FindAll(IsUpdateFileMatch))
+            foreach (var pair in fileInfoMap.GetList().FindAll(IsUpdateFileMatch))
             {
-                var filePath = string.Concat(game.InstallDir, "\\", pair.Value.Name);
+                var filePath = string.Concat(game.InstallPath, "\\", pair.Value.FileName);
                 // Duplicate map entries for the same path keep the first hash seen.
                 if (!files.ContainsKey(filePath))
-                    files.Add(filePath, pair.Value.Hash);
+                    files.Add(filePath, pair.Value.FileHash);
             }
 
             foreach (var file in files)
@@ -88,7 +88,7 @@ namespace ElneRex.ViewModels
         }
 
         /// <summary>
-        /// Deletes the files and folders listed in DeleteFileInfo under InstallDir. Errors are
+        /// Deletes the files and folders listed in DeleteFileInfo under InstallPath. Errors are
         /// logged and never leave this method; with throwable true the whole list is tried once
         /// more.
         /// </summary>
@@ -106,13 +106,13 @@ namespace ElneRex.ViewModels
                         var fileInfoType = item.DeleteInfoType;
                         if (fileInfoType == Fenberia.Data.Models.Games.Game.DeleteInfoType.File)
                         {
-                            var filePath = Path.Combine(game.InstallDir, item.DeleteInfoName);
-                            // Entries whose combined path resolves outside InstallDir, through
+                            var filePath = Path.Combine(game.InstallPath, item.DeleteInfoName);
+                            // Entries whose combined path resolves outside InstallPath, through
                             // ".." or an absolute name, are logged and skipped rather than
                             // deleted.
-                            if (!IsInsideDirectory(game.InstallDir, filePath))
+                            if (!IsInsideDirectory(game.InstallPath, filePath))
                             {
-                                LauncherLogger.Instance.Logger.Error(string.Concat("Skipped delete entry outside install dir: ", item.DeleteInfoName));
+                                AldeNo.Logger.Instance.Error(string.Concat("Skipped delete entry outside install dir: ", item.DeleteInfoName));
                                 continue;
                             }
 
@@ -126,10 +126,10 @@ namespace ElneRex.ViewModels
                         }
                         else if (fileInfoType == Fenberia.Data.Models.Games.Game.DeleteInfoType.Directory)
                         {
-                            var directoryPath = Path.Combine(game.InstallDir, item.DeleteInfoName);
-                            if (!IsInsideDirectory(game.InstallDir, directoryPath))
+                            var directoryPath = Path.Combine(game.InstallPath, item.DeleteInfoName);
+                            if (!IsInsideDirectory(game.InstallPath, directoryPath))
                             {
-                                LauncherLogger.Instance.Logger.Error(string.Concat("Skipped delete entry outside install dir: ", item.DeleteInfoName));
+                                AldeNo.Logger.Instance.Error(string.Concat("Skipped delete entry outside install dir: ", item.DeleteInfoName));
                                 continue;
                             }
 
@@ -148,13 +148,13 @@ namespace ElneRex.ViewModels
 
                             Directory.Delete(directoryPath, true);
                         }
-                        else { LauncherLogger.Instance.Logger.Error("will not come here"); }
+                        else { AldeNo.Logger.Instance.Error("will not come here"); }
                     }
                 }
             }
             catch (Exception ex)
             {
-                LauncherLogger.Instance.Logger.Error(ex);
+                AldeNo.Logger.Instance.Error(ex);
 
                 if (throwable)
                 {
@@ -174,6 +174,26 @@ namespace ElneRex.ViewModels
                 .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
             var fullPath = Path.GetFullPath(path);
             return fullPath.StartsWith(root, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>Files the map gives a hash for are checked.</summary>
+        private static bool IsUpdateFileMatch(KeyValuePair<string, Fenberia.Data.Models.Update.FileInfo> pair)
+        {
+            return !string.IsNullOrEmpty(pair.Value?.FileHash);
+        }
+
+        /// <summary>A file is unchanged when it exists and its SHA-1 is the hash the map gives.</summary>
+        private static bool IsFileUnchanged(KeyValuePair<string, string> file)
+        {
+            if (!File.Exists(file.Key))
+                return false;
+
+            using (var sha1 = System.Security.Cryptography.SHA1.Create())
+            using (var stream = File.OpenRead(file.Key))
+            {
+                var hash = BitConverter.ToString(sha1.ComputeHash(stream)).Replace("-", string.Empty);
+                return string.Equals(hash, file.Value, StringComparison.OrdinalIgnoreCase);
+            }
         }
 
         private Action GetRefreshAction()

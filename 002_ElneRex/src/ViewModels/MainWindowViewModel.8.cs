@@ -69,14 +69,14 @@ namespace ElneRex.ViewModels
             // This removes every string message registration held by this instance, while the
             // CommonData line below removes only its one handler.
             this.MessengerInstance.Unregister<string>(this);
-            this.MessengerInstance.Unregister<CommonData>(this, this.OnCommonDataReceived);
+            this.MessengerInstance.Unregister<CommonData>(this, this.HandleCommonData);
             foreach (GameGroup gameGroup in this.GameGroups)
             {
                 foreach (Game game in gameGroup.Games)
                 {
                     // Removing a handler that was never attached has no effect on a C# event, so
                     // games whose handler was never added are harmless here.
-                    game.Updater.OnErrorOccurred -= this.OnErrorReported;
+                    game.Updater.ErrorDataEvent -= this.OnErrorReported;
                 }
             }
 
@@ -154,25 +154,25 @@ namespace ElneRex.ViewModels
 
         private void SetWindowStateFromSettings()
         {
-            this.WindowState = WindowState.Normal;
+            this.MainWindowState = WindowState.Normal;
         }
 
         private void ToggleWindowState()
         {
             // Any state other than Maximized, including Minimized, switches to Maximized.
-            this.WindowState = this.WindowState != WindowState.Maximized ? WindowState.Maximized : WindowState.Normal;
+            this.MainWindowState = this.MainWindowState != WindowState.Maximized ? WindowState.Maximized : WindowState.Normal;
         }
 
         private void SelectFirstMenuItem()
         {
             // The selection only changes when a game is selected and the menu has entries;
             // otherwise the current menu item is kept.
-            if (this.SelectedGame == null || this.MenuItems == null || this.MenuItems.Count == 0)
+            if (this.SelectedGame == null || this.GameMenuItems == null || this.GameMenuItems.Count == 0)
             {
                 return;
             }
 
-            this.SelectedMenuItem = this.MenuItems.FirstOrDefault();
+            this.SelectedGameMenuItem = this.GameMenuItems.FirstOrDefault();
         }
 
         private void RefreshGameSelectionState()
@@ -205,6 +205,40 @@ namespace ElneRex.ViewModels
         private void UpdateAllowBuffToon()
         {
             this.AllowBuffToon = true;
+        }
+
+        public Game SelectedGame => this.SelectedGameGroup?.SelectedGame;
+
+        /// <summary>Another game can be chosen while the launcher has more than one game.</summary>
+        private bool IsGameSelectable => this.GameGroups?.Sum(g => g.Games.Count) > 1;
+
+        /// <summary>The third-party webtoon program is installed.</summary>
+        private bool IsBuffToonAvailable => new ThirdPartyService.BuffToon().IsInstalledAsync().Result;
+
+        /// <summary>Marks the selected menu item as the checked one.</summary>
+        private void UpdateMenuState()
+        {
+            if (this.GameMenuItems == null)
+            {
+                return;
+            }
+
+            foreach (MenuItem item in this.GameMenuItems)
+            {
+                item.IsChecked = item == this.SelectedGameMenuItem;
+            }
+        }
+
+        private void OnLoadErrorAsync(object sender, LoadErrorEventArgs e)
+        {
+            this.BrowserLoadErrorTooltipText = e.ErrorText;
+            this.ShowErrorText = true;
+            this.IsLoading = false;
+        }
+
+        private void OnLoadingStateChanged(object sender, LoadingStateChangedEventArgs e)
+        {
+            this.IsLoading = e.IsLoading;
         }
         #endregion
     }
