@@ -6,6 +6,9 @@ using Core;
 using Fenberia.Data;
 using Fenberia.Data.Enums;
 using Microsoft.CSharp.RuntimeBinder;
+using AldeNo;
+using ElneRex.Helpers;
+using Fenberia.Controls;
 
 namespace ElneRex.ViewModels
 {
@@ -20,22 +23,22 @@ namespace ElneRex.ViewModels
 		public async Task SetupAppAsync( )
 		{
 			try {
-				launcher = await LauncherDataService.Current.GetLauncherAsync( );
+				launcher = Properties.Settings.Default.Launcher;
 				if (launcher != null) {
 					HasNotice = string.IsNullOrEmpty( launcher.Notice ) == (ResourceReader.ReadInt32( 13404 ) != 0);
-					LauncherTheme.Apply( launcher.Theme );
+					MainBackgroundImage = launcher.Theme?.BackgroundUrl;
 				}
-				GameGroups = await LauncherDataService.Current.GetGameGroupsAsync( ResourceReader.ReadInt32( 13408 ) != 0, null );
-				GameActivityMonitor.Instance.Watch( GameGroups, gameActivitySubscriber.Callback );
+				GameGroups = await Holder1103.Invoke( ).GetGameGroupAsync( ResourceReader.ReadInt32( 13408 ) != 0, null );
+				GameRunningManager.Instance.Init( GameGroups, gameActivitySubscriber.Logger );
 
 				var lastGameName = Properties.Settings.Default.LastGameName;
 				if (!string.IsNullOrEmpty( lastGameName )) {
 					// A saved name that matches no game falls back to the first group, which is
 					// null if there are no groups.
-					SelectedGameGroup = GameGroups.FirstOrDefault( group => group.Games.Any( game => game.Name == lastGameName ) )
+					SelectedGameGroup = GameGroups.FirstOrDefault( group => group.Games.Any( game => game.GameName == lastGameName ) )
 						?? GameGroups.FirstOrDefault( );
 				} else {
-					SelectedGameGroup = GameGroups.FirstOrDefault( IsGroupVisible )
+					SelectedGameGroup = GameGroups.FirstOrDefault( group => group.Games.Any( game => game.HideFlag == 0 ) )
 						?? GameGroups.FirstOrDefault( );
 				}
 
@@ -43,17 +46,24 @@ namespace ElneRex.ViewModels
 					foreach (Game game in group.Games) {
 						// Removing the handler before adding it keeps each game at one
 						// subscription when setup runs again on the same game objects.
-						game.Runtime.ErrorOccurred -= OnErrorReported;
-						game.Runtime.ErrorOccurred += OnErrorReported;
-						game.Runtime.GameSelected -= OnGameSelected;
-						game.Runtime.GameSelected += OnGameSelected;
+						game.Updater.ErrorDataEvent -= OnErrorReported;
+						game.Updater.ErrorDataEvent += OnErrorReported;
+						game.Updater.GameInstallCompleted -= OnGameSelected;
+						game.Updater.GameInstallCompleted += OnGameSelected;
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				Logger.Error( ex );
+				Logger.Instance.Error( ex );
 			}
+		}
+
+		private bool hasNotice;
+		public bool HasNotice
+		{
+			get => hasNotice;
+			set => Set( () => HasNotice, ref hasNotice, value );
 		}
 
 		#endregion
@@ -82,7 +92,7 @@ namespace ElneRex.ViewModels
 				GameRunner.Start( LauncherDataService.Current.SelectedGame.StartArguments );
 			}
 			catch (Exception ex) {
-				Logger.Error( ex );
+				Logger.Instance.Error( ex );
 				await ErrorWindow.ShowAsync( (NCLauncherError)ResourceReader.ReadInt32( 13364 ), ErrorWindow.DefaultTitle,
 					ResourceReader.ReadInt32( 13368 ) != 0, null );
 			}

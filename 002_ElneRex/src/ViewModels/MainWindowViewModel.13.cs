@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 using Fenberia.Data;
 using Fenberia.Data.Models;
 using ElneRex.Models.MPlayer;
+using ElneRex.MPlayerAgent;
+using ElneRex.Settings;
 
 namespace ElneRex.ViewModels
 {
@@ -17,7 +19,7 @@ namespace ElneRex.ViewModels
         {
             try
             {
-                await LauncherContext.Current.CheckReadyAsync();
+                await MPlayerAgentManager.Instance.ExecuteAgent();
             }
             catch (Exception ex)
             {
@@ -35,13 +37,13 @@ namespace ElneRex.ViewModels
                 await Task.Run(async () =>
                 {
                     await Task.Delay(1000);
-                    // Only games with a non-empty AccessCode can match; the first exact match
+                    // Only games with a non-empty AppId can match; the first exact match
                     // across all groups wins.
                     var foundGame = GameGroups.SelectMany(group => group.Games).FirstOrDefault(game =>
                     {
-                        if (!string.IsNullOrEmpty(game.AccessCode))
+                        if (!string.IsNullOrEmpty(game.AppId))
                         {
-                            return game.AccessCode == query;
+                            return game.AppId == query;
                         }
                         return false;
                     });
@@ -51,29 +53,29 @@ namespace ElneRex.ViewModels
                     }
                     // Selection, group, stored id and the extra delay are only updated when a
                     // different game matched.
-                    if (GameSelection.Game.GameId != foundGame.GameId)
+                    if (SelectedGameGroup?.SelectedGame?.GameId != foundGame.GameId)
                     {
-                        GameSelection.Game = foundGame;
                         SelectedGameGroup = GameGroups.FirstOrDefault(group => group.Games.Any(game => game.GameId == foundGame.GameId));
-                        GameSelection.SetGameId(foundGame.GameId);
-                        SaveLastSelectedGameId(foundGame.GameId);
+                        SelectedGameGroup.SelectedGame = foundGame;
+                        SelectedGameGroup.SelectedGameCode = foundGame.GameId;
+                        AppSettings.LastSelectedGameId = foundGame.GameId;
                         await Task.Delay(1000);
                     }
                     // Checks the currently selected game, which equals foundGame after the block
                     // above.
-                    StartGameResponseCodes startGameResponseCodes = ResolveStartGameResponse(GameSelection.Game);
+                    StartGameResponseCodes startGameResponseCodes = ResolveStartGameResponse(SelectedGameGroup.SelectedGame);
                     if (startGameResponseCodes != StartGameResponseCodes.Success)
                     {
-                        ShowStartGameError(LauncherContext.Current, startGameResponseCodes);
+                        CommandResultReceived(MPlayerAgentManager.Instance, startGameResponseCodes);
                         return;
                     }
                     // Not awaited, so failures inside the started game are not caught here.
-                    PlayGameAsync(foundGame);
+                    OnStartGame(foundGame);
                 });
             }
             catch (Exception ex)
             {
-                ShowStartGameError(LauncherContext.Current, StartGameResponseCodes.CommunicationError);
+                CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.LauncherServiceError);
                 throw new Exception(ex.Message);
             }
         }
@@ -83,12 +85,12 @@ namespace ElneRex.ViewModels
             string launchId = commonData.LaunchId;
             if (launchId == "LAUNCH")
             {
-                await OpenUrlAsync(commonData.Tab, commonData.Category);
+                await NavigateAsync(commonData.Tab, commonData.Category);
             }
             else if (launchId == "UNRESOLVED_LAUNCH_ID")
             {
                 // Loads the tab text into the built-in browser instead of opening it as a URL.
-                Browser.Load(commonData.Tab.ToString());
+                WebBrowser.Load(commonData.Tab.ToString());
             }
         }
     }

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using Fenberia.Data;
 using Fenberia.Controls.Infrastructure;
+using ElneRex.Helpers;
 using ElneRex.Models.MPlayer;
 using GameActivitySubscriber = ElneRex.Services.GameActivity.GameActivitySubscriber;
 
@@ -68,7 +69,7 @@ namespace ElneRex.ViewModels
         /// <summary>
         /// False when SecondaryAuthentication is null or empty, so a null list never throws here.
         /// </summary>
-        public bool HasSecondaryAuthService => _launcherDataManager.SecondaryAuthentication?.Any() == true;
+        public bool HasSecondaryAuthService => Properties.Settings.Default.Launcher?.SecondaryAuthentication?.Services?.Any() == true;
 
         public ICommand OpenMPlayerCommand
         {
@@ -144,7 +145,7 @@ namespace ElneRex.ViewModels
         private void UpdateBackgroundImage()
         {
             // Each early return leaves the current background unchanged instead of clearing it.
-            if (SelectedGameGroup == null || SelectedWebsite == null) return;
+            if (SelectedGameGroup == null || SelectedGameMenuItem == null) return;
 
             var gameGroup = SelectedGameGroup.Game;
             if (gameGroup == null) return;
@@ -154,17 +155,17 @@ namespace ElneRex.ViewModels
 
             // Reference equality: the primary background is used only while the selected site is
             // the group's first menu item; any other selection gets the secondary image.
-            var backgroundName = SelectedWebsite == firstMenuItem ? PrimaryBackgroundImageName : SecondaryBackgroundImageName;
+            var backgroundName = SelectedGameMenuItem == firstMenuItem ? PrimaryBackgroundImageName : SecondaryBackgroundImageName;
 
-            BackgroundImage = ThemeManager.Current.GetBackgroundImagePath(backgroundName, gameGroup.Key);
+            MainBackgroundImage = ThemeManager.Current.GetBackgroundImagePath(backgroundName, gameGroup.Key);
         }
 
         private void RegisterSubscriptions()
         {
-            PropertyChanged += OnPropertyChangedAsync;
+            PropertyChanged += OnViewModelPropertyChanged;
 
-            RefreshCommand = new RelayCommand(StartRefresh);
-            InitializeCommand = new RelayCommand(StartInitialize);
+            RefreshCommand = new RelayCommand(RefreshSelectedGameAsync);
+            InitializeCommand = new RelayCommand(InitializeWebBrowser);
             RestoreWindowStateCommand = new RelayCommand(SetWindowStateFromSettings);
             ToggleWindowStateCommand = new RelayCommand(ToggleWindowState);
             SaveCommand = new RelayCommand<bool>(SaveAsync);
@@ -181,14 +182,28 @@ namespace ElneRex.ViewModels
             RefreshRequestedCommand = new AsyncRelayCommand(OnRefreshRequested);
             GameGroupChangedCommand = new AsyncRelayCommand<GameGroup>(SelectGameGroup);
 
-            gameActivitySubscriber = new GameActivitySubscriber()
-                .Subscribe();
+            gameActivitySubscriber = new GameActivitySubscriber(
+                new ElneRex.Services.GameActivity.GameAcitivityConfiguration());
         }
 
         public void HideAllSubViews()
         {
-            ShowSettings = false;
-            ShowProfile = false;
+            IsOpenAuthDashboard = false;
+            IsOpenProfileView = false;
+        }
+
+        /// <summary>A clicked menu item becomes the selected one and its page is loaded.</summary>
+        private void HandleMenuItemInvoked(object parameter)
+        {
+            if (!(parameter is MenuItem menuItem))
+            {
+                return;
+            }
+
+            SelectedGameMenuItem = menuItem;
+            UpdateMenuState();
+            UpdateBackgroundImage();
+            _ = new ContentLoaderState { Owner = this, MenuItem = menuItem }.LoadContent();
         }
     }
 }

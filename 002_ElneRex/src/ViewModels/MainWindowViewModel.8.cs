@@ -228,18 +228,6 @@ namespace ElneRex.ViewModels
                 item.IsChecked = item == this.SelectedGameMenuItem;
             }
         }
-
-        private void OnLoadErrorAsync(object sender, LoadErrorEventArgs e)
-        {
-            this.BrowserLoadErrorTooltipText = e.ErrorText;
-            this.ShowErrorText = true;
-            this.IsLoading = false;
-        }
-
-        private void OnLoadingStateChanged(object sender, LoadingStateChangedEventArgs e)
-        {
-            this.IsLoading = e.IsLoading;
-        }
         #endregion
     }
 }
