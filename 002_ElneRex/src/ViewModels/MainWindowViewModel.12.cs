@@ -70,7 +70,7 @@ namespace ElneRex.ViewModels
 		private async void OnStart( object param )
 		{
 			// A failed account refresh stops the start before any version check or launch.
-			if (!await RefreshAccountAsync( ))
+			if (!await CheckUserProfileAsync( ))
 				return;
 
 			if (Environment.OSVersion.Version.Major < ResourceReader.ReadInt32( 13320 )) {
@@ -88,17 +88,16 @@ namespace ElneRex.ViewModels
 
 			try
 			{
-				LauncherDataService.Current.Prepare( );
-				GameRunner.Start( LauncherDataService.Current.SelectedGame.StartArguments );
+				OnStartGame( SelectedGame );
 			}
 			catch (Exception ex) {
 				Logger.Instance.Error( ex );
-				await ErrorWindow.ShowAsync( (NCLauncherError)ResourceReader.ReadInt32( 13364 ), ErrorWindow.DefaultTitle,
+				await PopupHelper.ShowLauncherErrorAsync( (NCLauncherError)ResourceReader.ReadInt32( 13364 ), string.Empty,
 					ResourceReader.ReadInt32( 13368 ) != 0, null );
 			}
 			// This runs after a successful start and after a handled failure, but not on the early
 			// returns above.
-			UsageTracker.Current.Commit( );
+			Fenberia.Infrastructure.AppInsights.Flush( );
 		}
 	}
 }

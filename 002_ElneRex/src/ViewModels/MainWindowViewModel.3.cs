@@ -92,6 +92,63 @@ namespace ElneRex.ViewModels
             browser.RefreshBrowser();
         }
 
+        private double windowSizeHeight;
+        public double WindowSizeHeight
+        {
+            get => windowSizeHeight;
+            set => Set(() => WindowSizeHeight, ref windowSizeHeight, value);
+        }
+
+        private double windowSizeWidth;
+        public double WindowSizeWidth
+        {
+            get => windowSizeWidth;
+            set => Set(() => WindowSizeWidth, ref windowSizeWidth, value);
+        }
+
+        private readonly LoadingDelay loadingDelay = new LoadingDelay();
+
+        /// <summary>Where the page shows after a game update; kept when the window is not found.</summary>
+        private Offset postGameUpdateOffset;
+
+        /// <summary>The last answer to the page when a game could not start.</summary>
+        private string response;
+
+        public string LauncherPath { get; set; }
+
+        public string CurrentApplicationLauncherVersion { get; set; }
+
+        /// <summary>The secure site links to outdated games start with.</summary>
+        public string SSLTopDomain { get; set; } = string.Empty;
+
+        /// <summary>A failed load offers the retry (refresh) button.</summary>
+        private void RetryCctv()
+        {
+            ShowErrorRefreshButton = true;
+        }
+
+        /// <summary>
+        /// Counts the loads in progress: Start is false for the first one (when the loading
+        /// animation starts), End closes one.
+        /// </summary>
+        private sealed class LoadingDelay
+        {
+            private int count;
+
+            internal bool Start(int delay)
+            {
+                return System.Threading.Interlocked.Increment(ref count) > 1;
+            }
+
+            internal void End()
+            {
+                if (System.Threading.Interlocked.Decrement(ref count) < 0)
+                {
+                    System.Threading.Interlocked.Exchange(ref count, 0);
+                }
+            }
+        }
+
         private async void InitializeAsync2()
         {
             WindowSizeHeight = 1080.0;
@@ -155,7 +212,7 @@ namespace ElneRex.ViewModels
                         // on to CheckGameDirectory.
                         if (!game.CanCleanInstall && skipDownload)
                         {
-                            StartGame(isUseNcStarter);
+                            OnStartGame(SelectedGame);
                         }
                         else
                         {
@@ -230,7 +287,7 @@ namespace ElneRex.ViewModels
                                 if (game.GameCode == 36)
                                 {
                                     Logger.Instance.Info("This is Neptunia X Senran Kagura, skipping game path validation for now");
-                                    StartGame(isUseNcStarter);
+                                    OnStartGame(SelectedGame);
                                 }
                                 else
                                 {
@@ -309,7 +366,7 @@ namespace ElneRex.ViewModels
                                 }
 
                                 Logger.Instance.Info("About to call StartGame(isUseNcStarter)");
-                                StartGame(isUseNcStarter);
+                                OnStartGame(SelectedGame);
                                 cysaNo = null;
                                 game = null;
                                 return;

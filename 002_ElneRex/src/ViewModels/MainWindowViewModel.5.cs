@@ -71,10 +71,10 @@ namespace ElneRex.ViewModels
 					return;
 				}
 
-				var error = ErrorData.UnspecifiedError();
-				error.ErrorCode = EmbeddedStrings.ReadString(11327);
-				error.Data = e;
-				error.Type = ResourceReader.ReadInt32(3184);
+				var error = new ErrorData();
+				error.ErrorType = EmbeddedStrings.ReadString(11327);
+				error.Game = e;
+				error.Type = (ErrorType)ResourceReader.ReadInt32(3184);
 
 				ShowError(error);
 			}
@@ -89,7 +89,7 @@ namespace ElneRex.ViewModels
 		{
 			if (e == null)
 			{
-				DialogStarter.ShowMessageBoxWithFunc(Localize.Get("er13044"), Properties.Resources.SystemDialog);
+				_ = PopupHelper.OpenAlertWindowAsync(string.Empty, title: "er13044");
 				return;
 			}
 
@@ -97,7 +97,7 @@ namespace ElneRex.ViewModels
 			// on another thread; Invoke blocks until the dialog call returns.
 			Application.Current.Dispatcher.Invoke(() =>
 			{
-				_dialogStarter.ShowMessageWithError(e, Fenberia.NCLauncher.Properties.Resources.SystemDialog);
+				_ = PopupHelper.OpenAlertWindowAsync(e.ErrorDetailMsg, title: e.ErrorType);
 			});
 		}
 
