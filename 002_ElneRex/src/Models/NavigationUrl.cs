@@ -45,5 +45,8 @@ namespace ElneRex.Models
                 _isOrderCompleteUrl = value;
             }
         }
+
+        /// <summary>True once the page at this address finished loading.</summary>
+        public bool IsLoaded { get; set; }
     }
 }

@@ -4,7 +4,9 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using ElneRex.Controls;
 using ElneRex.Extensions;
+using ElneRex.Messaging;
 using ElneRex.Models;
+using ElneRex.MPlayerAgent;
 using ElneRex.Utility;
 using AldeNo;
 using NP.Sdk.License;
@@ -120,6 +122,29 @@ namespace ElneRex.ViewModels
 
         /// <summary>The secure site links to outdated games start with.</summary>
         public string SSLTopDomain { get; set; } = string.Empty;
+
+        private DispatcherTimer ticketTimer;
+
+        /// <summary>Once started, checks the sign-in (device authentication) again every ten minutes.</summary>
+        private DispatcherTimer npTicketTimer
+        {
+            get
+            {
+                if (ticketTimer == null)
+                {
+                    ticketTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(10) };
+                    ticketTimer.Tick += async (sender, e) => await RefreshAsync();
+                }
+
+                return ticketTimer;
+            }
+        }
+
+        /// <summary>Ends the link to the local agent, the product component the launcher started.</summary>
+        private Task ShutdownAsync()
+        {
+            return Task.Run(() => MPlayerAgentManager.Instance.ExitAgent());
+        }
 
         /// <summary>A failed load offers the retry (refresh) button.</summary>
         private void RetryCctv()
@@ -431,7 +456,7 @@ namespace ElneRex.ViewModels
                 }
                 // This loop polls every 500 ms with no timeout. Nothing below runs until sign-in
                 // has stored an auth token.
-                while (string.IsNullOrEmpty(UserInfoHelper.UserInfo.AuthToken))
+                while (string.IsNullOrEmpty(Core.Holder1103.Invoke().LoginResult?.SessionId))
                 {
                     await System.Threading.Tasks.Task.Delay(500);
                 }
@@ -466,14 +491,14 @@ namespace ElneRex.ViewModels
                 }
                 else
                 {
-                    // A MemberId of 0 gets a browser refresh instead of the my-page command.
-                    if (UserInfoHelper.UserInfo.MemberId == 0L)
+                    // Without a signed-in user id the browser is refreshed instead of opening my page (the profile view).
+                    if (string.IsNullOrEmpty(Core.Holder1103.Invoke().LoginResult?.UserId))
                     {
                         this.RefreshBrowser();
                     }
                     else
                     {
-                        EventMyPage.Execute(null);
+                        IsOpenProfileView = true;
                     }
                 }
             }

@@ -198,17 +198,17 @@ namespace ElneRex.ViewModels
 
         private Action GetRefreshAction()
         {
-            return new Action(NavigateAsync2);
+            return new Action(RefreshBrowser);
         }
 
         private Action GetRetryAction()
         {
-            return new Action(LoadPageAsync);
+            return new Action(() => NavigateAsync());
         }
 
         private Action GetCancelAction()
         {
-            return new Action(ReloadAsync);
+            return new Action(() => Helpers.GameWorkManager.Instance.CancelGameWorkAsync(SelectedGame?.GameId, false));
         }
 
         #endregion Helpers

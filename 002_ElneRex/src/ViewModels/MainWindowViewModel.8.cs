@@ -223,7 +223,7 @@ namespace ElneRex.ViewModels
                 return;
             }
 
-            foreach (MenuItem item in this.GameMenuItems)
+            foreach (Fenberia.Data.MenuItem item in this.GameMenuItems)
             {
                 item.IsChecked = item == this.SelectedGameMenuItem;
             }
