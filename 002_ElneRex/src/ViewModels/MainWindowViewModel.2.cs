@@ -111,8 +111,8 @@ namespace ElneRex.ViewModels
 
         /// <summary>
         /// Reports why the selected game cannot start, checked in order: an uninstalled game gives
-        /// NotInstalled before the updater state is looked at. Only the checking and patching
-        /// states give Updating; any other updater state, or none, gives Ok.
+        /// NotInstalledGame before the updater state is looked at. Only the file-checking and
+        /// updating states give GameStatusUpdate; any other updater state, or none, gives Success.
         /// </summary>
         private StartGameResponseCodes ResolveStartGameResponse(Game selectedGame)
         {
