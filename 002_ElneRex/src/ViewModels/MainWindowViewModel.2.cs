@@ -5,6 +5,8 @@ using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using Fenberia.Data;
+using Fenberia.Controls.Infrastructure;
+using ElneRex.Helpers;
 using ElneRex.Models.MPlayer;
 using GameActivitySubscriber = ElneRex.Services.GameActivity.GameActivitySubscriber;
 
@@ -67,7 +69,7 @@ namespace ElneRex.ViewModels
         /// <summary>
         /// False when SecondaryAuthentication is null or empty, so a null list never throws here.
         /// </summary>
-        public bool HasSecondaryAuthService => _launcherDataManager.SecondaryAuthentication?.Any() == true;
+        public bool HasSecondaryAuthService => Properties.Settings.Default.Launcher?.SecondaryAuthentication?.Services?.Any() == true;
 
         public ICommand OpenMPlayerCommand
         {
@@ -109,27 +111,27 @@ namespace ElneRex.ViewModels
 
         /// <summary>
         /// Reports why the selected game cannot start, checked in order: an uninstalled game gives
-        /// NotInstalled before the updater state is looked at. Only the checking and patching
-        /// states give Updating; any other updater state, or none, gives Ok.
+        /// NotInstalledGame before the updater state is looked at. Only the file-checking and
+        /// updating states give GameStatusUpdate; any other updater state, or none, gives Success.
         /// </summary>
         private StartGameResponseCodes ResolveStartGameResponse(Game selectedGame)
         {
-            if (selectedGame.Status.IsInstalled == false)
+            if (selectedGame.IsInstalled == false)
             {
-                return StartGameResponseCodes.NotInstalled;
+                return StartGameResponseCodes.NotInstalledGame;
             }
 
             // The updater state comes from SelectedGameGroup, not from selectedGame. When
             // SelectedGameGroup is null, updaterStatus is null, matches neither updating state and
             // so gives Ok.
-            var updaterStatus = SelectedGameGroup?.Game.Status.UpdaterStatus;
+            var updaterStatus = SelectedGameGroup?.Game.Updater?.Status;
 
-            if (updaterStatus == UpdaterStatus.CheckingGame || updaterStatus == UpdaterStatus.PatchingGame)
+            if (updaterStatus == UpdaterStatus.FileChecking || updaterStatus == UpdaterStatus.Updating)
             {
-                return StartGameResponseCodes.Updating;
+                return StartGameResponseCodes.GameStatusUpdate;
             }
 
-            return StartGameResponseCodes.Ok;
+            return StartGameResponseCodes.Success;
         }
 
         private void OnWatchedPropertyChanged(object _, PropertyChangedEventArgs e)
@@ -143,7 +145,7 @@ namespace ElneRex.ViewModels
         private void UpdateBackgroundImage()
         {
             // Each early return leaves the current background unchanged instead of clearing it.
-            if (SelectedGameGroup == null || SelectedWebsite == null) return;
+            if (SelectedGameGroup == null || SelectedGameMenuItem == null) return;
 
             var gameGroup = SelectedGameGroup.Game;
             if (gameGroup == null) return;
@@ -153,17 +155,17 @@ namespace ElneRex.ViewModels
 
             // Reference equality: the primary background is used only while the selected site is
             // the group's first menu item; any other selection gets the secondary image.
-            var backgroundName = SelectedWebsite == firstMenuItem ? PrimaryBackgroundImageName : SecondaryBackgroundImageName;
+            var backgroundName = SelectedGameMenuItem == firstMenuItem ? PrimaryBackgroundImageName : SecondaryBackgroundImageName;
 
-            BackgroundImage = ThemeManager.Current.GetBackgroundImagePath(backgroundName, gameGroup.Key);
+            MainBackgroundImage = ThemeManager.Current.GetBackgroundImagePath(backgroundName, gameGroup.Key);
         }
 
         private void RegisterSubscriptions()
         {
-            PropertyChanged += OnPropertyChangedAsync;
+            PropertyChanged += OnViewModelPropertyChanged;
 
-            RefreshCommand = new RelayCommand(StartRefresh);
-            InitializeCommand = new RelayCommand(StartInitialize);
+            RefreshCommand = new RelayCommand(RefreshSelectedGameAsync);
+            InitializeCommand = new RelayCommand(InitializeWebBrowser);
             RestoreWindowStateCommand = new RelayCommand(SetWindowStateFromSettings);
             ToggleWindowStateCommand = new RelayCommand(ToggleWindowState);
             SaveCommand = new RelayCommand<bool>(SaveAsync);
@@ -177,17 +179,31 @@ namespace ElneRex.ViewModels
             GoForwardCommand = new RelayCommand(GoForward, CanGoForward);
             GameSelectionChangedCommand = new RelayCommand(RefreshGameSelectionState);
             BuffToonCommand = new RelayCommand(RefreshBuffToonState);
-            RefreshRequestedCommand = new AsyncRelayCommand(OnRefreshRequestedAsync);
-            GameGroupChangedCommand = new AsyncRelayCommand<GameGroup>(OnGameGroupChangedAsync);
+            RefreshRequestedCommand = new AsyncRelayCommand(OnRefreshRequested);
+            GameGroupChangedCommand = new AsyncRelayCommand<GameGroup>(SelectGameGroup);
 
-            gameActivitySubscriber = new GameActivitySubscriber()
-                .Subscribe();
+            gameActivitySubscriber = new GameActivitySubscriber(
+                new ElneRex.Services.GameActivity.GameAcitivityConfiguration());
         }
 
         public void HideAllSubViews()
         {
-            ShowSettings = false;
-            ShowProfile = false;
+            IsOpenAuthDashboard = false;
+            IsOpenProfileView = false;
+        }
+
+        /// <summary>A clicked menu item becomes the selected one and its page is loaded.</summary>
+        private void HandleMenuItemInvoked(object parameter)
+        {
+            if (!(parameter is MenuItem menuItem))
+            {
+                return;
+            }
+
+            SelectedGameMenuItem = menuItem;
+            UpdateMenuState();
+            UpdateBackgroundImage();
+            _ = new ContentLoaderState { Owner = this, MenuItem = menuItem }.LoadContent();
         }
     }
 }
