@@ -4,7 +4,9 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using ElneRex.Controls;
 using ElneRex.Extensions;
+using ElneRex.Messaging;
 using ElneRex.Models;
+using ElneRex.MPlayerAgent;
 using ElneRex.Utility;
 using AldeNo;
 using NP.Sdk.License;
@@ -37,59 +39,139 @@ namespace ElneRex.ViewModels
                 return false;
             }
 
-            outsideOffset.Left = clientRect.Left + clientControl.ActualWidth;
+            outsideOffset.HorizontalOffset = clientRect.Left + clientControl.ActualWidth;
             // Top is the window height minus y minus x, so the x argument shifts the result
             // vertically, not horizontally. With ActualHeight 1080, y 40 and x 10, Top is 1030.
             // Left ignores both arguments and is the client area's left edge plus its width.
-            outsideOffset.Top = (mainWindow.ActualHeight - y) - x;
+            outsideOffset.VerticalOffset = (mainWindow.ActualHeight - y) - x;
             return true;
         }
 
         private bool CanGoBack()
         {
-            return NavigationBrowser == null ? false : NavigationBrowser.CanGoBack;
+            return WebBrowser == null ? false : WebBrowser.CanGoBack;
         }
 
         private bool CanGoForward()
         {
-            return NavigationBrowser == null ? false : NavigationBrowser.CanGoForward;
+            return WebBrowser == null ? false : WebBrowser.CanGoForward;
         }
 
         private void GoForward()
         {
-            if (NavigationBrowser == null)
+            if (WebBrowser == null)
             {
                 return;
             }
 
-            if (NavigationBrowser.CanGoForward)
+            if (WebBrowser.CanGoForward)
             {
-                NavigationBrowser.GoForward();
+                WebBrowser.GoForward();
             }
         }
 
         private void GoBack()
         {
-            if (NavigationBrowser == null)
+            if (WebBrowser == null)
             {
                 return;
             }
 
-            if (NavigationBrowser.CanGoBack)
+            if (WebBrowser.CanGoBack)
             {
-                NavigationBrowser.GoBack();
+                WebBrowser.GoBack();
             }
         }
 
         private void RefreshBrowser()
         {
-            NavigationWebBrowser browser = NavigationBrowser;
+            NavigationWebBrowser browser = WebBrowser;
             if (browser == null)
             {
                 return;
             }
 
             browser.RefreshBrowser();
+        }
+
+        private double windowSizeHeight;
+        public double WindowSizeHeight
+        {
+            get => windowSizeHeight;
+            set => Set(() => WindowSizeHeight, ref windowSizeHeight, value);
+        }
+
+        private double windowSizeWidth;
+        public double WindowSizeWidth
+        {
+            get => windowSizeWidth;
+            set => Set(() => WindowSizeWidth, ref windowSizeWidth, value);
+        }
+
+        private readonly LoadingDelay loadingDelay = new LoadingDelay();
+
+        /// <summary>Where the page shows after a game update; kept when the window is not found.</summary>
+        private Offset postGameUpdateOffset;
+
+        /// <summary>The last answer to the page when a game could not start.</summary>
+        private string response;
+
+        public string LauncherPath { get; set; }
+
+        public string CurrentApplicationLauncherVersion { get; set; }
+
+        /// <summary>The secure site links to outdated games start with.</summary>
+        public string SSLTopDomain { get; set; } = string.Empty;
+
+        private DispatcherTimer ticketTimer;
+
+        /// <summary>Once started, checks the sign-in (device authentication) again every ten minutes.</summary>
+        private DispatcherTimer npTicketTimer
+        {
+            get
+            {
+                if (ticketTimer == null)
+                {
+                    ticketTimer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(10) };
+                    ticketTimer.Tick += async (sender, e) => await RefreshAsync();
+                }
+
+                return ticketTimer;
+            }
+        }
+
+        /// <summary>Ends the link to the local agent, the product component the launcher started.</summary>
+        private Task ShutdownAsync()
+        {
+            return Task.Run(() => MPlayerAgentManager.Instance.ExitAgent());
+        }
+
+        /// <summary>A failed load offers the retry (refresh) button.</summary>
+        private void RetryCctv()
+        {
+            ShowErrorRefreshButton = true;
+        }
+
+        /// <summary>
+        /// Counts the loads in progress: Start is false for the first one (when the loading
+        /// animation starts), End closes one.
+        /// </summary>
+        private sealed class LoadingDelay
+        {
+            private int count;
+
+            internal bool Start(int delay)
+            {
+                return System.Threading.Interlocked.Increment(ref count) > 1;
+            }
+
+            internal void End()
+            {
+                if (System.Threading.Interlocked.Decrement(ref count) < 0)
+                {
+                    System.Threading.Interlocked.Exchange(ref count, 0);
+                }
+            }
         }
 
         private async void InitializeAsync2()
@@ -119,7 +201,7 @@ namespace ElneRex.ViewModels
                 string empty = string.Empty;
                 if (string.IsNullOrEmpty(ServerInfo.FlightServer))
                 {
-                    Logger.Error(this, "The flight server is null or empty.");
+                    Logger.Instance.Error("The flight server is null or empty.");
                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                 }
@@ -137,11 +219,11 @@ namespace ElneRex.ViewModels
                     DataManager.Instance.RemoveUpdatedData();
                     DataManager.Instance.UpdateLastLauncherUpgradeWhenLauncherStart();
                     GameCommon game = DataManager.Instance.GetCurrentGameDataFromCultureInfo();
-                    Logger.Info(this, "Retrieved GameData for GameCode: " + game.GameCode);
+                    Logger.Instance.Info("Retrieved GameData for GameCode: " + game.GameCode);
                     if (game.IsValidGameExePath())
                     {
                         LauncherPath = game.GameInstallFullPath;
-                        Logger.Info(this, "Using existing game path: " + LauncherPath);
+                        Logger.Instance.Info("Using existing game path: " + LauncherPath);
                         bool skipDownload = true;
                         // A game that IsSupportedGoogleDriveGame always goes through the directory
                         // check and the update path, even when its exe path is already valid.
@@ -155,7 +237,7 @@ namespace ElneRex.ViewModels
                         // on to CheckGameDirectory.
                         if (!game.CanCleanInstall && skipDownload)
                         {
-                            StartGame(isUseNcStarter);
+                            OnStartGame(SelectedGame);
                         }
                         else
                         {
@@ -163,7 +245,7 @@ namespace ElneRex.ViewModels
                             // directory check. That value, not the one set above, decides the
                             // empty-path branch below.
                             LauncherPath = (await game.CheckGameDirectory(ServerInfo.FlightServer, DataManager.Instance.CultureInfo)).GameInstallFullPath;
-                            Logger.Info(this, "LauncherPath after CheckGameDirectory: " + LauncherPath);
+                            Logger.Instance.Info("LauncherPath after CheckGameDirectory: " + LauncherPath);
                             bool hasUpdates = false;
                             GameUpdater cysaNo = null;
                             // Game code 38 skips creating a GameUpdater and is treated as having
@@ -172,7 +254,7 @@ namespace ElneRex.ViewModels
                             if (game.GameCode == 38)
                             {
                                 hasUpdates = true;
-                                Logger.Info(this, "Sc5g is detected!");
+                                Logger.Instance.Info("Sc5g is detected!");
                             }
                             else
                             {
@@ -183,7 +265,7 @@ namespace ElneRex.ViewModels
                                 {
                                     cysaNo = new GameUpdater(game, ServerInfo.FlightServer);
                                     await cysaNo.CheckForUpdates();
-                                    Logger.Info(this, "hasUpdates: " + cysaNo.HasUpdates);
+                                    Logger.Instance.Info("hasUpdates: " + cysaNo.HasUpdates);
                                     hasUpdates = cysaNo.HasUpdates;
                                     if (hasUpdates)
                                     {
@@ -211,9 +293,9 @@ namespace ElneRex.ViewModels
                                 }
                                 catch (Exception error)
                                 {
-                                    Logger.Error(this, error.Message);
-                                    Logger.Debug(this, error.StackTrace);
-                                    Logger.Debug(this, error.Source);
+                                    Logger.Instance.Error(error.Message);
+                                    Logger.Instance.Debug(error.StackTrace);
+                                    Logger.Instance.Debug(error.Source);
                                     RetryCctv();
                                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                                     cysaNo = null;
@@ -226,11 +308,11 @@ namespace ElneRex.ViewModels
                             // check. Any other game stops here.
                             if (string.IsNullOrEmpty(LauncherPath))
                             {
-                                Logger.Error(this, "LauncherPath is null or empty");
+                                Logger.Instance.Error("LauncherPath is null or empty");
                                 if (game.GameCode == 36)
                                 {
-                                    Logger.Info(this, "This is Neptunia X Senran Kagura, skipping game path validation for now");
-                                    StartGame(isUseNcStarter);
+                                    Logger.Instance.Info("This is Neptunia X Senran Kagura, skipping game path validation for now");
+                                    OnStartGame(SelectedGame);
                                 }
                                 else
                                 {
@@ -245,7 +327,7 @@ namespace ElneRex.ViewModels
                             {
                                 // A valid path is not enough to start. The member auth check and
                                 // the minimum-version check must both pass first.
-                                Logger.Info(this, "LauncherPath is valid - IsValidGameExePath(): " + game.IsValidGameExePath());
+                                Logger.Instance.Info("LauncherPath is valid - IsValidGameExePath(): " + game.IsValidGameExePath());
                                 bool authResult = await Authorization.CheckMemberAuth();
                                 if (!authResult)
                                 {
@@ -308,15 +390,15 @@ namespace ElneRex.ViewModels
                                     return;
                                 }
 
-                                Logger.Info(this, "About to call StartGame(isUseNcStarter)");
-                                StartGame(isUseNcStarter);
+                                Logger.Instance.Info("About to call StartGame(isUseNcStarter)");
+                                OnStartGame(SelectedGame);
                                 cysaNo = null;
                                 game = null;
                                 return;
                             }
                             else
                             {
-                                Logger.Error(this, "LauncherPath is invalid - IsValidGameExePath() returned false");
+                                Logger.Instance.Error("LauncherPath is invalid - IsValidGameExePath() returned false");
                                 Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                                 Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                                 cysaNo = null;
@@ -329,9 +411,9 @@ namespace ElneRex.ViewModels
                     {
                         // The failure animation is requested twice on this path, and the same
                         // popup is shown as on the other invalid-path branch.
-                        Logger.Error(this, string.Format("The main game folder is null or invalid. Game code : {0}", game.GameCode));
+                        Logger.Instance.Error(string.Format("The main game folder is null or invalid. Game code : {0}", game.GameCode));
                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
-                        Logger.Error(this, "LauncherPath is invalid - IsValidGameExePath() returned false");
+                        Logger.Instance.Error("LauncherPath is invalid - IsValidGameExePath() returned false");
                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                         game = null;
@@ -341,7 +423,7 @@ namespace ElneRex.ViewModels
             }
             catch (Exception error2)
             {
-                Logger.Error(this, error2.Message.ToString());
+                Logger.Instance.Error(error2.Message.ToString());
                 DispatcherHelper.RunAsync(delegate()
                 {
                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
@@ -374,13 +456,13 @@ namespace ElneRex.ViewModels
                 }
                 // This loop polls every 500 ms with no timeout. Nothing below runs until sign-in
                 // has stored an auth token.
-                while (string.IsNullOrEmpty(UserInfoHelper.UserInfo.AuthToken))
+                while (string.IsNullOrEmpty(Core.Holder1103.Invoke().LoginResult?.SessionId))
                 {
                     await System.Threading.Tasks.Task.Delay(500);
                 }
 
                 Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowAdbeeLogo", false, true);
-                Logger.Info(this, "Timer NP Ticket Start.");
+                Logger.Instance.Info("Timer NP Ticket Start.");
                 this.npTicketTimer.Start();
                 if (Reflection.ReflectionUtils.DoCallMethodSafe<bool>(this, "IsAutoStartAfterProductInit", false, false))
                 {
@@ -409,20 +491,20 @@ namespace ElneRex.ViewModels
                 }
                 else
                 {
-                    // A MemberId of 0 gets a browser refresh instead of the my-page command.
-                    if (UserInfoHelper.UserInfo.MemberId == 0L)
+                    // Without a signed-in user id the browser is refreshed instead of opening my page (the profile view).
+                    if (string.IsNullOrEmpty(Core.Holder1103.Invoke().LoginResult?.UserId))
                     {
                         this.RefreshBrowser();
                     }
                     else
                     {
-                        EventMyPage.Execute(null);
+                        IsOpenProfileView = true;
                     }
                 }
             }
             catch (Exception ex)
             {
-                Logger.Error(this, ex.Message);
+                Logger.Instance.Error(ex.Message);
             }
         }
     }
