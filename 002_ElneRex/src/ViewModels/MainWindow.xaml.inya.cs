@@ -10,6 +10,9 @@ using Fenberia.Infrastructure;
 using GameUpdateService.Updaters.Lineage1.Exceptions;
 using MPlayerAgentRemoteNet;
 using ElneRex.CefHandlers;
+using ElneRex.Helpers;
+using ElneRex.Settings;
+using AldeNo;
 using L1ExceptionCode = PRIRAVIO.Lineage1.ExceptionCode;
 
 namespace ElneRex.ViewModels {
@@ -21,15 +24,15 @@ namespace ElneRex.ViewModels {
         /// </summary>
         private async Task<bool> HandleL1UpdateExceptionAsync(L1UpdateException updateException)
         {
-            if (updateException.ExceptionCode != ExceptionCode.UPDATE_MODULE_UPDATE_FAILED)
+            if (updateException.Level != PRIRAVIO.Lineage1.ExceptionLevel.ERROR)
             {
                 return false;
             }
             switch (updateException.L1ExceptionCode)
             {
-                case L1ExceptionCode.UPDATE_MODULE_UPDATE_FAILED:
-                case L1ExceptionCode.UPDATE_PROCESS_FAILED:
-                    await AppNavigatorCore.ShowErrorDialog((string)AppContext.Host.Language.Message, "");
+                case L1ExceptionCode.CONNECTION_FAILURE_UPDATED_IS_NOT_ABLABLE:
+                case L1ExceptionCode.DISCONNECTION_FROM_UPDATED:
+                    await PopupHelper.ShowAlertAsync((string)LocalizationManager.Strings.Message, "");
                     return true;
                 default:
                     return false;
@@ -57,7 +60,7 @@ namespace ElneRex.ViewModels {
                 WebBrowser.LoadingStateChanged += OnLoadingStateChanged;
                 // Popups take their position from the first rectangle of the active window and
                 // their size from the second.
-                Tuple<Rect, Rect, Rect, Rect> windowRects = ScreenHelper.GetWindowRects(Application.Current.Windows.OfType<Window>().FirstOrDefault((Window w) => w.IsActive));
+                Tuple<Rect, Rect, Rect, Rect> windowRects = CommonHelper.GetRects(Application.Current.Windows.OfType<Window>().FirstOrDefault((Window w) => w.IsActive));
                 // Floor before converting, so 10.7 becomes 10, because Convert.ToInt32 alone would
                 // round it up to 11.
                 CefSharp.Structs.Rect popupRect = new CefSharp.Structs.Rect(
@@ -77,7 +80,7 @@ namespace ElneRex.ViewModels {
                 mainLoadHandler.FrameLoadEnded += OnFrameLoadEnd;
                 WebBrowser.LoadHandler = mainLoadHandler;
                 WebBrowser.DownloadHandler = new FileDownloadHandler();
-                WebBrowser.MenuHandler = ContextMenuHandlerFactory.Create();
+                WebBrowser.MenuHandler = new MainContextMenuHandler();
                 // The handlers are wired even without a URL, so a later load uses them.
                 if (string.IsNullOrEmpty(currentUrl))
                 {
@@ -92,7 +95,7 @@ namespace ElneRex.ViewModels {
                     return;
                 }
                 IGameUpdater updater = SelectedGameGroup.Game.Updater;
-                if (updater != null && updater.Status == UpdateStatus.NeedUpdate
+                if (updater != null && updater.Status == UpdaterStatus.UpdateNeeded
                     && SelectedGameGroup.Game != null && SelectedGameGroup.Game.IsInstalled)
                 {
                     // A false result stops the switch, so the browser, cache and saved last game
@@ -109,22 +112,46 @@ namespace ElneRex.ViewModels {
                 }
                 // The old page is torn down before the new game group is announced.
                 DisposeWebBrowser();
-                ImageCacheHelper.Prefetch(SelectedGameGroup.Theme.BackgroundUrl);
+                PrefetchImage(SelectedGameGroup.Theme.BackgroundUrl);
                 LauncherService.Instance.SetSelectedGameGroup(SelectedGameGroup);
-                GameSettings.SaveLastGame(SelectedGameGroup.Game.Name);
-                LauncherLogger.Instance.Info(string.Concat("", SelectedGameGroup.Game.Name));
+                AppSettings.LastSelectedGameId = SelectedGameGroup.Game.GameId;
+                Logger.Instance.Info(string.Concat("", SelectedGameGroup.Game.GameName));
                 MessengerInstance.Send<GameGroup>(SelectedGameGroup);
             }
             else if (propertyName == "")
             {
                 // No notice is shown while minimized or when there is none.
-                if (IsMinimized || CurrentNotice == null)
+                if (MainWindowState == WindowState.Minimized || string.IsNullOrEmpty(launcher?.Notice))
                 {
                     return;
                 }
                 UpdateBackgroundImage();
-                ShowMessageAsync(SelectedGameGroup.Game.Name, CurrentNotice.Message);
+                PopupHelper.ShowMessageAsync(this, SelectedGameGroup.Game.GameName, launcher.Notice);
             }
+        }
+
+        /// <summary>
+        /// A launcher link the page called opens in the main browser.
+        /// </summary>
+        private async void NavigateToUrlAsync(object sender, string url)
+        {
+            await NavigateAsync(url);
+        }
+
+        /// <summary>
+        /// Loads the image once, so the background shows from the cache when it is switched to.
+        /// </summary>
+        private static void PrefetchImage(string url)
+        {
+            if (string.IsNullOrEmpty(url))
+            {
+                return;
+            }
+            var image = new System.Windows.Media.Imaging.BitmapImage();
+            image.BeginInit();
+            image.UriSource = new Uri(url, UriKind.RelativeOrAbsolute);
+            image.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+            image.EndInit();
         }
     }
 }

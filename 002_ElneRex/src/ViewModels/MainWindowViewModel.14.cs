@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.CommandWpf;
-using GameInfoService.Models;
-using GameInfoService.Services;
 using Fenberia.Infrastructure;
 using AldeNo;
 using Newtonsoft.Json;
@@ -19,10 +17,8 @@ using CefSharp;
 using System.Security.Cryptography;
 using System.Windows.Controls.Primitives;
 using MessageBox = System.Windows.MessageBox;
-using Result = Fenberia.WorkFlow.Result;
 using Timer = System.Timers.Timer;
 using GalaSoft.MvvmLight.Ioc;
-using GalaSoft.MvvmLight.Extras.ViewModels;
 using GameUpdateService;
 using Microsoft.ApplicationInsights.Channel;
 using Microsoft.ApplicationInsights.DataContracts;
@@ -45,23 +41,23 @@ namespace ElneRex.ViewModels {
             if (address == null)
                 return;
 
-            if (CommunicationCenter.Instance.GetCurrentRegionId().Equals(ServiceRegions.NCS))
+            if (Holder1103.Invoke().GetServiceRegion().Equals(ServiceRegions.NCS))
                 return;
 
-            var getUserProfileResult = await CommunicationCenter.Instance
-                .GetUserProfileAndRegistrationCode();
+            var getUserProfileResult = await Holder1103.Invoke()
+                .GetUserProfileAsync();
             if (!await HandleProfileAsync(getUserProfileResult))
                 return;
 
             // If no window is active, FirstOrDefault passes null to GetScreenRectInfo.
-            var overlayRect = GetScreenRectInfo(Application.Current.Windows.OfType<Window>()
+            var overlayRect = ElneRex.Helpers.CommonHelper.GetRects(Application.Current.Windows.OfType<Window>()
                 .FirstOrDefault(window => window.IsActive));
 
-            if (NcCollectBrowser.LifeSpanHandler == null)
+            if (WebBrowser.LifeSpanHandler == null)
                 return;
 
             // The cast throws if the handler is set but is not a PopupHandler.
-            var popupHandler = (PopupHandler)NcCollectBrowser.LifeSpanHandler;
+            var popupHandler = (PopupHandler)WebBrowser.LifeSpanHandler;
             // Rounds the screen position and size to whole pixels, e.g. X 100.6 and Width 1919.5
             // become 101 and 1920.
             popupHandler.WindowRect = new CefSharp.Structs.Rect(
@@ -82,7 +78,7 @@ namespace ElneRex.ViewModels {
                     if (retryCnt > 1)
                         await Task.Delay(300);
 
-                    NcCollectBrowser.Load(url);
+                    WebBrowser.Load(url);
                     // Leaves the loop after the first Load call that does not throw; a load that
                     // fails later without throwing is not retried.
                     break;

@@ -4,7 +4,6 @@ namespace ElneRex.ViewModels
     using Fenberia.Controls;
     using Fenberia.Data;
     using Fenberia.Infrastructure;
-    using NCDeviceNet;
     using ElneRex.Helpers;
     using ElneRex.Models;
     using ElneRex.Models.MPlayer;
@@ -32,14 +31,14 @@ namespace ElneRex.ViewModels
             // or not the user confirms.
             MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.GameStatusFailExeFile;
 
-            var confirmWindowResult = await PopupHelper.ShowMessageAsync(payload, CommonStrings.NoticeEacyErrorSubject, CommonStrings.NoticeEacyError);
+            var confirmWindowResult = await PopupHelper.ShowMessageAsync(payload, (string)LocalizationManager.Strings.NoticeEacyErrorSubject, (string)LocalizationManager.Strings.NoticeEacyError);
 
             switch (confirmWindowResult)
             {
                 case ConfirmWindowResult.Ok:
                     // Appending an empty string turns a null SupportUrl into an empty string
                     // before navigation.
-                    await this.NavigateAsync(this.launcher.SupportUrl + "", null);
+                    await this.NavigateAsync(this.launcher.SupportUrl + "");
                     break;
                 case ConfirmWindowResult.Cancel:
                     break;
@@ -57,7 +56,7 @@ namespace ElneRex.ViewModels
         {
             // The failure code from the caller is shown inside square brackets after the code
             // notice text.
-            var confirmWindowResult = await this.DialogService.ShowMessageAsync($"{((dynamic)this).CommonStrings.NoticeEacyFail}", $"{((dynamic)this).CommonStrings.NoticeEacyFailCode}[{messageCommand}]");
+            var confirmWindowResult = await this.DialogService.ShowMessageAsync($"{LocalizationManager.Strings.NoticeEacyFail}", $"{LocalizationManager.Strings.NoticeEacyFailCode}[{messageCommand}]");
 
             if (confirmWindowResult == ConfirmWindowResult.Ok)
             {
@@ -65,6 +64,16 @@ namespace ElneRex.ViewModels
                 // nothing.
                 var rv = await this.HandleSendEacReportAsync();
             }
+        }
+
+        /// <summary>
+        /// Sends the anti-cheat failure report through the launcher's telemetry; true once it is
+        /// handed over.
+        /// </summary>
+        private Task<bool> HandleSendEacReportAsync()
+        {
+            AppInsights.TrackEvent("EacReport", new System.Collections.Generic.Dictionary<string, string> { { "GameCode", launcher?.GameCode } });
+            return Task.FromResult(true);
         }
     }
 }

@@ -6,10 +6,11 @@ namespace ElneRex.ViewModels
     {
         private async void OnPlayRequested()
         {
-            GameGroup gameGroup= GetGameGroup();
-            // With no group selected, Game.None is launched instead of skipping the launch.
-            var game = (gameGroup != null) ? SelectMyGame(gameGroup) : Game.None;
-            PlayGameAsync(game);
+            GameGroup gameGroup= SelectedGameGroup;
+            // With no group selected, no game is passed on instead of skipping the launch; the
+            // start then reports it as not installed.
+            var game = (gameGroup != null) ? gameGroup.SelectedGame : null;
+            OnStartGame(game);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Management;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using Core;
 using Fenberia.Controls;
@@ -15,13 +16,13 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.ApplicationInsights;
 using MPlayerAgentRemoteNet;
-using NCDeviceNet.Enums;
 using ElneRex.Helpers;
 using ElneRex.Models;
 using ElneRex.Models.MPlayer;
 using ElneRex.MPlayerAgent;
 using AldeNo;
 using Newtonsoft.Json;
+using ElneRex.Settings;
 
 namespace ElneRex.ViewModels
 {
@@ -42,7 +43,7 @@ namespace ElneRex.ViewModels
                 {
                     // Runs before the double-start guard and the null check, so it receives a null
                     // GID when no game is given.
-                    GameRunningManager.Instance.MarkStarting(Game?.GID);
+                    GameRunningManager.Instance.AddPendingGame(Game?.GameId);
                     hasSubMenu = false;
 
                     // The counter is incremented before the check and is always decremented in the
@@ -50,7 +51,7 @@ namespace ElneRex.ViewModels
                     // click reads 2 and is rejected.
                     if (Interlocked.Increment(ref downloadState) > 1)
                     {
-                        AldeNoWrapper.Logger.Info(string.Format(EmbeddedStrings.ReadString(46316), downloadState));
+                        Logger.Instance.Info(string.Format(EmbeddedStrings.ReadString(46316), downloadState));
                         CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.PendingStartGame);
                         return;
                     }
@@ -70,11 +71,11 @@ namespace ElneRex.ViewModels
                         return;
                     }
 
-                    var updateStatus = await UpdateList.GetUpdateStatusAsync(Game.Id);
+                    var updateStatus = Game.Updater == null ? GameUpdateStatus.Latest : await Game.Updater.CheckUpdateAsync();
 
-                    // Only the IsGameUpdated result gates the start; the awaited status above is
-                    // not read afterwards.
-                    if (!UpdateList.IsGameUpdated(Game.Id))
+                    // Only the updater's status gates the start; the awaited status above is not
+                    // read afterwards.
+                    if (Game.Updater?.Status == UpdaterStatus.UpdateNeeded)
                     {
                         CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.GameStatusUpdate);
                         MessengerInstance.Send(SelectedGameGroup);
@@ -88,13 +89,13 @@ namespace ElneRex.ViewModels
                     }
 
                     // Then check modem requirement
-                    if (ServerStorage.Instance.ServiceRegion != ServiceRegions.NCS && !IsThereAnyInternet)
+                    if (Holder1103.Invoke().GetServiceRegion() != ServiceRegions.NCS && !System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
                     {
-                        startGameResponse = await CheckRequirementModemConnected(Game.GameType);
+                        startGameResponse = await UpdateInternetCafeProc(Game);
                         if (!startGameResponse)
                         {
                             // Then check game role access
-                            var roles = await launcher.Account.GetMyRolesAsync();
+                            var roles = await Holder1103.Invoke().GetMyRolesAsync();
                             if (roles == null)
                             {
                                 CommandResultReceived(MPlayerAgentManager.Instance,
@@ -109,17 +110,17 @@ namespace ElneRex.ViewModels
                                 CommandResultReceived(MPlayerAgentManager.Instance,
                                     StartGameResponseCodes.AccountExpiredSubscription);
 
-                                string title = LocalizedStrings.RoleRequirementTitle;
-                                string message = LocalizedStrings.RoleRequirementMessage;
+                                string title = LocalizationManager.Strings.RoleRequirementTitle;
+                                string message = LocalizationManager.Strings.RoleRequirementMessage;
                                 await ConfirmWindow.ShowAsync(title, message, "", "");
 
-                                await ShowWebPageAsync(RequirementHelper.GetPageUrl(Game.GameType), null);
+                                await NavigateAsync(launcher.GameHomeUrl);
                                 return;
                             }
                         }
                     }
 
-                    string pathResult = await GetGamePathAsync(Game);
+                    string pathResult = Game.InstallPath;
                     if (string.IsNullOrEmpty(pathResult))
                     {
                         return;
@@ -127,32 +128,33 @@ namespace ElneRex.ViewModels
 
                     // Checked again after the awaits above, since an update may have begun while
                     // they ran.
-                    if (UpdateList.IsUpdating(Game.Id))
+                    if (Game.Updater?.Status == UpdaterStatus.Updating)
                     {
                         CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.GameStatusUpdate);
                         return;
                     }
 
-                    var isInstalled = await CheckGameInstalledAsync(Game);
+                    var isInstalled = Game.IsInstalled;
                     if (!isInstalled)
                     {
                         return;
                     }
 
-                    AldeNoWrapper.Info(string.Format(EmbeddedStrings.ReadString(46511), Game.GID));
+                    Logger.Instance.Info(string.Format(EmbeddedStrings.ReadString(46511), Game.GameId));
 
                     try
                     {
                         try
                         {
-                            confirmed = await GameLauncherManager.LaunchGameAsync(Game.GID, pathResult);
+                            await GameWorkManager.Instance.LaunchGameAsync(Game.GameId);
+                            confirmed = await GameRunningManager.Instance.ConfirmGameStart(Game.GameId);
                             CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.Success);
                         }
                         catch (FileNotFoundException fnfe)
                         {
-                            AldeNoWrapper.Error(fnfe, ErrorHandling.CleanUpErrorDescription);
+                            Logger.Instance.Error(fnfe);
                             CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.GameStatusFailExeFile);
-                            await PopupHelper.Show(LocalizedStrings.GameFileMissingMessage);
+                            await PopupHelper.ShowAsync((string)LocalizationManager.Strings.GameFileMissingMessage);
                             MessengerInstance.Send(EmbeddedStrings.ReadString(46601));
                             return;
                         }
@@ -161,7 +163,7 @@ namespace ElneRex.ViewModels
                     {
                         // Logs the confirmation result whether the launch returned, threw a
                         // FileNotFoundException or threw anything else.
-                        AldeNoWrapper.Debug(string.Format(EmbeddedStrings.ReadString(46652), Game.GID, confirmed));
+                        Logger.Instance.Debug(string.Format(EmbeddedStrings.ReadString(46652), Game.GameId, confirmed));
                     }
 
                     if (!confirmed)
@@ -172,12 +174,9 @@ namespace ElneRex.ViewModels
                         return;
                     }
 
-                    if (LauncherSettings.Instance.IsRecentGamesEnabled)
-                    {
-                        RecentGamesManager.Instance.Add(Game.GID);
-                    }
+                    AppSettings.LastSelectedGameId = Game.GameId;
 
-                    GameStatistics.ReportGameStarted(Game.GID);
+                    AppInsights.TrackEvent("GameStarted", new System.Collections.Generic.Dictionary<string, string> { { "GameId", Game.GameId } });
                 }
                 catch (Exception ex)
                 {
@@ -192,10 +191,10 @@ namespace ElneRex.ViewModels
                 // triggers the stop call.
                 if (!confirmed)
                 {
-                    GameRunningManager.Instance.StopIfSteamAway(Game?.GID);
+                    GameRunningManager.Instance.ReleasePendingGame(Game?.GameId);
                 }
 
-                AldeNoWrapper.Logger.Info(string.Format(EmbeddedStrings.ReadString(46742), Game?.GID));
+                Logger.Instance.Info(string.Format(EmbeddedStrings.ReadString(46742), Game?.GameId));
                 // Every path that got past MarkStarting reaches this decrement, including the
                 // early return at the guard, so the counter drops back after a rejected second
                 // start and the next click can proceed.
@@ -209,6 +208,22 @@ namespace ElneRex.ViewModels
         private void CommandResultReceived(MPlayerAgentManager manager, StartGameResponseCodes code)
         {
             manager.StartGameResponseCode = code;
+        }
+
+        /// <summary>
+        /// True while the launcher itself is up to date; false while a self update is pending.
+        /// </summary>
+        private Task<bool> CheckForUpdatesAsync()
+        {
+            return Task.FromResult(!LauncherManager.Instance.IsSelfUpdateRequired);
+        }
+
+        /// <summary>
+        /// A plain member's role does not open the game; any further role (staff, test, paid) does.
+        /// </summary>
+        private static bool IsRoleAllowed(MyRoles role)
+        {
+            return role != MyRoles.Member;
         }
     }
 }

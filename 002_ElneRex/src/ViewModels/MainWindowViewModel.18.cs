@@ -5,8 +5,8 @@ using Fenberia.Data.Models;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using MvvmDialogs;
-using NetSdk;
-using NetSdk.Models.Response.BlockedUsers;
+using AldeNo;
+using Core;
 using System;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
@@ -22,20 +22,21 @@ namespace ElneRex.ViewModels
         /// </summary>
         private async Task<bool> UpdateInternetCafeProc(Game game)
         {
-            // Launch goes ahead at once only when CafeId equals InternetCafeInfo.CafeId; in any
-            // other case the prepaid charge balance is looked up before launching.
-            bool isMyCafe = CafeId == InternetCafeInfo.CafeId;
+            // Launch goes ahead at once only when the account's café id equals
+            // InternetCafeInfo.CafeId; in any other case the prepaid charge balance is looked up
+            // before launching.
+            bool isMyCafe = (await Holder1103.Invoke().GetICafeAsync())?.InternetCafeId == InternetCafeInfo.CafeId;
 
             if (!isMyCafe)
             {
                 var accountId = Properties.Settings.Default.LoggedInId;
-                var cafeBalanceResult = await NPRepository.GetInternetCafeChargeResult(game.GameCode, accountId);
+                var cafeBalanceResult = await Holder1103.Invoke().GetInternetCafeChargeAsync(game.GameId, accountId);
 
                 // A failed balance lookup blocks the launch rather than letting it through; the
                 // log line is the only trace of the failure.
                 if (cafeBalanceResult == null)
                 {
-                    Logger.Instance.Write("InternetCafeChargeResult is null.");
+                    Logger.Instance.Info("InternetCafeChargeResult is null.");
                     return false;
                 }
 
@@ -50,9 +51,9 @@ namespace ElneRex.ViewModels
                 // below is shown instead of this one.
                 if(cafeBalanceResult.AmountBalance > cafeBalanceResult.TotalAmount)
                 {
-                    string title = LocalizedStrings.Current.UIStringCompleteConfirmTitle;
-                    string message = LocalizedStrings.Current.UIStringCompleteConfirmMessage;
-                    string buttonText = LocalizedStrings.Current.UIStringConfirmButton;
+                    string title = LocalizationManager.Strings.UIStringCompleteConfirmTitle;
+                    string message = LocalizationManager.Strings.UIStringCompleteConfirmMessage;
+                    string buttonText = LocalizationManager.Strings.UIStringConfirmButton;
 
                     var confirmWindowResult = await ConfirmWindow.ShowAsync
                         (
@@ -69,10 +70,10 @@ namespace ElneRex.ViewModels
                     switch (confirmWindowResult)
                     {
                         case ConfirmWindowResult.OK:
-                            var timer = WaitMillisecondsAsync(140000);
+                            var timer = Task.Delay(140000);
                             break;
                         case ConfirmWindowResult.Cancel:
-                            var timer2 = WaitMillisecondsAsync(140000);
+                            var timer2 = Task.Delay(140000);
                             break;
                         default:
                             // Any dialog result other than OK or Cancel throws instead of being
@@ -83,9 +84,9 @@ namespace ElneRex.ViewModels
                     return false;
                 }
 
-                string chargeTitle = LocalizedStrings.Current.UIStringChargeConfirmTitle;
-                string chargeMessage = LocalizedStrings.Current.UIStringChargeConfirmMessage;
-                string chargeButtonText = LocalizedStrings.Current.UIStringChargeConfirmButton;
+                string chargeTitle = LocalizationManager.Strings.UIStringChargeConfirmTitle;
+                string chargeMessage = LocalizationManager.Strings.UIStringChargeConfirmMessage;
+                string chargeButtonText = LocalizationManager.Strings.UIStringChargeConfirmButton;
 
                 var chargeConfirmResult = await ConfirmWindow.ShowAsync
                     (

@@ -3,13 +3,7 @@ using Fenberia.Data;
 using Fenberia.Data.Common;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
-using GameInfo;
 using GameUpdateService;
-using MPlayer.Contracts;
-using MPlayer.Contracts.Common;
-using MPlayer.Contracts.ContractObjects.NGUpdater;
-using MPlayer.Contracts.Events;
-using MPlayer.Contracts.ServiceRetvals;
 using MvvmDialogs;
 using Newtonsoft.Json;
 using NP.Sdk;
@@ -20,7 +14,9 @@ using ElneRex.Services;
 using ElneRex.Views;
 using System;
 using System.Threading.Tasks;
-using NCDevice.NCDeviceCommunication;
+using Core;
+using ElneRex.Helpers;
+using ElneRex.MPlayerAgent;
 
 namespace ElneRex.ViewModels
 {
@@ -28,9 +24,9 @@ namespace ElneRex.ViewModels
     {
         private static async Task ReportInternetCafeChargeMode(int cafeId)
         {
-            var result = await OnlineService.Instance.InternetCafeChargeModeDurationReport(cafeId);
+            var result = await Holder1103.Invoke().SetInternetCafeChargeAsync(cafeId);
 
-            NCLogger.Instance.Info(string.Format("InternetCafeChargeModeDurationReport ({0}): {1}", cafeId, result));
+            Logger.Instance.Info(string.Format("InternetCafeChargeModeDurationReport ({0}): {1}", cafeId, result));
         }
 
         /// <summary>
@@ -41,28 +37,28 @@ namespace ElneRex.ViewModels
         private async Task<string> GetGameToken(Game game)
         {
             var authToken = string.Empty;
-            var tokenResult = await OnlineService.Instance.GetNewGameToken(game.Pid, "");
+            var tokenResult = await Holder1103.Invoke().GetTokenAsync(game.AppId, "");
 
-            if (OnlineService.Instance.ServerAddress.Equals(ServiceRegions.NCS) && tokenResult?.SecondaryAuthKey != null)
+            if (Holder1103.Invoke().GetServiceRegion().Equals(ServiceRegions.NCS) && tokenResult?.SecondaryAuthKey != null)
             {
                 try
                 {
                     // Ends the launch only when the first check returns true and the retry returns
                     // false; any other pair of results continues.
-                    if (await ValidateSessionAsync() && !await ValidateSessionRetryAsync())
+                    if (await CanUseDeviceAuthAsync() && !await IsDeviceRegisteredAsync())
                     {
-                        LaunchStats.Instance.StartGameResponseCode = StartGameResponseCodes.SessionExpired;
-                        await Task.Run(new Action(InvokeDynamicSetters));
+                        MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.SecondaryAuthDeviceUnRegistered;
+                        await Task.Run(new Action(ResetState));
                         return string.Empty;
                     }
                 }
                 catch (Exception ex)
                 {
-                    // A failed session check is logged and recorded as UnknownError, but the
+                    // A failed session check is logged and recorded as Undefined, but the
                     // launch still goes on to secondary sign-in; only the expired-session branch
                     // above stops it.
-                    LaunchStats.Instance.StartGameResponseCode = StartGameResponseCodes.UnknownError;
-                    NCLogger.Instance.Error(ex);
+                    MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.Undefined;
+                    Logger.Instance.Error(ex);
                 }
 
                 // The launch parameters are saved before secondary sign-in, so they are stored
@@ -75,10 +71,10 @@ namespace ElneRex.ViewModels
                     return string.Empty;
                 }
 
-                var gameToken = await ReadGameTokenAsync(game, tokenResult.SecondaryAuthKey);
+                var gameToken = (await Holder1103.Invoke().GetTokenAsync(game.AppId, tokenResult.SecondaryAuthKey))?.Code;
                 if (string.IsNullOrEmpty(gameToken))
                 {
-                    LaunchStats.Instance.StartGameResponseCode = StartGameResponseCodes.GameTokenNotFound;
+                    MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.LauncherServiceError;
                     return string.Empty;
                 }
 
@@ -91,9 +87,9 @@ namespace ElneRex.ViewModels
             else
             {
                 // Reached when the token call returned null or carried no Code.
-                LaunchStats.Instance.StartGameResponseCode = StartGameResponseCodes.NoPermission;
-                var lastError = OnlineService.Instance.LastError;
-                await UiHelper.ShowErrorDialog(NCLauncherError.NoPermission, lastError?.ErrorCode.ToString(), true, UiHelper.CurrentView);
+                MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.AccountStatusUnknown;
+                var lastError = Holder1103.Invoke().LastError;
+                await PopupHelper.ShowErrorPopup(NCLauncherError.NoPermission, lastError?.ErrorCode.ToString(), true, ViewHolder.CurrentView);
             }
 
             return authToken;

@@ -65,13 +65,13 @@ namespace ElneRex.ViewModels
         internal async virtual Task<string> GetApiTokenAsync(Game currentGame, string sessionId)
         {
             var tokenResult = await
-                Services.ThirdPartySignIn.GetApiAccessToken(currentGame.GameId, sessionId);
+                Holder1103.Invoke().GetTokenAsync(currentGame.AppId, sessionId);
 
             // A null result yields an empty string rather than null.
             return tokenResult switch
             {
                 null => string.Empty,
-                _ => tokenResult.access_token
+                _ => tokenResult.Token
             };
         }
     }

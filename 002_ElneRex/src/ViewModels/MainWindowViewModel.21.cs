@@ -40,9 +40,9 @@ namespace ElneRex.ViewModels
                 return ResourceReader.ReadInt32(15116) != 0;
             }
 
-            // Applying the profile must follow its handling, and syncing must follow applying,
-            // because all three work on the same result.
-            if (!await ApplyUserProfileAsync(game, profileResult))
+            // The profile's play-agreement check must follow its handling, and syncing must follow
+            // that check, because all three work on the same result.
+            if (!await CheckGamePlayAgreement(profileResult?.Profile))
             {
                 return ResourceReader.ReadInt32(15128) != 0;
             }
@@ -52,7 +52,7 @@ namespace ElneRex.ViewModels
                 return ResourceReader.ReadInt32(15140) != 0;
             }
 
-            if (!await ProcessPendingAsync())
+            if (!await CheckAvailableWorldOccupation())
             {
                 return ResourceReader.ReadInt32(15152) != 0;
             }
@@ -113,6 +113,15 @@ namespace ElneRex.ViewModels
             }
 
             return ResourceReader.ReadInt32(15280) != 0;
+        }
+
+        /// <summary>
+        /// True when the game has no pending update; a game without an updater has nothing to
+        /// update.
+        /// </summary>
+        private async Task<bool> CheckGameUpdateAsync(Game game)
+        {
+            return game.Updater == null || await game.Updater.CheckUpdateAsync() == GameUpdateStatus.Latest;
         }
 
         /// <summary>

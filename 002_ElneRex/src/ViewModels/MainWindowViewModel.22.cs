@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 using Fenberia.Controls;
 using Fenberia.Data;
 using ElneRex.Models.MPlayer;
+using ElneRex.MPlayerAgent;
+using Core;
 
 namespace ElneRex.ViewModels
 {
@@ -14,32 +16,32 @@ namespace ElneRex.ViewModels
 		/// </summary>
 		private async Task<bool> DoValidatingForNCS()
 		{
-			if (ConfigurationManager.GetServiceRegion(GameType.Model.PlatformEnable.GameId) != ServiceRegions.NCS)
+			if (Holder1103.Invoke().GetServiceRegion() != ServiceRegions.NCS)
 				return true;
 			string configValue;
 			// Passes only when the stored value reads and equals "2"; a missing entry falls
 			// through to the prompt.
-			if (!(ConfigHelper.Instance.GetValue(GameType, GameType.Model.PlatformEnable.UserName, "LastAppMode", string.Empty, out configValue) && configValue == "2"))
+			if (!((configValue = System.Configuration.ConfigurationManager.AppSettings["LastAppMode"]) != null && configValue == "2"))
 			{
-				MPlayerErrorHandler.AddError(StartGameResponseCodes.NCS_NeedVerification);
-				var r = await ShowNeedVerificationHintAsync(configValue, "", "", "");
+				MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.SecondaryAuthDeviceUnRegistered;
+				var r = await ConfirmWindow.ShowAsync(configValue, "", "", "");
 				if (r != ConfirmWindowResult.Ok)
 				{
-					hideStartGameInfo();
+					MPlayerAgentManager.Instance.ReleaseProcessingStartGameStatus();
 					return false;
 				}
 			}
 
 			// Still runs after a confirmed prompt, so one launch can show two prompts.
-			var refursh = await GameClient.RefreshNcsTokenAsync();
+			var refursh = await Holder1103.Invoke().GetTokenAsync(launcher.GameCode) != null;
 			if (!refursh)
 			{
-				MPlayerErrorHandler.AddError(StartGameResponseCodes.NCS_NeedVerification);
+				MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.SecondaryAuthDeviceUnRegistered;
 
-				var r = await ShowNeedVerificationHintAsync("", "", "", "");
+				var r = await ConfirmWindow.ShowAsync("", "", "", "");
 				if (r != ConfirmWindowResult.Ok)
 				{
-					hideStartGameInfo();
+					MPlayerAgentManager.Instance.ReleaseProcessingStartGameStatus();
 					return false;
 				}
 			}

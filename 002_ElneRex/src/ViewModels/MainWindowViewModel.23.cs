@@ -1,6 +1,8 @@
 using System.Threading.Tasks;
 using Fenberia.Data;
 using Fenberia.Data.Models.NPData;
+using Core;
+using ElneRex.Helpers;
 
 #pragma warning disable 4014
 
@@ -14,7 +16,7 @@ namespace ElneRex.ViewModels
         /// </summary>
         private async Task<bool> CheckUserProfileAsync()
         {
-            var npProfileResult = await _npDataService.UserProfile();
+            var npProfileResult = await Holder1103.Invoke().GetUserProfileAsync();
             if (!await HandleProfileAsync(npProfileResult))
             {
                 return false;
@@ -26,7 +28,7 @@ namespace ElneRex.ViewModels
         {
             // The NCS region skips the check, so a null result still reaches SyncProfileAsync
             // there.
-            if (CurrentRegionCodeOnly == ServiceRegions.NCS)
+            if (Holder1103.Invoke().GetServiceRegion() == ServiceRegions.NCS)
             {
                 return true;
             }
@@ -35,9 +37,19 @@ namespace ElneRex.ViewModels
                 return true;
             }
             // Shown only when no profile came back outside NCS.
-            string message = LanguageResources.Current.ProfileLoadFailedMessage;
-            await ShowErrorMessageAsync(message);
+            string message = LocalizationManager.Strings.ProfileLoadFailedMessage;
+            await PopupHelper.ShowAlert(message);
             return false;
+        }
+
+        /// <summary>
+        /// Keeps whether a profile came back; a missing one (the NCS region skips the check) does
+        /// not stop the start.
+        /// </summary>
+        private Task<bool> SyncProfileAsync(GetUserProfileResult npProfileResult)
+        {
+            isProfileLoaded = npProfileResult?.Profile != null;
+            return Task.FromResult(true);
         }
     }
 }

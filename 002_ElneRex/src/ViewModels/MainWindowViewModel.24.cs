@@ -6,6 +6,9 @@ using Fenberia.Data.Enums;
 using Fenberia.Data.Models;
 using Fenberia.Data.Models.NPData;
 using ElneRex.Models.MPlayer;
+using ElneRex.MPlayerAgent;
+using ElneRex.Helpers;
+using Core;
 
 namespace ElneRex.ViewModels
 {
@@ -17,7 +20,7 @@ namespace ElneRex.ViewModels
 		/// <returns>True if the game may be started; otherwise false.</returns>
 		private async Task<bool> CheckGamePlayAgreement(UserProfile profile)
 		{
-			if (NPService.Current.ServiceRegion == ServiceRegions.NCS)
+			if (Holder1103.Invoke().GetServiceRegion() == ServiceRegions.NCS)
 			{
 				return true;
 			}
@@ -29,30 +32,30 @@ namespace ElneRex.ViewModels
 
 			// Only reached when the region is not NCS and the profile's level is below 1; a null
 			// result means the call itself failed.
-			GamePlayAgreementResult result = await NPService.Current.RecordGamePlayAgreement(launcher.GameCode);
+			GamePlayAgreementResult result = await Holder1103.Invoke().GetGamePlayAgreement(launcher.GameCode);
 
 			if (result == null)
 			{
-				ViewModelMediator.Instance.SetStartGameResponse(StartGameResponseCodes.Failed);
-				ErrorResult error = NPService.Current.GetError();
+				MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.LauncherServiceError;
+				ErrorResult error = Holder1103.Invoke().LastError;
 				// With no error available the alert gets an empty message; otherwise title and
 				// content are joined with no separator.
 				string text = (error == null ? string.Empty : $"{error.ErrorTitle}{error.ErrorContent}");
-				await CreateAndShowAlertPrompt(CysaNoError.UnknownError, text, false, null);
+				await InstanceHolder1234.Invoke(CysaNoError.UnknownError, text, false, null);
 				return false;
 			}
 
 			//if not agreed, show prompt and return false
 			if (result.ErrorCodeId != GamePlayAgreementResult.SuccessResultValue)
 			{
-				ViewModelMediator.Instance.SetStartGameResponse(StartGameResponseCodes.AgreementRequired);
+				MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.AccountStatusGameParentalAgree;
 
-				dynamic resources = LanguageResources.Current;
-				switch (await PopupHelper.ShowConfirmResult(resources.GamePlayAgreementPromptWindowTitle, resources.GamePlayAgreementPromptTitle, resources.GamePlayAgreementPromptContent))
+				dynamic resources = LocalizationManager.Strings;
+				switch (await PopupHelper.ShowConfirmResult((string)resources.GamePlayAgreementPromptWindowTitle, (string)resources.GamePlayAgreementPromptTitle, (string)resources.GamePlayAgreementPromptContent))
 				{
 					case ConfirmWindowResult.OK:
 						string url = launcher.GameHomeUrl + "/login";
-						await OpenWebPageAsync(url, null);
+						await NavigateAsync(url);
 						break;
 					case ConfirmWindowResult.Cancel:
 						break;

@@ -5,11 +5,32 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using AldeNo;
+using ElneRex.Helpers;
+using Fenberia.Infrastructure;
 
 namespace ElneRex.ViewModels
 {
     public partial class MainWindowViewModel : LauncherViewModelBase
     {
+        /// <summary>
+        /// Names of the app-start telemetry event and of its values.
+        /// </summary>
+        private static class TrackingConst
+        {
+            public const string APP_START_COMPLETED = "AppStartCompleted";
+            public const string LAUNCHER_VERSION = "LauncherVersion";
+            public const string OS_VERSION = "OsVersion";
+            public const string OS_BIT = "OsBit";
+            public const string CPU = "Cpu";
+            public const string MEMORY = "Memory";
+            public const string GPU = "Gpu";
+            public const string DOTNET_VERSION = "DotNetVersion";
+            public const string LANGUAGE = "Language";
+            public const string INSTALL_PATH = "InstallPath";
+            public const string MACHINE_ID = "MachineId";
+        }
+
         /// <summary>
         /// No await inside, so this runs synchronously on the caller's thread. Any getter that
         /// throws, or a duplicate key in Add, skips the whole event and is only logged.
@@ -20,31 +41,31 @@ namespace ElneRex.ViewModels
             {
                 var param = new Dictionary<string, string>();
 
-                param.Add(TrackingConst.LAUNCHER_VERSION, CommonUtil.GetVersionString());
+                param.Add(TrackingConst.LAUNCHER_VERSION, LauncherInfo.Version);
 
-                param.Add(TrackingConst.OS_VERSION, CommonUtil.GetOsVersion());
+                param.Add(TrackingConst.OS_VERSION, Environment.OSVersion.VersionString);
 
-                param.Add(TrackingConst.OS_BIT, CommonUtil.GetOsBit());
+                param.Add(TrackingConst.OS_BIT, Environment.Is64BitOperatingSystem ? "64bit" : "32bit");
 
-                param.Add(TrackingConst.CPU, CommonUtil.GetCpuName());
+                param.Add(TrackingConst.CPU, DeviceHelper.GetCpuName());
 
-                param.Add(TrackingConst.MEMORY, CommonUtil.GetMemorySize());
+                param.Add(TrackingConst.MEMORY, DeviceHelper.GetTotalMemory());
 
-                param.Add(TrackingConst.GPU, CommonUtil.GetGpuName());
+                param.Add(TrackingConst.GPU, DeviceHelper.GetVga());
 
-                param.Add(TrackingConst.DOTNET_VERSION, CommonUtil.GetDotNetVersion());
+                param.Add(TrackingConst.DOTNET_VERSION, Environment.Version.ToString());
 
-                param.Add(TrackingConst.LANGUAGE, CommonUtil.GetLanguage());
+                param.Add(TrackingConst.LANGUAGE, LocalizationManager.LanguageCode);
 
                 param.Add(TrackingConst.INSTALL_PATH, this.GetInstallPath());
 
-                param.Add(TrackingConst.MACHINE_ID, CommonUtil.GetMachineId());
+                param.Add(TrackingConst.MACHINE_ID, Environment.MachineName);
 
-                TrackingManager.TrackEvent(TrackingConst.APP_START_COMPLETED, param);
+                AppInsights.TrackEvent(TrackingConst.APP_START_COMPLETED, param);
             }
             catch (Exception e)
             {
-                LogHelper.WriteException(e, LogHelper.Category);
+                Logger.Instance.Error(e);
             }
 
         }
@@ -54,36 +75,36 @@ namespace ElneRex.ViewModels
             try
             {
                 // Failures are logged and swallowed, so a refresh never throws to its caller.
-                var isAuthenticated = await GetService<DeviceAuthService>().CheckAuthenticationAsync();
-                LogHelper.Logger.Info(string.Format("Device authentication checked: {0}", isAuthenticated));
+                var isAuthenticated = (await GetService<DeviceAuthService>().GetDeviceAuthStatusAsync()).IsSuccess;
+                Logger.Instance.Info(string.Format("Device authentication checked: {0}", isAuthenticated));
             }
             catch (Exception e)
             {
-                LogHelper.WriteException(e, LogHelper.Category);
+                Logger.Instance.Error(e);
             }
         }
 
         private async void SetGameUpdateStatusAsync()
         {
-            var gameWorkList = GameDataWork.GetGameList();
-            foreach (var groups in CurrentGameGroups)
+            var gameWorkList = GameWorkManager.Instance.GameWorks.ToList();
+            foreach (var groups in GameGroups)
             {
                 // ToList snapshots the group, so changes to Games while each check is awaited do
                 // not break the loop. Checks run one game at a time.
                 foreach (var g in groups.Games.ToList())
                 {
-                    var status = await GameUpdateChecker.GetNewVersionAsync(g.GameId);
+                    var status = await g.Updater.CheckUpdateAsync();
 
-                    if (status == GameUpdateStatus.NewGame)
+                    if (status == GameUpdateStatus.Install)
                     {
                         var g1 = new GameWork();
                         g1.UpdateContents(g.GameId);
-                        // A new game gets a fresh work item marked NotInstalled with Default as
-                        // its second status, then joins the list that is started at the end.
-                        g1.Status = new Fenberia.Data.UpdaterStatus[2]
+                        // A new game gets a fresh work item marked Install with None as its second
+                        // status, then joins the list that is started at the end.
+                        g1.Statuses = new Fenberia.Data.UpdaterStatus[2]
                         {
-                            Fenberia.Data.UpdaterStatus.NotInstalled,
-                            Fenberia.Data.UpdaterStatus.Default
+                            Fenberia.Data.UpdaterStatus.Install,
+                            Fenberia.Data.UpdaterStatus.None
                         };
                         gameWorkList.Add(g1);
                     }
@@ -94,19 +115,19 @@ namespace ElneRex.ViewModels
 
             if (!string.IsNullOrEmpty(disposeGameId))
             {
-                var disposeGame = gameWorkList.FirstOrDefault(g => g.GameId == disposeGameId);
+                var disposeGame = gameWorkList.FirstOrDefault(g => g.GameProductId == disposeGameId);
 
                 if (disposeGame != null)
                 {
                     // Removed from the download manager before the list, so nothing already queued
                     // for this game carries on. Only the first work item with a matching id is
                     // removed.
-                    DownloadManager.Instance.Remove(disposeGame, true, true);
+                    GameWorkManager.Instance.RemoveGameWork(disposeGame.GameProductId);
                     gameWorkList.Remove(disposeGame);
                 }
             }
 
-            var werfGameId = GameTimes.GetWerfGameIds();
+            var werfGameId = GameGroups?.SelectMany(gg => gg.Games).Where(hg => hg.HideFlag != 0).Select(hg => hg.GameId);
 
             // A null result means there are no excluded ids. Only the first matching work item per
             // id is removed.
@@ -114,11 +135,11 @@ namespace ElneRex.ViewModels
             {
                 foreach (var wId in werfGameId)
                 {
-                    var s = gameWorkList.FirstOrDefault(g => g.GameId == wId);
+                    var s = gameWorkList.FirstOrDefault(g => g.GameProductId == wId);
 
                     if (s != null)
                     {
-                        DownloadManager.Instance.Remove(s, true, true);
+                        GameWorkManager.Instance.RemoveGameWork(s.GameProductId);
                         gameWorkList.Remove(s);
                     }
                 }
@@ -126,18 +147,18 @@ namespace ElneRex.ViewModels
 
             // Runs only after both removal passes, so disposed and excluded games are never
             // started.
-            gameWorkList.ForEach(StartGameWork);
+            gameWorkList.ForEach(w => GameWorkManager.Instance.AddGameWork(w, false, false));
         }
 
         private async void RefreshSelectedGameAsync()
         {
             // Without game information there is no id to refresh, so nothing happens.
-            if (SelectedGame.GameInformation == null)
+            if (SelectedGame == null)
             {
                 return;
             }
 
-            await DownloadManager.Instance.RefreshAsync(SelectedGame.GameInformation.GameId, false);
+            await SelectedGame.Updater.CheckUpdateAsync();
         }
     }
 }

@@ -1,0 +1,50 @@
+using System.Diagnostics;
+using System.IO;
+using System.Threading.Tasks;
+using System.Windows;
+using Fenberia.Data;
+using Fenberia.Data.Enums;
+using ElneRex.Helpers;
+
+namespace Core
+{
+    /// <summary>
+    /// Proxies of the checks a game start runs (MainWindowViewModel.PrepareGameAsync): roles, the
+    /// game's install folder and executable, its versions and the error popup.
+    /// </summary>
+    internal sealed class InstanceHolder1434 { internal static Task<bool> Invoke(Game game) { return RoleHelper.CheckRolesAsync(game); } }
+    internal sealed class IvoryQuarry { internal static string Call(Game game) { return game.InstallPath; } }
+    internal sealed class StaticHolder0622 { internal static string Call(Game game) { return game.ExeFileName; } }
+    internal sealed class SingletonHolder1404 { internal static string Call(string exeFileName) { return Path.GetFileName(exeFileName); } }
+
+    /// <summary>True when the executable lies in the install folder.</summary>
+    internal sealed class InstanceHolder823
+    {
+        internal static bool Invoke(string installPath, string fileName)
+        {
+            return !string.IsNullOrEmpty(installPath) && !string.IsNullOrEmpty(fileName) && File.Exists(Path.Combine(installPath, fileName));
+        }
+    }
+
+    /// <summary>The file version the executable carries; empty when it carries none.</summary>
+    internal sealed class SingletonHolder1442
+    {
+        internal static string Invoke(string installPath, string fileName)
+        {
+            return FileVersionInfo.GetVersionInfo(Path.Combine(installPath, fileName)).FileVersion;
+        }
+    }
+
+    internal sealed class InstanceHolder103 { internal static string Call(Game game) { return game.Updater?.CurrentVersion; } }
+    internal sealed class AmberYard { internal static string Call(Game game) { return game.FullDownloadVersion; } }
+    internal sealed class StaticHolder1052 { internal static bool Call(Game game) { return game.CheckBeforeRun; } }
+
+    /// <summary>Shows a launcher error: its code as the title over the detail text.</summary>
+    internal sealed class InstanceHolder1234
+    {
+        internal static Task Invoke(CysaNoError error, string extErrorMessage, bool needRestart, FrameworkElement parent)
+        {
+            return PopupHelper.OpenAlertWindowAsync(extErrorMessage, title: error.ToString());
+        }
+    }
+}
