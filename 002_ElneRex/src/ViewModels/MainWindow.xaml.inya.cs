@@ -18,8 +18,8 @@ using L1ExceptionCode = PRIRAVIO.Lineage1.ExceptionCode;
 namespace ElneRex.ViewModels {
     public partial class MainWindowViewModel : LauncherViewModelBase {
         /// <summary>
-        /// Returns true only when the error dialog was shown, meaning the outer code is a module
-        /// update failure and the Lineage1 code is a module or process failure. Any other
+        /// Returns true only when the error dialog was shown, meaning the exception is an error
+        /// and the Lineage1 code is a failed or lost connection to the update server. Any other
         /// combination returns false and is left to the caller.
         /// </summary>
         private async Task<bool> HandleL1UpdateExceptionAsync(L1UpdateException updateException)
@@ -128,6 +128,21 @@ namespace ElneRex.ViewModels {
                 UpdateBackgroundImage();
                 PopupHelper.ShowMessageAsync(this, SelectedGameGroup.Game.GameName, launcher.Notice);
             }
+        }
+
+        /// <summary>
+        /// A page that failed to load shows its error text; loading has ended.
+        /// </summary>
+        private void OnLoadErrorAsync(object sender, LoadErrorEventArgs e)
+        {
+            BrowserLoadErrorTooltipText = e.ErrorText;
+            ShowErrorText = true;
+            IsLoading = false;
+        }
+
+        private void OnLoadingStateChanged(object sender, LoadingStateChangedEventArgs e)
+        {
+            IsLoading = e.IsLoading;
         }
 
         /// <summary>
