@@ -31,7 +31,7 @@ namespace ElneRex.Views
             }
             catch (Exception ex)
             {
-                Logger.Error(LogManager.GetCurrentClassLogger(), ex);
+                Logger.Instance.Error(ex);
             }
 
             InitializeComponent();
@@ -56,7 +56,7 @@ namespace ElneRex.Views
         private void SignInWindow_Loaded(object sender, RoutedEventArgs e)
         {
             Debug.WriteLine("SignInWindow_Loaded");
-            Logger.Info(LogManager.GetCurrentClassLogger(), "[Pin] SignInWindow_Loaded");
+            Logger.Instance.Info("[Pin] SignInWindow_Loaded");
 
             // This centres the window on the primary screen using ActualHeight and ActualWidth,
             // which are only valid once layout has run, so it is done in Loaded.
@@ -65,13 +65,14 @@ namespace ElneRex.Views
             // Registration is undone in Unloaded, so string messages only reach this window while
             // it is loaded.
             Messenger.Default.Register<string>(this, UpdateStatusMessage);
+            ViewModel.LoadedCommand.Execute(null);
 
-            bool res = VisualStateManager.GoToElementState(contentGrid, ViewModel.CurrentState, false);
+            bool res = VisualStateManager.GoToElementState(contentGrid, ViewModel.SocialLoginVisualState, false);
         }
         
         private void SignInWindow_Activated(object sender, EventArgs e)
         {
-            Logger.Info(LogManager.GetCurrentClassLogger(), "[Pin] SignInWindow_Activated");
+            Logger.Instance.Info("[Pin] SignInWindow_Activated");
 
             SetActiveInputBox(true);
         }
@@ -137,6 +138,12 @@ namespace ElneRex.Views
         private void SignInWindow_OnUnloaded(object sender, RoutedEventArgs e)
         {
             Messenger.Default.Unregister<string>(this, UpdateStatusMessage);
+            ViewModel.UnloadedCommand.Execute(null);
+        }
+
+        private void UserPasswordBox_OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ViewModel.PasswordChangedCommand?.Execute(userPasswordBox.Password.Length > 0);
         }
 
         private void UserPasswordBox_OnKeyDown(object sender, KeyEventArgs e)
