@@ -49,7 +49,7 @@ namespace ElneRex.ViewModels {
             if (!await HandleProfileAsync(getUserProfileResult))
                 return;
 
-            // If no window is active, FirstOrDefault passes null to GetScreenRectInfo.
+            // If no window is active, FirstOrDefault passes null to CommonHelper.GetRects.
             var overlayRect = ElneRex.Helpers.CommonHelper.GetRects(Application.Current.Windows.OfType<Window>()
                 .FirstOrDefault(window => window.IsActive));
 

@@ -42,7 +42,7 @@ namespace ElneRex.ViewModels
                 try
                 {
                     // Runs before the double-start guard and the null check, so it receives a null
-                    // GID when no game is given.
+                    // game id when no game is given.
                     GameRunningManager.Instance.AddPendingGame(Game?.GameId);
                     hasSubMenu = false;
 
@@ -195,7 +195,7 @@ namespace ElneRex.ViewModels
                 }
 
                 Logger.Instance.Info(string.Format(EmbeddedStrings.ReadString(46742), Game?.GameId));
-                // Every path that got past MarkStarting reaches this decrement, including the
+                // Every path that got past AddPendingGame reaches this decrement, including the
                 // early return at the guard, so the counter drops back after a rejected second
                 // start and the next click can proceed.
                 Interlocked.Decrement(ref downloadState);

@@ -119,7 +119,7 @@ namespace ElneRex.ViewModels
 
                 if (disposeGame != null)
                 {
-                    // Removed from the download manager before the list, so nothing already queued
+                    // Removed from the game work manager before the list, so nothing already queued
                     // for this game carries on. Only the first work item with a matching id is
                     // removed.
                     GameWorkManager.Instance.RemoveGameWork(disposeGame.GameProductId);
@@ -129,8 +129,8 @@ namespace ElneRex.ViewModels
 
             var werfGameId = GameGroups?.SelectMany(gg => gg.Games).Where(hg => hg.HideFlag != 0).Select(hg => hg.GameId);
 
-            // A null result means there are no excluded ids. Only the first matching work item per
-            // id is removed.
+            // The excluded ids are the hidden games; with no game groups there are none. Only the
+            // first matching work item per id is removed.
             if (werfGameId != null)
             {
                 foreach (var wId in werfGameId)
