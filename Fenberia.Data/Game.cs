@@ -36,5 +36,8 @@ namespace Fenberia.Data
 
         /// <summary>The code activity logs name the game by.</summary>
         public string GetCode() => GameId;
+
+        /// <summary>The continent the game is published for (region controllers filter BRILELIN groups by it).</summary>
+        public Enums.PublishContinent PublishContinent { get; set; }
     }
 }

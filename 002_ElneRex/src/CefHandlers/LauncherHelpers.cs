@@ -18,5 +18,14 @@ namespace ElneRex.CefHandlers
 
             Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
         }
+
+        /// <summary>
+        /// A page link that asks the launcher to start the game (its path names gamelaunch).
+        /// </summary>
+        public static bool IsGamelaunchRequestUrl(string url)
+        {
+            Uri uri;
+            return Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.AbsolutePath.IndexOf("gamelaunch", StringComparison.OrdinalIgnoreCase) >= 0;
+        }
     }
 }

@@ -223,5 +223,30 @@ namespace ElneRex.Controls
 
 
 
+        /// <summary>
+        /// Raised when a link click or a form post adds a page to the back stack.
+        /// </summary>
+        public event EventHandler GoBackStackAdded;
+
+        public void InvokeGoBackStackAddedEvent()
+        {
+            GoBackStackAdded?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// A page opened in place joins the history, dropping the forward entries; a page to be
+        /// opened outside goes to the system browser.
+        /// </summary>
+        public void NavigateOrOpenNewTab(string url, bool isPopup)
+        {
+            if (isPopup)
+            {
+                ElneRex.CefHandlers.LauncherHelpers.LaunchUrl(url);
+                return;
+            }
+
+            RemoveExtantUrls();
+            AddHistory(url);
+        }
     }
 }

@@ -9,6 +9,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using CefSharp;
 using Fenberia.Controls.Helpers;
+using ElneRex;
 using Microsoft.ApplicationInsights;
 using ElneRex.CefHandlers;
 using AldeNo;

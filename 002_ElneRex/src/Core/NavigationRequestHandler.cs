@@ -118,5 +118,33 @@ namespace Core
             }
             _navigationWebBrowser.NavigationCommand = NavigationCommands.Navigation;
         }
+
+        /// <summary>
+        /// Reports a fault of the handler to the launcher's telemetry, with its kind and the settings in use.
+        /// </summary>
+        private static class LogHelper
+        {
+            public static void ReportIssue(ElneRex.Models.Generic.IssueReportType type, Exception ex, string message, IDictionary<string, string> settings)
+            {
+                var properties = new Dictionary<string, string>(settings);
+                properties["IssueType"] = type.ToString();
+                if (message != null)
+                {
+                    properties["Message"] = message;
+                }
+                Fenberia.Infrastructure.AppInsights.TrackException(ex, properties);
+            }
+        }
+
+        /// <summary>
+        /// The launcher's application settings as name/value pairs.
+        /// </summary>
+        private static class SettingsStore
+        {
+            public static IDictionary<string, string> Values
+            {
+                get { return System.Configuration.ConfigurationManager.AppSettings.AllKeys.ToDictionary(k => k, k => System.Configuration.ConfigurationManager.AppSettings[k]); }
+            }
+        }
     }
 }

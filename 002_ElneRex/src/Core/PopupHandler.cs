@@ -62,7 +62,7 @@ namespace Core
 
             Debug.WriteLine(Log.Category.Cef, string.Format(EmbeddedStrings.ReadString(33605), browser.Identifier, targetUrl));
 
-            System.Drawing.Size popupSize = PopupFeatures.DefaultPopupSize;
+            System.Drawing.Size popupSize = ThirdPartyPopupFeatures.DefaultPopupSize;
             windowInfo.Width = popupSize.Width;
             windowInfo.Height = popupSize.Height;
             // Division binds tighter than addition and subtraction, so each divided term is
@@ -89,6 +89,19 @@ namespace Core
             }
 
             return ResourceReader.ReadInt32(9024) != 0;
+        }
+
+        /// <summary>
+        /// An auto url wraps the address it leads to in its url parameter.
+        /// </summary>
+        private static bool AutoUrl(string url)
+        {
+            return ResolveAutoUrl(url) != url;
+        }
+
+        private static string ResolveAutoUrl(string url)
+        {
+            return CefHelpers.ExtractInnerUrl(url);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Resources;
 using System.Text;
 using System.Threading;
+using AldeNo;
 
 namespace ElneRex.Models
 {
@@ -76,9 +77,9 @@ namespace ElneRex.Models
         private string GetResObj(string key)
         {
             string[] files = Res.ImageFileExtensions;
-            string default_path = System.IO.Path.Combine(App.ExecutableFolder, $"Resources\\DefaultResources\\{CurrentGameId}");
+            string default_path = System.IO.Path.Combine(CysaNo.AppInfo.Current.ExeFolder, $"Resources\\DefaultResources\\{CurrentGameId}");
             
-            Logger.Instance.Write($"Found a reference to a relative resource object, {default_path}");
+            Logger.Instance.Info($"Found a reference to a relative resource object, {default_path}");
 
             try
             {
@@ -97,7 +98,7 @@ namespace ElneRex.Models
             }
             catch (Exception ex)
             {
-                Logger.Instance.Write(ex.Message);
+                Logger.Instance.Info(ex.Message);
                 throw;
             }
 

@@ -9,5 +9,10 @@ namespace ElneRex.Services
 		/// The title defaults to null when no title is supplied.
 		/// </summary>
 		Task NavigateAsync(UriInfo uri, string title = null);
+
+		/// <summary>
+		/// A popup page opens outside the launcher; any other page as NavigateAsync opens it.
+		/// </summary>
+		Task OpenBrowser(UriInfo uri, bool isPopup);
 	}
 }

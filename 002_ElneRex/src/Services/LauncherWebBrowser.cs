@@ -7,6 +7,7 @@ namespace ElneRex.Services
 
     using Fenberia.Data;
     using Fenberia.Data.Models;
+    using ElneRex.Common;
 
 
     #endregion
@@ -35,6 +36,16 @@ namespace ElneRex.Services
             {
                 await OuterUri.Open(url);
             }
+        }
+
+        public async Task OpenBrowser(UriInfo info, bool isPopup)
+        {
+            if (!isPopup)
+            {
+                await NavigateAsync(info, info?.Title);
+                return;
+            }
+            await OuterUri.Open(await OuterUri.GetAuthorizedUrl(AppContext.Host.Auth, info.Url, AppContext.AuthServerUrl));
         }
     }
 }

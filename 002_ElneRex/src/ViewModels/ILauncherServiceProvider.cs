@@ -22,5 +22,8 @@ namespace ElneRex.ViewModels
 		Task<IList<GameGroup>> GetGameGroupAsync(bool needRefresh = false, Predicate<Game> gamefilter = null);
 
 		Task<string> tokenConvert(string sid);
+
+		/// <summary>The launcher's service layer the region controllers read the region, roles and groups from.</summary>
+		ILauncherService LauncherService => ElneRex.LauncherService.Instance;
 	}
 }

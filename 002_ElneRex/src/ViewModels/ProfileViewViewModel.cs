@@ -1,5 +1,6 @@
 using Fenberia.Data;
 using GalaSoft.MvvmLight.CommandWpf;
+using Fenberia.Controls.Infrastructure;
 using CommonServiceLocator;
 using ElneRex.Models;
 using ElneRex.Services;
