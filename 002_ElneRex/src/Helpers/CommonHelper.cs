@@ -189,8 +189,7 @@ namespace ElneRex.Helpers
 		public static string KeyToResourceText(string key)
 		{
 			key = key.CleanUpKey();
-			dynamic contentValue = StringLocalizer.ContentValue;
-			return contentValue == null ? key : contentValue[key];
+			return LocalizationManager.GetString(key) ?? key;
 		}
 
 		public static bool Support64bitGame()
@@ -214,23 +213,23 @@ namespace ElneRex.Helpers
 
 		public static string GetAppSettingsDownloadPath()
 		{
-			if (!string.IsNullOrWhiteSpace(Settings.GameDownloadPath))
+			if (!string.IsNullOrWhiteSpace(Settings.AppSettings.DownloadPath))
 			{
-				return Settings.GameDownloadPath;
+				return Settings.AppSettings.DownloadPath;
 			}
 			// An empty setting is logged and still returned empty; the caller must handle that.
-			AldeNo.Logger.Instance.ErrorToFile(Utility.GetKnownPathOrNull(KnownFolder.ProgramDataComputer) + "Path is empty Environment.SpecialFolder : ");
-			return Settings.GameDownloadPath;
+			AldeNo.Logger.Instance.Error(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "Path is empty Environment.SpecialFolder : ");
+			return Settings.AppSettings.DownloadPath;
 		}
 
 		public static string GetAppSettingsInstallPath()
 		{
-			if (!string.IsNullOrWhiteSpace(Settings.GameInstallPath))
+			if (!string.IsNullOrWhiteSpace(Settings.AppSettings.InstallPath))
 			{
-				return Settings.GameInstallPath;
+				return Settings.AppSettings.InstallPath;
 			}
-			AldeNo.Logger.Instance.ErrorToFile(Environment.GetFolderPath(Environment.Is64BitOperatingSystem ? Environment.SpecialFolder.ProgramFilesX86 : Environment.SpecialFolder.ProgramFiles) + "Path is empty Environment.SpecialFolder : ");
-			return Settings.GameInstallPath;
+			AldeNo.Logger.Instance.Error(Environment.GetFolderPath(Environment.Is64BitOperatingSystem ? Environment.SpecialFolder.ProgramFilesX86 : Environment.SpecialFolder.ProgramFiles) + "Path is empty Environment.SpecialFolder : ");
+			return Settings.AppSettings.InstallPath;
 		}
 
 		public static void ActivateMainWindow()
@@ -296,6 +295,14 @@ namespace ElneRex.Helpers
 			}
 			rect = frameworkElement.TransformToAncestor(view).TransformBounds(VisualTreeHelper.GetDescendantBounds(frameworkElement));
 			return true;
+		}
+
+		/// <summary>
+		/// A resource key as the texts are named: without surrounding blanks.
+		/// </summary>
+		public static string CleanUpKey(this string key)
+		{
+			return key?.Trim();
 		}
 
 		public static bool IsPositiveDoubleValue(double value)

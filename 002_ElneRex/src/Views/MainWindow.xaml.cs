@@ -22,6 +22,9 @@ using ElneRex.ViewModels;
 using AldeNo;
 using static ElneRex.Helpers.Win32Helper;
 using WebSocketSharp;
+using ElneRex.Dialogs.SecondaryAuthentication;
+using ElneRex.Settings;
+using Logger = AldeNo.Logger;
 
 namespace ElneRex.Views
 {
@@ -68,7 +71,7 @@ namespace ElneRex.Views
 
             // The designer has no service locator or saved session, so the runtime setup below is
             // skipped.
-            if (DesignTimeChecker.IsInDesignMode)
+            if (System.ComponentModel.DesignerProperties.GetIsInDesignMode(this))
                 return;
 
             ProfilePopup.Closed += ProfilePopupOnClosed;
@@ -154,7 +157,7 @@ namespace ElneRex.Views
         /// </summary>
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            NotificationManager.Send("Launcher_Loaded");
+            Messenger.Default.Send<string>("Launcher_Loaded");
             ViewModel.OnMainWindowLoaded();
         }
 
@@ -217,11 +220,11 @@ namespace ElneRex.Views
             popup.Topmost = true;
             var result = popup.ShowDialog();
             
-            if (result == true && !popup.UrlInputed.IsNullOrEmpty())
+            if (result == true && !popup.Url.IsNullOrEmpty())
             {
                 // The entered URL is percent-decoded before it is loaded into the main content
                 // browser.
-                ViewModel?.MainContentWebBrowser?.LoadUrl(HttpUtility.UrlDecode(popup.UrlInputed));
+                ViewModel?.MainContentWebBrowser?.LoadUrl(HttpUtility.UrlDecode(popup.Url));
             }
 
             popup.Topmost = false;
@@ -327,7 +330,7 @@ namespace ElneRex.Views
         {
             // Any saved state other than Maximized, including Minimized, restores as Normal so the
             // launcher never starts minimized.
-            ViewModel.WindowState = LastSession.WindowState != WindowState.Maximized
+            ViewModel.MainWindowState = AppSettings.MainWindowStateBeforeClose != WindowState.Maximized
                 ? WindowState.Normal
                 : WindowState.Maximized;
 
@@ -335,10 +338,10 @@ namespace ElneRex.Views
             // that monitor's full bounds. The work area is only used if no monitor reports itself
             // as primary.
             var displayAreaRect = SystemParameters.WorkArea;
-            var position = LastSession.WindowStartPosition;
+            var position = AppSettings.MainWindowBounds;
             // Screen bounds are in device pixels while the saved position is in WPF units, so the
             // saved position is converted before the containment test.
-            var positionInDevice = DpiHelper.ToDevicePixels(position);
+            var positionInDevice = GraphicsHelper.ScaleRect(position);
 
             var monitors = System.Windows.Forms.Screen.AllScreens;
             foreach (var monitor in monitors)
@@ -383,7 +386,7 @@ namespace ElneRex.Views
                 // Under high DPI the 1280x800 window can exceed the monitor in device pixels, for
                 // example 1600x1000 at 125% on a 1366x768 screen. In that case it falls through to
                 // the smaller size.
-                var windowRectInDevice = DpiHelper.ToDevicePixels(new Rect(Left, Top, Width, Height));
+                var windowRectInDevice = GraphicsHelper.ScaleRect(new Rect(Left, Top, Width, Height));
                 if (!windowRectInDevice.IsEmpty && displayAreaRect.Contains(windowRectInDevice))
                 {
                     Logger.Instance.Info("window start position: high resolution");
@@ -404,7 +407,7 @@ namespace ElneRex.Views
         {
             // Only the maximized flag is stored here. The window position is not written in this
             // handler.
-            LastSession.WindowState = WindowState == WindowState.Maximized
+            AppSettings.MainWindowStateBeforeClose = WindowState == WindowState.Maximized
                 ? WindowState.Maximized
                 : WindowState.Normal;
         }
@@ -492,7 +495,7 @@ namespace ElneRex.Views
         /// </summary>
         protected override void OnDpiChanged(DpiScale oldDpi, DpiScale newDpi)
         {
-            DpiHelper.CurrentMonitorDpiRatioChanged(newDpi.DpiScaleX);
+            GraphicsHelper.UpdateDpiScale(newDpi.DpiScaleX);
             base.OnDpiChanged(oldDpi, newDpi);
         }
 
