@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Fenberia.Data.Models;
 
 namespace ElneRex.Dialogs
 {
@@ -16,8 +17,8 @@ namespace ElneRex.Dialogs
         public string SelectedGameId
         {
             // Yields an empty string, never null, when the list is missing or nothing is selected;
-            // a selected item that is not a RoomInfo throws on the cast.
-            get { return ListRooms?.SelectedItem == null ? string.Empty : ((RoomInfo) ListRooms.SelectedItem).GameId; }
+            // a selected item that is not a game entry (CommonData) throws on the cast.
+            get { return ListRooms?.SelectedItem == null ? string.Empty : ((CommonData) ListRooms.SelectedItem).Sn; }
         }
 
         /// <summary>

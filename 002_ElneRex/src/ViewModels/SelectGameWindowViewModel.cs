@@ -105,7 +105,7 @@ namespace ElneRex.ViewModels
 			// returns even though the list arrives later.
 			var gameGroups = await L1BackendServices.Instance.GetGameInfoAsync(false, null);
 			Games = gameGroups.Select(
-				d => new CommonData {Sn = d.Game.Sn, ImageUrl = d.Game.ImageUrl}).ToList();
+				d => new CommonData {Sn = d.Game.GameId, ImageUrl = d.CardImage}).ToList();
 		}
 
 		/// <summary>
@@ -185,5 +185,16 @@ namespace ElneRex.ViewModels
 		}
 
 		#endregion
+
+		/// <summary>
+		///     Sample games the designer lists.
+		/// </summary>
+		private static class StringResources
+		{
+			public const string OTW7 = "OTW7";
+			public const string TL = "TL";
+			public const string BS = "BS";
+			public const string LC = "LC";
+		}
 	}
 }
