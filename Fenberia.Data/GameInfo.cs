@@ -78,6 +78,9 @@ namespace Fenberia.Data
         public bool WebUpdating { get; set; }
 
         public GameTestInfo TestInfo { get; } = new GameTestInfo();
+
+        /// <summary>The test info, under the name the role checks read it by.</summary>
+        public GameTestInfo Test => TestInfo;
         public GameServerInfo GameServerInfo { get; } = new GameServerInfo();
 
         /// <summary>
@@ -132,6 +135,21 @@ namespace Fenberia.Data
             Badge = badge;
             External = external;
         }
+
+        /// <summary>TestType read as a test kind; None for a type the launcher does not know.</summary>
+        public Enums.TestType Type => System.Enum.TryParse(TestType, true, out Enums.TestType type) ? type : Enums.TestType.None;
+
+        /// <summary>State read as a test status; None for a state the launcher does not know.</summary>
+        public Enums.TestStatus Status => System.Enum.TryParse(State, true, out Enums.TestStatus status) ? status : Enums.TestStatus.None;
+
+        /// <summary>Role numbers besides the launcher's own that the test admits.</summary>
+        public List<int> Roles { get; set; } = new List<int>();
+
+        /// <summary>The board where testers answer the survey; null when the test has none.</summary>
+        public string FanboxId { get; set; }
+
+        /// <summary>The board is outside the launcher when External is set ("1" or "true").</summary>
+        public bool IsExternalFanbox => External == "1" || string.Equals(External, "true", System.StringComparison.OrdinalIgnoreCase);
     }
 
     public class GameServerInfo

@@ -26,7 +26,7 @@ namespace ElneRex.Helpers
                 // call is made.
                 if (game.Test.Status == TestStatus.Preparing)
                 {
-                    string m = UITextResource.Current.Msg_Play_BackTest;
+                    string m = LocalizationManager.Strings.Msg_Play_BackTest;
                     _ = await ConfirmWindow.ShowAsync(m, "", "", "");
                     return false;
                 }
@@ -51,7 +51,7 @@ namespace ElneRex.Helpers
 
             if (game.Test.Status == TestStatus.Preparing)
             {
-                string tcm = UITextResource.Current.Msg_Play_BackTest;
+                string tcm = LocalizationManager.Strings.Msg_Play_BackTest;
                 _ = await ConfirmWindow.ShowAsync(tcm, "", "", "");
                 return false;
             }
@@ -89,7 +89,7 @@ namespace ElneRex.Helpers
                 var param3 = new ErrorResult(CommonData.GetSupportToken());
                 TelemetryHelper.TrackClickEvent(TelemetryMessages.Com_NetFault, param3);
 
-                await PopupHelper.ShowMessageAsync(UITextResource.Current.Msg_Com_NetFault);
+                await PopupHelper.ShowMessageAsync(LocalizationManager.Strings.Msg_Com_NetFault);
                 return null;
             }
 
@@ -110,7 +110,7 @@ namespace ElneRex.Helpers
                 return false;
 
             //ユーザ―ロールの取得
-            var IntegratedRoles = await GetUserIntegratedRolesAsync(GameList.GetApplicationId(game));
+            var IntegratedRoles = await GetUserIntegratedRolesAsync(game.AppId);
 
             //取得失敗
             if (null == IntegratedRoles) 
@@ -153,12 +153,12 @@ namespace ElneRex.Helpers
         {
             if (string.IsNullOrEmpty(game.Test.FanboxId))
             {
-                string m = UITextResource.Current.Msg_Play_SurveyRequest;
+                string m = LocalizationManager.Strings.Msg_Play_SurveyRequest;
                 _ = await ConfirmWindow.ShowAsync(m, "", "", "");
 
                 return;
             }
-            string message = UITextResource.Current.Msg_Play_MoveFanbox;
+            string message = LocalizationManager.Strings.Msg_Play_MoveFanbox;
             // The user's answer is not read; the move to the board happens whatever they choose.
             var confirmResult = await ConfirmWindow.ShowAsync(message, "", "", "");
             // External boards are opened by FanboxHelper; the task is not awaited, so the method
