@@ -224,7 +224,7 @@ namespace ElneRex.Views
             {
                 // The entered URL is percent-decoded before it is loaded into the main content
                 // browser.
-                ViewModel?.MainContentWebBrowser?.LoadUrl(HttpUtility.UrlDecode(popup.Url));
+                ViewModel?.WebBrowser?.Load(HttpUtility.UrlDecode(popup.Url));
             }
 
             popup.Topmost = false;
