@@ -45,5 +45,8 @@ namespace Fenberia.Data
 
         /// <summary>When the user last accepted the game's install agreement.</summary>
         public System.DateTime AcceptedEula { get; set; }
+
+        /// <summary>The continent the game is published for (region controllers filter BRILELIN groups by it).</summary>
+        public Enums.PublishContinent PublishContinent { get; set; }
     }
 }
