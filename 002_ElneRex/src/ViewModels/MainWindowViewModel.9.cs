@@ -11,8 +11,6 @@ using GalaSoft.MvvmLight.Threading;
 using MvvmDialogs;
 using Newtonsoft.Json;
 using Formula.Services.ThirdPartySignIn;
-using L1UpdaterLib;
-using NCDeviceNet;
 
 namespace ElneRex.ViewModels
 {
