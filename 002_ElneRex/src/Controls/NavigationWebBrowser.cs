@@ -213,6 +213,19 @@ namespace ElneRex.Controls
             CurrentIndex = CurrentIndex + 1;
         }
 
+        /// <summary>
+        /// Once a page has loaded, moves the cursor by the Back or Forward command that loaded it.
+        /// </summary>
+        public void UpdateNavigationState()
+        {
+            if (NavigationCommand == NavigationCommands.Back)
+                DecrementHistoryCurrentIndex();
+            else if (NavigationCommand == NavigationCommands.Forward)
+                IncrementHistoryCurrentIndex();
+
+            NavigationCommand = NavigationCommands.Navigation;
+        }
+
 
         public void ExtractOrderCompleteUrls()
         {

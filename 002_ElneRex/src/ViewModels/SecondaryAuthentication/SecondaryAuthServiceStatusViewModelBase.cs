@@ -173,7 +173,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
         {
             // This only hides the dashboard on the main window view model and leaves other state
             // alone.
-            MainWindowViewModel.IsDashBoardVisible = false;
+            MainWindowViewModel.IsOpenAuthDashboard = false;
         }
 
         protected virtual async Task OpenAuthService(UriInfo uriInfo)
@@ -186,14 +186,14 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
             Logger.Instance.Info(nameof(ShowAuthService) + LogService.IN);
             
             // The loading UI stays up for as long as the modal dialog is open. If the dialog
-            // throws, HideLoadingUI is never reached.
-            MainWindowViewModel.ShowLoadingUI();
+            // throws, IsBusy is never cleared.
+            MainWindowViewModel.IsBusy = true;
             
             var dialogResult = MainWindowViewModel.DialogService.ShowDialog(
                 MainWindowViewModel,
                 new WebBrowserViewModel(uriInfo.Value) { Title = AuthInfo.WindowTitle });
             
-            MainWindowViewModel.HideLoadingUI();
+            MainWindowViewModel.IsBusy = false;
             
             Logger.Instance.Info(nameof(ShowAuthService) + LogService.OUT);
         }
