@@ -67,6 +67,7 @@ namespace ElneRex
 
             // The sign-in state and calls the windows and holders ask for
             SimpleIoc.Default.Register<ILauncherServiceProvider, LauncherServiceLocator>();
+            SimpleIoc.Default.Register<ILauncherService>(() => LauncherService.Instance);
             SimpleIoc.Default.Register<BRADELIOClient>();
 
             // Register instances of views
