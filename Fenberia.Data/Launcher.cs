@@ -67,5 +67,13 @@ namespace Fenberia.Data
         public Profile GetProfileUris() => ProfileUris;
 
         public string GetStopUrl() => StopUrl;
+
+        /// <summary>The in-game store page the main window opens in its store pop-up.</summary>
+        public string IngameStoreUrl { get; set; }
+
+        /// <summary>True while a time event runs; the store pop-up is not opened then.</summary>
+        public bool TimeEvent { get; set; }
+
+        public bool IsTimeEvent() => TimeEvent;
     }
 }

@@ -42,7 +42,7 @@ namespace ElneRex.Dialogs
         {
             if (SubTabControl != null)
             {
-                SubTabControl.ItemsSource = parameter;
+                SubTabControl.ItemsSource = parameter as System.Collections.IEnumerable;
             }
         }
 

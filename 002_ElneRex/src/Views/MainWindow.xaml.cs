@@ -14,6 +14,7 @@ using Fenberia.Data;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using CommonServiceLocator;
+using ElneRex.CefHandlers;
 using ElneRex.Controls;
 using ElneRex.Dialogs;
 using ElneRex.Dialogs.Testing;
@@ -80,7 +81,7 @@ namespace ElneRex.Views
             ReflectWindowState();
 
             if (ViewModel != null)
-                ViewModel.ContentBorder = ContentBorder;
+                ViewModel.WebBrowserContentControl = ContentBorder;
 
             OpenBetaEventButton.Visibility = Visibility.Collapsed;
             OpenBetaEventSecondButton.Visibility = Visibility.Collapsed;
@@ -158,7 +159,7 @@ namespace ElneRex.Views
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
             Messenger.Default.Send<string>("Launcher_Loaded");
-            ViewModel.OnMainWindowLoaded();
+            ViewModel.LoadedCommand.Execute(null);
         }
 
         private async void TestButton_OnClick(object sender, RoutedEventArgs e)
@@ -181,7 +182,7 @@ namespace ElneRex.Views
             if (e.OriginalSource is SecondaryAuthDashboardView)
                 return;
 
-            ViewModel.CloseAllPopups();
+            ViewModel.HideAllSubViews();
 
             ProgressArea.ReleaseHoveringItemIfActive();
         }
@@ -234,13 +235,13 @@ namespace ElneRex.Views
         {
             try
             {
-                var launcher = await ViewModel.FindLauncherConfigByLauncherManager();
+                var launcher = await LauncherManager.Instance.GetLauncher();
 
                 // A null config means the store is unavailable. The user is told so and no popup
                 // is created.
                 if (launcher == null)
                 {
-                    ViewModel.ErrorResourceHelper.ShowMessageBoxFromResources("alert_nia_titanmarketisdisapplied");
+                    MessageBoxHelper.ShowMessageBoxFromResources("alert_nia_titanmarketisdisapplied");
                     return;
                 }
 
@@ -254,17 +255,12 @@ namespace ElneRex.Views
                 // handler clears the field so the next click builds a new one.
                 if (_buffToonPopup == null)
                 {
-                    // The provider may be null if no entry has the identifier "buftoon". The value
-                    // is passed to the request handler as is.
-                    var thirdPartyServiceProvider = launcher.ThirdPartyServiceProviders?.FirstOrDefault(x => x.Identifier == "buftoon");
                     var buffToonWebBrowser = new ChromiumWebBrowser
                     {
-                        RequestHandler = new CustomCefRequestHandler(thirdPartyServiceProvider),
-                        LifeSpanHandler = new CustomLifespanHandler(),
+                        RequestHandler = new CommonRequestHandler(),
+                        LifeSpanHandler = new CommonLifeSpanHandler(),
                         DragHandler = new CustomDragHandler(),
-                        MenuHandler = new CustomMenuHandler(
-                                ViewModel.GetContextMenuBuilder(MenuPresetIdentifier.WebView)
-                                .SetIsCommonScreeshotButtonVisible(launcher.WebViewPopup.WebViewScreenCapture.IsVisibleCommonScreenshotButton()))
+                        MenuHandler = new MainContextMenuHandler()
                     };
 
                     _buffToonPopup = GetWebContentWindow(launcher.IngameStoreUrl, BuffToonPopupSize, buffToonWebBrowser);
@@ -443,7 +439,7 @@ namespace ElneRex.Views
         /// </summary>
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            ViewModel.CloseAllPopups();
+            ViewModel.HideAllSubViews();
         }
 
         /// <summary>
@@ -501,7 +497,7 @@ namespace ElneRex.Views
 
         private void ItemList_OnItemClick(object sender, object e)
         {
-            ViewModel.ItemClickCommand.Execute(null);
+            ViewModel.MenuItemClickedCommand.Execute(e);
         }
 
         private void BuffToonPopup_Closed(object sender, EventArgs args)
