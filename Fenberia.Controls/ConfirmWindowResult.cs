@@ -3,11 +3,11 @@ namespace Fenberia.Controls
     /// <summary>
     /// Outcome of an alert or confirm window. None: closed without a choice (or no prompt shown).
     /// The callers name the accepting and refusing choices differently; those names are aliases.
+    /// The accepting choice is the default (zero) value, as the callers that compare with default read it.
     /// </summary>
     public enum ConfirmWindowResult
     {
-        None = 0,
-        OK = 1,
+        OK = 0,
         Ok = OK,
         Yes = OK,
         ClickOk = OK,
@@ -15,11 +15,12 @@ namespace Fenberia.Controls
         Left = OK,
         BtnLeft = OK,
         PrimaryButton = OK,
-        Cancel = 2,
+        Cancel = 1,
         No = Cancel,
         Close = Cancel,
         Exit = Cancel,
         Right = Cancel,
-        SecondaryButton = Cancel
+        SecondaryButton = Cancel,
+        None = 2
     }
 }

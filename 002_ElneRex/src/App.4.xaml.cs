@@ -162,6 +162,7 @@ namespace ElneRex
 		{
 			new Bootstrapper().ConfigureDependency();
 			DynamicResource.Instance.ChangeResource(AppSettings.Locale.TwoLetterISOLanguageName);
+			LocalizationManager.Strings.ChangeLanguage(AppSettings.Locale.TwoLetterISOLanguageName);
 			NavigateView(ConstHelper.LOGIN_VIEW_NAME);
 		}
 

@@ -103,6 +103,14 @@ namespace ElneRex
             SimpleIoc.Default.Register<IDialogService>(
                 () => new DialogService(new DialogFactory(), new DialogNamingConventionTypeLocator(), null)
             );
+            // The dialogs' view models and the views the locator hands out for them
+            DialogNamingConventionTypeLocator.Registry.Register(typeof(ThirdPartyAuthWaitingWindowViewModel), typeof(ThirdPartyAuthWaitingWindow));
+            DialogNamingConventionTypeLocator.Registry.Register(typeof(NotConnectMessageWindowViewModel), typeof(NotConnectMessageWindow));
+            DialogNamingConventionTypeLocator.Registry.Register(typeof(SelectLoginIdDialogViewModel), typeof(SelectLoginIdDialog));
+            DialogNamingConventionTypeLocator.Registry.Register(typeof(WebBrowserViewModel), typeof(WebBrowserView));
+            DialogNamingConventionTypeLocator.Registry.Register(typeof(DeviceAuthSignupViewModel), typeof(DeviceAuthSignupView));
+            DialogNamingConventionTypeLocator.Registry.Register(typeof(DeviceAuthGuideViewModel), typeof(DeviceAuthGuideView));
+            DialogNamingConventionTypeLocator.Registry.Register(typeof(DeviceAuthSignupResultViewModel), typeof(DeviceAuthSignupResultView));
 
             // Register the launcher instance
             SimpleIoc.Default.Register(() => Properties.Settings.Default.Launcher);

@@ -134,7 +134,7 @@ namespace ElneRex.Settings
                 // the next ConfigurationManager.AppSettings read sees the new value and not the
                 // cached one.
                 configFile.Save(ConfigurationSaveMode.Modified);
-                ConfigurationManager.RefreshSection(nameof(AppSettings));
+                ConfigurationManager.RefreshSection("appSettings");
             }
             catch (ConfigurationErrorsException e)
             {
