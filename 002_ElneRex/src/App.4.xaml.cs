@@ -73,6 +73,7 @@ namespace ElneRex
 
 		protected override async void OnStartup(StartupEventArgs e)
 		{
+			GalaSoft.MvvmLight.Threading.DispatcherHelper.Initialize();
 			ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 			AppArgs.Instance.Parse(e);
 			ServiceRegion region = new ServiceRegion { Id = AppArgs.Instance.ServiceRegion };
@@ -161,6 +162,7 @@ namespace ElneRex
 		private void InitializeAsync()
 		{
 			new Bootstrapper().ConfigureDependency();
+			NcStreamerRemoteManager.Instance.StartRemoteConnectionCheckTimer();
 			DynamicResource.Instance.ChangeResource(AppSettings.Locale.TwoLetterISOLanguageName);
 			LocalizationManager.Strings.ChangeLanguage(AppSettings.Locale.TwoLetterISOLanguageName);
 			NavigateView(ConstHelper.LOGIN_VIEW_NAME);

@@ -16,9 +16,10 @@ namespace ElneRex.ViewModels
                 return new US4GameUpdater(game);
 
             var updater = new L1GameUpdater(game, game.L1UpdateServerNetwork.Value);
-            // Without an address of its own the game is updated from its server type's host.
-            if (!string.IsNullOrEmpty(game.UpdateServerAddress))
-                updater.UpdateHost = game.UpdateServerAddress;
+            // Without an address of its own the game is updated from the L1UpdateHost setting.
+            updater.UpdateHost = string.IsNullOrEmpty(game.UpdateServerAddress)
+                ? System.Configuration.ConfigurationManager.AppSettings["L1UpdateHost"]
+                : game.UpdateServerAddress;
             return updater;
         }
     }

@@ -58,12 +58,21 @@ namespace ElneRex.ViewModels
 
         private async Task<IEnumerable<Game>> GetAvailableGamesAsync()
         {
-            return (await GameInfoManager.Instance.GetGameGroupsAsync(false, default(GameGroupFilter))).SelectMany(gg => gg.Games);
+            return WithUpdaters((await GameInfoManager.Instance.GetGameGroupsAsync(false, default(GameGroupFilter))).SelectMany(gg => gg.Games));
         }
 
         private async Task<IEnumerable<Game>> ReloadAvailableGamesAsync()
         {
-            return (await GameInfoManager.Instance.GetGameGroupsAsync(true, default(GameGroupFilter))).SelectMany(gg => gg.Games);
+            return WithUpdaters((await GameInfoManager.Instance.GetGameGroupsAsync(true, default(GameGroupFilter))).SelectMany(gg => gg.Games));
+        }
+
+        /// <summary>Gives each game (and sub-game) without one the updater its work runs.</summary>
+        private IEnumerable<Game> WithUpdaters(IEnumerable<Game> games)
+        {
+            var list = games.ToList();
+            foreach (var game in list.SelectMany(g => new[] { g }.Concat(g.SubGames)))
+                game.Updater = game.Updater ?? CreateGameUpdater(game);
+            return list;
         }
 
         /// <summary>Place of the game in the saved play order; -1 when it was never played.</summary>
