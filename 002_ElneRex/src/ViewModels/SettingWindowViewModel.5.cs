@@ -80,7 +80,7 @@ namespace ElneRex.ViewModels
                 SelectedWebcam?.Code,
                 WebcamWidgetRect,
                 UseChromaKey,
-                (uint)AppSettings.ChromaKeyColor,
+                (uint)(SelectedChromaKeyColor == null ? AppSettings.ChromaKeyColor : Core.InstanceHolder027.Call(SelectedChromaKeyColor)),
                 ChromaKeySimilarity,
                 SelectedQuality?.Code);
         }
