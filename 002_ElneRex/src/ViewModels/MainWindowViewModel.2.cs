@@ -170,6 +170,7 @@ namespace ElneRex.ViewModels
             ToggleWindowStateCommand = new RelayCommand(ToggleWindowState);
             SaveCommand = new RelayCommand<bool>(SaveAsync);
             CloseCommand = new RelayCommand(() => CheckAndCloseAsync(false));
+            ShowSettingCommand = new RelayCommand(() => PopupHelper.OpenDialogOnMainAsync(typeof(ElneRex.Dialogs.SettingWindow)));
             MenuItemClickedCommand = new RelayCommand<object>(HandleMenuItemInvoked);
             SelectFirstMenuItemCommand = new RelayCommand(SelectFirstMenuItem);
             RefreshWebCommand = new RelayCommand(RefreshBrowser);
