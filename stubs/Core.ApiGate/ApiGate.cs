@@ -1,5 +1,6 @@
 // Stand-in for the platform's API gateway: signs in against the stand-in platform's accounts and answers the IP auth
-// code, ban, currency, profile and cafe calls for the session of the last sign-in through this gate.
+// code, ban, currency, profile and cafe calls for the session of the last sign-in through this gate, else the one the
+// client holds now.
 using System.Threading.Tasks;
 using Fenberia.Data.Models.NPData;
 using NP.Sdk;
@@ -11,6 +12,8 @@ namespace Core
     {
         private PlatformSession session;
         private ErrorResult lastError;
+
+        private PlatformSession Session => session ?? StandInPlatform.CurrentSession;
 
         /// <summary>The connection values are kept only as given; the stand-in talks to no server.</summary>
         public ApiGate(string serviceName, object serviceRegion, int regionType, string hardwareId, string apiGateUrlFile, string sdkVersion, int flags, string appName, object launcherVersion, object options)
@@ -40,30 +43,31 @@ namespace Core
 
         private PlatformAccount SignedInAccount(string userId = null, [System.Runtime.CompilerServices.CallerMemberName] string api = null)
         {
-            if (session == null || !session.IsSignedIn)
+            var s = Session;
+            if (s == null || !s.IsSignedIn)
             {
                 Fail(NCPlatformErrorCodes.InvalidSession, api);
                 return null;
             }
-            if (userId != null && userId != session.Account.UserId)
+            if (userId != null && userId != s.Account.UserId)
             {
                 Fail(NCPlatformErrorCodes.AccountNotFound, api);
                 return null;
             }
-            return session.Account;
+            return s.Account;
         }
 
-        /// <summary>True while the session of the last sign-in through this gate is still signed in; otherwise the error is kept.</summary>
+        /// <summary>True while the gate's session is still signed in; otherwise the error is kept.</summary>
         public Task<bool> CheckAsync(string value)
         {
             return Task.FromResult(SignedInAccount() != null);
         }
 
-        /// <summary>Ends the session of the last sign-in through this gate.</summary>
+        /// <summary>Ends the gate's session.</summary>
         public Task SignOutAsync()
         {
-            if (session != null)
-                StandInPlatform.EndSession(session.Id);
+            if (Session != null)
+                StandInPlatform.EndSession(Session.Id);
             session = null;
             return Task.CompletedTask;
         }
@@ -76,17 +80,17 @@ namespace Core
 
         public Task<IpAuthCodeResult> SendIpAuthCodeAsync()
         {
-            return Task.FromResult(Answer<IpAuthCodeResult>(StandInPlatform.SendIpAuthCode(session)));
+            return Task.FromResult(Answer<IpAuthCodeResult>(StandInPlatform.SendIpAuthCode(Session)));
         }
 
         public Task<VerifyResult> VerifyIpAuthCodeAsync(string ipAuthCode)
         {
-            return Task.FromResult(Answer<VerifyResult>(StandInPlatform.VerifyIpAuthCode(session, ipAuthCode)));
+            return Task.FromResult(Answer<VerifyResult>(StandInPlatform.VerifyIpAuthCode(Session, ipAuthCode)));
         }
 
         public Task<SaveIpResult> SaveMyIpAsync()
         {
-            return Task.FromResult(Answer<SaveIpResult>(StandInPlatform.SaveIp(session)));
+            return Task.FromResult(Answer<SaveIpResult>(StandInPlatform.SaveIp(Session)));
         }
 
         public Task<BanResult> GetBanResultAsync(int slotIndex, string appGroupId)

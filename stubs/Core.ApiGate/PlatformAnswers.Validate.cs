@@ -12,7 +12,7 @@ namespace Core
     {
         /// <summary>
         /// Passed (also when only the IP auth code is missing, which is asked for as the second step) or failed with the
-        /// platform's code; a passed sign-in names the second step the account still needs.
+        /// platform's code. An account's second factor is not named here: it is asked for later through the token's key.
         /// </summary>
         public static ValidateResult Validate(NCPlatformErrorCodes code, PlatformSession session)
         {
@@ -20,8 +20,6 @@ namespace Core
             var secondStep = SecondaryAuthType.None;
             if (code == NCPlatformErrorCodes.IpAuthCodeRequired)
                 secondStep = SecondaryAuthType.IpAuthCode;
-            else if (passed && session.NeedsSecondFactor)
-                secondStep = Enum.TryParse(session.Account.SecondFactor, out SecondaryAuthType t) ? t : SecondaryAuthType.None;
             return new ValidateResult
             {
                 Status = passed ? ValidateResultStatus.Ok : ValidateResultStatus.Failed,

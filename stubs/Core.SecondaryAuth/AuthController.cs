@@ -14,12 +14,12 @@ namespace Core
 
         /// <summary>
         /// Blocks until the account's security key answers or timeoutSeconds pass: OK (second factor passed) when
-        /// approved, Forbidden when declined, RequestTimeout when nobody answered, Unauthorized for an unknown session,
-        /// NotFound when the account has no key. Cancelling throws.
+        /// approved, Forbidden when declined, RequestTimeout when nobody answered, Unauthorized for an unknown session
+        /// or request token, NotFound when the account has no key. Cancelling throws.
         /// </summary>
         public BaseResponseResult<HttpStatusCode> AuthSession(string sessionId, int timeoutSeconds, CancellationToken cancellationToken)
         {
-            var s = StandInPlatform.FindSession(sessionId);
+            var s = StandInPlatform.FindSession(sessionId) ?? (FidoRequests.Open.TryGetValue(sessionId ?? string.Empty, out var r) ? r : null);
             if (s == null)
                 return new BaseResponseResult<HttpStatusCode> { HttpCode = HttpStatusCode.Unauthorized };
             if (!s.Account.FidoRegistered)

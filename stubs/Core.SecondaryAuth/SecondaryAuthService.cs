@@ -33,10 +33,14 @@ namespace Core
             return Task.FromResult(new TokenResult { Token = token });
         }
 
-        /// <summary>Withdraws an open security-key request; false when there is none with that token.</summary>
+        /// <summary>
+        /// Withdraws an open security-key request, by its token or by the session waiting for its key; false when there
+        /// is none.
+        /// </summary>
         public Task<bool> CancelSecAuth(string token)
         {
-            return Task.FromResult(!string.IsNullOrEmpty(token) && FidoRequests.Open.TryRemove(token, out _));
+            var s = StandInPlatform.FindSession(token);
+            return Task.FromResult(!string.IsNullOrEmpty(token) && (FidoRequests.Open.TryRemove(token, out _) || s != null && s.NeedsSecondFactor && s.Account.FidoRegistered));
         }
     }
 

@@ -60,10 +60,15 @@ namespace NP.Sdk
             lock (gate) return accounts.Values.FirstOrDefault(a => a.UserId == userId);
         }
 
+        /// <summary>The open session with this id, or the one whose second-factor key this is.</summary>
         public static PlatformSession FindSession(string sessionId)
         {
             if (string.IsNullOrEmpty(sessionId)) return null;
-            lock (gate) return sessions.TryGetValue(sessionId, out var s) && !s.Ended ? s : null;
+            lock (gate)
+            {
+                var s = sessions.TryGetValue(sessionId, out var byId) ? byId : sessions.Values.FirstOrDefault(x => x.SecondaryAuthKey == sessionId);
+                return s != null && !s.Ended ? s : null;
+            }
         }
 
         /// <summary>
@@ -175,11 +180,7 @@ namespace NP.Sdk
 
         public static void PassSecondFactor(PlatformSession session)
         {
-            lock (gate)
-            {
-                session.SecondFactorPassed = true;
-                session.SecondaryAuthKey = null;
-            }
+            lock (gate) session.SecondFactorPassed = true;
         }
 
         /// <summary>The user answers the pending security-key request of an account.</summary>

@@ -20,8 +20,14 @@ public class UserData
 /// </summary>
 public static class UserDataManager
 {
-    /// <summary>Null until TryLoadUserData has run.</summary>
-    public static UserData UserData { get; private set; }
+    private static UserData userData;
+
+    /// <summary>Loaded by TryLoadUserData, on first read at the latest; null while it cannot be read.</summary>
+    public static UserData UserData
+    {
+        get { if (userData == null) TryLoadUserData(); return userData; }
+        private set { userData = value; }
+    }
 
     /// <summary>False when the stored list cannot be read; the data loaded before is kept then.</summary>
     public static bool TryLoadUserData()

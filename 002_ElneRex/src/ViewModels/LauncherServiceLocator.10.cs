@@ -14,7 +14,7 @@ namespace ElneRex.ViewModels
         {
             // The signed-in account's token is fetched first. Without one the mission log cannot
             // be authorized, so the method returns false and makes no request.
-            TokenResult authTokenData = await GetTokenAsync(LoginResult.Email, "");
+            TokenResult authTokenData = await GetTokenAsync(ContextGame.AppId);
 
             if (authTokenData == null)
             {

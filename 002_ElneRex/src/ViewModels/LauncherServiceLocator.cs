@@ -187,8 +187,7 @@ namespace ElneRex.ViewModels
         /// </summary>
         public async Task<IpAuthCodeResult> SendIpAuthCodeAsync()
         {
-            // These IP calls need GetApiGate to have run first; before that the gate is null.
-            return await apiGate.SendIpAuthCodeAsync();
+            return await ApiGate.SendIpAuthCodeAsync();
         }
 
         /// <summary>
@@ -196,7 +195,7 @@ namespace ElneRex.ViewModels
         /// </summary>
         public async Task<VerifyResult> VerifyIpAuthCodeAsync(string ipAuthCode)
         {
-            return await apiGate.VerifyIpAuthCodeAsync(ipAuthCode);
+            return await ApiGate.VerifyIpAuthCodeAsync(ipAuthCode);
         }
 
         /// <summary>
@@ -204,7 +203,7 @@ namespace ElneRex.ViewModels
         /// </summary>
         public async Task<SaveIpResult> SaveMyIpAsync()
         {
-            return await apiGate.SaveMyIpAsync();
+            return await ApiGate.SaveMyIpAsync();
         }
 
         /// <summary>

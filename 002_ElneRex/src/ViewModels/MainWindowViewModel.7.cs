@@ -31,8 +31,7 @@ namespace ElneRex.ViewModels
 
         private Task<bool> VerifySecondaryAuthAsync(string message)
         {
-            // The second argument is always 0 here.
-            return this.GetService<SecondaryAuthController>().AuthenticateAsync(message, 0);
+            return this.GetService<SecondaryAuthController>().AuthenticateAsync(message);
         }
 
         /// <summary>

@@ -28,6 +28,8 @@ namespace ElneRex.ViewModels
 
             if (validateResult.SecondaryAuthType == SecondaryAuthType.None)
             {
+                // The sign-in the platform answered; CheckValidation below reads the locator's back from the holder.
+                Locator.LoginResult = Core.LoginResultHolder055.LastLoginResult = validateResult.LoginResult;
                 OnValidateResult(validateResult);
                 // Not awaited (async void), so true is returned before authorization and
                 // confirmation finish.

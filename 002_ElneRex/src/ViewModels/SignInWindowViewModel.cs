@@ -246,12 +246,14 @@ namespace ElneRex.ViewModels
 
         /// <summary>
         /// The run-time start: takes the launcher the start read, then loads the lists and builds
-        /// the commands (LoadingGameData).
+        /// the commands (LoadingGameData); a token given on the command line signs in with it.
         /// </summary>
         private async void RunSignInFlow()
         {
             Launcher = LauncherService.Instance.GetLauncherInfomation();
             await LoadingGameData();
+            if (!string.IsNullOrEmpty(AppArgs.Instance?.ExAuthnToken))
+                await HandleLoginValidationAsync(await Locator.LoginWithSocialMediaAsync(AppArgs.Instance.ExAuthnToken));
             // The commands are built after the view has bound them, so every binding is read again.
             RaisePropertyChanged(string.Empty);
         }

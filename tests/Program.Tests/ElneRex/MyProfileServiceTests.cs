@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Program.Tests.ElneRex
 {
+    [Collection("StandInPlatform")]
     public class MyProfileServiceTests
     {
         private static PlatformSession SignIn(PlatformAccount account)

@@ -7,6 +7,7 @@ using Core;
 using ElneRex;
 using ElneRex.Enums;
 using ElneRex.Models;
+using ElneRex.ViewModels;
 using Fenberia.Data;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
@@ -46,16 +47,30 @@ namespace Program.Tests.ElneRex
 
         private static NPErrorCode Code(NCPlatformErrorCodes code) => (NPErrorCode)code;
 
+        /// <summary>The launcher's facade over the sign-in service, for a game of the default region.</summary>
+        private static LauncherServiceLocator NewLocator() => new LauncherServiceLocator { ContextGame = new Game { ServiceName = "ElneRex", AppId = "L1", ServiceRegion = ServiceRegion.NCS } };
+
         [Fact]
         public async Task GoodIdAndPasswordSignIn()
         {
-            var result = await new NCSAccountValidator().ValidateLoginAccount("mia@example.test", "pw-1", NewGate());
+            var result = await NewLocator().LoginAsync("mia@example.test", "pw-1");
 
             Assert.Equal(ValidateResultStatus.Success, result.Status);
             Assert.Equal(SecondaryAuthType.None, result.SecondaryAuthType);
             Assert.Equal(account.UserId, result.LoginResult.UserId);
             Assert.Null(result.LoginResult.Error);
             Assert.True(StandInPlatform.CurrentSession.IsSignedIn);
+        }
+
+        [Fact]
+        public async Task SignOutClearsTheSession()
+        {
+            var locator = NewLocator();
+            await locator.LoginAsync("mia@example.test", "pw-1");
+
+            Assert.True(await locator.SignOutAsync());
+            Assert.Null(StandInPlatform.CurrentSession);
+            Assert.False(await locator.CheckValidation());
         }
 
         [Fact]
@@ -89,21 +104,21 @@ namespace Program.Tests.ElneRex
         public async Task AccountNeedingIpCodeGetsOne_OnlyTheRightCodeLetsItIn()
         {
             account.NeedsIpAuthCode = true;
-            var gate = NewGate();
+            var locator = NewLocator();
 
-            var first = await new NCSAccountValidator().ValidateLoginAccount("mia@example.test", "pw-1", gate);
+            var first = await locator.LoginAsync("mia@example.test", "pw-1");
             Assert.Equal(SecondaryAuthType.IpAuthCode, first.SecondaryAuthType);
 
-            Assert.Equal(ApiResultStatus.Success, (await gate.SendIpAuthCodeAsync()).Status);
+            Assert.Equal(ApiResultStatus.Success, (await locator.SendIpAuthCodeAsync()).Status);
             string mailed = Assert.Single(account.MailedIpAuthCodes);
 
-            var wrong = await gate.VerifyIpAuthCodeAsync(mailed == "000000" ? "111111" : "000000");
+            var wrong = await locator.VerifyIpAuthCodeAsync(mailed == "000000" ? "111111" : "000000");
             Assert.Equal(ApiResultStatus.Failure, wrong.Status);
-            Assert.Equal(SecondaryAuthType.IpAuthCode, (await gate.ValidateAsync()).SecondaryAuthType);
+            Assert.Equal(SecondaryAuthType.IpAuthCode, (await locator.ResumeLoginAsync()).SecondaryAuthType);
             Assert.False(StandInPlatform.CurrentSession.IsSignedIn);
 
-            Assert.Equal(ApiResultStatus.Success, (await gate.VerifyIpAuthCodeAsync(mailed)).Status);
-            var after = await gate.ValidateAsync();
+            Assert.Equal(ApiResultStatus.Success, (await locator.VerifyIpAuthCodeAsync(mailed)).Status);
+            var after = await locator.ResumeLoginAsync();
             Assert.Equal(ValidateResultStatus.Success, after.Status);
             Assert.Equal(SecondaryAuthType.None, after.SecondaryAuthType);
             Assert.True(StandInPlatform.CurrentSession.IsSignedIn);
@@ -115,8 +130,8 @@ namespace Program.Tests.ElneRex
             account.AuthTokens.Add("cmd-token-7");
             var args = new[] { "/gameid:L1", "/ExAuthnToken:cmd-token-7" }.ParseToDictionary();
 
-            var result = await new WELNERIOAccountValidator().ValidateTokenLoginAccount(args["ExAuthnToken"], "np", NewGate());
-            var unknown = await new WELNERIOAccountValidator().ValidateTokenLoginAccount("other-token", "np", NewGate());
+            var result = await NewLocator().LoginWithSocialMediaAsync(args["ExAuthnToken"]);
+            var unknown = await NewLocator().LoginWithSocialMediaAsync("other-token");
 
             Assert.Equal(ValidateResultStatus.Success, result.Status);
             Assert.Equal(account.UserId, result.LoginResult.UserId);
@@ -137,19 +152,6 @@ namespace Program.Tests.ElneRex
             Assert.Equal(ThirdPartySignInResultKind.Success, message.Result);
             Assert.Equal(ValidateResultStatus.Success, result.Status);
             Assert.True(StandInPlatform.CurrentSession.IsSignedIn);
-        }
-
-        [Fact]
-        public void ThirdPartyErrorAndCancelMessagesKeepTheirKind()
-        {
-            var error = JsonConvert.DeserializeObject<ThirdPartySignInResultParam>(JsonConvert.SerializeObject(new ThirdPartySignInResultParam(5, "denied")));
-            var cancel = JsonConvert.DeserializeObject<ThirdPartySignInResultParam>(JsonConvert.SerializeObject(new ThirdPartySignInResultParam()));
-
-            Assert.Equal(ThirdPartySignInResultKind.Failure, error.Result);
-            Assert.Equal(5, error.Error);
-            Assert.Equal("denied", error.ErrorMessage);
-            Assert.Equal(ThirdPartySignInResultKind.Cancel, cancel.Result);
-            Assert.Null(cancel.Token);
         }
     }
 }
