@@ -1,8 +1,10 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using Core;
 using ElneRex.ViewModels;
 using Fenberia.Data.Enums;
+using Fenberia.Data.Models.NPData;
 using NP.Sdk;
 using Xunit;
 
@@ -30,6 +32,17 @@ namespace Program.Tests.ElneRex
         public async Task KeyApprovedWhileWaitingPassesTheSecondFactor()
         {
             var wait = new LauncherServiceLocator().RequestAuthenticateFidoAsync(_session.Id, 10, CancellationToken.None);
+            StandInPlatform.AnswerFido("tester", true);
+
+            Assert.Equal(SecAuthResult.Authenticated, await wait);
+            Assert.True(_session.IsSignedIn);
+        }
+
+        [Fact]
+        public async Task ResentRequestIsWaitedOnUnderItsToken()
+        {
+            var token = (await new DefaultSecondaryAuthService().ResendAuthRequest(new SecAuthSession { SessionId = _session.Id })).Token;
+            var wait = new LauncherServiceLocator().RequestAuthenticateFidoAsync(token, 10, CancellationToken.None);
             StandInPlatform.AnswerFido("tester", true);
 
             Assert.Equal(SecAuthResult.Authenticated, await wait);

@@ -108,10 +108,12 @@ namespace Program.Tests.ElneRex
         {
             var session = SignIn("GoogleOTP");
             var user = new User(SecondaryAuthType.GoogleOTP, _service, "482913");
+            // The launch hands over the key its token carried, not the session id.
+            string key = session.SecondaryAuthKey;
 
-            Assert.True(await Controller(user).AuthenticateAsync(session.Id));
+            Assert.True(await Controller(user).AuthenticateAsync(key));
 
-            Assert.Equal(new[] { session.Id + "/GoogleOTP" }, user.AskedFor);
+            Assert.Equal(new[] { key + "/GoogleOTP" }, user.AskedFor);
             Assert.True(session.IsSignedIn);
             var tracked = Assert.Single(_events.Tracked);
             Assert.Equal("SecondaryAuthController-attempted", tracked.Name);
