@@ -38,7 +38,8 @@ namespace Fenberia.Data
         /// <summary>True when the game offers more than one language.</summary>
         public bool IsMultiLanguage => AppLanguages != null && AppLanguages.Count > 1;
 
-        public bool IsInstalled { get; set; }
+        /// <summary>True when the game's updater finds the game installed.</summary>
+        public bool IsInstalled => Updater?.CheckInstalled() == true;
 
         /// <summary>The site the game is served from; the global site unless another is set.</summary>
         public TargetSite TargetSite { get; set; } = TargetSite.GBL;

@@ -37,6 +37,7 @@ namespace ElneRex
 
         public IList<GameGroup> GetGameGroups(Func<GameGroup, bool> filter)
         {
+            Helpers.GameCatalogLoader.LoadShippedGroups();
             return GameInfoManager.Instance.GetGameGroupsAsync(false, default(GameGroupFilter)).GetAwaiter().GetResult().Where(filter).ToList();
         }
     }

@@ -29,5 +29,24 @@ namespace ElneRex.Helpers
 
             return streamResourceInfo.Stream;
         }
+
+        /// <summary>
+        /// Gives the game-info service the groups of the shipped catalogue (StreamLoader's Game
+        /// resource) once, while it holds none.
+        /// </summary>
+        public static void LoadShippedGroups()
+        {
+            if (GameInfoService.GameInfoManager.Instance.GameGroups.Count == 0)
+                GameInfoService.GameInfoManager.Instance.GameGroups = Read(StreamLoader.GetGameStream());
+        }
+
+        /// <summary>The game groups of a catalogue: a JSON list of groups, each with its games; none without a stream.</summary>
+        public static System.Collections.Generic.IList<Fenberia.Data.GameGroup> Read(Stream stream)
+        {
+            if (stream == null)
+                return new System.Collections.Generic.List<Fenberia.Data.GameGroup>();
+            using (var reader = new StreamReader(stream))
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<Fenberia.Data.GameGroup>>(reader.ReadToEnd());
+        }
     }
 }

@@ -58,11 +58,13 @@ namespace ElneRex.ViewModels
 
         private async Task<IEnumerable<Game>> GetAvailableGamesAsync()
         {
+            ElneRex.Helpers.GameCatalogLoader.LoadShippedGroups();
             return WithUpdaters((await GameInfoManager.Instance.GetGameGroupsAsync(false, default(GameGroupFilter))).SelectMany(gg => gg.Games));
         }
 
         private async Task<IEnumerable<Game>> ReloadAvailableGamesAsync()
         {
+            ElneRex.Helpers.GameCatalogLoader.LoadShippedGroups();
             return WithUpdaters((await GameInfoManager.Instance.GetGameGroupsAsync(true, default(GameGroupFilter))).SelectMany(gg => gg.Games));
         }
 

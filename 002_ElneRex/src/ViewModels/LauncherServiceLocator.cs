@@ -142,7 +142,7 @@ namespace ElneRex.ViewModels
             gameUpdater.RunOnSite = LauncherInfo.RunOnSiteCode != 0;
             gameUpdater.PatchPath = GameSetting.GetPatchPath(game.GetCode());
             gameUpdater.InstanceId = LauncherInfo.InstanceId;
-            gameUpdater.LauncherGameId = ContextGame.GameId;
+            gameUpdater.LauncherGameId = ContextGame?.GameId;
             gameUpdater.AccountId = LauncherSetting.Instance.AccountId.ToString();
             // The memo ends in 1 in test mode and 0 otherwise, so patch requests can be told apart
             // by launcher mode.

@@ -28,7 +28,10 @@ namespace ElneRex.ViewModels
 					HasNotice = string.IsNullOrEmpty( launcher.Notice ) == (ResourceReader.ReadInt32( 13404 ) != 0);
 					MainBackgroundImage = launcher.Theme?.BackgroundUrl;
 				}
-				GameGroups = await Holder1103.Invoke( ).GetGameGroupAsync( ResourceReader.ReadInt32( 13408 ) != 0, null );
+				// The locator loads the games and gives them their updaters; the region controller
+				// picks the groups of the region the account's roles may see.
+				await Holder1103.Invoke( ).GetGameGroupAsync( ResourceReader.ReadInt32( 13408 ) != 0, null );
+				GameGroups = await GetService<ElneRex.ServiceRegionControllers.IServiceRegionController>( ).ReloadGameGroupAsync( );
 				GameRunningManager.Instance.Init( GameGroups, gameActivitySubscriber.Logger );
 
 				var lastGameName = Properties.Settings.Default.LastGameName;

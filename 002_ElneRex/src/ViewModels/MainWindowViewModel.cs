@@ -150,6 +150,9 @@ namespace ElneRex.ViewModels
                 {
                     SelectedGameGroup.PropertyChanged += new PropertyChangedEventHandler(OnWatchedPropertyChanged);
                 }
+
+                // The progress area shows the work of the group selected here.
+                MessengerInstance.Send(value);
             }
         }
 

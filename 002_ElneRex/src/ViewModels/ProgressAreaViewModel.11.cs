@@ -37,6 +37,7 @@ namespace ElneRex.ViewModels
             if (obj != null)
             {
                 SelectedGameGroup = obj;
+                GameUpdater = (obj.SelectedGame ?? obj.GetDefaultGame())?.Updater;
                 SelectDefaultGame();
             }
         }
