@@ -87,6 +87,7 @@ namespace ElneRex.Helpers
                     break;
                 case UpdaterSubStatus.PatchFileDownloaded:
                 case UpdaterSubStatus.FileDownloaded:
+                case UpdaterSubStatus.Complete:
                     OnUpdaterStatusChanged(sender);
                     break;
                 // These patch phases do not trigger re-processing.

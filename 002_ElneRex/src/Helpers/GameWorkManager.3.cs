@@ -79,12 +79,11 @@ namespace ElneRex.Helpers
                 else
                 {
                     // A job already running elsewhere gets this one appended only if it is absent,
-                    // and then runs by the other path.
+                    // and then runs by the other path: it waits until the current job ends.
                     if (!Holder302.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame))
                     {
                         InstanceHolder82.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame);
                     }
-                    await StartGameWorkAsync(nameClosure.TargetGame);
                 }
             }
             else

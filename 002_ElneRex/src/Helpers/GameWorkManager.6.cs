@@ -76,6 +76,13 @@ namespace ElneRex.Helpers
                 || work.Updater.SubStatus == UpdaterSubStatus.Cancelled)
             {
                 ProcessMessageAsync(work.GameProductId);
+                // The job has ended: the next job that has not started yet becomes current.
+                var next = GameWorks.FirstOrDefault(d => d != work && d.Status == UpdaterStatus.Idle);
+                if (next != null)
+                {
+                    CurrentGameWork = next;
+                    await StartGameWorkAsync(next);
+                }
                 return;
             }
 

@@ -99,6 +99,8 @@ namespace ElneRex.ViewModels
                     {
                         var g1 = new GameWork();
                         g1.UpdateContents(g.GameId);
+                        g1.InstalledGame = g;
+                        g1.Updater = g.Updater;
                         // A new game gets a fresh work item marked Install with None as its second
                         // status, then joins the list that is started at the end.
                         g1.Statuses = new Fenberia.Data.UpdaterStatus[2]
