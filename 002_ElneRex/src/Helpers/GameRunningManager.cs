@@ -418,5 +418,21 @@ namespace ElneRex.Helpers
             return Process.GetProcessesByName(processName).Any();
         }
         #endregion
+
+        /// <summary>
+        /// Starts the game's program from its install folder with the game's arguments and marks
+        /// the game running, so ConfirmGameStart can confirm it. A missing program throws
+        /// FileNotFoundException.
+        /// </summary>
+        public void StartGame(Game game)
+        {
+            string exePath = System.IO.Path.Combine(game.InstallPath ?? string.Empty, game.ExeFileName ?? string.Empty);
+            if (!System.IO.File.Exists(exePath))
+            {
+                throw new System.IO.FileNotFoundException(null, exePath);
+            }
+            Process.Start(new ProcessStartInfo(exePath, game.ExeArgument ?? string.Empty) { WorkingDirectory = game.InstallPath, UseShellExecute = false });
+            game.IsRunning = true;
+        }
     }
 }

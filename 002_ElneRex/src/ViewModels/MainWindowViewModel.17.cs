@@ -147,6 +147,7 @@ namespace ElneRex.ViewModels
                         try
                         {
                             await GameWorkManager.Instance.LaunchGameAsync(Game.GameId);
+                            GameRunningManager.Instance.StartGame(Game);
                             confirmed = await GameRunningManager.Instance.ConfirmGameStart(Game.GameId);
                             CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.Success);
                         }

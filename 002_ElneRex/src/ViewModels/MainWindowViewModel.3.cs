@@ -199,9 +199,9 @@ namespace ElneRex.ViewModels
             try
             {
                 string empty = string.Empty;
-                if (string.IsNullOrEmpty(ServerInfo.FlightServer))
+                if (SelectedGame?.Updater == null)
                 {
-                    Logger.Instance.Error("The flight server is null or empty.");
+                    Logger.Instance.Error("The selected game has no updater.");
                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                 }
@@ -216,73 +216,54 @@ namespace ElneRex.ViewModels
                     }
 
                     bool usable = true;
-                    DataManager.Instance.RemoveUpdatedData();
-                    DataManager.Instance.UpdateLastLauncherUpgradeWhenLauncherStart();
-                    GameCommon game = DataManager.Instance.GetCurrentGameDataFromCultureInfo();
-                    Logger.Instance.Info("Retrieved GameData for GameCode: " + game.GameCode);
-                    if (game.IsValidGameExePath())
+                    Fenberia.Data.Game game = SelectedGame;
+                    Logger.Instance.Info("Retrieved game: " + game.GameId);
+                    if (game.Updater.CheckInstalled())
                     {
-                        LauncherPath = game.GameInstallFullPath;
+                        LauncherPath = game.InstallPath;
                         Logger.Instance.Info("Using existing game path: " + LauncherPath);
                         bool skipDownload = true;
-                        // A game that IsSupportedGoogleDriveGame always goes through the directory
-                        // check and the update path, even when its exe path is already valid.
-                        if (GameManager.GetInstance().IsSupportedGoogleDriveGame(game.GameCode))
+                        // A game its updater finds out of date goes through the update path, even
+                        // when it is installed.
+                        if (await game.Updater.CheckUpdateAsync() != Fenberia.Data.GameUpdateStatus.Latest)
                         {
                             skipDownload = false;
                         }
 
-                        // The game starts straight away only when the exe path is valid, a clean
-                        // install is not allowed and no download is forced. Every other case goes
-                        // on to CheckGameDirectory.
-                        if (!game.CanCleanInstall && skipDownload)
+                        // The game starts straight away only when it is installed and up to date.
+                        // Every other case goes on to the update.
+                        if (skipDownload)
                         {
                             OnStartGame(SelectedGame);
                         }
                         else
                         {
-                            // LauncherPath is overwritten here with the path returned from the
-                            // directory check. That value, not the one set above, decides the
-                            // empty-path branch below.
-                            LauncherPath = (await game.CheckGameDirectory(ServerInfo.FlightServer, DataManager.Instance.CultureInfo)).GameInstallFullPath;
-                            Logger.Instance.Info("LauncherPath after CheckGameDirectory: " + LauncherPath);
+                            // The install folder is read again; that value, not the one set above,
+                            // decides the empty-path branch below.
+                            LauncherPath = game.InstallPath;
+                            Logger.Instance.Info("LauncherPath before the update: " + LauncherPath);
                             bool hasUpdates = false;
-                            GameUpdater cysaNo = null;
-                            // Game code 38 skips creating a GameUpdater and is treated as having
-                            // updates. cysaNo stays null on this path, so nothing below may
-                            // dereference it.
-                            if (game.GameCode == 38)
-                            {
-                                hasUpdates = true;
-                                Logger.Instance.Info("Sc5g is detected!");
-                            }
-                            else
+                            Fenberia.Data.Models.Games.GameWork cysaNo = null;
                             {
                                 // Failures while checking or downloading updates are handled here
                                 // rather than by the outer catch. They call RetryCctv and end the
                                 // load without showing the outer popup.
                                 try
                                 {
-                                    cysaNo = new GameUpdater(game, ServerInfo.FlightServer);
-                                    await cysaNo.CheckForUpdates();
-                                    Logger.Instance.Info("hasUpdates: " + cysaNo.HasUpdates);
-                                    hasUpdates = cysaNo.HasUpdates;
+                                    hasUpdates = await game.Updater.CheckUpdateAsync() != Fenberia.Data.GameUpdateStatus.Latest;
+                                    Logger.Instance.Info("hasUpdates: " + hasUpdates);
                                     if (hasUpdates)
                                     {
-                                        await cysaNo.DownloadUpdates();
+                                        // The update runs as a game work; the load waits until its step completes or stops.
+                                        cysaNo = new Fenberia.Data.Models.Games.GameWork { Name = game.GameName, Type = Fenberia.Data.Models.Games.GameWorkType.Update, InstalledGame = game, GameProductId = game.GameId, Updater = game.Updater };
+                                        cysaNo.Statuses.Add(Fenberia.Data.UpdaterStatus.Update);
+                                        var ended = new TaskCompletionSource<bool>();
+                                        cysaNo.StatusChanged += (s, e) => { if (e.SubStatus == Fenberia.Data.UpdaterSubStatus.Complete || e.SubStatus == Fenberia.Data.UpdaterSubStatus.ErrorOccurred || e.SubStatus == Fenberia.Data.UpdaterSubStatus.Interrupted || e.SubStatus == Fenberia.Data.UpdaterSubStatus.Paused) ended.TrySetResult(e.SubStatus == Fenberia.Data.UpdaterSubStatus.Complete); };
+                                        Helpers.GameWorkManager.Instance.AddGameWork(cysaNo, false, true);
                                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "InternalWindow_Deactivated", null, null);
-                                        // If the download does not finish, the method stops before
-                                        // any start or version check. The launcher upgrade version
-                                        // is recorded only after a completed download.
-                                        if (cysaNo.IsGameDownloaded)
-                                        {
-                                            DataManager.Instance.AddOrUpdateLauncherUpgradeVersion(game);
-                                            // The launcher version changes only when the update
-                                            // included launcher files; otherwise it keeps its
-                                            // current value.
-                                            CurrentApplicationLauncherVersion = cysaNo.HasLauncherUpdates ? game.LauncherVersion : CurrentApplicationLauncherVersion;
-                                        }
-                                        else
+                                        // If the update does not complete, the method stops before
+                                        // any start or version check.
+                                        if (!await ended.Task)
                                         {
                                             Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                                             cysaNo = null;
@@ -304,17 +285,10 @@ namespace ElneRex.ViewModels
                                 }
                             }
 
-                            // An empty path still lets game code 36 start, with no auth or version
-                            // check. Any other game stops here.
+                            // An empty path stops here.
                             if (string.IsNullOrEmpty(LauncherPath))
                             {
                                 Logger.Instance.Error("LauncherPath is null or empty");
-                                if (game.GameCode == 36)
-                                {
-                                    Logger.Instance.Info("This is Neptunia X Senran Kagura, skipping game path validation for now");
-                                    OnStartGame(SelectedGame);
-                                }
-                                else
                                 {
                                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                                     RetryCctv();
@@ -323,11 +297,11 @@ namespace ElneRex.ViewModels
                                 game = null;
                             }
                             else
-                            if (game.IsValidGameExePath())
+                            if (game.Updater.CheckInstalled())
                             {
                                 // A valid path is not enough to start. The member auth check and
                                 // the minimum-version check must both pass first.
-                                Logger.Instance.Info("LauncherPath is valid - IsValidGameExePath(): " + game.IsValidGameExePath());
+                                Logger.Instance.Info("LauncherPath is valid - CheckInstalled(): true");
                                 bool authResult = await Authorization.CheckMemberAuth();
                                 if (!authResult)
                                 {
@@ -341,33 +315,16 @@ namespace ElneRex.ViewModels
                                 if (Authorization.MinVersionAppver > 0.0 && Authorization.MinVersionGameVersion > 0.0)
                                 {
                                     // The game counts as usable if the server's minimum is above
-                                    // the game's own minimum, or if the game accepts the server
-                                    // minimum through IsValidMinVersion.
-                                    usable = (Authorization.MinGameVersion > game.MinGameVersion) || game.IsValidMinVersion(Authorization.MinGameVersion);
+                                    // the game's version, or if the game's version meets it.
+                                    usable = (Authorization.MinGameVersion > game.GlobalVersion) || game.GlobalVersion >= Authorization.MinGameVersion;
                                 }
 
                                 if (!usable)
                                 {
                                     Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
-                                    // The link starts with SSLTopDomain. JPN and TCH wrap DataPath
-                                    // in their own format strings; every other language appends
-                                    // DataPath as it is.
+                                    // The link is SSLTopDomain followed by the game's link.
                                     empty = SSLTopDomain;
-                                    if (!(game.Language.ToUpper() == "JPN"))
-                                    {
-                                        if (game.Language.ToUpper() == "TCH")
-                                        {
-                                            empty += string.Format(ServerInfo.TCH_SSL_DOMAIN, game.DataPath);
-                                        }
-                                        else
-                                        {
-                                            empty += game.DataPath;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        empty += string.Format(ServerInfo.JPN_SSL_DOMAIN, game.DataPath);
-                                    }
+                                    empty += game.Link;
 
                                     // The result has the shape
                                     // "res=upp&link=<link>&game_name=<name>". It is stored in
@@ -398,7 +355,7 @@ namespace ElneRex.ViewModels
                             }
                             else
                             {
-                                Logger.Instance.Error("LauncherPath is invalid - IsValidGameExePath() returned false");
+                                Logger.Instance.Error("LauncherPath is invalid - CheckInstalled() returned false");
                                 Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                                 Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                                 cysaNo = null;
@@ -411,9 +368,9 @@ namespace ElneRex.ViewModels
                     {
                         // The failure animation is requested twice on this path, and the same
                         // popup is shown as on the other invalid-path branch.
-                        Logger.Instance.Error(string.Format("The main game folder is null or invalid. Game code : {0}", game.GameCode));
+                        Logger.Instance.Error(string.Format("The main game folder is null or invalid. Game : {0}", game.GameId));
                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
-                        Logger.Instance.Error("LauncherPath is invalid - IsValidGameExePath() returned false");
+                        Logger.Instance.Error("LauncherPath is invalid - CheckInstalled() returned false");
                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowFlightStopGlowAnimation", false, true);
                         Reflection.ReflectionUtils.DoCallMethodSafe(this, "ShowPopupMessageOnlyOkButton", LocalizationManager.Strings.GameUpdateFailCaption, LocalizationManager.Strings.GameUpdateFailContent, null);
                         game = null;
@@ -472,19 +429,12 @@ namespace ElneRex.ViewModels
                     SaveAsync(false);
                 }
 
-                GameCommon gameFromCultureInfo = DataManager.Instance.GetCurrentGameDataFromCultureInfo();
-                // Without game data for the current culture, the start page is left as it is.
-                if (gameFromCultureInfo == null)
+                // Without a selected game, the start page is left as it is.
+                if (SelectedGame == null)
                 {
                     return;
                 }
 
-                // For game code 36 in TCH or KOR, the browser steps back first; this may be
-                // followed by a forward step below.
-                if (gameFromCultureInfo.GameCode == 36 && (DataManager.Instance.CurrentLanguage.ToUpper() == "TCH" || DataManager.Instance.CurrentLanguage.ToUpper() == "KOR"))
-                {
-                    this.GoBack();
-                }
                 if (Reflection.ReflectionUtils.DoCallMethodSafe<bool>(this, "IsMyPageAvailable", false, false) && !Authorization.UseWelcomePage)
                 {
                     this.GoForward();
