@@ -87,14 +87,20 @@ namespace Program.Tests.ElneRex
             var manager = new GameWorkManager();
             var first = CreateWork("A");
             var second = CreateWork("B");
-            var ended = Task.WhenAll(WhenSubStatus(first, e => e.Status == UpdaterStatus.End), WhenSubStatus(second, e => e.Status == UpdaterStatus.End));
+            bool secondStartedEarly = false;
+            first.StatusChanged += (s, e) => { if (e.SubStatus == UpdaterSubStatus.Download && second.Status != UpdaterStatus.Idle) secondStartedEarly = true; };
+            var firstEnded = WhenSubStatus(first, e => e.Status == UpdaterStatus.End);
+            var secondEnded = WhenSubStatus(second, e => e.Status == UpdaterStatus.End);
 
             manager.AddGameWork(first, false, true);
             manager.AddGameWork(second, false, true);
             manager.AddGameWork(second, false, true);
-            await ended;
+            Assert.Equal(UpdaterStatus.Idle, second.Status);
+            await firstEnded;
+            await secondEnded;
 
-            Assert.Same(first, manager.CurrentGameWork);
+            Assert.False(secondStartedEarly);
+            Assert.Same(second, manager.CurrentGameWork);
             Assert.Equal(new[] { first, second }, manager.GameWorks);
         }
 

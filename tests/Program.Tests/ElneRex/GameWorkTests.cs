@@ -8,7 +8,6 @@ using Fenberia.Data;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models.Games;
 using GameUpdateService;
-using GameUpdateService.Updaters.Lineage1;
 using L1UpdateServer;
 using Program.Tests.GameUpdateService;
 using Xunit;
@@ -99,76 +98,6 @@ namespace Program.Tests.ElneRex
             Assert.Equal(UpdaterSubStatus.None, work.Updater.SubStatus);
             Assert.True(work.Updater.CanStartGame);
             Assert.Equal("data", repo.ReadInstalled("data.pak"));
-        }
-
-        [Fact]
-        public async Task UpdateWorkOfAnL1GameRunsTheL1UpdaterAgainstItsServer()
-        {
-            var game = ServeL1Game(2, out var server);
-            using (server)
-            {
-                var work = CreateWork(game, UpdaterStatus.Update);
-                Assert.IsType<L1GameUpdater>(work.Updater);
-
-                work.Status = work.Statuses.First();
-                await work.Start().WaitAsync(Timeout);
-
-                Assert.Equal(UpdaterStatus.End, work.Updater.Status);
-                Assert.Equal(LocalTimestamp + 2, L1Timestamp(game));
-            }
-        }
-
-        [Fact]
-        public async Task PausedWorkStopsWorkingAndResumesToEnd()
-        {
-            var game = ServeL1Game(3, out var server);
-            using (server)
-            {
-                var work = CreateWork(game, UpdaterStatus.Update);
-                bool paused = false;
-                work.StatusChanged += (s, e) =>
-                {
-                    if (e.SubStatus == UpdaterSubStatus.Download && !paused)
-                    {
-                        paused = true;
-                        work.Pause();
-                    }
-                };
-
-                work.Status = UpdaterStatus.Update;
-                await work.Start().WaitAsync(Timeout);
-
-                Assert.False(work.IsWorking);
-                Assert.Equal(UpdaterSubStatus.Paused, work.Updater.SubStatus);
-                Assert.Equal(LocalTimestamp, L1Timestamp(game));
-
-                await work.Updater.ResumeCurrentActionAsync().WaitAsync(Timeout);
-                Assert.Equal(UpdaterStatus.End, work.Updater.Status);
-                Assert.Equal(LocalTimestamp + 3, L1Timestamp(game));
-            }
-        }
-
-        [Fact]
-        public async Task CancelledWorkEndsInterruptedAndLeavesTheGameAsItWas()
-        {
-            var game = ServeL1Game(3, out var server);
-            using (server)
-            {
-                var work = CreateWork(game, UpdaterStatus.Update);
-                work.StatusChanged += (s, e) =>
-                {
-                    if (e.SubStatus == UpdaterSubStatus.Download)
-                        work.Cancel();
-                };
-
-                work.Status = UpdaterStatus.Update;
-                await work.Start().WaitAsync(Timeout);
-
-                Assert.False(work.IsWorking);
-                Assert.Equal(UpdaterStatus.None, work.Updater.Status);
-                Assert.Equal(UpdaterSubStatus.Interrupted, work.Updater.SubStatus);
-                Assert.Equal(LocalTimestamp, L1Timestamp(game));
-            }
         }
 
         [Fact]

@@ -1,14 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using ElneRex;
+using ElneRex.Helpers;
 using ElneRex.ServiceRegionControllers;
 using ElneRex.ViewModels;
 using Fenberia.Data;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models;
 using Fenberia.Data.Models.NPData;
+using GameUpdateService.Updaters.Lineage1;
 using Xunit;
 
 namespace Program.Tests.ElneRex
@@ -77,6 +80,19 @@ namespace Program.Tests.ElneRex
             provider.Service.ServiceRegion = null;
             Assert.Equal(new[] { "ncs-home", "ncs-foreign" }, await Keys(provider));
             Assert.True(await new NCSController(provider).GetHasInHouseRole());
+        }
+
+        [Fact]
+        public async Task ShippedCatalogueGivesAMemberTheGroupOfItsRegionWithItsL1Games()
+        {
+            var provider = new Provider();
+            using (var stream = File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Data", "Game.dll")))
+                provider.Service.Groups = GameCatalogLoader.Read(stream);
+            provider.Service.Roles = new[] { MyRoles.Member };
+
+            var group = Assert.Single(await new NCSController(provider).ReloadGameGroupAsync());
+            Assert.Equal(new[] { "L1", "L1TEST" }, group.Games.Select(g => g.GameId));
+            Assert.All(group.Games, g => Assert.IsType<L1GameUpdater>(GameUpdaterRepository.CreateGameUpdaterInstance(g)));
         }
     }
 }
