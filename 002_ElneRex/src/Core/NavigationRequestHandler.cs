@@ -75,6 +75,8 @@ namespace Core
                 }
 
                 RedirectBrowserNavigationIfRequired(request, browser);
+                // A page opened in place loads in this browser; one opened outside is cancelled here.
+                return CefHelpers.IsExternalLink(request.Url);
             }
             catch (Exception ex)
             {
@@ -110,10 +112,10 @@ namespace Core
                     _navigationWebBrowser.NavigateOrOpenNewTab(requestUrl, isPopup);
                     break;
                 case NavigationCommands.Back:
-                    _navigationWebBrowser.GoBack();
+                    _navigationWebBrowser.DecrementHistoryCurrentIndex();
                     break;
                 case NavigationCommands.Forward:
-                    _navigationWebBrowser.GoForward();
+                    _navigationWebBrowser.IncrementHistoryCurrentIndex();
                     break;
             }
             _navigationWebBrowser.NavigationCommand = NavigationCommands.Navigation;

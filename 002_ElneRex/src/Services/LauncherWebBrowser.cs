@@ -27,7 +27,7 @@ namespace ElneRex.Services
             {
                 // A null title is sent as an empty string so the data always has both entries.
                 var waitMessage = title ?? string.Empty;
-                var open = new CommonData();
+                var open = new CommonData { LaunchId = "LAUNCH", Tab = url, Title = waitMessage };
                 open.Add(HUDDataHelper.Url, url);
                 open.Add(HUDDataHelper.Title, waitMessage);
                 MessagesHelper.Instance.Send<CommonData>(open);

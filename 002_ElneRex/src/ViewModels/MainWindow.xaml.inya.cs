@@ -60,7 +60,7 @@ namespace ElneRex.ViewModels {
                 WebBrowser.LoadingStateChanged += OnLoadingStateChanged;
                 // Popups take their position from the first rectangle of the active window and
                 // their size from the second.
-                Tuple<Rect, Rect, Rect, Rect> windowRects = CommonHelper.GetRects(Application.Current.Windows.OfType<Window>().FirstOrDefault((Window w) => w.IsActive));
+                Tuple<Rect, Rect, Rect, Rect> windowRects = CommonHelper.GetRects(Application.Current.Windows.OfType<Window>().FirstOrDefault((Window w) => w.IsActive) ?? Application.Current.MainWindow);
                 // Floor before converting, so 10.7 becomes 10, because Convert.ToInt32 alone would
                 // round it up to 11.
                 CefSharp.Structs.Rect popupRect = new CefSharp.Structs.Rect(

@@ -88,7 +88,7 @@ namespace ElneRex.ViewModels
             }
 
             this.WebBrowser.LoadError -= this.OnLoadErrorAsync;
-            ((IWebBrowser)this.WebBrowser).FrameLoadEnd -= this.OnFrameLoadEnd;
+            if (this.WebBrowser.LoadHandler is ElneRex.CefHandlers.MainLoadHandler mainLoadHandler) mainLoadHandler.FrameLoadEnded -= this.OnFrameLoadEnd;
             this.WebBrowser.LoadingStateChanged -= this.OnLoadingStateChanged;
         }
 
@@ -132,6 +132,7 @@ namespace ElneRex.ViewModels
             }
 
             this.WebBrowser = displayFrame;
+            RaisePropertyChanged(string.Empty);
             // Without a content control the new browser is still stored but is not placed anywhere
             // visible.
             if (this.WebBrowserContentControl != null)

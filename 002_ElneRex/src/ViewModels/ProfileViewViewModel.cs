@@ -86,7 +86,9 @@ namespace ElneRex.ViewModels
         private async Task OnFetchMyProfile()
         {
             // Runs both from OnLoaded and from LauncherReady, so the profile may be fetched twice;
-            // the later result wins.
+            // the later result wins. Until the launcher is read there is no service; LauncherReady
+            // fetches again.
+            if (_myProfileService == null) return;
             MyProfile = await _myProfileService.GetMyProfile();
         }
         #endregion

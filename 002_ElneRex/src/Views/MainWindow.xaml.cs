@@ -77,6 +77,7 @@ namespace ElneRex.Views
 
             ProfilePopup.Closed += ProfilePopupOnClosed;
             AuthDashboardPopup.Closed += AuthDashboardViewOnClosed;
+            AuthDashboardView.DataContext = ServiceLocator.Current.GetInstance<ElneRex.ViewModels.SecondaryAuthentication.SecondaryAuthDashboardViewModel>();
 
             ReflectWindowState();
 
@@ -159,6 +160,7 @@ namespace ElneRex.Views
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
             Messenger.Default.Send<string>("Launcher_Loaded");
+            ViewModel.InitializeCommand.Execute(null);
             ViewModel.LoadedCommand.Execute(null);
         }
 

@@ -75,6 +75,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication {
             // RegisteredDeviceCount and RegisterationCountLimit.
             var status = await _deviceAuthService.GetStatusAsync();
             IsRegisteredDevice = status.IsRegisteredDevice;
+            IsInUse = IsRegisteredDevice;
             RegisteredDeviceCount = status.RegisteredDeviceCount;
             RegisterationCountLimit = status.RegisterationCountLimit;
 

@@ -41,6 +41,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
             // IsEnabled must be assigned before the next two lines because both read it. Title is
             // set before the await so it can show while the service check is still running.
             IsEnabled = await _fidoService.AreDependenciesEnabledAsync();
+            IsInUse = await _fidoService.IsRegisteredAsync();
             Description = IsEnabled ? (string)LocalizationManager.Strings.FidoRegistrationDescription : (string)LocalizationManager.Strings.FidoUnregistrationDescription;
             // When IsEnabled is false, this picks the registration page name; when it is true, it
             // picks the unregistration page name.

@@ -36,6 +36,7 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
             Name = LocalizationManager.Strings.Item_Label_OTP;
 
             var loaded = await _otpAuthService.LoadAsync();
+            IsInUse = await _otpAuthService.IsRegisteredAsync();
 
             // Enablement follows only the service's load result, not the active state.
             IsEnabled = loaded;
