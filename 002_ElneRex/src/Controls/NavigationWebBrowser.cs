@@ -247,8 +247,8 @@ namespace ElneRex.Controls
         }
 
         /// <summary>
-        /// A page opened in place joins the history, dropping the forward entries; a page to be
-        /// opened outside goes to the system browser.
+        /// A page opened in place joins the history, dropping the forward entries (the handler then
+        /// lets it load); a page to be opened outside goes to the system browser.
         /// </summary>
         public void NavigateOrOpenNewTab(string url, bool isPopup)
         {
@@ -257,6 +257,10 @@ namespace ElneRex.Controls
                 ElneRex.CefHandlers.LauncherHelpers.LaunchUrl(url);
                 return;
             }
+
+            // The blank start page is no page to go back to.
+            if (IsEmptyOrBlank(url))
+                return;
 
             RemoveExtantUrls();
             AddHistory(url);

@@ -135,7 +135,7 @@ namespace ElneRex.ViewModels
         protected override async void OnLoaded()
         {
             await OnFetchMyProfile();
-            VisualStateString = ServiceRegion.ToString();
+            VisualStateString = ServiceRegion?.ToString();
         }
 
         protected override void OnUnloaded()
