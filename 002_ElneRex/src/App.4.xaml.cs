@@ -159,9 +159,25 @@ namespace ElneRex
 		/// Registers the services, view models and windows, reads texts in the saved language and
 		/// opens the sign-in window, which closes the splash.
 		/// </summary>
-		private void InitializeAsync()
+		private async void InitializeAsync()
 		{
 			new Bootstrapper().ConfigureDependency();
+			// The launcher's maintenance check, then its self update, before anything else opens.
+			var maintenance = await ((ElneRex.ViewModels.LauncherServiceLocator)CommonServiceLocator.ServiceLocator.Current.GetInstance<ElneRex.ViewModels.ILauncherServiceProvider>()).GetLauncherMaintenanceResult();
+			if (maintenance != null && maintenance.maintenanceStatus == Fenberia.Data.Models.NPData.PolicyMaintenanceStatus.NPPolicyMaintenance)
+			{
+				await PopupHelper.ShowAlertAsync(LocalizationManager.GetString("COMMON_INFORMATION"), LocalizationManager.GetString("MaintenanceMessage"));
+				Current.Shutdown();
+				return;
+			}
+			if (AppArgs.Instance.SelfUpdate && !AppArgs.Instance.SkipSelfUpdateOnStartup)
+			{
+				var selfUpdateHandler = new GameUpdateService.Updaters.US4SelfUpdateHandler(Launcher.Instance, AppArgs.Instance.LUpdateAddress, null);
+				bool needUpdate = await Task.Run(() => ElneRex.Models.SelfUpdateChecker.NeedSelfupdate(selfUpdateHandler, Launcher.Instance));
+				LauncherManager.Instance.SetSelfUpdateRequired(needUpdate);
+				if (needUpdate)
+					await ElneRex.Models.SelfUpdateChecker.ExecuteSelfUpdate(selfUpdateHandler, needUpdate);
+			}
 			NcStreamerRemoteManager.Instance.StartRemoteConnectionCheckTimer();
 			DynamicResource.Instance.ChangeResource(AppSettings.Locale.TwoLetterISOLanguageName);
 			LocalizationManager.Strings.ChangeLanguage(AppSettings.Locale.TwoLetterISOLanguageName);

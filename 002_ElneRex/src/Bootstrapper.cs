@@ -114,6 +114,7 @@ namespace ElneRex
 
             // Register the launcher instance
             SimpleIoc.Default.Register(() => Properties.Settings.Default.Launcher);
+            Launcher.Instance = Properties.Settings.Default.Launcher;
 
             // The BRILELIN regions get the BRILELIN controller and every other region gets the NCS
             // controller; the container builds it over the registered ILauncherServiceProvider when

@@ -76,7 +76,7 @@ namespace ElneRex.Models
                 var title = LocalizationManager.GetString("COMMON_INFORMATION");
                 string message = null;
                 var button = LocalizationManager.GetString("COMMON_OK");
-                var launcher = LauncherManager.Instance.SelectedGame.Launcher;
+                var launcher = LauncherManager.Instance.SelectedGame?.Launcher ?? Launcher.Instance;
                 // Without a launcher version the message stays null.
                 if (!String.IsNullOrEmpty(launcher?.Version))
                 {

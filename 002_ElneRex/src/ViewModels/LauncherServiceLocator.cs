@@ -87,6 +87,7 @@ namespace ElneRex.ViewModels
             string apiGateUrlFile = Path.Combine(GetRootPath(), ContextGame.ServiceName + "URL.txt");
 
             apiGate = new ApiGate(ContextGame.ServiceName, ContextGame.ServiceRegion, (int)ContextGame.ServiceRegion.Type, cachedHardwareId, apiGateUrlFile, "1_6_1_0", 0, "ElneRex", LauncherSetting.Instance.Version, null);
+            apiGate.ErrorHandler = new Services.AnalyticsErrorHandler(GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<Fenberia.Infrastructure.IAppInsights>());
             return apiGate;
         }
 

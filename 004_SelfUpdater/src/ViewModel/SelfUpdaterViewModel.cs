@@ -63,7 +63,7 @@ namespace SelfUpdater.ViewModel
             try
             {
                 Process.Start(new ProcessStartInfo(Path.Combine(path, US4SelfUpdateHandler.LauncherFileName),
-                    $"/ServiceRegion:{AppArgs.Instance.ServiceRegion} /ServiceNetwork:{AppArgs.Instance.ServiceNetwork}")
+                    $"/ServiceRegion:{AppArgs.Instance.ServiceRegion} /ServiceNetwork:{AppArgs.Instance.ServiceNetwork} /AllowMultiLauncher")
                 {
                     UseShellExecute = false,
                     WorkingDirectory = path

@@ -11,6 +11,8 @@ using ElneRex.ViewModels;
 using Fenberia.Data;
 using Fenberia.Data.Enums;
 using Fenberia.Data.Models.NPData;
+using GalaSoft.MvvmLight.Ioc;
+using Fenberia.Infrastructure;
 using Formula.Services.ThirdPartySignIn;
 using Formula.Services.ThirdPartySignIn.Data;
 using Newtonsoft.Json;
@@ -34,6 +36,8 @@ namespace Program.Tests.ElneRex
         public SignInTests()
         {
             StandInPlatform.Clear();
+            Launcher.Instance = new Launcher();
+            if (!SimpleIoc.Default.IsRegistered<IAppInsights>()) SimpleIoc.Default.Register<IAppInsights, AppInsights>();
             account = new PlatformAccount { LoginName = "mia@example.test", Password = "pw-1", UserName = "Mia" };
             StandInPlatform.AddAccount(account);
         }
