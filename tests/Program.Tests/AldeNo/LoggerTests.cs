@@ -14,7 +14,7 @@ namespace Program.Tests.AldeNo
             const string message = "logger test message";
             Logger.Instance.Info(message);
 
-            var file = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Logs"), "AldeNo*.logx").Single();
+            var file = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Logs"), "AldeNo*.logx").OrderBy(File.GetLastWriteTimeUtc).Last();
             string text;
             using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (var reader = new StreamReader(stream))

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -7,9 +6,8 @@ using Core;
 using ElneRex.Services;
 using Fenberia.Data.Models.NPData;
 using Fenberia.Infrastructure;
-using Microsoft.ApplicationInsights.Channel;
 using Microsoft.ApplicationInsights.DataContracts;
-using Microsoft.ApplicationInsights.Extensibility;
+using Program.Tests.FenberiaInfrastructure;
 using Xunit;
 
 namespace Program.Tests.ElneRex
@@ -17,16 +15,6 @@ namespace Program.Tests.ElneRex
     [Collection("AppInsights")]
     public class AnalyticsErrorHandlerTests
     {
-        private class LocalChannel : ITelemetryChannel
-        {
-            public readonly ConcurrentQueue<ITelemetry> Items = new ConcurrentQueue<ITelemetry>();
-            public bool? DeveloperMode { get; set; }
-            public string EndpointAddress { get; set; }
-            public void Send(ITelemetry item) => Items.Enqueue(item);
-            public void Flush() { }
-            public void Dispose() { }
-        }
-
         private class FailingAppInsights : IAppInsights
         {
             public void TrackPageView(string pageViewName) { }
@@ -39,11 +27,7 @@ namespace Program.Tests.ElneRex
         [Fact]
         public async Task FailedGateCallIsTrackedWithItsTextAndLevel()
         {
-            var channel = new LocalChannel();
-#pragma warning disable CS0618
-            TelemetryConfiguration.Active.TelemetryChannel = channel;
-#pragma warning restore CS0618
-            AppInsights.Init("00000000-0000-0000-0000-000000000000", "1.0.0");
+            var channel = LocalChannel.Capture();
             var gate = new ApiGate("launcher", null, 0, "hw-1", null, null, 0, null, null, null);
             gate.ErrorHandler = new AnalyticsErrorHandler(new AppInsights());
 

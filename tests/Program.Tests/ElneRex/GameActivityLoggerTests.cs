@@ -1,12 +1,10 @@
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using ElneRex.Services.GameActivity;
 using Fenberia.Data;
 using Fenberia.Infrastructure;
-using Microsoft.ApplicationInsights.Channel;
 using Microsoft.ApplicationInsights.DataContracts;
-using Microsoft.ApplicationInsights.Extensibility;
+using Program.Tests.FenberiaInfrastructure;
 using Xunit;
 
 namespace Program.Tests.ElneRex
@@ -14,30 +12,10 @@ namespace Program.Tests.ElneRex
     [Collection("AppInsights")]
     public class GameActivityLoggerTests
     {
-        private class LocalChannel : ITelemetryChannel
-        {
-            public readonly ConcurrentQueue<ITelemetry> Items = new ConcurrentQueue<ITelemetry>();
-            public bool? DeveloperMode { get; set; }
-            public string EndpointAddress { get; set; }
-            public void Send(ITelemetry item) => Items.Enqueue(item);
-            public void Flush() { }
-            public void Dispose() { }
-        }
-
-        private static LocalChannel Capture()
-        {
-            var channel = new LocalChannel();
-#pragma warning disable CS0618
-            TelemetryConfiguration.Active.TelemetryChannel = channel;
-#pragma warning restore CS0618
-            AppInsights.Init("00000000-0000-0000-0000-000000000000", "1.0.0");
-            return channel;
-        }
-
         [Fact]
         public void StartAndEndOfAGameAreRecordedWithTheGameAndActivity()
         {
-            var channel = Capture();
+            var channel = LocalChannel.Capture();
             var game = new Game { GameId = "G100", GameName = "Test game" };
             IGameActivityLogger logger = new GameActivityLogger();
 
@@ -56,7 +34,7 @@ namespace Program.Tests.ElneRex
         [Fact]
         public void ErrorWithoutAGameIsRecordedWithAnEmptyGameCode()
         {
-            var channel = Capture();
+            var channel = LocalChannel.Capture();
 
             new GameActivityLogger().ErrorLog(new ErrorData { UserId = 7, ActivityId = "act-2", Info = "download", Reason = "disk full", UpdaterStatus = UpdaterStatus.Updating });
 

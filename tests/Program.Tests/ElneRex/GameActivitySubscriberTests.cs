@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -8,10 +7,9 @@ using Fenberia.Data;
 using Fenberia.Data.Enums;
 using Fenberia.Infrastructure;
 using GameUpdateService.Updaters.Lineage1;
-using Microsoft.ApplicationInsights.Channel;
 using Microsoft.ApplicationInsights.DataContracts;
-using Microsoft.ApplicationInsights.Extensibility;
 using Program.Tests.Lineage1;
+using Program.Tests.FenberiaInfrastructure;
 using Xunit;
 
 namespace Program.Tests.ElneRex
@@ -23,25 +21,11 @@ namespace Program.Tests.ElneRex
     [Collection("AppInsights")]
     public class GameActivitySubscriberTests : L1ServerTestBase
     {
-        private class LocalChannel : ITelemetryChannel
-        {
-            public readonly ConcurrentQueue<ITelemetry> Items = new ConcurrentQueue<ITelemetry>();
-            public bool? DeveloperMode { get; set; }
-            public string EndpointAddress { get; set; }
-            public void Send(ITelemetry item) => Items.Enqueue(item);
-            public void Flush() { }
-            public void Dispose() { }
-        }
-
-        private readonly LocalChannel m_channel = new LocalChannel();
+        private readonly LocalChannel m_channel = LocalChannel.Capture();
         private readonly Game m_gameInfo;
 
         public GameActivitySubscriberTests()
         {
-#pragma warning disable CS0618
-            TelemetryConfiguration.Active.TelemetryChannel = m_channel;
-#pragma warning restore CS0618
-            AppInsights.Init("00000000-0000-0000-0000-000000000000", "1.0.0");
             Serve("main", Path.Combine("data", "a.txt"), "new a", LocalTimestamp + 100);
             m_gameInfo = new Game { GameId = "L1", GameName = "Lineage", InstallPath = m_game };
             m_gameInfo.Updater = new L1GameUpdater(m_gameInfo, L1UpdateServerNetwork.LIVE_KOREA) { UpdateHost = "127.0.0.1:" + m_server.Port };

@@ -21,6 +21,11 @@ namespace Program.Tests.ElneRex
                 LocalizationManager.Strings.ChangeLanguage(chosen.TwoLetterISOLanguageName);
 
                 Assert.Equal("ja", LocalizationManager.LanguageCode);
+                Assert.Equal("ja", Resources.Culture.Name);
+                // Only the neutral texts ship, so a chosen language reads them by name as its fallback.
+                Assert.Equal(Resources.About, (string)LocalizationManager.Strings.About);
+                Assert.Equal(Resources.About, LocalizationManager.GetString("About"));
+                Assert.Null(LocalizationManager.GetString("NoSuchText"));
                 // AppSettings.Locale stores ToString() and reads back by TwoLetterISOLanguageName:
                 // every launcher language must survive that round trip.
                 Assert.All(AppLanguage.Languages, l => Assert.Same(l, AppLanguage.Languages.FirstOrDefault(d => d.TwoLetterISOLanguageName == l.ToString())));

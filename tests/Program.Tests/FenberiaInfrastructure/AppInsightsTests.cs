@@ -1,10 +1,7 @@
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Fenberia.Infrastructure;
-using Microsoft.ApplicationInsights.Channel;
 using Microsoft.ApplicationInsights.DataContracts;
-using Microsoft.ApplicationInsights.Extensibility;
 using Xunit;
 
 namespace Program.Tests.FenberiaInfrastructure
@@ -12,25 +9,10 @@ namespace Program.Tests.FenberiaInfrastructure
     [Collection("AppInsights")]
     public class AppInsightsTests
     {
-        private class LocalChannel : ITelemetryChannel
-        {
-            public readonly ConcurrentQueue<ITelemetry> Items = new ConcurrentQueue<ITelemetry>();
-            public bool? DeveloperMode { get; set; }
-            public string EndpointAddress { get; set; }
-            public void Send(ITelemetry item) => Items.Enqueue(item);
-            public void Flush() { }
-            public void Dispose() { }
-        }
-
         [Fact]
         public void CallsReachTheClientItCreatesUntilFlush()
         {
-            var channel = new LocalChannel();
-#pragma warning disable CS0618
-            TelemetryConfiguration.Active.TelemetryChannel = channel;
-#pragma warning restore CS0618
-
-            AppInsights.Init("00000000-0000-0000-0000-000000000000", "1.2.3");
+            var channel = LocalChannel.Capture("1.2.3");
             AppInsights.SetCustomProperty("Region", "A");
             AppInsights.SetCustomProperty("Region", "B");
             IAppInsights wrapper = new AppInsights();

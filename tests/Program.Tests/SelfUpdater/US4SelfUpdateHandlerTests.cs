@@ -40,7 +40,7 @@ namespace Program.Tests.SelfUpdater
         private static string VersionInfo(US4Repository repo) => Path.Combine(repo.InstallPath, $"VersionInfo_{US4Repository.GameId}.ini");
 
         [Fact]
-        public void CheckReportsUpdateNeededForAnOlderVersionAndUpToDateForTheCurrentOne()
+        public void CheckReportsUpdateNeededForAnOlderVersionAndNoneForTheCurrentOneOrAnUnknownLauncher()
         {
             using var repo = new US4Repository();
             repo.Publish(1, Launcher1);
@@ -53,6 +53,8 @@ namespace Program.Tests.SelfUpdater
 
             IniHelper.WriteIniFile("VersionInfo", "GlobalVersion", "2", VersionInfo(repo));
             Assert.False(Handler(repo).CheckNeedUpdate());
+            // A launcher the server knows no version of needs no update.
+            Assert.False(Handler(repo, "L404").CheckNeedUpdate());
         }
 
         [Fact]
