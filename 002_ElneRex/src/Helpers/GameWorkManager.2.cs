@@ -88,6 +88,10 @@ namespace ElneRex.Helpers
                 case UpdaterSubStatus.PatchFileDownloaded:
                 case UpdaterSubStatus.FileDownloaded:
                 case UpdaterSubStatus.Complete:
+                case UpdaterSubStatus.ErrorOccurred:
+                case UpdaterSubStatus.InstallError:
+                case UpdaterSubStatus.Interrupted:
+                case UpdaterSubStatus.Cancelled:
                     OnUpdaterStatusChanged(sender);
                     break;
                 // These patch phases do not trigger re-processing.

@@ -38,6 +38,11 @@ namespace ElneRex.Helpers
                 return;
             }
 
+            // This game's works that have ended (started, no longer working, not paused) make room
+            // for its next one.
+            foreach (GameWork done in GameWorks.Where(w => nameClosure.MatchesGame(w) && w.Status != UpdaterStatus.Idle && !w.IsWorking && w.Updater?.SubStatus != UpdaterSubStatus.Paused).ToList())
+                GameWorks.Remove(done);
+
             if (!isConfirmed)
             {
                 // Without confirmation, a job already in the queue is reported and not added a
@@ -57,7 +62,7 @@ namespace ElneRex.Helpers
 
             if (forceRefresh)
             {
-                if (SingletonHolder0094.Invoke(this) == null)
+                if (SingletonHolder0094.Invoke(this) == null || !IsWorking)
                 {
                     if (Holder302.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame))
                     {
@@ -78,7 +83,7 @@ namespace ElneRex.Helpers
                 }
                 else
                 {
-                    // A job already running elsewhere gets this one appended only if it is absent,
+                    // A job still working gets this one appended only if it is absent,
                     // and then runs by the other path: it waits until the current job ends.
                     if (!Holder302.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame))
                     {

@@ -68,11 +68,13 @@ namespace ElneRex.Helpers
                 return;
             }
 
-            // The job is finished once the current step is the last in the list, or the updater
-            // has failed or been canceled; in each case the outcome is reported instead of
+            // The job is finished once the current step is the last in the list (a trailing None
+            // is no step), or the updater has failed or been canceled or interrupted; in each case the outcome is reported instead of
             // starting another step.
-            if (work.Status == work.Statuses.Last()
+            if (work.Status == work.Statuses.LastOrDefault(s => s != UpdaterStatus.None)
                 || work.Updater.SubStatus == UpdaterSubStatus.ErrorOccurred
+                || work.Updater.SubStatus == UpdaterSubStatus.InstallError
+                || work.Updater.SubStatus == UpdaterSubStatus.Interrupted
                 || work.Updater.SubStatus == UpdaterSubStatus.Cancelled)
             {
                 ProcessMessageAsync(work.GameProductId);

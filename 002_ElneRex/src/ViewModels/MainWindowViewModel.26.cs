@@ -149,7 +149,7 @@ namespace ElneRex.ViewModels
 
             // Runs only after both removal passes, so disposed and excluded games are never
             // started.
-            gameWorkList.ForEach(w => GameWorkManager.Instance.AddGameWork(w, false, false));
+            gameWorkList.ForEach(w => GameWorkManager.Instance.AddGameWork(w, false, true));
         }
 
         private async void RefreshSelectedGameAsync()

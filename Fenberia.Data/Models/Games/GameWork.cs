@@ -158,6 +158,18 @@ namespace Fenberia.Data.Models.Games
 
         private void OnUpdaterStatusChanged(object sender, StatusChangedArgs e)
         {
+            // A step that ended, failed, stopped or paused leaves the work no longer working.
+            switch (e.SubStatus)
+            {
+                case UpdaterSubStatus.Complete:
+                case UpdaterSubStatus.ErrorOccurred:
+                case UpdaterSubStatus.InstallError:
+                case UpdaterSubStatus.Interrupted:
+                case UpdaterSubStatus.Cancelled:
+                case UpdaterSubStatus.Paused:
+                    IsWorking = false;
+                    break;
+            }
             statusChanged?.Invoke(sender, e);
         }
     }

@@ -94,7 +94,7 @@ namespace Program.Tests.ElneRex
             await work.Start();
             await ended.WaitAsync(Timeout);
 
-            Assert.True(work.IsWorking);
+            Assert.False(work.IsWorking);
             Assert.Equal(UpdaterSubStatus.None, work.Updater.SubStatus);
             Assert.True(work.Updater.CanStartGame);
             Assert.Equal("data", repo.ReadInstalled("data.pak"));
