@@ -66,7 +66,7 @@ namespace Program.Tests.ElneRex
         private static int Timestamp(GameWork work) => BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(work.InstalledGame.InstallPath, "time.dat")), 0);
 
         [Fact]
-        public async Task AddedWorkBecomesCurrentAndRunsItsFirstStepToEnd()
+        public async Task AddedWorkBecomesCurrentAndRunsItsFirstStepToEndThenMakesRoomForTheGamesNextWork()
         {
             var manager = new GameWorkManager();
             var work = CreateWork("A");
@@ -78,7 +78,15 @@ namespace Program.Tests.ElneRex
             Assert.Same(work, manager.CurrentGameWork);
             Assert.Equal(new[] { work }, manager.GameWorks);
             Assert.Equal(UpdaterStatus.Update, work.Status);
+            Assert.False(manager.IsWorking);
             Assert.Equal(LocalTimestamp + 3, Timestamp(work));
+
+            var next = new GameWork { Name = "A", Type = GameWorkType.Update, InstalledGame = work.InstalledGame, GameProductId = "A", Updater = work.Updater };
+            next.Statuses.Add(UpdaterStatus.Update);
+            var nextEnded = WhenSubStatus(next, e => e.Status == UpdaterStatus.End);
+            manager.AddGameWork(next, false, true);
+            await nextEnded;
+            Assert.Equal(new[] { next }, manager.GameWorks);
         }
 
         [Fact]
@@ -128,17 +136,23 @@ namespace Program.Tests.ElneRex
         }
 
         [Fact]
-        public async Task CancelledWorkEndsInterruptedAndLeavesTheGameAsItWas()
+        public async Task CancelledWorkEndsInterruptedLeavesTheGameAsItWasAndTheNextWorkRuns()
         {
             var manager = new GameWorkManager();
             var work = CreateWork("A");
+            var next = CreateWork("B");
             var interrupted = WhenSubStatus(work, e => e.SubStatus == UpdaterSubStatus.Interrupted);
+            var nextEnded = WhenSubStatus(next, e => e.Status == UpdaterStatus.End);
             work.StatusChanged += (s, e) => { if (e.SubStatus == UpdaterSubStatus.Download) manager.CancelGameWorkAsync("A", true); };
             manager.AddGameWork(work, false, true);
+            manager.AddGameWork(next, false, true);
             await interrupted;
+            await nextEnded;
 
             Assert.Equal(UpdaterStatus.None, work.Updater.Status);
             Assert.Equal(LocalTimestamp, Timestamp(work));
+            Assert.Same(next, manager.CurrentGameWork);
+            Assert.Equal(LocalTimestamp + 3, Timestamp(next));
         }
     }
 }
