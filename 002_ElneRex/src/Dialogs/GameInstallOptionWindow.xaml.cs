@@ -14,7 +14,11 @@ namespace ElneRex.Dialogs
         public GameInstallOptionWindow()
         {
             InitializeComponent();
+            ViewModel = new GameInstallOptionViewModel();
         }
+
+        /// <summary>Installing closes the dialog with a true result; cancelling gives false.</summary>
+        private void OnAccepted(object sender, RoutedEventArgs e) => DialogResult = true;
 
         public GameInstallOptionViewModel ViewModel
         {

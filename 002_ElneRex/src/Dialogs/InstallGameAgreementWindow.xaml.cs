@@ -17,7 +17,11 @@ namespace ElneRex.Dialogs
             // InitializeComponent must run first, so named elements such as AgreeButton exist
             // before anything touches them.
             InitializeComponent();
+            ViewModel = new InstallGameAgreementViewModel();
         }
+
+        /// <summary>Agreeing closes the dialog with a true result; declining or closing gives false.</summary>
+        private void OnAccepted(object sender, RoutedEventArgs e) => DialogResult = true;
 
         /// <summary>
         /// The view model lives only in DataContext, so bindings and this property always see the

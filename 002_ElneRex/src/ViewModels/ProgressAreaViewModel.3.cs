@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 
 namespace ElneRex.ViewModels
@@ -119,7 +120,7 @@ namespace ElneRex.ViewModels
 			this.StartCommand = new RelayCommand(new Action(this.StartFireAndForget));
 			// The game's buttons queue, pause, resume, cancel and launch its work through the game
 			// work manager; the work runs this view model's updater.
-			this.InstallGameCommand = new RelayCommand(() => this.AddGameWork(UpdaterStatus.Install, GameWorkType.Install));
+			this.InstallGameCommand = new RelayCommand(async () => { if (await this.ConfirmInstallAsync()) this.AddGameWork(UpdaterStatus.Install, GameWorkType.Install); });
 			this.UpdateGameCommand = new RelayCommand(() => this.AddGameWork(UpdaterStatus.Update, GameWorkType.Update));
 			this.FileCheckCommand = new RelayCommand(() => this.AddGameWork(UpdaterStatus.FileCheck, GameWorkType.Update));
 			this.StopInstallCommand = this.StopUpdateCommand = this.StopRecoverCommand = new RelayCommand(() => GameWorkManager.Instance.PauseGameWorkAsync(this.GameUpdater?.Game?.GameId, false));
@@ -128,6 +129,18 @@ namespace ElneRex.ViewModels
 			this.CancelStandbyCommand = new RelayCommand(() => this.GameUpdater?.CancelCurrentActionAsync());
 			this.StartGameCommand = new RelayCommand(() => GameWorkManager.Instance.LaunchGameAsync(this.GameUpdater?.Game?.GameId));
 			this.FindGameCommand = new RelayCommand(() => this.GameUpdater?.CheckGame());
+		}
+
+		/// <summary>
+		/// A game without its folder yet is first agreed to; then its install options (folder,
+		/// language) are chosen, which sets the updater's install path. Either refusal stops it.
+		/// </summary>
+		private async Task<bool> ConfirmInstallAsync()
+		{
+			string path = this.GameUpdater?.Game?.InstallPath;
+			if ((string.IsNullOrEmpty(path) || !System.IO.Directory.Exists(path)) && await PopupHelper.OpenDialogOnMainAsync(typeof(Dialogs.InstallGameAgreementWindow)) != true)
+				return false;
+			return await PopupHelper.OpenDialogOnMainAsync(typeof(Dialogs.GameInstallOptionWindow)) == true;
 		}
 
 		private void AddGameWork(UpdaterStatus status, GameWorkType type)

@@ -4,6 +4,7 @@ using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using ElneRex.Messaging;
 using System.Windows.Input;
+using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Threading;
 
 namespace ElneRex.ViewModels
@@ -51,6 +52,16 @@ namespace ElneRex.ViewModels
 
         public virtual void SetParam(object parameter)
         {
+        }
+
+        /// <summary>What PopupHelper.OpenDialogOnMainAsync hands the dialog whose DataContext this is.</summary>
+        public object Parameter { get; set; }
+
+        /// <summary>Run by PopupHelper.OpenDialogOnMainAsync once the dialog has loaded.</summary>
+        public Task OnLoadedAsync()
+        {
+            OnLoaded();
+            return Task.CompletedTask;
         }
     }
 }
