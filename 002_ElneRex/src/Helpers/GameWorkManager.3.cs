@@ -38,9 +38,9 @@ namespace ElneRex.Helpers
                 return;
             }
 
-            // This game's works that have ended (started, no longer working, not paused) make room
-            // for its next one.
-            foreach (GameWork done in GameWorks.Where(w => nameClosure.MatchesGame(w) && w.Status != UpdaterStatus.Idle && !w.IsWorking && w.Updater?.SubStatus != UpdaterSubStatus.Paused).ToList())
+            // This game's other works that have ended (started, no longer working, not paused) make
+            // room for this one; the work itself, added again, still counts as queued.
+            foreach (GameWork done in GameWorks.Where(w => w != game && nameClosure.MatchesGame(w) && w.Status != UpdaterStatus.Idle && !w.IsWorking && w.Updater?.SubStatus != UpdaterSubStatus.Paused).ToList())
                 GameWorks.Remove(done);
 
             if (!isConfirmed)
