@@ -16,6 +16,9 @@ namespace ElneRex.Dialogs
         public ThirdPartyAuthWaitingWindow()
         {
             InitializeComponent();
+            // The view model asks for the close from a pool thread once it has sent its result.
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<string>(this, m => { if (m == ElneRex.Messaging.WindowMessageTypes.CLOSE_WINDOW_MESSAGE) Dispatcher.BeginInvoke(new System.Action(Close)); });
+            Closed += (s, e) => GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister<string>(this);
         }
 
         #endregion

@@ -59,6 +59,7 @@ public partial class VerifyIpAuthCodeWindow :
         Trace.WriteLine("Anti Fraud Code 認証");
 
         Messenger.Default.Register<Message>(this, PPData_Received);
+        ViewModel?.LoadedCommand?.Execute(null);
 
         this.PPParamResetTimerStart();
     }

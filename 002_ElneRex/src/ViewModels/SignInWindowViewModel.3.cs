@@ -54,7 +54,7 @@ namespace ElneRex.ViewModels
             // Server names are matched ignoring case, so a stored name differing only in case
             // still selects its server; no match leaves Servers null.
             SelectedAccountType = AccountTypes.FirstOrDefault((CommonData d) => string.Compare(d.Name, item.ServerName, StringComparison.OrdinalIgnoreCase) == 0);
-            var publishContinentData = PublishContinents.FirstOrDefault((PublishContinentData d) => d.ChineseName.Equals(item.PublishContinentName));
+            var publishContinentData = PublishContinents.FirstOrDefault((PublishContinentData d) => string.Equals(d.CountryName, item.PublishContinentData?.CountryName));
             // An unknown or renamed region falls back to the first region, so PublishContinentData
             // is never left unset here.
             if (publishContinentData == null)
@@ -64,6 +64,7 @@ namespace ElneRex.ViewModels
 
             SelectedPublishContinent = publishContinentData;
             UserId = item.AccessTokenOrAccountKey;
+            LoginName = item.AccessTokenOrAccountKey;
             IsSaveUserId = true;
             // With exactly one saved account there is nothing to choose between, so focus moves to
             // validation instead of running the asynchronous initialization.
@@ -114,9 +115,10 @@ namespace ElneRex.ViewModels
                 if (savedUserId == null) return;
                 // Unlike the load path, this match is case-sensitive.
                 SelectedAccountType = AccountTypes.FirstOrDefault(d => d.Name.Equals(savedUserId.ServerName));
-                var publishContinentData = PublishContinents.FirstOrDefault(d => d.ChineseName.Equals(savedUserId.PublishContinentName)) ?? PublishContinents.First();
+                var publishContinentData = PublishContinents.FirstOrDefault(d => string.Equals(d.CountryName, savedUserId.PublishContinentData?.CountryName)) ?? PublishContinents.First();
                 SelectedPublishContinent = publishContinentData;
                 UserId = savedUserId.AccessTokenOrAccountKey;
+                LoginName = savedUserId.AccessTokenOrAccountKey;
                 MessengerInstance.Send(NPMessenger.ValidateSetFocusMessage);
             }
         }

@@ -24,7 +24,7 @@ namespace ElneRex.ViewModels
             var gameGroups = await Locator.GetGameGroupAsync(true);
 
             // Takes the first game in any group whose ID matches the saved selection; with no
-            // match, game is null and the general continent list is used.
+            // match, game is null, the first game serves as context and the general continent list is used.
             var game = gameGroups
                         .SelectMany(g => g.Games)
                         .FirstOrDefault(g => g.GameId == AppSettings.LastSelectedGameId);
@@ -38,6 +38,7 @@ namespace ElneRex.ViewModels
             }
             else
             {
+                Locator.ContextGame = gameGroups.SelectMany(g => g.Games).FirstOrDefault();
                 PublishContinents = BuildPublishContinentList();
             }
 

@@ -76,7 +76,9 @@ namespace ElneRex.ViewModels
             Messenger.Default.Unregister<ThirdPartySignInResultParam>(this, OnThirdPartySignInResult);
 
         }
-        void OnThirdPartySignInResult(ThirdPartySignInResultParam param)
+        // The result arrives on a pool thread, so it is handled on the UI thread.
+        void OnThirdPartySignInResult(ThirdPartySignInResultParam param) => GalaSoft.MvvmLight.Threading.DispatcherHelper.CheckBeginInvokeOnUI(() => HandleThirdPartySignInResult(param));
+        void HandleThirdPartySignInResult(ThirdPartySignInResultParam param)
         {
             var resultKind = param.Result;
             switch (resultKind)
