@@ -12,7 +12,7 @@ namespace Core
         {
             var code = StandInPlatform.SignIn(loginName, password, out var s);
             if (s != null) session = s;
-            return Task.FromResult(PlatformAnswers.Validate(code, s));
+            return Task.FromResult(PlatformAnswers.Validate(code, s, loginName));
         }
 
         public Task<ValidateResult> ValidateTokenLoginAccount(string authnToken, string providerCode)

@@ -21,7 +21,7 @@ namespace Core
         {
             var code = StandInPlatform.SignIn(userName, password, out var s);
             if (s != null) session = s;
-            return Task.FromResult(PlatformAnswers.Validate(code, s));
+            return Task.FromResult(PlatformAnswers.Validate(code, s, userName));
         }
     }
 }
