@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.IO;
 using System.Windows;
 using System.Windows.Resources;
@@ -40,13 +41,18 @@ namespace ElneRex.Helpers
                 GameInfoService.GameInfoManager.Instance.GameGroups = Read(StreamLoader.GetGameStream());
         }
 
-        /// <summary>The game groups of a catalogue: a JSON list of groups, each with its games; none without a stream.</summary>
+        /// <summary>The game groups of a catalogue: a JSON list of groups, each with its games, its first game main,
+        /// shown and selected (as the locator's groups); none without a stream.</summary>
         public static System.Collections.Generic.IList<Fenberia.Data.GameGroup> Read(Stream stream)
         {
             if (stream == null)
                 return new System.Collections.Generic.List<Fenberia.Data.GameGroup>();
+            System.Collections.Generic.List<Fenberia.Data.GameGroup> groups;
             using (var reader = new StreamReader(stream))
-                return Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<Fenberia.Data.GameGroup>>(reader.ReadToEnd());
+                groups = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<Fenberia.Data.GameGroup>>(reader.ReadToEnd());
+            foreach (var group in groups)
+                group.MainGame = group.DisplayGame = group.SelectedGame = group.Games.FirstOrDefault();
+            return groups;
         }
     }
 }

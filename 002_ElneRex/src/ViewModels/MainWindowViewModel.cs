@@ -151,7 +151,8 @@ namespace ElneRex.ViewModels
                     SelectedGameGroup.PropertyChanged += new PropertyChangedEventHandler(OnWatchedPropertyChanged);
                 }
 
-                // The progress area shows the work of the group selected here.
+                // The progress area shows the work of the group selected here; game work reads it from the service.
+                LauncherService.Instance.SetSelectedGameGroup(value);
                 MessengerInstance.Send(value);
             }
         }

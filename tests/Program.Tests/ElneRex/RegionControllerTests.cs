@@ -92,6 +92,7 @@ namespace Program.Tests.ElneRex
 
             var group = Assert.Single(await new NCSController(provider).ReloadGameGroupAsync());
             Assert.Equal(new[] { "L1", "L1TEST" }, group.Games.Select(g => g.GameId));
+            Assert.Same(group.Games[0], group.SelectedGame);
             Assert.All(group.Games, g => Assert.IsType<L1GameUpdater>(GameUpdaterRepository.CreateGameUpdaterInstance(g)));
         }
     }
