@@ -250,6 +250,8 @@ namespace ElneRex.ViewModels
             }
 
             Logger.Instance.Info(string.Format(EmbeddedStrings.ReadString(42887), authResult));
+            // The wait is over: the FIDO window is told to close, so the outcome below is handled.
+            MessengerInstance.Send<string>("closing-second-factor-auth");
 
             // The outcome is handled only after the FIDO child window has closed, so failure
             // popups and the focus message do not compete with it.
