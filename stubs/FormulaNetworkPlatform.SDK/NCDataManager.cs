@@ -1,8 +1,11 @@
 // Stand-in for the SDK's shared broadcast data and helpers: the API client, the stream sources (game windows) and
-// providers (with their privacy options) the launcher was given, the user, settings, logging and error text.
+// providers (with their privacy options) the launcher was given, the user, settings, logging and error text. The shared
+// data starts from its data file FormulaNetworkPlatform.SDK.data.json beside it (tests may set their own).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using Newtonsoft.Json;
 
 namespace FormulaNetworkPlatform.SDK
 {
@@ -42,6 +45,19 @@ namespace FormulaNetworkPlatform.SDK
         private static readonly NCDataManager Shared = new NCDataManager();
 
         public static NCDataManager SharedInstance() => Shared;
+
+        public NCDataManager()
+        {
+            var path = Path.Combine(AppContext.BaseDirectory, "FormulaNetworkPlatform.SDK.data.json");
+            if (File.Exists(path)) JsonConvert.PopulateObject(File.ReadAllText(path), this);
+        }
+
+        /// <summary>Provider to access token, given from the data file to the API client.</summary>
+        [JsonProperty]
+        private Dictionary<string, string> AccessTokens
+        {
+            set { foreach (var t in value) BRADELIOApiClient.AddAccessToken(t.Key, t.Value); }
+        }
 
         public ApiClient BRADELIOApiClient { get; set; } = new ApiClient();
 

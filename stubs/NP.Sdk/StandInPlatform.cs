@@ -1,8 +1,11 @@
-// Stand-in for the platform sign-in service: holds the accounts it was given, the sessions it opened and the
-// codes and approvals still pending, and answers every sign-in call from them. Nothing here passes by default.
+// Stand-in for the platform sign-in service: holds the accounts it was given (those of its data file NP.Sdk.data.json
+// beside it, and any a test adds), the sessions it opened and the codes and approvals still pending, and answers every
+// sign-in call from them. Nothing here passes by default.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using NP.Sdk.Core;
 
 namespace NP.Sdk
@@ -28,6 +31,18 @@ namespace NP.Sdk
         /// <summary>The session the client holds now (the last one opened and not ended).</summary>
         public static PlatformSession CurrentSession { get; private set; }
 
+        static StandInPlatform()
+        {
+            Clear();
+        }
+
+        /// <summary>The shape of the data file: the maintenance state and the accounts.</summary>
+        private class PlatformData
+        {
+            public int MaintenanceStatus;
+            public List<PlatformAccount> Accounts = new List<PlatformAccount>();
+        }
+
         public static void AddAccount(PlatformAccount account)
         {
             if (account == null || string.IsNullOrEmpty(account.LoginName))
@@ -35,7 +50,7 @@ namespace NP.Sdk
             lock (gate) accounts[account.LoginName] = account;
         }
 
-        /// <summary>Forgets every account and session and resets the settings.</summary>
+        /// <summary>Forgets every account and session, resets the settings and reads the data file again.</summary>
         public static void Clear()
         {
             lock (gate)
@@ -46,6 +61,11 @@ namespace NP.Sdk
                 MaintenanceStatus = 0;
                 CountryCode = string.Empty;
                 DeviceAuthOnline = true;
+                var path = Path.Combine(AppContext.BaseDirectory, "NP.Sdk.data.json");
+                if (!File.Exists(path)) return;
+                var data = JsonConvert.DeserializeObject<PlatformData>(File.ReadAllText(path));
+                MaintenanceStatus = data.MaintenanceStatus;
+                foreach (var account in data.Accounts) AddAccount(account);
             }
         }
 
@@ -53,11 +73,6 @@ namespace NP.Sdk
         {
             if (string.IsNullOrEmpty(loginName)) return null;
             lock (gate) return accounts.TryGetValue(loginName, out var a) ? a : null;
-        }
-
-        public static PlatformAccount FindAccountByUserId(string userId)
-        {
-            lock (gate) return accounts.Values.FirstOrDefault(a => a.UserId == userId);
         }
 
         /// <summary>The open session with this id, or the one whose second-factor key this is.</summary>
@@ -188,13 +203,6 @@ namespace NP.Sdk
         {
             var a = FindAccount(loginName) ?? throw new ArgumentException("Unknown account.", nameof(loginName));
             a.FidoApproved = approve;
-        }
-
-        /// <summary>The user answers the pending request on the account's registered device.</summary>
-        public static void AnswerDevice(string loginName, bool approve)
-        {
-            var a = FindAccount(loginName) ?? throw new ArgumentException("Unknown account.", nameof(loginName));
-            a.DeviceApproved = approve;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -25,7 +26,6 @@ namespace Program.Tests.ElneRex
     [Collection(GameInfoServiceCollection.Name)]
     public sealed class MPlayerAgentManagerTests : IDisposable
     {
-        private const string AgentApp = "LAU5a99dbd00e9dfa4ed33b2f";
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(5);
         private readonly AgentServer _agent;
         private readonly MPlayerAgentManager _manager = new MPlayerAgentManager();
@@ -42,14 +42,12 @@ namespace Program.Tests.ElneRex
             MPlayerAgentManager.AgentPort = port;
 
             var info = GameInfoManager.Instance;
-            info.Launcher = new Launcher { Code = "L1", Version = "3.1" };
+            info.Launcher = info.Launchers.Single();
             info.GameGroups = new List<GameGroup>
             {
                 new GameGroup { Games = new List<Game> { new Game { GameId = "G1", AppId = "A1", ServiceEnable = true } } },
                 new GameGroup { Games = new List<Game> { new Game { GameId = "G2", AppId = "A2", ServiceEnable = false } } }
             };
-            info.TokenApps.Clear();
-            info.TokenApps.Add(AgentApp);
             GmfLauncherInfo.Instance.RunningGameService = null;
             Messenger.Default.Register<StartGame>(_recipient, _forwarded.Add);
         }
@@ -117,7 +115,7 @@ namespace Program.Tests.ElneRex
         [Fact]
         public async Task WithoutATokenForTheAgentTheAgentIsNotStarted()
         {
-            GameInfoManager.Instance.TokenApps.Clear();
+            GameInfoManager.Instance.Launcher = new Launcher { Code = "L1", Version = "3.1" };
 
             await Assert.ThrowsAsync<Exception>(() => _manager.ExecuteAgent());
             Assert.False(_agent.WaitForLauncher(TimeSpan.FromMilliseconds(300)));

@@ -54,14 +54,15 @@ namespace Program.Tests.ElneRex
         /// <summary>The launcher's facade over the sign-in service, for a game of the default region.</summary>
         private static LauncherServiceLocator NewLocator() => new LauncherServiceLocator { ContextGame = new Game { ServiceName = "ElneRex", AppId = "L1", ServiceRegion = ServiceRegion.NCS } };
 
+        /// <summary>A sample account of the stand-in platform's shipped data file, as the sign-in window signs in.</summary>
         [Fact]
         public async Task GoodIdAndPasswordSignIn()
         {
-            var result = await NewLocator().LoginAsync("mia@example.test", "pw-1");
+            var result = await NewLocator().LoginAsync("player@example.test", "player-pass");
 
             Assert.Equal(ValidateResultStatus.Success, result.Status);
             Assert.Equal(SecondaryAuthType.None, result.SecondaryAuthType);
-            Assert.Equal(account.UserId, result.LoginResult.UserId);
+            Assert.Equal(StandInPlatform.FindAccount("player@example.test").UserId, result.LoginResult.UserId);
             Assert.Null(result.LoginResult.Error);
             Assert.True(StandInPlatform.CurrentSession.IsSignedIn);
         }
