@@ -48,5 +48,11 @@ namespace Fenberia.Data
 
         /// <summary>The continent the game is published for (region controllers filter BRILELIN groups by it).</summary>
         public Enums.PublishContinent PublishContinent { get; set; }
+
+        /// <summary>The game's own minimum version, which the platform's minimum is compared with.</summary>
+        public double MinGameVersion { get; set; }
+
+        /// <summary>True when the game's version meets the given minimum.</summary>
+        public bool IsValidMinVersion(double minVersion) => GlobalVersion >= minVersion;
     }
 }

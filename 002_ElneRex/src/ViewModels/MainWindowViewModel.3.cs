@@ -315,8 +315,9 @@ namespace ElneRex.ViewModels
                                 if (Authorization.MinVersionAppver > 0.0 && Authorization.MinVersionGameVersion > 0.0)
                                 {
                                     // The game counts as usable if the server's minimum is above
-                                    // the game's version, or if the game's version meets it.
-                                    usable = (Authorization.MinGameVersion > game.GlobalVersion) || game.GlobalVersion >= Authorization.MinGameVersion;
+                                    // the game's own minimum, or if the game accepts the server
+                                    // minimum through IsValidMinVersion.
+                                    usable = (Authorization.MinGameVersion > game.MinGameVersion) || game.IsValidMinVersion(Authorization.MinGameVersion);
                                 }
 
                                 if (!usable)

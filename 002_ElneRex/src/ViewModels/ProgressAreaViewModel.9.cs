@@ -58,8 +58,7 @@ namespace ElneRex.ViewModels
 
         private async void ConfirmUpdateStatus()
         {
-            // A null result (dialog dismissed) never equals the bool on the right, so nothing is
-            // reset.
+            // The reset runs when the answer (primary button or not) equals the hidden flag on the right.
             bool? result = await PopupHelper.ShowConfirmWindow(null, null, null) == ConfirmWindowResult.PrimaryButton;
 
             if (result == (ResourceReader.ReadInt32(16944) != 0))
