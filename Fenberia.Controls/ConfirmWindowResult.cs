@@ -11,15 +11,10 @@ namespace Fenberia.Controls
         Ok = OK,
         Yes = OK,
         ClickOk = OK,
-        Continue = OK,
-        Left = OK,
-        BtnLeft = OK,
         PrimaryButton = OK,
         Cancel = 1,
         No = Cancel,
         Close = Cancel,
-        Exit = Cancel,
-        Right = Cancel,
         SecondaryButton = Cancel,
         None = 2
     }

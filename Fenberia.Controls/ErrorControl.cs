@@ -22,12 +22,5 @@ namespace Fenberia.Controls
             Content = details;
             Visibility = Visibility.Collapsed;
         }
-
-        public void SetException(Exception exception, string message)
-        {
-            string text = string.IsNullOrEmpty(message) ? string.Empty : message + Environment.NewLine;
-            details.Text = text + (exception == null ? string.Empty : exception.ToString());
-            Visibility = string.IsNullOrEmpty(details.Text) ? Visibility.Collapsed : Visibility.Visible;
-        }
     }
 }

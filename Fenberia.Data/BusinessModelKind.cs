@@ -2,7 +2,6 @@ namespace Fenberia.Data
 {
     public enum BusinessModelKind
     {
-        Free,
-        Subscription
+        Free
     }
 }

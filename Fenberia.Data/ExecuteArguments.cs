@@ -20,8 +20,6 @@ namespace Fenberia.Data
 
         public string Language { get; set; }
 
-        public string RegionCode { get; set; }
-
         public string ServerId { get; set; }
     }
 }

@@ -45,8 +45,6 @@ namespace Fenberia.Data
         [JsonIgnore]
         public IList<Game> GameList => Games;
 
-        public IList<Game> GetGames() => Games;
-
         /// <summary>The group's main game, shown when nothing else is selected.</summary>
         [JsonIgnore]
         public Game MainGame { get; set; }

@@ -9,9 +9,6 @@ namespace Fenberia.Data
         /// <summary>The launcher data in use.</summary>
         public static Launcher Instance { get; set; }
 
-        /// <summary>True while the main view is being rebuilt (e.g. after a language change).</summary>
-        public static bool IsViewReInitializing { get; set; }
-
         public string Id { get; set; }
 
         public string Code { get; set; }

@@ -17,9 +17,6 @@ namespace Fenberia.Data
 
         public string Url { get; set; }
 
-        /// <summary>True for the game's home page, which the browser always lets through.</summary>
-        public bool IsHomeWebMenu { get; set; }
-
         public bool IsMenuExternal { get; set; }
 
         public bool IsSupport { get; set; }

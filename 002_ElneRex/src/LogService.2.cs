@@ -25,13 +25,5 @@ namespace ElneRex
                 Logger.Instance.Error(ex);
             }
         }
-
-        /// <summary>
-        /// A message for the support log ("MaintenanceError", ...).
-        /// </summary>
-        public static void LogDoctorMessage(string message)
-        {
-            Logger.Instance.Info(message);
-        }
     }
 }

@@ -4,7 +4,6 @@ namespace Fenberia.Data.Enums
     public enum MyRoles
     {
         Member,
-        Operator,
         Staff,
         Test,
         BetaTest,

@@ -9,8 +9,6 @@ namespace Fenberia.Data.Enums
         NCLAUNCHER_ERROR_GAME_ALREADY_RUNNING,
         SecondaryAuthFailed,
         SecondaryAuthCancelFailed,
-        SecAuthRequestFailed,
-        SecAuthCancelFailed,
         E_10412
     }
 }

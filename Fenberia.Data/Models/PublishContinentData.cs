@@ -10,8 +10,6 @@ namespace Fenberia.Data.Models
 
         public string CountryName { get; set; }
 
-        public string ChineseName { get; set; }
-
         public string LanguageID { get; set; }
 
         /// <summary>The continent, under the name some callers read it by.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Web;
 
 namespace Core
@@ -24,22 +23,6 @@ namespace Core
                     return value;
             }
             return null;
-        }
-
-        /// <summary>
-        /// True when the query holds positive whole numbers for both width and height.
-        /// </summary>
-        internal static bool TryExtractSizeFromUrl(string url, out Size size)
-        {
-            size = Size.Empty;
-            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri)) return false;
-
-            var query = HttpUtility.ParseQueryString(uri.Query);
-            if (!int.TryParse(query["width"], out var width) || !int.TryParse(query["height"], out var height) || width <= 0 || height <= 0)
-                return false;
-
-            size = new Size(width, height);
-            return true;
         }
     }
 }

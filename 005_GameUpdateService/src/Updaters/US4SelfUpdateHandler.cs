@@ -89,26 +89,6 @@ namespace GameUpdateService.Updaters
         }
 
         /// <summary>
-        /// With an update needed, starts the SelfUpdater and ends the launcher so that its files
-        /// can be replaced; without the SelfUpdater, updates the files in place.
-        /// </summary>
-        public async Task UpdateSelfAsync(bool needUpdate)
-        {
-            if (!needUpdate) return;
-
-            if (ApplySelfUpdate(needUpdate, string.Join(";", CalcVersionsList().Skip(1))))
-            {
-                StartUpdater();
-                ProcessRemainingOperations();
-                Environment.Exit(0);
-            }
-            else
-            {
-                await UpdateLauncherAsync(_Launcher?.Version);
-            }
-        }
-
-        /// <summary>
         /// Prepares the update for the SelfUpdater and keeps the given old version entries
         /// (';'-separated) for removal. True when no update is needed or the SelfUpdater is there
         /// to carry it out.

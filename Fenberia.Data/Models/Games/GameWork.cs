@@ -29,12 +29,7 @@ namespace Fenberia.Data.Models.Games
 
         public GameInfo GameInfo { get; set; }
 
-        /// <summary>The update data of the game this work applies.</summary>
-        public object UpdateInfo { get; set; }
-
         public string GameProductId { get; set; }
-
-        public string NewVersion { get; set; }
 
         /// <summary>The step the work is at.</summary>
         public UpdaterStatus Status { get; set; } = Fenberia.Data.UpdaterStatus.Idle;

@@ -19,8 +19,6 @@ namespace Fenberia.Data.Models.Login
 
         public string ServerName { get; set; }
 
-        public string PublishContinentName { get; set; }
-
         public PublishContinentData PublishContinentData { get; set; }
 
         /// <summary>The user id, under the names some callers read it by.</summary>
