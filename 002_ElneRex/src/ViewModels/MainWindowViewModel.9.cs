@@ -102,7 +102,6 @@ namespace ElneRex.ViewModels
 			GameWork work = new GameWork
 			{
 				GameInfo = game,
-				Updater = game.Updater,
 				Statuses = new UpdaterStatus[] { UpdaterStatus.Update }
 			};
 			Helpers.GameWorkManager.Instance.AddGameWork(work, false, false);
