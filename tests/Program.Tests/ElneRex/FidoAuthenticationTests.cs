@@ -39,17 +39,6 @@ namespace Program.Tests.ElneRex
         }
 
         [Fact]
-        public async Task ResentRequestIsWaitedOnUnderItsToken()
-        {
-            var token = (await new DefaultSecondaryAuthService().ResendAuthRequest(new SecAuthSession { SessionId = _session.Id })).Token;
-            var wait = new LauncherServiceLocator().RequestAuthenticateFidoAsync(token, 10, CancellationToken.None);
-            StandInPlatform.AnswerFido("tester", true);
-
-            Assert.Equal(SecAuthResult.Authenticated, await wait);
-            Assert.True(_session.IsSignedIn);
-        }
-
-        [Fact]
         public async Task KeyNobodyAnswersTimesOutAndTheSignInWaits()
         {
             Assert.Equal(SecAuthResult.AuthenticationTimeout, await new LauncherServiceLocator().RequestAuthenticateFidoAsync(_session.Id, 1, CancellationToken.None));

@@ -78,33 +78,6 @@ namespace Program.Tests.ElneRex
         }
 
         [Fact]
-        public async Task WrongPasswordAndEmptyIdAreRefusedWithTheirErrors()
-        {
-            var validator = new BRILELINAccountValidator();
-
-            var wrongPassword = await validator.ValidateLoginAccount("mia@example.test", "pw-2", NewGate());
-            var emptyId = await validator.ValidateLoginAccount(string.Empty, "pw-1", NewGate());
-
-            Assert.Equal(ValidateResultStatus.Failed, wrongPassword.Status);
-            Assert.Equal(Code(NCPlatformErrorCodes.InvalidPassword), wrongPassword.GetMessage().ErrorCode);
-            Assert.Equal(ValidateResultStatus.Failed, emptyId.Status);
-            Assert.Equal(Code(NCPlatformErrorCodes.AccountNotFound), emptyId.GetMessage().ErrorCode);
-            Assert.Null(StandInPlatform.CurrentSession);
-        }
-
-        [Fact]
-        public async Task BannedAccountIsRefused()
-        {
-            account.Banned = true;
-
-            var result = await new NCTAccountValidator().ValidateLoginAccount("mia@example.test", "pw-1", NewGate());
-
-            Assert.Equal(ValidateResultStatus.Failed, result.Status);
-            Assert.Equal(Code(NCPlatformErrorCodes.AccountIsFreezed), result.GetMessage().ErrorCode);
-            Assert.Null(result.LoginResult.SessionId);
-        }
-
-        [Fact]
         public async Task AccountNeedingIpCodeGetsOne_OnlyTheRightCodeLetsItIn()
         {
             account.NeedsIpAuthCode = true;

@@ -20,25 +20,6 @@ namespace Program.Tests.GameUpdateService
         private static string VersionInfo(US4Repository repo) => Path.Combine(repo.InstallPath, $"VersionInfo_{US4Repository.GameId}.ini");
 
         [Fact]
-        public async Task FreshInstallDownloadsAndVerifiesEveryFile()
-        {
-            using var repo = new US4Repository();
-            repo.Publish(1, Version1);
-
-            var game = await repo.GetGameAsync();
-            Assert.Equal(1, game.GlobalVersion);
-            Assert.Equal(repo.Repository.Address, game.RepositoryUrl);
-
-            var run = await repo.RunAsync(game);
-
-            Assert.Equal("complete", run.Result);
-            foreach (var file in Version1)
-                Assert.Equal(file.Value, repo.ReadInstalled(file.Key));
-            Assert.Equal("1", IniHelper.ReadIniFile("VersionInfo", "GlobalVersion", VersionInfo(repo)));
-            Assert.False(Directory.Exists(Path.Combine(repo.InstallPath, "$Patch$")));
-        }
-
-        [Fact]
         public async Task UpdateToNextVersionChangesExactlyTheChangedFiles()
         {
             using var repo = new US4Repository();

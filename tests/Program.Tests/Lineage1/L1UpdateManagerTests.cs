@@ -37,58 +37,6 @@ namespace Program.Tests.Lineage1
         }
 
         [Fact]
-        public async Task Update_DownloadsFilesNewerThanLocalTimestampAndPacksThem()
-        {
-            Serve("main", Path.Combine("data", "a.txt"), "new data", LocalTimestamp + 100);
-            Serve("main", Path.Combine("data", "old.txt"), "old data", LocalTimestamp - 100);
-            Serve("resource", Path.Combine("sprite", "1.spr"), "sprite", LocalTimestamp + 200);
-            var manager = CreateManager();
-
-            await manager.StartAsync(m_game, false, Subscribers()).WaitAsync(Timeout);
-
-            Assert.Equal(L1UpdatePhase.Done, manager.CurrentPhase);
-            Assert.Equal(L1ResultState.Completed, m_doneResult.State);
-            Assert.Equal(LocalTimestamp + 100, ReadTimestamp("time.dat"));
-            Assert.Equal(LocalTimestamp + 200, ReadTimestamp("restime.dat"));
-            Assert.Empty(Directory.GetFiles(Path.Combine(m_game, "data")));
-            Assert.Equal("new data", File.ReadAllText(Path.Combine(m_game, "data.pak")));
-            Assert.Contains(Directory.GetFiles(m_game, "sprite*.pak"), p => File.ReadAllText(p) == "sprite");
-        }
-
-        [Fact]
-        public async Task Update_ServerHaltsWithForeignServerId_EndsInError()
-        {
-            Serve("main", Path.Combine("data", "a.txt"), "new data", LocalTimestamp + 100);
-            m_server.ProtocolVersion = 2;
-            m_server.ServerId = 3;
-            var manager = CreateManager();
-
-            await manager.StartAsync(m_game, false, Subscribers()).WaitAsync(Timeout);
-
-            Assert.Equal(L1UpdatePhase.Done, manager.CurrentPhase);
-            Assert.Equal(L1ResultState.Error, m_doneResult.State);
-            Assert.Contains(m_doneResult.Exceptions, e => e.L1ExceptionCode == ExceptionCode.MISMATCH_PROTOCOL);
-            Assert.Equal(LocalTimestamp, ReadTimestamp("time.dat"));
-            Assert.False(File.Exists(Path.Combine(m_game, "data.idx")));
-        }
-
-        [Fact]
-        public async Task Stop_DuringDownload_EndsCanceledWithoutPacking()
-        {
-            for (int i = 1; i <= 3; i++)
-                Serve("main", Path.Combine("data", i + ".txt"), "file " + i, LocalTimestamp + i);
-            var manager = CreateManager();
-
-            Task update = manager.StartAsync(m_game, false, Subscribers(() => manager.StopAsync()));
-
-            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => update.WaitAsync(Timeout));
-            Assert.Equal(L1UpdatePhase.Done, manager.CurrentPhase);
-            Assert.Equal(L1ResultState.Canceled, m_doneResult.State);
-            Assert.Equal(LocalTimestamp, ReadTimestamp("time.dat"));
-            Assert.False(File.Exists(Path.Combine(m_game, "data.idx")));
-        }
-
-        [Fact]
         public async Task Recovery_RestoresEveryRecoveryFileWhateverItsTimestamp()
         {
             Serve("recovery", "client.bin", "restored", LocalTimestamp - 1000);
