@@ -43,7 +43,7 @@ namespace ElneRex
         private static string LauncherDownloadUrlLineage = ElneRex.Properties.Settings.Default.LauncherDownloadUrlLineage;
         private static string LauncherDownloadUrlLineage2 = ElneRex.Properties.Settings.Default.LauncherDownloadUrlLineage2;
         public static string MainWindowTitle = ElneRex.Properties.Settings.Default.MainWindowTitle;
-        public static string AppIconPath = ElneRex.Properties.Settings.Default.AppIconPath;
+        public static string AppIconPath;
         private static string KB2468871Url = ElneRex.Properties.Settings.Default.KB2468871Url;
 
         private static int DefaultConnectionLimit = ElneRex.Properties.Settings.Default.DefaultConnectionLimit;

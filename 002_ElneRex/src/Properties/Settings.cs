@@ -91,13 +91,6 @@ namespace ElneRex.Properties
         }
 
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("pack://application:,,,/QuavaVel;component/QuavaVel.ico")]
-        public string AppIconPath
-        {
-            get { return ((string)(this["AppIconPath"])); }
-        }
-
-        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("1.0.0.0")]
         public string DefaultVesion
         {
