@@ -1,6 +1,15 @@
-// Stand-in for the streamer's remoting client: the launcher's side of the link to the running streamer program
-// (StandInStreamer). Requests go to the program, which applies them and answers through the events below.
+// Stand-in for the streamer's remoting client: the launcher's side of the link to the running streamer program (the
+// stand-in in stubs/NcStreamer), over a local channel on 127.0.0.1 (Port). Requests go to the program, which applies
+// them and answers through the events below; its answers arrive on the link's own thread.
 using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Text.Json;
+using System.Threading;
 
 namespace NcStreamer.Remote
 {
@@ -27,10 +36,19 @@ namespace NcStreamer.Remote
 
     public class NcStreamerRemote
     {
-        private static NcStreamerRemote _Remote;
+        public const int DefaultPort = 47310;
 
-        /// <summary>True while a streamer program runs that the remote can reach.</summary>
-        public static bool IsRemotingServerAvailable => StandInStreamer.Running != null;
+        private static NcStreamerRemote _Remote;
+        private StreamWriter _Writer;
+
+        /// <summary>Port of the streamer program on 127.0.0.1: the NCSTREAMER_PORT setting, else DefaultPort.</summary>
+        public static int Port { get; set; } = int.TryParse(Environment.GetEnvironmentVariable("NCSTREAMER_PORT"), out var port) ? port : DefaultPort;
+
+        /// <summary>True while a streamer program listens on 127.0.0.1:Port.</summary>
+        public static bool IsRemotingServerAvailable
+        {
+            get { return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == Port && IPAddress.Loopback.Equals(e.Address)); }
+        }
 
         public static void Initialize()
         {
@@ -65,100 +83,106 @@ namespace NcStreamer.Remote
                 Status = RemoteStatus.Started;
         }
 
-        /// <summary>Connects when started and a streamer program runs; otherwise nothing happens.</summary>
+        /// <summary>Connects when started and the streamer program answers; otherwise nothing happens.</summary>
         public void Connect()
         {
-            var streamer = StandInStreamer.Running;
-            if (Status != RemoteStatus.Started || streamer == null)
+            if (Status != RemoteStatus.Started)
                 return;
-            streamer.Attach(this);
-            Status = RemoteStatus.Connected;
+            var client = new TcpClient();
+            try
+            {
+                client.Connect(IPAddress.Loopback, Port);
+                client.ReceiveTimeout = 2000;
+                var stream = client.GetStream();
+                var writer = new StreamWriter(stream) { AutoFlush = true };
+                var reader = new StreamReader(stream);
+                writer.WriteLine(JsonSerializer.Serialize(new[] { "Connect" }));
+                if (reader.ReadLine() != JsonSerializer.Serialize(new[] { "Connected" }))
+                    throw new IOException("The streamer did not take the connection.");
+                client.ReceiveTimeout = 0;
+                _Writer = writer;
+                Status = RemoteStatus.Connected;
+                new Thread(() => Receive(client, reader)) { IsBackground = true }.Start();
+            }
+            catch (Exception ex) when (ex is IOException || ex is SocketException)
+            {
+                client.Dispose();
+                return;
+            }
             StreamerConnectedEventReceived?.Invoke();
         }
 
-        private StandInStreamer Streamer => Status == RemoteStatus.Connected ? StandInStreamer.Running : null;
+        public void RequestStatus() => Send("Status");
 
-        public void RequestStatus()
+        public void RequestExit() => Send("Exit");
+
+        public void RequestMicOn(string deviceId, int volume) => Send("MicOn", deviceId, volume);
+
+        public void RequestMicOff() => Send("MicOff");
+
+        public void RequestWebcamOn(string deviceId, float left, float top, float width, float height) => Send("WebcamOn", deviceId, left, top, width, height);
+
+        public void RequestWebcamOff() => Send("WebcamOff");
+
+        public void RequestChromaKeyOn(uint color, int similarity) => Send("ChromaKeyOn", color, similarity);
+
+        public void RequestChromaKeyOff() => Send("ChromaKeyOff");
+
+        public void SetStreamingQuality(string quality) => Send("Quality", quality);
+
+        public void SendBRADELIOStreamingUrl(string url) => Send("StreamingUrl", url);
+
+        /// <summary>Sends one request line (a JSON array of strings) while connected.</summary>
+        private void Send(params object[] parts)
         {
-            var s = Streamer;
-            if (s != null)
-                StreamerStatusRequestResultReceived?.Invoke(s.OnAir ? StandInStreamer.StreamingStatus : StandInStreamer.IdleStatus, s.Quality, "0", "0");
+            var writer = _Writer;
+            if (writer == null)
+                return;
+            lock (writer)
+            {
+                try { writer.WriteLine(JsonSerializer.Serialize(parts.Select(p => Convert.ToString(p, CultureInfo.InvariantCulture)).ToArray())); }
+                catch (IOException) { }
+            }
         }
 
-        public void RequestExit()
+        /// <summary>
+        /// Raises the program's answers until it says it exits or the link drops; the exit event is raised before the
+        /// link is closed, since the program keeps listening until then.
+        /// </summary>
+        private void Receive(TcpClient client, StreamReader reader)
         {
-            Streamer?.Exit();
-        }
-
-        public void RequestMicOn(string deviceId, int volume)
-        {
-            if (Streamer?.MicOn(deviceId, volume) == true)
-                MicOnResponseReceived?.Invoke();
-        }
-
-        public void RequestMicOff()
-        {
-            if (Streamer?.MicOff() == true)
-                MicOffResponseReceived?.Invoke();
-        }
-
-        public void RequestWebcamOn(string deviceId, float left, float top, float width, float height)
-        {
-            if (Streamer?.WebcamOn(deviceId, left, top, width, height) == true)
-                WebcamOnResponseReceived?.Invoke();
-        }
-
-        public void RequestWebcamOff()
-        {
-            if (Streamer?.WebcamOff() == true)
-                WebcamOffResponseReceived?.Invoke();
-        }
-
-        public void RequestChromaKeyOn(uint color, int similarity)
-        {
-            if (Streamer?.ChromaKeyOn(color, similarity) == true)
-                ChromaKeyOnResponseReceived?.Invoke();
-        }
-
-        public void RequestChromaKeyOff()
-        {
-            if (Streamer?.ChromaKeyOff() == true)
-                ChromaKeyOffResponseReceived?.Invoke();
-        }
-
-        public void SetStreamingQuality(string quality)
-        {
-            var s = Streamer;
-            if (s != null)
-                StreamingQualityChangedEventReceived?.Invoke(s.SetQuality(quality));
-        }
-
-        public void SendBRADELIOStreamingUrl(string url)
-        {
-            Streamer?.SetStreamingUrl(url);
-        }
-
-        internal void OnExited()
-        {
+            try
+            {
+                string line;
+                while ((line = reader.ReadLine()) != null && Dispatch(JsonSerializer.Deserialize<string[]>(line)))
+                {
+                }
+            }
+            catch (IOException) { }
+            _Writer = null;
             Status = RemoteStatus.Started;
             StreamerExitEventReceived?.Invoke();
+            client.Dispose();
         }
 
-        internal void OnError(ErrorCategory category, int error, string reason)
+        private bool Dispatch(string[] m)
         {
-            StreamerErrorReceived?.Invoke(category, error, reason);
-        }
-
-        internal void OnStarted(string channel, string[] values)
-        {
-            var v = new string[10];
-            Array.Copy(values, v, Math.Min(values.Length, 10));
-            StreamerStartedEventReceived?.Invoke(channel, v[0], v[1], v[2], v[3], v[4], v[5], v[6], v[7], v[8], v[9]);
-        }
-
-        internal void OnMetadataUpdated(string metadata)
-        {
-            StreamerMetadataUpdateEventReceived?.Invoke(metadata);
+            switch (m[0])
+            {
+                case "Exited": return false;
+                case "Status": StreamerStatusRequestResultReceived?.Invoke(m[1], m[2], m[3], m[4]); break;
+                case "Started": StreamerStartedEventReceived?.Invoke(m[1], m[2], m[3], m[4], m[5], m[6], m[7], m[8], m[9], m[10], m[11]); break;
+                case "Metadata": StreamerMetadataUpdateEventReceived?.Invoke(m[1]); break;
+                case "Error": StreamerErrorReceived?.Invoke((ErrorCategory)Enum.Parse(typeof(ErrorCategory), m[1]), int.Parse(m[2]), m[3]); break;
+                case "QualityChanged": StreamingQualityChangedEventReceived?.Invoke(bool.Parse(m[1])); break;
+                case "MicOn": MicOnResponseReceived?.Invoke(); break;
+                case "MicOff": MicOffResponseReceived?.Invoke(); break;
+                case "WebcamOn": WebcamOnResponseReceived?.Invoke(); break;
+                case "WebcamOff": WebcamOffResponseReceived?.Invoke(); break;
+                case "ChromaKeyOn": ChromaKeyOnResponseReceived?.Invoke(); break;
+                case "ChromaKeyOff": ChromaKeyOffResponseReceived?.Invoke(); break;
+            }
+            return true;
         }
     }
 }
