@@ -81,28 +81,30 @@ namespace ElneRex
 			ConfigureCefSharp();
 			LauncherService.Instance.ServiceRegion = region;
 			LauncherService.Instance.ServerMode = AppArgs.Instance.ServiceNetwork;
+			// The settings are written through the container's locator, so it is configured first.
+			new Bootstrapper().ConfigureDependency();
 			WriteLauncherSettings();
 
 			string version = GetVersionString();
-			Logger.Instance.Info(EmbeddedStrings.ReadString(39917) + version);
+			Logger.Instance.Info(EmbeddedStrings.Lookup(39917) + version);
 			string platform = Environment.Is64BitOperatingSystem
-				? EmbeddedStrings.ReadString(39944)
-				: EmbeddedStrings.ReadString(5419);
-			Logger.Instance.Info(EmbeddedStrings.ReadString(39951) + platform);
-			Logger.Instance.Info(EmbeddedStrings.ReadString(39988) + Environment.OSVersion.VersionString);
+				? EmbeddedStrings.Lookup(39944)
+				: EmbeddedStrings.Lookup(5419);
+			Logger.Instance.Info(EmbeddedStrings.Lookup(39951) + platform);
+			Logger.Instance.Info(EmbeddedStrings.Lookup(39988) + Environment.OSVersion.VersionString);
 
 			if (!CheckStartupPrerequisites())
 			{
-				MessageBox.Show(EmbeddedStrings.ReadString(40017));
+				MessageBox.Show(EmbeddedStrings.Lookup(40017));
 				Current.Shutdown();
 				return;
 			}
 
-			var backgroundImage = Resources[EmbeddedStrings.ReadString(40062)] as DynamicImageResource;
+			var backgroundImage = Resources[EmbeddedStrings.Lookup(40062)] as DynamicImageResource;
 			if (backgroundImage != null)
 				backgroundImage.Init(AppArgs.Instance.ServiceRegion);
 
-			var mainFont = Resources[EmbeddedStrings.ReadString(40077)] as DynamicResource;
+			var mainFont = Resources[EmbeddedStrings.Lookup(40077)] as DynamicResource;
 			if (mainFont != null)
 				mainFont.ChangeResource(AppSettings.Locale.TwoLetterISOLanguageName);
 
@@ -119,15 +121,15 @@ namespace ElneRex
 					{
 						ShowWindow(existing.MainWindowHandle, 9);
 						SetForegroundWindow(existing.MainWindowHandle);
-						IntPtr hWnd = WindowFinder.FindWindows(EmbeddedStrings.ReadString(7432)).FirstOrDefault(h =>
+						IntPtr hWnd = WindowFinder.FindWindows(EmbeddedStrings.Lookup(7432)).FirstOrDefault(h =>
 						{
 							uint processId;
 							GetWindowThreadProcessId(h, out processId);
 							return processId != 0u && existing.Id == processId;
 						});
 						SendMessage(hWnd, 0x0112, 0xF120, IntPtr.Zero);
-						Logger.Instance.Info(EmbeddedStrings.ReadString(40086));
-						MessageBox.Show(EmbeddedStrings.ReadString(40086));
+						Logger.Instance.Info(EmbeddedStrings.Lookup(40086));
+						MessageBox.Show(EmbeddedStrings.Lookup(40086));
 						Current.Shutdown();
 						return;
 					}
@@ -135,15 +137,15 @@ namespace ElneRex
 				else if (Process.GetProcessesByName("SelfUpdater").Any())
 				{
 					ShowUpdateAlert();
-					Logger.Instance.Info(EmbeddedStrings.ReadString(40127));
-					MessageBox.Show(EmbeddedStrings.ReadString(40127));
+					Logger.Instance.Info(EmbeddedStrings.Lookup(40127));
+					MessageBox.Show(EmbeddedStrings.Lookup(40127));
 					Current.Shutdown();
 					return;
 				}
 				else if (!LauncherPresence.Register())
 				{
-					Logger.Instance.Error(EmbeddedStrings.ReadString(40172));
-					MessageBox.Show(EmbeddedStrings.ReadString(40243));
+					Logger.Instance.Error(EmbeddedStrings.Lookup(40172));
+					MessageBox.Show(EmbeddedStrings.Lookup(40243));
 					Current.Shutdown();
 					return;
 				}
@@ -151,17 +153,15 @@ namespace ElneRex
 
 			LauncherService.Instance.SessionChanged += ReportExceptionOnDispatcher;
 			Logger.Instance.CanWriteDebug = LauncherService.Instance.ServerMode != ServiceNetworks.Real;
-			Logger.Instance.Info(EmbeddedStrings.ReadString(40264));
+			Logger.Instance.Info(EmbeddedStrings.Lookup(40264));
 			InitializeAsync();
 		}
 
 		/// <summary>
-		/// Registers the services, view models and windows, reads texts in the saved language and
-		/// opens the sign-in window, which closes the splash.
+		/// Reads texts in the saved language and opens the sign-in window, which closes the splash.
 		/// </summary>
 		private async void InitializeAsync()
 		{
-			new Bootstrapper().ConfigureDependency();
 			// The launcher's maintenance check, then its self update, before anything else opens.
 			var maintenance = await ((ElneRex.ViewModels.LauncherServiceLocator)CommonServiceLocator.ServiceLocator.Current.GetInstance<ElneRex.ViewModels.ILauncherServiceProvider>()).GetLauncherMaintenanceResult();
 			if (maintenance != null && maintenance.maintenanceStatus == Fenberia.Data.Models.NPData.PolicyMaintenanceStatus.NPPolicyMaintenance)
@@ -177,6 +177,9 @@ namespace ElneRex
 				LauncherManager.Instance.SetSelfUpdateRequired(needUpdate);
 				if (needUpdate)
 					await ElneRex.Models.SelfUpdateChecker.ExecuteSelfUpdate(selfUpdateHandler, needUpdate);
+				// The SelfUpdater was started and the launcher is ending.
+				if (Dispatcher.HasShutdownStarted)
+					return;
 			}
 			NcStreamerRemoteManager.Instance.StartRemoteConnectionCheckTimer();
 			DynamicResource.Instance.ChangeResource(AppSettings.Locale.TwoLetterISOLanguageName);
@@ -196,13 +199,13 @@ namespace ElneRex
 		private void ChooseAndRunUpdate()
 		{
 			string updaterName = UpdateSettings.UpdaterName;
-			string updater = EmbeddedStrings.ReadString(6233);
+			string updater = EmbeddedStrings.Lookup(6233);
 			if (!string.IsNullOrEmpty(updaterName))
 			{
-				if (string.Equals(updaterName, EmbeddedStrings.ReadString(6429)))
-					updater = EmbeddedStrings.ReadString(6436);
-				else if (string.Equals(updaterName, EmbeddedStrings.ReadString(6537)))
-					updater = EmbeddedStrings.ReadString(6546);
+				if (string.Equals(updaterName, EmbeddedStrings.Lookup(6429)))
+					updater = EmbeddedStrings.Lookup(6436);
+				else if (string.Equals(updaterName, EmbeddedStrings.Lookup(6537)))
+					updater = EmbeddedStrings.Lookup(6546);
 			}
 			Task updateTask = UpdateRunner.RunAsync(updater);
 		}

@@ -114,7 +114,8 @@ namespace ElneRex
 
             // Register the launcher instance
             SimpleIoc.Default.Register(() => Properties.Settings.Default.Launcher);
-            Launcher.Instance = Properties.Settings.Default.Launcher;
+            // The game-info service issues its tokens (the MPlayer agent's too) for this launcher.
+            Launcher.Instance = GameInfoService.GameInfoManager.Instance.Launcher = Properties.Settings.Default.Launcher;
 
             // The BRILELIN regions get the BRILELIN controller and every other region gets the NCS
             // controller; the container builds it over the registered ILauncherServiceProvider when

@@ -14,7 +14,7 @@ namespace Core
         private PlatformSession session;
         private ErrorResult lastError;
 
-        /// <summary>An empty session id means the session the client holds now.</summary>
+        /// <summary>An empty session id means the session the client holds now; null names none.</summary>
         public AuthClient(string host, string port, string sessionId, int userAccountType, int timeout)
         {
             Host = host;
@@ -34,7 +34,7 @@ namespace Core
             get
             {
                 if (session == null || session.Ended)
-                    session = string.IsNullOrEmpty(givenSessionId) ? StandInPlatform.CurrentSession : StandInPlatform.FindSession(givenSessionId);
+                    session = givenSessionId == string.Empty ? StandInPlatform.CurrentSession : StandInPlatform.FindSession(givenSessionId);
                 return session;
             }
         }

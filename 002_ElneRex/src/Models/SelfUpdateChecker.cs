@@ -19,6 +19,10 @@ namespace ElneRex.Models
         /// <returns>Retrun true if need to update</returns>
         public static bool NeedSelfupdate(US4SelfUpdateHandler handler,Launcher launcher)
         {
+            // The shipped launcher data names no id: the info server knows the launcher by the
+            // one it was started with (/LauncherId), which the handler then checks and hands on.
+            if (!string.IsNullOrEmpty(AppArgs.Instance.LauncherId))
+                launcher.Id = AppArgs.Instance.LauncherId;
             return handler.CheckNeedUpdate();
         }
 

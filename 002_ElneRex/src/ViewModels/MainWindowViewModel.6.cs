@@ -25,7 +25,7 @@ namespace ElneRex.ViewModels
             _SetProperty("IsSoundOn", Properties.Settings.Default.SoundOn != 0);
         }
 
-        protected override void OnLoaded()
+        protected override async void OnLoaded()
         {
             ResetState();
             _SetProperty("IsTextLarge", Properties.Settings.Default.TextLargeMode != 0);
@@ -33,6 +33,9 @@ namespace ElneRex.ViewModels
             MessengerInstance.Register<string>(this, FilterAndStartGame);
             MessengerInstance.Register<OpenSecondaryDashboardMessage>(this, OnOpenSecondaryDashboard);
             MessengerInstance.Register<StartGame>(this, OnStartGameMessage);
+            // SetupAppAsync sets the launcher before its first await, so the start page below is
+            // the launcher's; the game list and the agent link wait for the games it loads.
+            Task setup = SetupAppAsync();
             // Initialisation runs on a thread-pool task and this method blocks the UI thread for
             // up to 10 seconds; a timeout throws instead of continuing with a half-initialised
             // view model.
@@ -52,11 +55,10 @@ namespace ElneRex.ViewModels
             MessengerInstance.Send(new KeyValuePair<string, ICommand>("ShowDirectChannelCommand", new RelayCommand(OnPlayRequested, IsIdle)));
             MessengerInstance.Send(new KeyValuePair<string, ICommand>("CancelCommand", new RelayCommand(GetCancelAction(), CanExecuteCommand)));
             MessengerInstance.Send(new KeyValuePair<string, ICommand>("ForceCancelCommand", new RelayCommand(GetCancelAction())));
-            // The extra load step runs only when a debugger is attached.
-            if (System.Diagnostics.Debugger.IsAttached) WaitForReadyAsync();
-            // These three tasks are started without being awaited, so OnLoaded returns before they
-            // finish and their exceptions are not observed here.
-            SetupAppAsync();
+            await setup;
+            // These three tasks are started without being awaited, so their exceptions are not
+            // observed here.
+            WaitForReadyAsync();
             RefreshGameListAsync();
             StartBackgroundWorkAsync();
         }

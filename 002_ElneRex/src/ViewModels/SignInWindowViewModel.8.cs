@@ -30,6 +30,8 @@ namespace ElneRex.ViewModels
             {
                 // The sign-in the platform answered; CheckValidation below reads the locator's back from the holder.
                 Locator.LoginResult = Core.LoginResultHolder055.LastLoginResult = validateResult.LoginResult;
+                // The role lookups ask for the launcher's app with the session's token.
+                Fenberia.Data.Models.CommonData.SetSession(ElneRex.Settings.AppSettings.AppId, validateResult.LoginResult?.SessionId);
                 OnValidateResult(validateResult);
                 // Not awaited (async void), so true is returned before authorization and
                 // confirmation finish.

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using System.Windows;
 using AldeNo;
 using CommonServiceLocator;
@@ -41,6 +42,12 @@ namespace SelfUpdater.ViewModel
             var handler = new US4SelfUpdateHandler(new Launcher { Id = AppArgs.Instance.LauncherId }, AppArgs.Instance.LUpdateAddress, null);
             handler.ProgressChanged += progress => Progress = progress;
 
+            // The launcher that started this update ends right after; its files stay locked until it has.
+            await Task.Run(() =>
+            {
+                foreach (var launcher in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(US4SelfUpdateHandler.LauncherFileName)))
+                    launcher.WaitForExit();
+            });
             bool updated = await handler.UpdateAsync(path);
             AppInsights.TrackPageView(updated ? "SelfUpdate Completed" : "SelfUpdate Failed");
             if (updated)
