@@ -7,6 +7,8 @@ using Xunit;
 
 namespace Program.Tests.ElneRex
 {
+    // AppArgs is one instance: the self-update check's test parses too.
+    [Collection(Program.Tests.SelfUpdater.US4InfoClientCollection.Name)]
     public class AppArgsTests
     {
         [Fact]
