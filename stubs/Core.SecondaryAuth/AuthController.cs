@@ -15,7 +15,7 @@ namespace Core
         /// <summary>
         /// Blocks until the account's security key answers or timeoutSeconds pass: OK (second factor passed) when
         /// approved, Forbidden when declined, RequestTimeout when nobody answered, Unauthorized for an unknown session
-        /// or request token, NotFound when the account has no key. Cancelling throws.
+        /// or request token, NotFound when the account has no key. Cancelling throws TaskCanceledException, as a cancelled HTTP wait does.
         /// </summary>
         public BaseResponseResult<HttpStatusCode> AuthSession(string sessionId, int timeoutSeconds, CancellationToken cancellationToken)
         {
@@ -27,7 +27,7 @@ namespace Core
             var end = DateTime.UtcNow.AddSeconds(timeoutSeconds);
             while (true)
             {
-                cancellationToken.ThrowIfCancellationRequested();
+                if (cancellationToken.IsCancellationRequested) throw new System.Threading.Tasks.TaskCanceledException();
                 var answer = s.Account.FidoApproved;
                 if (answer == true)
                 {
