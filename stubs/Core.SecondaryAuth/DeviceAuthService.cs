@@ -85,15 +85,18 @@ namespace Core
 
         /// <summary>
         /// Registers this machine for the current account when the code is the one the platform gave, the e-mail is the
-        /// account's and the limit is not reached.
+        /// account's and the limit is not reached; else the answer carries the code of the refusal.
         /// </summary>
         public Task<DeviceRegisterResult> RegisterAsync(string registerCode, string email)
         {
             var result = new DeviceRegisterResult();
             var a = Current?.Account;
-            if (a == null || string.IsNullOrEmpty(registerCode) || registerCode != a.DeviceRegisterCode
-                || !string.Equals(email, a.Email, StringComparison.OrdinalIgnoreCase)
-                || a.Devices.Contains(FromDeviceId) || a.Devices.Count >= a.DeviceLimit)
+            result.ErrorCode = a == null ? "NoSession"
+                : string.IsNullOrEmpty(registerCode) || registerCode != a.DeviceRegisterCode ? "InvalidRegisterCode"
+                : !string.Equals(email, a.Email, StringComparison.OrdinalIgnoreCase) ? "EmailMismatch"
+                : a.Devices.Contains(FromDeviceId) ? "AlreadyRegistered"
+                : a.Devices.Count >= a.DeviceLimit ? "RegistrationLimitExceeded" : null;
+            if (result.ErrorCode != null)
                 return Task.FromResult(result);
             a.Devices.Add(FromDeviceId);
             a.DeviceRegisterCode = null;

@@ -31,6 +31,9 @@ namespace ElneRex.Dialogs
         public WebBrowserView()
         {
             InitializeComponent();
+            // Joined to its view model (the dialog's DataContext): its address, loaded once the view is.
+            SetBinding(UriProperty, new System.Windows.Data.Binding(nameof(Uri)));
+            Loaded += (s, e) => (DataContext as ViewModels.WebBrowserViewModel)?.LoadedAsyncCommand?.Execute(null);
         }
 
         public string Uri
@@ -59,16 +62,14 @@ namespace ElneRex.Dialogs
             set { SetValue(OverrideCssProperty, value); }
         }
         /// <summary>
-        /// The value is taken as URL-encoded HTML markup, not as an address to navigate to. It is
-        /// decoded and loaded as a document. A null or empty string leaves the current page
-        /// unchanged.
+        /// The value is the address of the page (the view model's Uri) and is navigated to. A null
+        /// or empty string leaves the current page unchanged.
         /// </summary>
         private void LoadUri(string uri)
         {
             if (!string.IsNullOrEmpty(uri))
             {
-                var htmlString = System.Net.WebUtility.UrlDecode(uri);
-                Browser.LoadHtml(htmlString);
+                Browser.Load(uri);
             }
         }
 

@@ -151,12 +151,13 @@ namespace ElneRex.Helpers
                 m_window.Owner = (dialogOwner == m_window) ? Application.Current.MainWindow : dialogOwner;
             }
             m_window.WindowStartupLocation = m_window.Owner == null ? WindowStartupLocation.CenterScreen : WindowStartupLocation.CenterOwner;
+            dialogOwner = m_window.Owner;
 
             // Pushed before ShowDialog so a dialog opened from inside this one finds it on top of
             // the stack and uses it as owner.
             PushDialog(m_window);
-            // When the dialog became its own owner candidate, this disables the dialog itself
-            // until ShowDialog returns.
+            // The window that owns the dialog (not the dialog) takes no input until ShowDialog
+            // returns.
             if (dialogOwner != null)
                 dialogOwner.IsEnabled = false;
 

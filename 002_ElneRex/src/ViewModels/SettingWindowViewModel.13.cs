@@ -130,7 +130,7 @@ namespace ElneRex.ViewModels
             SettingBroadcastingWebcams = Choices(AppSettings.Webcam, "SettingBroadcastingBasicSystemDevice");
             ApplyStreamerSettingCommand = new RelayCommand(RegisterSettingsListeners);
             ApplyCommand = new RelayCommand(LoadSetting);
-            ConfirmCommand = new RelayCommand(() => { LoadSetting(); CloseView(); });
+            ConfirmCommand = new RelayCommand(() => { LoadSetting(); ExecuteCancelCommand(); });
             ResetNormalSettingsCommand = new RelayCommand(ConfirmAndApplyDefaults);
             ResetBroadcastingSettingsCommand = ResetNormalSettingsCommand;
 
@@ -170,6 +170,15 @@ namespace ElneRex.ViewModels
                 .Select(g => new CommonData { Code = g.GameName, Value = AppSettings.LoadGameSetting(g.GameId)?.Language })
                 .Where(c => c.Value != null).ToList();
             HasGameLanguage = GameLanguages.Count > 0;
+        }
+
+        /// <summary>
+        /// Cancel, Escape and (after saving) OK close the window the way PopupHelper's dialogs
+        /// close: PopupHelper shuts the window it opened when told CLOSED_POPUP_TOKEN.
+        /// </summary>
+        public override void ExecuteCancelCommand()
+        {
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(CommonMessageToken.CLOSED_POPUP_TOKEN);
         }
 
         private static IList<CommonData> Choices(params (string code, string textName)[] items)

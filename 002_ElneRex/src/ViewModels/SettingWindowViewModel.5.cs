@@ -1,5 +1,6 @@
 using ElneRex.Helpers;
 using System;
+using System.Linq;
 using ElneRex.Settings;
 
 namespace ElneRex.ViewModels
@@ -92,8 +93,9 @@ namespace ElneRex.ViewModels
 
         private void OnLanguageNameChanged(string languageName)
         {
-            // This one name does not trigger a reload.
-            if (string.Equals(languageName, IgnoredLanguageName))
+            // This one name does not trigger a reload, nor does a string that names none of the
+            // launcher's languages (game work, popup tokens and other messages).
+            if (string.Equals(languageName, IgnoredLanguageName) || !Fenberia.Data.AppLanguages.AppLanguage.Languages.Any(l => l.Code == languageName))
             {
                 return;
             }

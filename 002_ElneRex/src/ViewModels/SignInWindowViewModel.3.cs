@@ -25,6 +25,7 @@ namespace ElneRex.ViewModels
 
         protected override void OnLoaded()
         {
+            windowLoaded.TrySetResult(true);
             MessengerInstance.Register<CommonData>(this, OnCommonDataReceived);
             // The QQ variant signs in automatically, so remembered accounts are not restored and
             // the save option is hidden.

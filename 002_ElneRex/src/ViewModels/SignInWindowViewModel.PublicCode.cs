@@ -57,7 +57,7 @@ namespace ElneRex.ViewModels
         void StartThirdPartySignIn(ThirdPartyKind kind)
         {
             // Standby stays on until OnThirdPartySignInResult clears it in the Success, Failure or
-            // Cancel branch.
+            // Cancel branch, or the waiting window closes without an answer.
             IsBusy = true;
             // Clears the state left by any earlier attempt so this attempt starts with no error
             // shown.
@@ -74,7 +74,7 @@ namespace ElneRex.ViewModels
             // Unregistering after the dialog closes means results are handled only while this
             // attempt's waiting window is open.
             Messenger.Default.Unregister<ThirdPartySignInResultParam>(this, OnThirdPartySignInResult);
-
+            IsBusy = false;
         }
         // The result arrives on a pool thread, so it is handled on the UI thread.
         void OnThirdPartySignInResult(ThirdPartySignInResultParam param) => GalaSoft.MvvmLight.Threading.DispatcherHelper.CheckBeginInvokeOnUI(() => HandleThirdPartySignInResult(param));

@@ -244,16 +244,23 @@ namespace ElneRex.ViewModels
 
         private LauncherServiceLocator Locator => (LauncherServiceLocator)GetService<ILauncherServiceProvider>();
 
+        /// <summary>Completed once the window has loaded (OnLoaded).</summary>
+        private readonly TaskCompletionSource<bool> windowLoaded = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+
         /// <summary>
         /// The run-time start: takes the launcher the start read, then loads the lists and builds
-        /// the commands (LoadingGameData); a token given on the command line signs in with it.
+        /// the commands (LoadingGameData); a token given on the command line signs in with it once
+        /// the window is there, so finishing that sign-in closes it.
         /// </summary>
         private async void RunSignInFlow()
         {
             Launcher = LauncherService.Instance.GetLauncherInfomation();
             await LoadingGameData();
             if (!string.IsNullOrEmpty(AppArgs.Instance?.ExAuthnToken))
+            {
+                await windowLoaded.Task;
                 await HandleLoginValidationAsync(await Locator.LoginWithSocialMediaAsync(AppArgs.Instance.ExAuthnToken));
+            }
             // The commands are built after the view has bound them, so every binding is read again.
             RaisePropertyChanged(string.Empty);
         }

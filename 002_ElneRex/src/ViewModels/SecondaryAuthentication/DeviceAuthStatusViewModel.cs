@@ -170,6 +170,8 @@ namespace ElneRex.ViewModels.SecondaryAuthentication {
             var result = await _deviceAuthService.RegisterAsync(registerCode, eMailInput);
             DeviceSignupResult signupResult = new DeviceSignupResult();
             signupResult.IsSuccess = result.Success;
+            // A refusal's code from the service: shown by the result view and the key of its help page.
+            signupResult.ErrorCode = signupResult.ResultCode = result.ErrorCode;
             // The e-mail input is stored as DeviceId in the result shown to the user.
             signupResult.DeviceId = eMailInput;
             // Data is read without checking Success, so the result object must carry Data even on

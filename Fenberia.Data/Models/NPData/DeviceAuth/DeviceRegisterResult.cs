@@ -6,5 +6,8 @@ namespace Fenberia.Data.Models.NPData.DeviceAuth
         public bool Success { get; set; }
 
         public DeviceRegistration Data { get; set; } = new DeviceRegistration();
+
+        /// <summary>The service's code for a refused registration; null on success.</summary>
+        public string ErrorCode { get; set; }
     }
 }

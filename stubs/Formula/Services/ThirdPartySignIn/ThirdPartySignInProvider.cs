@@ -61,11 +61,8 @@ namespace Formula.Services.ThirdPartySignIn
         public async Task<ThirdPartySignInResult> SignInAsync(CancellationToken cancellationToken)
         {
             var tcs = pending = new TaskCompletionSource<ThirdPartySignInResult>(TaskCreationOptions.RunContinuationsAsynchronously);
-            if (!waiting.TryAdd(Kind, tcs))
-            {
-                ErrorMessage = "A sign-in of this kind is already waiting.";
-                return new ThirdPartySignInResult { Status = ThirdPartySignInStatus.Failed, ResultCode = -1, ResultValue = ErrorMessage };
-            }
+            // A new try replaces one of that kind still waiting (its window closed unanswered): that one ends as cancelled.
+            waiting.AddOrUpdate(Kind, tcs, (kind, old) => { old.TrySetCanceled(); return tcs; });
             trace?.Invoke(new Dictionary<string, string> { { "kind", Kind.ToString() }, { "appId", AppId ?? string.Empty } });
             using (cancellationToken.Register(() => { Withdraw(tcs); tcs.TrySetCanceled(cancellationToken); }))
             {
