@@ -130,7 +130,8 @@ namespace ElneRex.ViewModels
             SettingBroadcastingWebcams = Choices(AppSettings.Webcam, "SettingBroadcastingBasicSystemDevice");
             ApplyStreamerSettingCommand = new RelayCommand(RegisterSettingsListeners);
             ApplyCommand = new RelayCommand(LoadSetting);
-            ConfirmCommand = new RelayCommand(() => { LoadSetting(); ExecuteCancelCommand(); });
+            // OK saves and closes; when LoadSetting would stop at unapplied changes, the window stays open to show them.
+            ConfirmCommand = new RelayCommand(() => { if (streamerSettingPending || !ApplyPendingChanges()) { LoadSetting(); ExecuteCancelCommand(); } });
             ResetNormalSettingsCommand = new RelayCommand(ConfirmAndApplyDefaults);
             ResetBroadcastingSettingsCommand = ResetNormalSettingsCommand;
 

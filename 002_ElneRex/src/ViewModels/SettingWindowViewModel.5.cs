@@ -94,8 +94,8 @@ namespace ElneRex.ViewModels
         private void OnLanguageNameChanged(string languageName)
         {
             // This one name does not trigger a reload, nor does a string that names none of the
-            // launcher's languages (game work, popup tokens and other messages).
-            if (string.Equals(languageName, IgnoredLanguageName) || !Fenberia.Data.AppLanguages.AppLanguage.Languages.Any(l => l.Code == languageName))
+            // window's languages (game work, popup tokens and other messages).
+            if (string.Equals(languageName, IgnoredLanguageName) || Languages?.Any(l => l.Code == languageName) != true)
             {
                 return;
             }
