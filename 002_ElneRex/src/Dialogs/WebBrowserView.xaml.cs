@@ -13,7 +13,7 @@ namespace ElneRex.Dialogs
     public partial class WebBrowserView : UserControl
     {
         /// <summary>
-        /// Setting Uri to null throws ArgumentNullException from the change callback. The HTML is
+        /// Setting Uri to null throws ArgumentNullException from the change callback. The page is
         /// loaded only when the view is already loaded; a value set before that is not loaded by
         /// this code.
         /// </summary>
