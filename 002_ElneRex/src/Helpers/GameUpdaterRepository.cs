@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using Fenberia.Data;
+using Fenberia.Data.Models.Update;
 using GameUpdateService;
 using GameUpdateService.Updaters.Lineage1;
 
@@ -12,8 +17,9 @@ namespace ElneRex.ViewModels
     {
         public static IGameUpdater CreateGameUpdaterInstance(Game game)
         {
+            // The install step downloads the game's full-download address (the info server's or the catalogue's).
             if (game.L1UpdateServerNetwork == null)
-                return new US4GameUpdater(game);
+                return new US4GameUpdater(game) { FullDownloadUrlList = string.IsNullOrEmpty(game.FullDownloadUrl) ? null : new List<string> { game.FullDownloadUrl } };
 
             var updater = new L1GameUpdater(game, game.L1UpdateServerNetwork.Value);
             // Without an address of its own the game is updated from the L1UpdateHost setting.
@@ -21,6 +27,35 @@ namespace ElneRex.ViewModels
                 ? System.Configuration.ConfigurationManager.AppSettings["L1UpdateHost"]
                 : game.UpdateServerAddress;
             return updater;
+        }
+
+        /// <summary>
+        /// Fills a US4 game (version, repository, full download …) from the US4 info server at
+        /// "host[:port]", as the launcher's self update asks it; a server that cannot be reached
+        /// leaves the game as it was.
+        /// </summary>
+        public static async Task FillUS4GameAsync(Game game, string updateServer)
+        {
+            var server = (updateServer ?? string.Empty).Split(':');
+            var client = new US4Updater();
+            if (server.Length > 1 && int.TryParse(server[1], out var port))
+                client.Port = port;
+            client.Initialize(game, server[0]);
+            try
+            {
+                await client.GetGameAsync(game.GameId, new CancellationTokenSource(TimeSpan.FromSeconds(20)).Token, UpdateInfoType.NormalInfoType).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                AldeNo.Logger.Instance.Error(ex);
+            }
+            finally
+            {
+                client.Release();
+                // The client's request queue is shared by all its instances: let this one's
+                // request loop end before the next game's requests are queued.
+                await Task.Delay(300).ConfigureAwait(false);
+            }
         }
     }
 }

@@ -59,21 +59,26 @@ namespace ElneRex.ViewModels
         private async Task<IEnumerable<Game>> GetAvailableGamesAsync()
         {
             ElneRex.Helpers.GameCatalogLoader.LoadShippedGroups();
-            return WithUpdaters((await GameInfoManager.Instance.GetGameGroupsAsync(false, default(GameGroupFilter))).SelectMany(gg => gg.Games));
+            return await WithUpdatersAsync((await GameInfoManager.Instance.GetGameGroupsAsync(false, default(GameGroupFilter))).SelectMany(gg => gg.Games));
         }
 
         private async Task<IEnumerable<Game>> ReloadAvailableGamesAsync()
         {
             ElneRex.Helpers.GameCatalogLoader.LoadShippedGroups();
-            return WithUpdaters((await GameInfoManager.Instance.GetGameGroupsAsync(true, default(GameGroupFilter))).SelectMany(gg => gg.Games));
+            return await WithUpdatersAsync((await GameInfoManager.Instance.GetGameGroupsAsync(true, default(GameGroupFilter))).SelectMany(gg => gg.Games));
         }
 
-        /// <summary>Gives each game (and sub-game) without one the updater its work runs.</summary>
-        private IEnumerable<Game> WithUpdaters(IEnumerable<Game> games)
+        /// <summary>Gives each game (and sub-game) without one the updater its work runs; a US4 game first
+        /// learns its version, repository and full download from the US4 info server (the LUpdateAddress argument).</summary>
+        private async Task<IEnumerable<Game>> WithUpdatersAsync(IEnumerable<Game> games)
         {
             var list = games.ToList();
-            foreach (var game in list.SelectMany(g => new[] { g }.Concat(g.SubGames)))
-                game.Updater = game.Updater ?? CreateGameUpdater(game);
+            foreach (var game in list.SelectMany(g => new[] { g }.Concat(g.SubGames)).Where(g => g.Updater == null))
+            {
+                if (game.L1UpdateServerNetwork == null)
+                    await GameUpdaterRepository.FillUS4GameAsync(game, AppArgs.Instance.LUpdateAddress);
+                game.Updater = CreateGameUpdater(game);
+            }
             return list;
         }
 

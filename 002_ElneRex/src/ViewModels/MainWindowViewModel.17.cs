@@ -140,6 +140,13 @@ namespace ElneRex.ViewModels
                         return;
                     }
 
+                    // The game token, with the second factor and device check when the platform asks
+                    // for one; without it the start stops.
+                    if (string.IsNullOrEmpty(await GetGameToken(Game)))
+                    {
+                        return;
+                    }
+
                     Logger.Instance.Info(string.Format(EmbeddedStrings.ReadString(46511), Game.GameId));
 
                     try

@@ -80,8 +80,12 @@ namespace ElneRex.ViewModels
 			}
 		}
 
-		private void OnErrorReported(object sender, ErrorData e)
+		private async void OnErrorReported(object sender, ErrorData e)
 		{
+			// An L1 update that lost its update server gets its own notice.
+			if (e?.ExceptionInfo is GameUpdateService.Updaters.Lineage1.Exceptions.L1UpdateException l1Error
+				&& await Application.Current.Dispatcher.Invoke(() => HandleL1UpdateExceptionAsync(l1Error)))
+				return;
 			ShowError(e);
 		}
 

@@ -59,9 +59,14 @@ namespace GameUpdateService.Updaters.Lineage1
             }
 
             _updateManager.WorkingPath = InstallPath;
+            var errors = _updateManager.Updater.GetErrors();
+            var known = errors.Count;
             var hasUpdate = await new L1UpdateProgressController(_updateManager.Updater).HasUpdate();
 
-            return hasUpdate ? GameUpdateStatus.Update : GameUpdateStatus.Latest;
+            // A count the provider gave without reaching its server or reading the client's files
+            // (it records an error) says nothing: the update runs and reports why.
+            var failed = errors.Cast<ExceptionInfo>().Skip(known).Any(e => e.GetLevel() == ExceptionLevel.ERROR);
+            return hasUpdate || failed ? GameUpdateStatus.Update : GameUpdateStatus.Latest;
         }
 
         public override void MoveNextSubStatus()
@@ -88,11 +93,13 @@ namespace GameUpdateService.Updaters.Lineage1
         }
 
         /// <summary>
-        /// The L1 client has no installer step of its own here.
+        /// The L1 client has no install of its own (its update needs the client's time and
+        /// server-id files): an install work ends at once in an install error.
         /// </summary>
         public override Task InstallGameAsync()
         {
-            throw new NotSupportedException("L1 updater does not install.");
+            OnStatusChanged(UpdaterStatus.Install, UpdaterSubStatus.InstallError);
+            return Task.CompletedTask;
         }
 
         public override Task CheckInstallerSize()
@@ -145,6 +152,8 @@ namespace GameUpdateService.Updaters.Lineage1
         {
             switch (todoStatus)
             {
+                case UpdaterStatus.Install:
+                    return InstallGameAsync();
                 case UpdaterStatus.Update:
                     return UpdateGameAsync();
                 case UpdaterStatus.FileCheck:
@@ -201,7 +210,10 @@ namespace GameUpdateService.Updaters.Lineage1
             {
                 OnStatusChanged(status, UpdaterSubStatus.ErrorOccurred);
                 var errors = _lastResult.Exceptions.ToList();
-                throw errors.FirstOrDefault(e => e.Level == ExceptionLevel.ERROR) ?? errors.First();
+                var error = errors.FirstOrDefault(e => e.Level == ExceptionLevel.ERROR) ?? errors.First();
+                // Listeners (the main window) are told the error the run ends in.
+                OnErrorDataEvent(new ErrorData { Type = ErrorType.GameUpdateError, ExceptionInfo = error, ActivityId = CurrentActivityId, Game = Game, ErrorType = error.L1ExceptionCode.ToString(), ErrorDetailMsg = error.Message });
+                throw error;
             }
 
             OnStatusChanged(status, UpdaterSubStatus.Complete);
