@@ -113,6 +113,25 @@ namespace Program.Tests.ElneRex
         }
 
         [Fact]
+        public async Task L1InstallWorkEndsInAnInstallErrorAndTheNextWorkRuns()
+        {
+            var manager = new GameWorkManager();
+            var install = CreateWork("A");
+            install.Statuses = new[] { UpdaterStatus.Install, UpdaterStatus.None };
+            var next = CreateWork("B");
+            var installError = WhenSubStatus(install, e => e.SubStatus == UpdaterSubStatus.InstallError);
+            var nextEnded = WhenSubStatus(next, e => e.Status == UpdaterStatus.End);
+
+            manager.AddGameWork(install, false, true);
+            manager.AddGameWork(next, false, true);
+            await installError;
+            await nextEnded;
+
+            Assert.Same(next, manager.CurrentGameWork);
+            Assert.Equal(LocalTimestamp + 3, Timestamp(next));
+        }
+
+        [Fact]
         public async Task PausedWorkIsReportedAndResumesToEnd()
         {
             var manager = new GameWorkManager();

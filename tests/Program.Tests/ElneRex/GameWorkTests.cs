@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using ElneRex.Helpers;
 using ElneRex.ViewModels;
 using Fenberia.Data;
 using Fenberia.Data.Enums;
@@ -81,22 +82,38 @@ namespace Program.Tests.ElneRex
         private int L1Timestamp(Game game) => BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(game.InstallPath, "time.dat")), 0);
 
         [Fact]
-        public async Task UpdateWorkOfAUs4GameRunsToEndAndInstallsTheGame()
+        public async Task Us4GameFilledFromTheInfoServerDownloadsItsSetupThenItsUpdateInstallsTheGame()
         {
             using var repo = new US4Repository();
             repo.Publish(1, new Dictionary<string, string> { { "game.exe", "executable " + new string('x', 2000) }, { "data.pak", "data" } });
-            var work = CreateWork(await repo.GetGameAsync(), UpdaterStatus.Update);
-            Assert.IsType<US4GameUpdater>(work.Updater);
-            Assert.Equal(UpdaterStatus.Idle, work.Status);
-            var ended = WhenStatus(work, UpdaterStatus.End);
+            Directory.CreateDirectory(Path.Combine(repo.RepositoryFolder, "setup"));
+            File.WriteAllText(Path.Combine(repo.RepositoryFolder, "setup", "setup.exe"), "setup program");
+            File.AppendAllLines(Path.Combine(repo.InfoFolder, US4Repository.GameId + ".info"), new[] { $"FullDownloadUrl=http://{repo.Repository.Address}/setup/setup.exe", "FullDownloadType=1" });
+            var game = new Game { GameId = US4Repository.GameId, InstallPath = repo.InstallPath };
+            await GameUpdaterRepository.FillUS4GameAsync(game, "127.0.0.1:" + repo.Info.Port);
 
-            work.Status = work.Statuses.First();
-            await work.Start();
+            var install = CreateWork(game, UpdaterStatus.Install);
+            // What the install options dialog sets on the updater.
+            install.Updater.DownloadPath = Path.Combine(m_root, "download");
+            install.Updater.AppLanguage = Fenberia.Data.AppLanguages.AppLanguage.Languages[0];
+            var update = new GameWork { InstalledGame = game, GameProductId = game.GameId, Statuses = new List<UpdaterStatus> { UpdaterStatus.Update }, Updater = install.Updater };
+            var setupRun = new TaskCompletionSource<int>(TaskCreationOptions.RunContinuationsAsynchronously);
+            install.Updater.ErrorDataEvent += (s, e) => setupRun.TrySetResult(e.ErrorCode);
+            var ended = WhenStatus(update, UpdaterStatus.End);
+            var manager = new GameWorkManager();
+
+            manager.AddGameWork(install, false, true);
+            // The downloaded setup program is started; no machine here can run it (nor has the
+            // registry it would be found in), so the install waits until it is cancelled.
+            Assert.Equal(12, await setupRun.Task.WaitAsync(Timeout));
+            Assert.Equal("setup program", File.ReadAllText(Path.Combine(m_root, "download", "setup.exe")));
+            Assert.Equal(UpdaterSubStatus.Finalize, install.Updater.SubStatus);
+            await manager.CancelGameWorkAsync(game.GameId, true);
+            manager.AddGameWork(update, false, true);
             await ended.WaitAsync(Timeout);
 
-            Assert.False(work.IsWorking);
-            Assert.Equal(UpdaterSubStatus.None, work.Updater.SubStatus);
-            Assert.True(work.Updater.CanStartGame);
+            Assert.Same(update, manager.CurrentGameWork);
+            Assert.True(update.Updater.CanStartGame);
             Assert.Equal("data", repo.ReadInstalled("data.pak"));
         }
 

@@ -56,11 +56,24 @@ namespace Program.Tests.Lineage1
             m_server.ServerId = 3;
             IGameUpdater updater = CreateUpdater();
 
+            ErrorData reported = null;
+            updater.ErrorDataEvent += (s, e) => reported = e;
+
             var error = await Assert.ThrowsAsync<L1UpdateException>(() => updater.UpdateGameAsync().WaitAsync(Timeout));
 
             Assert.Equal(ExceptionCode.MISMATCH_PROTOCOL, error.L1ExceptionCode);
+            Assert.Same(error, reported.ExceptionInfo);
             Assert.Equal(UpdaterStatus.Update, updater.Status);
             Assert.Equal(UpdaterSubStatus.ErrorOccurred, updater.SubStatus);
+        }
+
+        [Fact]
+        public async Task CheckWithItsServerDown_AnswersUpdateNotLatest()
+        {
+            IGameUpdater updater = CreateUpdater();
+            m_server.Dispose();
+
+            Assert.Equal(GameUpdateStatus.Update, await updater.CheckUpdateAsync().WaitAsync(Timeout));
         }
 
         [Fact]
