@@ -499,7 +499,8 @@ namespace ElneRex.Views
 
         private void ItemList_OnItemClick(object sender, object e)
         {
-            ViewModel.MenuItemClickedCommand.Execute(e);
+            // A clicked game group is chosen; a menu item opens its page.
+            (e is GameGroup ? ViewModel.GameGroupChangedCommand : ViewModel.MenuItemClickedCommand).Execute(e);
         }
 
         private void BuffToonPopup_Closed(object sender, EventArgs args)
