@@ -40,6 +40,8 @@ namespace GameUpdateService
         public US4GameUpdater(Game game) : base(game)
         {
             _RepositoryAddress = Game.RepositoryUrl;
+            // The install step downloads the game's full-download address (the info server's or the catalogue's).
+            FullDownloadUrlList = string.IsNullOrEmpty(Game.FullDownloadUrl) ? null : new List<string> { Game.FullDownloadUrl };
             IsLevelUpdatePossibleGameStatus = false;
         }
 

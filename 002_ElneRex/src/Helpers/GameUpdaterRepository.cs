@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Fenberia.Data;
@@ -17,9 +16,8 @@ namespace ElneRex.ViewModels
     {
         public static IGameUpdater CreateGameUpdaterInstance(Game game)
         {
-            // The install step downloads the game's full-download address (the info server's or the catalogue's).
             if (game.L1UpdateServerNetwork == null)
-                return new US4GameUpdater(game) { FullDownloadUrlList = string.IsNullOrEmpty(game.FullDownloadUrl) ? null : new List<string> { game.FullDownloadUrl } };
+                return new US4GameUpdater(game);
 
             var updater = new L1GameUpdater(game, game.L1UpdateServerNetwork.Value);
             // Without an address of its own the game is updated from the L1UpdateHost setting.
