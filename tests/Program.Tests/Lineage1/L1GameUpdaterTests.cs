@@ -25,5 +25,14 @@ namespace Program.Tests.Lineage1
             updater.UpdateHost = "127.0.0.1:" + m_server.Port;
             return updater;
         }
+
+        [Fact]
+        public async Task CheckWithItsServerDown_AnswersUpdateNotLatest()
+        {
+            IGameUpdater updater = CreateUpdater();
+            m_server.Dispose();
+
+            Assert.Equal(GameUpdateStatus.Update, await updater.CheckUpdateAsync().WaitAsync(Timeout));
+        }
     }
 }
