@@ -1,9 +1,8 @@
 using System;
-using System.Threading;
 using System.Threading.Tasks;
 using Fenberia.Data;
-using Fenberia.Data.Models.Update;
 using GameUpdateService;
+using GameUpdateService.Updaters;
 using GameUpdateService.Updaters.Lineage1;
 
 namespace ElneRex.ViewModels
@@ -34,25 +33,13 @@ namespace ElneRex.ViewModels
         /// </summary>
         public static async Task FillUS4GameAsync(Game game, string updateServer)
         {
-            var server = (updateServer ?? string.Empty).Split(':');
-            var client = new US4Updater();
-            if (server.Length > 1 && int.TryParse(server[1], out var port))
-                client.Port = port;
-            client.Initialize(game, server[0]);
             try
             {
-                await client.GetGameAsync(game.GameId, new CancellationTokenSource(TimeSpan.FromSeconds(20)).Token, UpdateInfoType.NormalInfoType).ConfigureAwait(false);
+                await US4SelfUpdateHandler.FillGameAsync(game, updateServer).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
                 AldeNo.Logger.Instance.Error(ex);
-            }
-            finally
-            {
-                client.Release();
-                // The client's request queue is shared by all its instances: let this one's
-                // request loop end before the next game's requests are queued.
-                await Task.Delay(300).ConfigureAwait(false);
             }
         }
     }

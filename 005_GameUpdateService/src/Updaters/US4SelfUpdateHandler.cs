@@ -224,7 +224,21 @@ namespace GameUpdateService.Updaters
         private async Task<Game> GetLauncherInfoAsync(Launcher launcher, string path)
         {
             var game = new Game { GameId = launcher?.Id, InstallPath = path };
-            var server = (_UpdateServer ?? string.Empty).Split(':');
+            await FillGameAsync(game, _UpdateServer).ConfigureAwait(false);
+
+            if (string.IsNullOrEmpty(game.RepositoryUrl) && !string.IsNullOrEmpty(_RepositoryUrl))
+            {
+                game.RepositoryUrl = _RepositoryUrl.Replace("http://", string.Empty).TrimEnd('/');
+            }
+            return game;
+        }
+
+        /// <summary>
+        /// Fills the game (version, repository, full download …) from the US4 info server at "host[:port]".
+        /// </summary>
+        public static async Task FillGameAsync(Game game, string updateServer)
+        {
+            var server = (updateServer ?? string.Empty).Split(':');
             var client = new GameUpdateService.US4Updater();
             if (server.Length > 1 && int.TryParse(server[1], out var port))
             {
@@ -242,12 +256,6 @@ namespace GameUpdateService.Updaters
                 // request loop see its socket closed and end before another client queues requests.
                 await Task.Delay(300).ConfigureAwait(false);
             }
-
-            if (string.IsNullOrEmpty(game.RepositoryUrl) && !string.IsNullOrEmpty(_RepositoryUrl))
-            {
-                game.RepositoryUrl = _RepositoryUrl.Replace("http://", string.Empty).TrimEnd('/');
-            }
-            return game;
         }
 
         private static bool IsArgument(string argument, string key)
