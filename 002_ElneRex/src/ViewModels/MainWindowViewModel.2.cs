@@ -175,9 +175,9 @@ namespace ElneRex.ViewModels
             SelectFirstMenuItemCommand = new RelayCommand(SelectFirstMenuItem);
             RefreshWebCommand = new RelayCommand(RefreshBrowser);
             // Back and forward pass CanGoBack and CanGoForward, so each button is enabled only
-            // when its check returns true.
-            GoBackCommand = new RelayCommand(GoBack, CanGoBack);
-            GoForwardCommand = new RelayCommand(GoForward, CanGoForward);
+            // when its check returns true; WPF's command manager asks again as the user acts.
+            GoBackCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(GoBack, CanGoBack);
+            GoForwardCommand = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(GoForward, CanGoForward);
             GameSelectionChangedCommand = new RelayCommand(RefreshGameSelectionState);
             BuffToonCommand = new RelayCommand(RefreshBuffToonState);
             RefreshRequestedCommand = new AsyncRelayCommand(OnRefreshRequested);

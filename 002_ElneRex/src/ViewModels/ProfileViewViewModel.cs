@@ -78,6 +78,8 @@ namespace ElneRex.ViewModels
             if (_launcher != null)
             {
                 OpenPopupCommand = new AsyncRelayCommand<ProfileUriInfo>(BrowserOpenCallback);
+                // The profile links are read from the launcher, which is known only now.
+                RaisePropertyChanged(() => ProfileUris);
 
                 _myProfileService = MyProfileProvider.Create(ServiceRegion);
             }

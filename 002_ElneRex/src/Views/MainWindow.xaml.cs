@@ -77,6 +77,7 @@ namespace ElneRex.Views
 
             ProfilePopup.Closed += ProfilePopupOnClosed;
             AuthDashboardPopup.Closed += AuthDashboardViewOnClosed;
+            MenuBox.ButtonClickedEvent += MenuBox_OnButtonClicked;
             AuthDashboardView.DataContext = ServiceLocator.Current.GetInstance<ElneRex.ViewModels.SecondaryAuthentication.SecondaryAuthDashboardViewModel>();
 
             ReflectWindowState();
@@ -501,6 +502,11 @@ namespace ElneRex.Views
         {
             // A clicked game group is chosen; a menu item opens its page.
             (e is GameGroup ? ViewModel.GameGroupChangedCommand : ViewModel.MenuItemClickedCommand).Execute(e);
+        }
+
+        private void MenuBox_OnButtonClicked(object sender, ElneRex.Events.ButtonClickedEventArg e)
+        {
+            ViewModel.MenuItemClickedCommand.Execute(e.ClickedMenuItem);
         }
 
         private void BuffToonPopup_Closed(object sender, EventArgs args)

@@ -94,6 +94,9 @@ namespace Program.Tests.ElneRex
             Assert.Equal(new[] { "L1", "L1TEST" }, group.Games.Select(g => g.GameId));
             Assert.Same(group.Games[0], group.SelectedGame);
             Assert.All(group.Games, g => Assert.IsType<L1GameUpdater>(GameUpdaterRepository.CreateGameUpdaterInstance(g)));
+            // each game brings the pages of its menu box
+            Assert.Equal(new[] { "http://127.0.0.1/games/l1", "http://127.0.0.1/games/l1/news" }, group.SelectedGame.MenuItems.Select(m => m.Url));
+            Assert.All(group.Games, g => Assert.Equal(new[] { "Home", "News" }, g.MenuItems.Select(m => m.Title)));
         }
     }
 }
