@@ -500,8 +500,8 @@ namespace ElneRex.Views
 
         private void ItemList_OnItemClick(object sender, object e)
         {
-            // A clicked game group is chosen; a menu item opens its page.
-            (e is GameGroup ? ViewModel.GameGroupChangedCommand : ViewModel.MenuItemClickedCommand).Execute(e);
+            // The list holds the game groups; menu pages come through MenuBox_OnButtonClicked.
+            ViewModel.GameGroupChangedCommand.Execute(e);
         }
 
         private void MenuBox_OnButtonClicked(object sender, ElneRex.Events.ButtonClickedEventArg e)
