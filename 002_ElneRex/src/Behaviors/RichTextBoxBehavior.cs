@@ -35,6 +35,8 @@ namespace ElneRex.Behaviors
         void RefreshDocumentFields()
         {
             var target = AssociatedObject;
+            if (target == null)
+                return;
 
             FlowDocument doc = BindableDocument;
             // A null binding still gets a fresh empty document, so the box never holds null and
@@ -44,6 +46,8 @@ namespace ElneRex.Behaviors
         protected override void OnAttached()
         {
             base.OnAttached();
+            if (BindableDocument != null)
+                RefreshDocumentFields();
         }
         protected override void OnDetaching()
         {
