@@ -70,6 +70,11 @@ namespace ElneRex.Behaviors
         /// </summary>
         private void SetPopupPosition()
         {
+            if (AssociatedObject == null)
+            {
+                return;
+            }
+
             var popupVerticalOffset = AssociatedObject.VerticalOffset;
             AssociatedObject.VerticalOffset = popupVerticalOffset + 1;
             AssociatedObject.VerticalOffset = popupVerticalOffset;
