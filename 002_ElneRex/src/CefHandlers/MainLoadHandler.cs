@@ -122,9 +122,9 @@ namespace ElneRex.CefHandlers
                 .ContinueWith(
                     (Task<JavascriptResponse> task) =>
                     {
-                        // A faulted or cancelled task still counts as completed, so this check
-                        // alone does not guard the Result access below.
-                        if (!task.IsCompleted)
+                        // Only a task that ran to completion has a Result that can be read
+                        // below; faulted or cancelled tasks return here.
+                        if (task.Status != TaskStatus.RanToCompletion)
                         {
                             return;
                         }

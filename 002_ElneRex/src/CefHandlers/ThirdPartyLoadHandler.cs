@@ -63,7 +63,7 @@ namespace ElneRex.CefHandlers
 
             await getCurrentBalanceTask.ContinueWith(t =>
             {
-                if (!t.IsCompleted)
+                if (t.Status != TaskStatus.RanToCompletion)
                 {
                     return;
                 }
