@@ -51,7 +51,15 @@ namespace ElneRex.Controls
                 else {
                     // GetParent returns null for a root path, so a missing root leaves the dialog
                     // at its default start folder.
-                    DirectoryInfo d = Directory.GetParent(pathTextBox.Text);
+                    DirectoryInfo d = null;
+                    try
+                    {
+                        d = Directory.GetParent(pathTextBox.Text);
+                    }
+                    catch (ArgumentException)
+                    {
+                        // Text that is not a valid path leaves the dialog at its default start folder.
+                    }
                     if (d != null)
                     {
                         if (d.Exists)
