@@ -110,6 +110,7 @@ namespace ElneRex.Controls
             // The command is only created when the template has PART_ItemsControl; otherwise
             // ButtonClickCommand stays null.
             ButtonClickCommand = new RelayCommand<IMenuItem>(ExecuteClickCommand);
+            ItemsControlNotifyPropertyChanged();
         }
 
         protected virtual void OnButtonClickedEvent(IMenuItem clickedItem)
