@@ -175,7 +175,7 @@ namespace ElneRex.Controls
             string targetUrl = isSsoUrl ?
                                 QueryParameterProvider.SsoCommonLoginUrl : url ;
 
-            await QueryParameterProvider.Built(targetUrl, false);
+            targetUrl = await QueryParameterProvider.Built(targetUrl, false) ?? targetUrl;
 
             if (Uri.TryCreate(targetUrl, UriKind.Absolute, out Uri src))
             {
