@@ -22,6 +22,7 @@ public static class AccountManager
         {
             var savedAccountUserId = savedAccountIds.First(x => x.AccessTokenOrAccountKey.Equals(loginName));
             savedAccountUserId.PublishContinentData = selectedContinent;
+            savedAccountUserId.LastAttemptedLoginDate = DateTime.Now;
             // Removing and reinserting at index 0 keeps the list ordered most recent first.
             savedAccountIds.Remove(savedAccountUserId);
             savedAccountIds.Insert(0, savedAccountUserId);
