@@ -50,7 +50,7 @@ namespace ElneRex.Helpers
 				string text3 = text2.Trim();
 				// Only the first four characters of each group are uppercased; shorter groups keep
 				// their case.
-				if (text3.Length > 4)
+				if (text3.Length >= 4)
 				{
 					text3 = text3.Substring(0, 4).ToUpper() + text3.Substring(4);
 				}
@@ -286,9 +286,9 @@ namespace ElneRex.Helpers
 				return false;
 			}
 			// Uses global keyboard focus, which may belong to a different window;
-			// TransformToAncestor then throws.
+			// such an element is not inside view and yields false.
 			frameworkElement = (Keyboard.FocusedElement as FrameworkElement);
-			if (frameworkElement == null)
+			if (frameworkElement == null || !view.IsAncestorOf(frameworkElement))
 			{
 				rect = Rect.Empty;
 				return false;
