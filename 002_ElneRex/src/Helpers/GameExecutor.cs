@@ -116,8 +116,11 @@ namespace ElneRex.Helpers
                     string languageArgument = string.Format(languageTemplate.Value.Replace(EmbeddedStrings.ReadString(9695), EmbeddedStrings.ReadString(9700)), language.Code);
                     arguments.Add(languageArgument);
                 }
-                arguments.Add(EncloseQuotes(EmbeddedStrings.ReadString(55861), language.ToString()));
-                arguments.Add(EncloseQuotes(EmbeddedStrings.ReadString(55886), language.ToString()));
+                if (language != null)
+                {
+                    arguments.Add(EncloseQuotes(EmbeddedStrings.ReadString(55861), language.ToString()));
+                    arguments.Add(EncloseQuotes(EmbeddedStrings.ReadString(55886), language.ToString()));
+                }
             }
             arguments.Add(EncloseQuotes(EmbeddedStrings.ReadString(55913), game.AppId));
 
