@@ -78,8 +78,9 @@ namespace ElneRex.Helpers
 					await StartGameWorkAsync(game);
 					break;
 				default:
-					// Any other dialog result throws.
-					throw new ArgumentOutOfRangeException();
+					// Any other dialog result, such as closing the window without a choice, aborts without
+					// changing the queue.
+					break;
 				}
 				return;
 			}
