@@ -394,6 +394,11 @@ namespace ElneRex.Helpers
         private void OnStreamingQualityChangedEventReceived(bool isSucceeded)
         {
             ContextManager.Instance.Logger.Debug("Streaming quality changed : " + isSucceeded.ToString());
+            if (!isSucceeded && _SendStreamingTasks != null)
+            {
+                ResetStreamingTasks();
+                return;
+            }
             RunSendStreamingTask();
         }
 
