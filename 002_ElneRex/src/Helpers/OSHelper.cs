@@ -41,7 +41,7 @@ namespace ElneRex.Helpers
         {
             if (Environment.OSVersion.Version.Major <= Windows7Version.Major)
             {
-                return Environment.OSVersion.Version.Minor <= Windows7Version.Minor;
+                return Environment.OSVersion.Version.Major < Windows7Version.Major || Environment.OSVersion.Version.Minor <= Windows7Version.Minor;
             }
 
             return false;
