@@ -14,12 +14,12 @@ namespace ElneRex.ServiceRegionControllers
         }
 
         /// <summary>
-        /// Unlike the base, null is not checked here, and the Other continent counts as no
+        /// As in the base, null counts as no selection, and here the Other continent also counts as no
         /// selection.
         /// </summary>
         public override bool GetHasSelectPublishContinent(Fenberia.Data.Models.PublishContinentData selectedContinent)
         {
-            return selectedContinent.PublishContinent != PublishContinent.Other;
+            return selectedContinent != null && selectedContinent.PublishContinent != PublishContinent.Other;
         }
 
         public override async Task<IList<GameGroup>> ReloadGameGroupAsync()
