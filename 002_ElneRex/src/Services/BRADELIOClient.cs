@@ -99,11 +99,11 @@ namespace ElneRex.Services {
         }
 
         /// <summary>
-        /// An async void handler for the timer; the await passes exceptions from PingProcessAsync
-        /// to the thread that raised Elapsed.
+        /// An async void handler for the timer; exceptions from PingProcessAsync are caught
+        /// and logged here.
         /// </summary>
         async private void PingTimerRestartProcess(object sender, System.Timers.ElapsedEventArgs e) {
-            await this.PingProcessAsync(sender, e);
+            try { await this.PingProcessAsync(sender, e); } catch (Exception ex) { NCLogging.Log(ex); }
         }
         //ping test scope end
 
