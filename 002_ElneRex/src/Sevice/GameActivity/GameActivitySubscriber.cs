@@ -19,9 +19,9 @@ namespace ElneRex.Sevice.GameActivity
 
         public GameActivitySubscriber(IGameAcitivityConfiguration configuration)
         {
-            this.specifications = configuration.GetGameActivitySpecifications();
+            this.specifications = configuration.Specifications;
             this.games = new List<Game>();
-            this.logger = configuration.GetGameActivityLogger();
+            this.logger = configuration.Logger;
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace ElneRex.Sevice.GameActivity
             // entries, or none.
             foreach (var specification in this.specifications)
             {
-                if (specification.Condition.IsSatisfiedBy(e))
+                if (specification.Condition(e))
                 {
                     this.logger.ActivityLog(specification.ActivityType, e.NowStatus, e.GameName, e.GameServicePath);
                 }
