@@ -33,6 +33,7 @@ namespace ElneRex.ViewModels
                 alertWindow.Message = LauncherLocalization.ErrorMessage;
                 alertWindow.ShowDialog();
                 ExitLauncher(true);
+                return;
             }
 
             NPPolicyMaintenanceResult _npPolicyMaintenanceResult = await NPPolicyMaintenanceAsync();
