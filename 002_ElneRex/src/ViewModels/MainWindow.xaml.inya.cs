@@ -94,13 +94,14 @@ namespace ElneRex.ViewModels {
                 {
                     return;
                 }
-                IGameUpdater updater = SelectedGameGroup.Game.Updater;
+                GameGroup checkedGroup = SelectedGameGroup;
+                IGameUpdater updater = SelectedGameGroup.Game?.Updater;
                 if (updater != null && updater.Status == UpdaterStatus.UpdateNeeded
                     && SelectedGameGroup.Game != null && SelectedGameGroup.Game.IsInstalled)
                 {
                     // A false result stops the switch, so the browser, cache and saved last game
                     // stay untouched.
-                    if (!await CheckForUpdatesAsync())
+                    if (!await CheckForUpdatesAsync() || !ReferenceEquals(SelectedGameGroup, checkedGroup))
                     {
                         return;
                     }
