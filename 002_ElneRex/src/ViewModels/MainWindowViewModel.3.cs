@@ -314,10 +314,10 @@ namespace ElneRex.ViewModels
                                 // positive; otherwise usable stays true and the game starts.
                                 if (Authorization.MinVersionAppver > 0.0 && Authorization.MinVersionGameVersion > 0.0)
                                 {
-                                    // The game counts as usable if the server's minimum is above
+                                    // The game counts as usable if the server's minimum is not above
                                     // the game's own minimum, or if the game accepts the server
                                     // minimum through IsValidMinVersion.
-                                    usable = (Authorization.MinGameVersion > game.MinGameVersion) || game.IsValidMinVersion(Authorization.MinGameVersion);
+                                    usable = (Authorization.MinGameVersion <= game.MinGameVersion) || game.IsValidMinVersion(Authorization.MinGameVersion);
                                 }
 
                                 if (!usable)
