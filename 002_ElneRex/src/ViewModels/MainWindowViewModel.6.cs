@@ -71,7 +71,7 @@ namespace ElneRex.ViewModels
         private string GetInstallPath()
         {
             var subKeyName = "SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion";
-            var value = 0;
+            var value = "0";
 
             try
             {
@@ -79,9 +79,9 @@ namespace ElneRex.ViewModels
                 // key as a 64-bit one.
                 using (var regKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64).OpenSubKey(subKeyName))
                 {
-                    // A missing key leaves value at 0, giving "0"; a value that is not a boxed int
-                    // throws and also falls back to "0".
-                    if (regKey != null) value = (int) regKey.GetValue("ProductName");
+                    // A missing key or value leaves value at "0"; otherwise the stored value is
+                    // returned as text.
+                    if (regKey != null) value = regKey.GetValue("ProductName")?.ToString() ?? value;
                     return value.ToString();
                 }
             }
