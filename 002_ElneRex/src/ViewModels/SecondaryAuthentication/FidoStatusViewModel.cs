@@ -43,9 +43,9 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
             IsEnabled = await _fidoService.AreDependenciesEnabledAsync();
             IsInUse = await _fidoService.IsRegisteredAsync();
             Description = IsEnabled ? (string)LocalizationManager.Strings.FidoRegistrationDescription : (string)LocalizationManager.Strings.FidoUnregistrationDescription;
-            // When IsEnabled is false, this picks the registration page name; when it is true, it
+            // When IsEnabled is true, this picks the registration page name; when it is false, it
             // picks the unregistration page name.
-            PageViewName = !IsEnabled ? PageViewNameFidoRegistration : PageViewNameFidoUnregistration;
+            PageViewName = IsEnabled ? PageViewNameFidoRegistration : PageViewNameFidoUnregistration;
         }
     }
 }
