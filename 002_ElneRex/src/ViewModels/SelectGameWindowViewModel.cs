@@ -142,6 +142,10 @@ namespace ElneRex.ViewModels
 			// Cycling only moves the highlight, so the flag is cleared and a later selection
 			// change does not confirm.
 			IsCloseSelectedGameWindow = false;
+			if (Games == null || Games.Count == 0)
+			{
+				return;
+			}
 			var index = Games.IndexOf(SelectedGame);
 			// Wraps to the first game after the last. With four games, index 3 becomes -1, then
 			// Games[0]. With no selection IndexOf gives -1, so the first game is picked.
