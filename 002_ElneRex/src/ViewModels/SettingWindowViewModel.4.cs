@@ -75,9 +75,9 @@ namespace ElneRex.ViewModels
             }
             else if (key == Key.F12)
             {
-                // F12 is accepted only when Control is the sole modifier; then it still has to
+                // F12 is accepted only when Control is held; then it still has to
                 // pass the Ctrl+Shift or Ctrl+Alt check below.
-                if (Keyboard.Modifiers == ModifierKeys.Control)
+                if (Keyboard.Modifiers.HasFlag(ModifierKeys.Control))
                 {
                     modKey = Key.F12.ToString();
                 }
