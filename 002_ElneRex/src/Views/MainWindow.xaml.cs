@@ -175,19 +175,32 @@ namespace ElneRex.Views
         /// </summary>
         private void MainWindow_OnPreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (e.OriginalSource is ToggleButton toggleButton) 
-                if (toggleButton == ProfileToggle || toggleButton == AuthDashboardToggle)
-                    return;
-
-            if (e.OriginalSource is ProfileView)
+            if (IsWithin(e.OriginalSource, d => d == ProfileToggle || d == AuthDashboardToggle))
                 return;
 
-            if (e.OriginalSource is SecondaryAuthDashboardView)
+            if (IsWithin(e.OriginalSource, d => d is ProfileView))
+                return;
+
+            if (IsWithin(e.OriginalSource, d => d is SecondaryAuthDashboardView))
                 return;
 
             ViewModel.HideAllSubViews();
 
             ProgressArea.ReleaseHoveringItemIfActive();
+        }
+
+        private static bool IsWithin(object source, Func<DependencyObject, bool> match)
+        {
+            var current = source as DependencyObject;
+            while (current != null)
+            {
+                if (match(current))
+                    return true;
+                current = current is Visual
+                    ? VisualTreeHelper.GetParent(current)
+                    : LogicalTreeHelper.GetParent(current);
+            }
+            return false;
         }
 
         private void MainWindow_OnPreviewKeyDown(object sender, KeyEventArgs e)
@@ -340,6 +353,7 @@ namespace ElneRex.Views
             var position = AppSettings.MainWindowBounds;
             // Screen bounds are in device pixels while the saved position is in WPF units, so the
             // saved position is converted before the containment test.
+            GraphicsHelper.InitializeDpiScale(this);
             var positionInDevice = GraphicsHelper.ScaleRect(position);
 
             var monitors = System.Windows.Forms.Screen.AllScreens;
@@ -354,7 +368,7 @@ namespace ElneRex.Views
                 };
 
                 if (monitor.Primary)
-                    displayAreaRect = nowRect;
+                    displayAreaRect = GraphicsHelper.RestoreRect(nowRect);
 
                 // Only the saved rectangle's location is tested against the monitor, not its full
                 // extent. An empty saved rectangle means there is no saved position and is
@@ -386,7 +400,7 @@ namespace ElneRex.Views
                 // example 1600x1000 at 125% on a 1366x768 screen. In that case it falls through to
                 // the smaller size.
                 var windowRectInDevice = GraphicsHelper.ScaleRect(new Rect(Left, Top, Width, Height));
-                if (!windowRectInDevice.IsEmpty && displayAreaRect.Contains(windowRectInDevice))
+                if (!windowRectInDevice.IsEmpty && displayAreaRect.Contains(new Rect(Left, Top, Width, Height)))
                 {
                     Logger.Instance.Info("window start position: high resolution");
                     return;
