@@ -80,9 +80,8 @@ namespace GameUpdateService.Helpers
 
                 using (FileStream fileStm = new FileStream(inputFile, FileMode.Open))
                 {
-                    // OpenOrCreate does not truncate. A longer existing output file keeps its old
-                    // trailing bytes.
-                    using (FileStream fileOut = new FileStream(outputFile, FileMode.OpenOrCreate))
+                    // Create truncates an existing output file, so no old trailing bytes remain.
+                    using (FileStream fileOut = new FileStream(outputFile, FileMode.Create))
                     {
                         byte[] properties = new byte[4096];
                         // Read is not checked to return the full count. A file shorter than 13
