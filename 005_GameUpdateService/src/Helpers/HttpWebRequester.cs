@@ -141,11 +141,22 @@ namespace GameUpdateService.Helpers
                     }
 
                     //이미 다운로드 받았을 때는 리턴. 
-                    if (await GetContentLengthFromUrlAsync(url) == localFileSize)
+                    var remoteFileSize = await GetContentLengthFromUrlAsync(url);
+                    if (remoteFileSize == localFileSize)
                     {
                         // An equal remote length means the file is treated as complete; contents
                         // are not compared.
                         return;
+                    }
+
+                    if (remoteFileSize >= 0 && localFileSize > remoteFileSize)
+                    {
+                        File.Delete(downloadFilePath);
+                        if (isSendProgress)
+                        {
+                            DownloadProgressChanged?.Invoke(-localFileSize);
+                        }
+                        localFileSize = 0;
                     }
                 }
 
@@ -158,7 +169,7 @@ namespace GameUpdateService.Helpers
                 webRequest.AddRange(localFileSize);
 
                 // Append mode is what makes resuming work; a local file longer than the remote one
-                // is not truncated.
+                // was removed above.
                 using (var saveFileStream = new FileStream(downloadFilePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
                 using (var httpWebResponse = webRequest.GetResponse())
                 using (var respStream = httpWebResponse.GetResponseStream())
@@ -190,8 +201,8 @@ namespace GameUpdateService.Helpers
             }
         }
         /// <summary>
-        /// Downloads to tempPath plus ".zip" and hashes the file at tempPath; returns null on any
-        /// failure or cancellation.
+        /// Downloads to tempPath plus ".zip" and hashes the downloaded or decompressed file; returns
+        /// null on any failure or cancellation.
         /// </summary>
         public async Task<string> GetHashValueFileByHttpWebRequest(CancellationToken cancellationToken, string url, string tempPath)
         {
@@ -227,7 +238,7 @@ namespace GameUpdateService.Helpers
                 }
                 else
                 {
-                    hashValue = FilePatchHelper.MakeFileHash(tempPath);
+                    hashValue = FilePatchHelper.MakeFileHash(tempPath + ".zip");
                 }
 
                 // Both temp files are removed only on success; failure paths leave them on disk.
