@@ -39,6 +39,7 @@ namespace Fenberia.Data
         public string ExeArgument { get; set; }
         public int AutoUpdateFlag { get; set; }
         public int AutoExeFlag { get; set; }
+        public int AutoExitFlag { get; set; }
         public int AutoSeparateUpdateFlag { get; set; }
         public int AutoInstallFlag { get; set; }
         public int UpdateMethodCode { get; set; }

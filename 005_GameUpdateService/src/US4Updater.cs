@@ -45,7 +45,9 @@ namespace GameUpdateService
         };
 
         public int Port { get; set; } = 27500;
-        private static readonly List<US4Request> Requests = new List<US4Request>();
+        private readonly List<US4Request> Requests = new List<US4Request>();
+        private readonly HashSet<Guid> _FailedRequests = new HashSet<Guid>();
+        private bool _ServiceRunning;
 
         #endregion
 
@@ -520,7 +522,7 @@ namespace GameUpdateService
                     _CurrentGameInfo.AutoSeparateUpdateFlag = Convert.ToInt32(gameInfoAcknowledgement.AutoSeparateUpdateFlag);
                     _CurrentGameInfo.AutoInstallFlag = Convert.ToInt32(gameInfoAcknowledgement.AutoInstallFlag);
                     _CurrentGameInfo.UpdateMethodCode = Convert.ToInt32(gameInfoAcknowledgement.UpdateMethodCode);
-                    _CurrentGameInfo.AutoExeFlag = Convert.ToInt32(gameInfoAcknowledgement.AutoExitFlag);
+                    _CurrentGameInfo.AutoExitFlag = Convert.ToInt32(gameInfoAcknowledgement.AutoExitFlag);
                     _CurrentGameInfo.HideFlag = Convert.ToInt32(gameInfoAcknowledgement.HideFlag);
                     AldeNo.Logger.Instance.Debug("GameInfoLaunchAcknowledgement: " );
                    
@@ -1124,24 +1126,39 @@ namespace GameUpdateService
                     }
                 };
                 // 명령을 쓰레드 전역변수에 Queue에 추가한다.
-                Requests.AddRange(item);
+                lock (Requests)
+                {
+                    Requests.AddRange(item);
+                }
                 // 작업 완료 확인
                 while (true)
                 {
-                    if (Requests.All(p => p.Guid == requestGuid && p.Completed))
+                    lock (Requests)
                     {
-                        break;
+                        if (Requests.Where(p => p.Guid == requestGuid).All(p => p.Completed))
+                        {
+                            break;
+                        }
                     }
                     if (token.IsCancellationRequested)
                     {
+                        lock (Requests)
+                        {
+                            Requests.RemoveAll(p => p.Guid == requestGuid);
+                            _FailedRequests.Remove(requestGuid);
+                        }
                         token.ThrowIfCancellationRequested();
                     }
                     Thread.Sleep(100);
                 }
 
                 // 결과를 보낸 작업을 제거한다.
-                var removeItems = Requests.Where(p => p.Guid == requestGuid && p.Completed).ToList();
-                Requests.RemoveAll(p => removeItems.Contains(p) == true);
+                lock (Requests)
+                {
+                    var removeItems = Requests.Where(p => p.Guid == requestGuid && p.Completed).ToList();
+                    Requests.RemoveAll(p => removeItems.Contains(p) == true);
+                    if (_FailedRequests.Remove(requestGuid)) throw new SocketException(-1);
+                }
                 return gameinfo ?? new Fenberia.Data.GameInfo();
 
             }, token);
@@ -1152,72 +1169,87 @@ namespace GameUpdateService
 
         private async void ProcessRequestService()
         {
+            lock (Requests)
+            {
+                if (_ServiceRunning) return;
+                _ServiceRunning = true;
+            }
             while (true)
             {
-                if (Requests.Count == 0)
+                US4Request request;
+                lock (Requests)
                 {
-                    if (_Socket == null || !_Socket.Connected)
+                    if (Requests.Count == 0)
                     {
-                        AldeNo.Logger.Instance.Info("Requests is 0");
-                        break;
+                        if (_Socket == null || !_Socket.Connected)
+                        {
+                            AldeNo.Logger.Instance.Info("Requests is 0");
+                            _ServiceRunning = false;
+                            break;
+                        }
                     }
+                    request = Requests.FirstOrDefault(p => p.Completed == false);
                 }
 
-                if (Requests.Any(p => p.Completed == false))
+                if (request != null)
                 {
-                    var request = Requests.FirstOrDefault(p => p.Completed == false);
-                    if (request != null)
+                    AldeNo.Logger.Instance.Info(string.Format("{0} {1} : start", request.Command, request.GameId));
+                    switch (request.Command)
                     {
-                        AldeNo.Logger.Instance.Info(string.Format("{0} {1} : start", request.Command, request.GameId));
-                        switch (request.Command)
-                        {
-                            case WelvelioLuacherToUpdateServerCommands.GameInfoLauncherRequest:
-                                GetGameInfoLauncherRequest(request.GameId);
-                                request.Completed = true;
-                                break;
-                            case WelvelioLuacherToUpdateServerCommands.ServiceInfoDisplayRequest:
-                                GetServiceInfoDisplayRequest(request.GameId);
-                                request.Completed = true;
-                                break;
-                            case WelvelioLuacherToUpdateServerCommands.CompanyInfoRequest:
-                                GetCompanyInfoResuest(request.GameId);
-                                request.Completed = true;
-                                break;
-                            case WelvelioLuacherToUpdateServerCommands.GameInfoLanguageRequest:
-                                GetGameInfoLanguageRequest(request.GameId);
-                                request.Completed = true;
-                                break;
-                            case WelvelioLuacherToUpdateServerCommands.GameInfoExeEnableRequest:
-                                GetGameInfoExeEnableRequest(request.GameId);
-                                request.Completed = true;
-                                break;
-                            case WelvelioLuacherToUpdateServerCommands.GameInfoUpdateRequest:
-                                GetGameInfoUpdateRequest(request.GameId);
-                                request.Completed = true;
-                                break;
-                            case WelvelioLuacherToUpdateServerCommands.VersionInfoReleaseRequest:
-                                GetVersionInfoReleaseRequest(request.GameId);
-                                request.Completed = true;
-                                break;
-                            case WelvelioLuacherToUpdateServerCommands.GameInfoLevelUpdateRequest:
-                                GetGameInfoLevelUpdateRequest(request.GameId);
-                                request.Completed = true;
-                                break;
-                            case WelvelioLuacherToUpdateServerCommands.VersionInfoForwardRequest:
-                                GetVersionInfoForwardRequest(request.GameId);
-                                request.Completed = true;
-                                break;
-                            default:
-                                AldeNo.Logger.Instance.Info(string.Format("{0} {1} : default...", request.Command, request.GameId));
-                                break;
-                        }
-                        AldeNo.Logger.Instance.Info(string.Format("{0} {1} : completed", request.Command, request.GameId));
+                        case WelvelioLuacherToUpdateServerCommands.GameInfoLauncherRequest:
+                            if (!GetGameInfoLauncherRequest(request.GameId)) MarkFailed(request);
+                            request.Completed = true;
+                            break;
+                        case WelvelioLuacherToUpdateServerCommands.ServiceInfoDisplayRequest:
+                            if (!GetServiceInfoDisplayRequest(request.GameId)) MarkFailed(request);
+                            request.Completed = true;
+                            break;
+                        case WelvelioLuacherToUpdateServerCommands.CompanyInfoRequest:
+                            if (!GetCompanyInfoResuest(request.GameId)) MarkFailed(request);
+                            request.Completed = true;
+                            break;
+                        case WelvelioLuacherToUpdateServerCommands.GameInfoLanguageRequest:
+                            if (!GetGameInfoLanguageRequest(request.GameId)) MarkFailed(request);
+                            request.Completed = true;
+                            break;
+                        case WelvelioLuacherToUpdateServerCommands.GameInfoExeEnableRequest:
+                            if (!GetGameInfoExeEnableRequest(request.GameId)) MarkFailed(request);
+                            request.Completed = true;
+                            break;
+                        case WelvelioLuacherToUpdateServerCommands.GameInfoUpdateRequest:
+                            if (!GetGameInfoUpdateRequest(request.GameId)) MarkFailed(request);
+                            request.Completed = true;
+                            break;
+                        case WelvelioLuacherToUpdateServerCommands.VersionInfoReleaseRequest:
+                            if (!GetVersionInfoReleaseRequest(request.GameId)) MarkFailed(request);
+                            request.Completed = true;
+                            break;
+                        case WelvelioLuacherToUpdateServerCommands.GameInfoLevelUpdateRequest:
+                            if (!GetGameInfoLevelUpdateRequest(request.GameId)) MarkFailed(request);
+                            request.Completed = true;
+                            break;
+                        case WelvelioLuacherToUpdateServerCommands.VersionInfoForwardRequest:
+                            if (!GetVersionInfoForwardRequest(request.GameId)) MarkFailed(request);
+                            request.Completed = true;
+                            break;
+                        default:
+                            AldeNo.Logger.Instance.Info(string.Format("{0} {1} : default...", request.Command, request.GameId));
+                            break;
                     }
+                    AldeNo.Logger.Instance.Info(string.Format("{0} {1} : completed", request.Command, request.GameId));
                 }
                 else
                 {
                     await Task.Delay(100);
                 }
+            }
+        }
+
+        private void MarkFailed(US4Request request)
+        {
+            lock (Requests)
+            {
+                _FailedRequests.Add(request.Guid);
             }
         }
     }

@@ -252,9 +252,6 @@ namespace GameUpdateService.Updaters
             finally
             {
                 client.Release();
-                // The info client's request queue is shared by all its instances: let this one's
-                // request loop see its socket closed and end before another client queues requests.
-                await Task.Delay(300).ConfigureAwait(false);
             }
         }
 

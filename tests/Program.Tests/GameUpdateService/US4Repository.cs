@@ -76,9 +76,6 @@ namespace Program.Tests.GameUpdateService
             {
                 client.Release();
             }
-            // The client's request queue is shared by all its instances: let this one's request
-            // loop see its socket closed and end before another client queues requests.
-            await Task.Delay(300);
             return game;
         }
 

@@ -10,7 +10,7 @@ using Xunit;
 namespace Program.Tests.SelfUpdater
 {
     /// <summary>
-    /// The US4 info client keeps one request queue for all its instances: these tests run alone.
+    /// These tests share the launcher's process-wide state (AppArgs.Instance): they run alone.
     /// </summary>
     [CollectionDefinition(Name, DisableParallelization = true)]
     public class US4InfoClientCollection
