@@ -65,7 +65,8 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
         public override void CheckInstallerSize()
         {
             DisposeKamuseDownloads();
-            GameInstallerDownloadByKamuse();
+            GridDownload.OnFileSizeCheckCompleted += OnGridDown_FileSizeCheckCompleted;
+            GridDownload.OnFileSizeCheckFailed += OnGridDown_FileSizeCheckFailed;
 
             foreach (var file in _FullDownloadUrlList)
             {
