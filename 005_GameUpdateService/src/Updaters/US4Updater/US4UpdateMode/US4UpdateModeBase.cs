@@ -100,6 +100,7 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
             {
                 Logger.Instance.Error(ex);
                 Stop();
+                OnUpdateStop();
             }
         }
 
@@ -228,7 +229,10 @@ namespace GameUpdateService.Updaters.US4Updater.US4UpdateMode
             var fileInfoMapPath = $"{localPatchFolderPath}FileInfoMap_{_Game.GameId}_{globalVersion}.dat";
             var localFileInfoPath = Path.Combine(_InstallPath, $"FileInfoMap_{_Game.GameId}.dat");
 
+            if (File.Exists(localFileInfoPath))
+                File.SetAttributes(localFileInfoPath, FileAttributes.Normal);
             File.Copy(fileInfoMapPath, localFileInfoPath, true);
+            File.SetAttributes(localFileInfoPath, FileAttributes.Hidden);
         }
 
         protected virtual void CalcTotalDownloadSize()
