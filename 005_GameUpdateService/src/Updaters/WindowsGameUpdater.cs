@@ -93,6 +93,7 @@ namespace GameUpdateService.Updaters
 					{
 						AldeNo.Logger.Instance.Error(ex);
 						processStartInfo = null;
+						OnStatusChanged(Status, UpdaterSubStatus.InstallError);
 					}
 
 					break;
@@ -121,6 +122,8 @@ namespace GameUpdateService.Updaters
 			// Cleared before the polling thread starts, otherwise a stop flag left by an earlier
 			// run would end polling after the first check.
 			_StopCheckInstallCompleteThread = false;
+			processStartInfo.UseShellExecute = false;
+			processStartInfo.RedirectStandardError = true;
 			_InstallerProcess = new Process
 			{
 				StartInfo = processStartInfo,
@@ -139,6 +142,8 @@ namespace GameUpdateService.Updaters
 				OnErrorDataEvent(ErrorType.Argument, "SetupFileProcessStartError", 12, $"{filePath}", ex);
 				return;
 			}
+
+			_InstallerProcess.BeginErrorReadLine();
 
 			// Completion is detected by polling the registry rather than by process exit, since
 			// the installer may exit before registration.
@@ -167,6 +172,11 @@ namespace GameUpdateService.Updaters
 		/// </summary>
 		private void InstallerProcess_ErrorDataReceived(object sender, DataReceivedEventArgs e)
 		{
+			if (e.Data == null)
+			{
+				return;
+			}
+
 			Logger.Instance.Info(e.Data);
 			DisposeInstallProcess();
 
@@ -406,6 +416,8 @@ namespace GameUpdateService.Updaters
 			}
 
 			var sub = (int)SubStatus;
+			var status = Status;
+			var subStatus = SubStatus;
 
 			// 마지막 Reset
 			switch (SubStatus)
@@ -426,30 +438,30 @@ namespace GameUpdateService.Updaters
 				case UpdaterSubStatus.Download:
 				case UpdaterSubStatus.Verify:
 					sub = sub + 1;
-					SubStatus = (UpdaterSubStatus)Enum.Parse(typeof(UpdaterSubStatus), sub.ToString());
+					subStatus = (UpdaterSubStatus)Enum.Parse(typeof(UpdaterSubStatus), sub.ToString());
 					break;
 				case UpdaterSubStatus.Install:
 					// Update goes from Install to FileCheckComplete; other statuses go to
 					// Finalize, the state ExecuteGameInstaller requires.
-					SubStatus = (Status == UpdaterStatus.Update) ? UpdaterSubStatus.FileCheckComplete : UpdaterSubStatus.Finalize;
+					subStatus = (Status == UpdaterStatus.Update) ? UpdaterSubStatus.FileCheckComplete : UpdaterSubStatus.Finalize;
 					break;
 				case UpdaterSubStatus.Finalize:
-					SubStatus = UpdaterSubStatus.Complete;
+					subStatus = UpdaterSubStatus.Complete;
 					// Finalize chains Install to Update to End; Repair and FileCheck return to
 					// None.
 					switch (Status)
 					{
 						case UpdaterStatus.Install:
-							Status = UpdaterStatus.Update;
+							status = UpdaterStatus.Update;
 							break;
 						case UpdaterStatus.Update:
-							Status = UpdaterStatus.End;
+							status = UpdaterStatus.End;
 							break;
 						case UpdaterStatus.Repair:
-							Status = UpdaterStatus.None;
+							status = UpdaterStatus.None;
 							break;
 						case UpdaterStatus.FileCheck:
-							Status = UpdaterStatus.None;
+							status = UpdaterStatus.None;
 							break;
 						default:
 							return;
@@ -457,7 +469,7 @@ namespace GameUpdateService.Updaters
 					break;
 			}
 
-			OnStatusChanged(Status, SubStatus);
+			OnStatusChanged(status, subStatus);
 		}
 
 		public override void ResetStatus()
