@@ -431,12 +431,13 @@ namespace PRIRAVIO.Lineage1
             try
             {
                 IPHostEntry hostEntry = Dns.GetHostEntry(updateHost);
-                int cnt = hostEntry.AddressList.Length;
+                IPAddress[] addresses = Array.FindAll(hostEntry.AddressList, a => a.AddressFamily == AddressFamily.InterNetwork);
+                int cnt = addresses.Length;
                 if (cnt > 0)
                 {
                     Random random = new Random();
                     // If DNS gives several addresses, one is picked at random for each connect.
-                    return new IPEndPoint(hostEntry.AddressList[random.Next() % cnt], m_updatePort);
+                    return new IPEndPoint(addresses[random.Next() % cnt], m_updatePort);
                 }
             }
             catch (Exception)
