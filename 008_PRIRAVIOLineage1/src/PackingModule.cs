@@ -315,9 +315,10 @@ namespace PRIRAVIO.Lineage1
 
                     m_updater.PrintLog("index write result : " + result);
 
-                    // Loose files are deleted only after the index write, and that happens even if
-                    // the write returned false.
-                    DeleteAllFiles(packingCandidates);
+                    // Loose files are deleted only after the index write, and only if the write
+                    // succeeded.
+                    if (result)
+                        DeleteAllFiles(packingCandidates);
 
                     packer.SetExceptionInfo(InternalExceptionHandler);
                 }
