@@ -18,9 +18,9 @@ namespace PRIRAVIO.Lineage1
 
         public bool IsWaiting(NetworkModule.DownloadMode currentState)
         {
-            // Stops waiting at exactly 60 failures (300 seconds / 5) or in download modes below 5;
+            // Stops waiting at 60 or more failures (300 seconds / 5) or in download modes below 5;
             // otherwise sleeps 5 seconds per call.
-            if (m_continualSuspendCount == ToMinute(5) / 5 || (int)currentState < 5)
+            if (m_continualSuspendCount >= ToMinute(5) / 5 || (int)currentState < 5)
                 return false;
 
             Thread.Sleep(ToMilisecond(5));
