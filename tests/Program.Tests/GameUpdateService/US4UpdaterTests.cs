@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Fenberia.Controls.Helpers;
 using Fenberia.Data.Models.Update;
+using GameUpdateService.Helpers;
 using Xunit;
 
 namespace Program.Tests.GameUpdateService
@@ -155,6 +157,38 @@ namespace Program.Tests.GameUpdateService
 
             Assert.Equal("error", run.Result);
             Assert.Equal((int)UpdateErrorType.EmptyFile, run.Errors[0].ErrorCode);
+        }
+
+        [Fact]
+        public async Task TwoInfoClientsReadTheirOwnGamesAtTheSameTime()
+        {
+            using var first = new US4Repository();
+            using var second = new US4Repository();
+            first.Publish(1, Version1);
+            second.Publish(2, Version1);
+
+            var games = await Task.WhenAll(first.GetGameAsync(), second.GetGameAsync());
+
+            Assert.Equal(new[] { 1, 2 }, games.Select(g => g.GlobalVersion));
+        }
+
+        [Fact]
+        public async Task LocalFilesLongerThanTheirSourceAreReplacedNotKeptAsTails()
+        {
+            using var repo = new US4Repository();
+            repo.Publish(1, Version1);
+            var packed = Path.Combine(repo.RepositoryFolder, US4Repository.GameId, "1", "Patch", "readme.txt.zip");
+            Directory.CreateDirectory(repo.InstallPath);
+            var download = Path.Combine(repo.InstallPath, "readme.txt.zip");
+            var output = Path.Combine(repo.InstallPath, "readme.txt");
+            File.WriteAllText(download, new string('z', 5000));
+            File.WriteAllText(output, new string('z', 5000));
+
+            await new HttpWebRequester().DownloadFileByHttpWebRequest(CancellationToken.None, download, $"http://{repo.Repository.Address}/{US4Repository.GameId}/1/Patch/readme.txt.zip", false);
+            FilePatchHelper.DeCompressFiles(download, output);
+
+            Assert.Equal(File.ReadAllBytes(packed), File.ReadAllBytes(download));
+            Assert.Equal(Version1["readme.txt"], File.ReadAllText(output));
         }
     }
 }

@@ -75,5 +75,15 @@ namespace Program.Tests.Lineage1
             // two files to download, and the same two again as pack targets
             Assert.Equal(4, controller.UpdateCount);
         }
+
+        [Fact]
+        public void ReadPolicy_StopsWaitingOnceFailuresPassTheLimit()
+        {
+            var policy = new ReadSocketPolicy();
+            for (var i = 0; i < 61; i++)
+                policy.Fail();
+
+            Assert.False(policy.IsWaiting(NetworkModule.DownloadMode.FILE));
+        }
     }
 }
