@@ -78,7 +78,7 @@ namespace ElneRex.Controls
             // Uses Count() only to force the lazy query, so the IsChecked = false assignment
             // inside Select runs for every item; without a terminal call nothing would be
             // unchecked.
-            var count = menuBox.ItemsSource.Cast<IMenuItem>().Select(m => new { Item = m, Selected = m.IsChecked = false }).Select(dummy => dummy.Item).Count();
+            menuBox.ItemsSource.Cast<IMenuItem>().Select(m => new { Item = m, Selected = m.IsChecked = false }).Select(dummy => dummy.Item).Count();
 
             // Checks every entry whose Type equals the new item's Type, so several entries can end
             // up checked at once.
@@ -122,10 +122,9 @@ namespace ElneRex.Controls
 
         private void ExecuteClickCommand(IMenuItem d)
         {
-            var par = d;
             // Only entries present in ItemsSource raise the event; a null source, an empty source
             // or a foreign item returns early.
-            if (ItemsSource == null || !ItemsSource.Cast<IMenuItem>().Any() || !ItemsSource.Cast<IMenuItem>().Contains(par))
+            if (ItemsSource == null || !ItemsSource.Cast<IMenuItem>().Any() || !ItemsSource.Cast<IMenuItem>().Contains(d))
                 return;
 
             OnButtonClickedEvent(d);
@@ -137,14 +136,14 @@ namespace ElneRex.Controls
 
             // Count() forces the Select to run, so every entry of a different Type is unchecked;
             // entries of the clicked Type are left as they are.
-            var menus = ItemsSource.Cast<IMenuItem>().Where(i => i.Type != d.Type).Select(o => new { Menu = o, Selected = o.IsChecked = false }).Select(o => o.Menu).Count();
-            _isWork = "Y" == "Y";
+            ItemsSource.Cast<IMenuItem>().Where(i => i.Type != d.Type).Select(o => new { Menu = o, Selected = o.IsChecked = false }).Select(o => o.Menu).Count();
+            _isWork = true;
             // Takes the first entry of the clicked Type, which is never null here because d itself
             // passed the Contains check.
             SelectedMenuItem = ItemsSource.Cast<IMenuItem>().Where(i => i.Type == d.Type).FirstOrDefault();
-            SelectedMenuItem.IsChecked = "Y" == "Y";
+            SelectedMenuItem.IsChecked = true;
 
-            _isWork = "Y" != "Y";
+            _isWork = false;
         }
     }
 }
