@@ -12,7 +12,7 @@ using GalaSoft.MvvmLight.Messaging;
 namespace ElneRex.Helpers
 {
     /// <summary>
-    /// What the start timer and the run precheck of GameWorkManager.7 read: the works not yet
+    /// What the start timer and the run precheck of GameWorkManager.TimerAndRun read: the works not yet
     /// finished, grouped by server group, and the checks of their game folders.
     /// </summary>
     public partial class GameWorkManager : ObservableObject, IGameWorkManager
