@@ -81,37 +81,37 @@ namespace ElneRex
         /// </summary>
         private void ShowRedistributableAlerts()
         {
-            if (Core.SingletonHolder03.Invoke() == Core.ResourceReader.ReadInt32(1096))
+            if (Core.AutoLauncherRunReader.Invoke() == Core.ResourceReader.ReadInt32(1096))
             {
-                Core.InstanceHolder0463.Invoke(Core.ResourceReader.ReadInt32(1100));
+                Core.AutoLauncherRunWriter.Invoke(Core.ResourceReader.ReadInt32(1100));
             }
 
-            string serviceCode = Core.SingletonHolder0154.Invoke();
+            string serviceCode = Core.AppArgsGameIdReader.Invoke();
             // This is the default guide. It is replaced only when the check below fails and the
             // service code matches one of the three known codes. Any other code keeps the default.
             string guideUri = Core.EmbeddedStrings.ReadString(3517);
-            if (!Core.InstanceHolder0734.Invoke(serviceCode))
+            if (!Core.StringIsNullOrEmptyCaller.Invoke(serviceCode))
             {
-                if (Core.InstanceHolder0374.Call(serviceCode, Core.EmbeddedStrings.ReadString(3592)))
+                if (Core.ServiceCodeEqualsCaller.Call(serviceCode, Core.EmbeddedStrings.ReadString(3592)))
                 {
                     guideUri = Core.EmbeddedStrings.ReadString(3603);
                 }
-                else if (Core.InstanceHolder0374.Call(serviceCode, Core.EmbeddedStrings.ReadString(3678)))
+                else if (Core.ServiceCodeEqualsCaller.Call(serviceCode, Core.EmbeddedStrings.ReadString(3678)))
                 {
                     guideUri = Core.EmbeddedStrings.ReadString(3693);
                 }
-                else if (Core.InstanceHolder0374.Call(serviceCode, Core.EmbeddedStrings.ReadString(3776)))
+                else if (Core.ServiceCodeEqualsCaller.Call(serviceCode, Core.EmbeddedStrings.ReadString(3776)))
                 {
                     guideUri = Core.EmbeddedStrings.ReadString(3783);
                 }
             }
 
-            AlertWindow alert = Core.AmberBeacon.Invoke();
-            Core.StaticHolder0182.Call(alert, ReadText(Core.InstanceHolder058.Invoke(), Core.EmbeddedStrings.ReadString(3868)));
-            Core.InstanceHolder091.Call(alert, ReadText(Core.InstanceHolder058.Invoke(), Core.EmbeddedStrings.ReadString(3903)));
-            Core.Holder116.Call(alert, ReadText(Core.InstanceHolder058.Invoke(), Core.EmbeddedStrings.ReadString(3924)));
-            Core.Harvester.Call(alert, guideUri);
-            Core.SharedHolder108.Call(alert);
+            AlertWindow alert = Core.AlertWindowFactory.Invoke();
+            Core.AlertTitleWriter.Call(alert, ReadText(Core.LocalizedTextSourceReader.Invoke(), Core.EmbeddedStrings.ReadString(3868)));
+            Core.AlertMessageWriter.Call(alert, ReadText(Core.LocalizedTextSourceReader.Invoke(), Core.EmbeddedStrings.ReadString(3903)));
+            Core.AlertHyperlinkTextWriter.Call(alert, ReadText(Core.LocalizedTextSourceReader.Invoke(), Core.EmbeddedStrings.ReadString(3924)));
+            Core.AlertHyperlinkUriWriter.Call(alert, guideUri);
+            Core.AlertShowDialogCaller.Call(alert);
         }
 
         private void WriteLauncherSettings()
@@ -119,36 +119,36 @@ namespace ElneRex
             string settingsPath;
             // The settings path depends on the region and on one numeric setting. Each branch
             // picks between two fixed paths.
-            if (Core.DefaultHolder078.Invoke(ServiceRegions.BRILELIN, Core.InstanceHolder313.Call(Core.Holder1103.Invoke())))
+            if (Core.ServiceRegionEqualsCaller.Invoke(ServiceRegions.BRILELIN, Core.ServiceRegionReader.Call(Core.LauncherServiceLocatorReader.Invoke())))
             {
-                settingsPath = (int)Core.SingletonHolder0282.Call(Core.Holder1103.Invoke()) == Core.ResourceReader.ReadInt32(1164)
+                settingsPath = (int)Core.ServiceNetworkReader.Call(Core.LauncherServiceLocatorReader.Invoke()) == Core.ResourceReader.ReadInt32(1164)
                     ? Core.EmbeddedStrings.ReadString(4048)
                     : Core.EmbeddedStrings.ReadString(3975);
             }
             else
             {
-                settingsPath = (int)Core.SingletonHolder0282.Call(Core.Holder1103.Invoke()) == Core.ResourceReader.ReadInt32(1168)
+                settingsPath = (int)Core.ServiceNetworkReader.Call(Core.LauncherServiceLocatorReader.Invoke()) == Core.ResourceReader.ReadInt32(1168)
                     ? Core.EmbeddedStrings.ReadString(4194)
                     : Core.EmbeddedStrings.ReadString(4121);
             }
 
-            string version = Core.InstanceHolder075.Invoke();
+            string version = Core.AppVersionReader.Invoke();
             // Settings, version and diagnostics are written together in one call, so they describe
             // the same run.
-            Core.SingletonHolder0612.Invoke(settingsPath, version, BuildDiagnosticsInfo());
-            Core.InstanceHolder36.Invoke(Core.EmbeddedStrings.ReadString(2863), Core.FleetZenith.Call(Core.SingletonHolder0174.Invoke()));
-            Core.InstanceHolder36.Invoke(Core.EmbeddedStrings.ReadString(2948), Core.Scheduler.Call(Core.SingletonHolder0174.Invoke()).ToString());
-            Core.Holder972.Invoke(Core.EmbeddedStrings.ReadString(4267));
+            Core.AppInsightsInitCaller.Invoke(settingsPath, version, BuildDiagnosticsInfo());
+            Core.AppInsightsSetPropertyCaller.Invoke(Core.EmbeddedStrings.ReadString(2863), Core.AppArgsServiceRegionReader.Call(Core.AppArgsReader.Invoke()));
+            Core.AppInsightsSetPropertyCaller.Invoke(Core.EmbeddedStrings.ReadString(2948), Core.AppArgsServiceNetworkReader.Call(Core.AppArgsReader.Invoke()).ToString());
+            Core.AppInsightsTrackEventCaller.Invoke(Core.EmbeddedStrings.ReadString(4267));
         }
 
         private void ShowUpdateAlert()
         {
-            AlertWindow alert = Core.AmberBeacon.Invoke();
-            Core.StaticHolder0182.Call(alert, ReadText(Core.InstanceHolder058.Invoke(), Core.EmbeddedStrings.ReadString(4306)));
-            Core.InstanceHolder091.Call(alert, ReadText(Core.InstanceHolder058.Invoke(), Core.EmbeddedStrings.ReadString(4337)));
+            AlertWindow alert = Core.AlertWindowFactory.Invoke();
+            Core.AlertTitleWriter.Call(alert, ReadText(Core.LocalizedTextSourceReader.Invoke(), Core.EmbeddedStrings.ReadString(4306)));
+            Core.AlertMessageWriter.Call(alert, ReadText(Core.LocalizedTextSourceReader.Invoke(), Core.EmbeddedStrings.ReadString(4337)));
             // The splash is closed before the alert is shown, so it can't cover the alert.
             CloseSplash();
-            Core.SharedHolder108.Call(alert);
+            Core.AlertShowDialogCaller.Call(alert);
         }
 
         /// <summary>

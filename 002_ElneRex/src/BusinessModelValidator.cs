@@ -28,7 +28,7 @@ namespace ElneRex
                 return false;
             }
             // The product lookup runs only for paid plans that name a product.
-            var result = await Holder1103.Invoke().GetGameSubscriptionAsync(businessModel.ProductId);
+            var result = await LauncherServiceLocatorReader.Invoke().GetGameSubscriptionAsync(businessModel.ProductId);
             int returnCode;
             // A return code of zero or below counts as an active subscription; a missing result or
             // non-numeric code counts as none.

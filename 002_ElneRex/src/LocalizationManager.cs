@@ -2,7 +2,7 @@ namespace ElneRex
 {
     /// <summary>
     /// The launcher's texts read by name, in the language last chosen: 006's
-    /// Localization.Resx.Resources through the shared text source (Core.InstanceHolder058), whose
+    /// Localization.Resx.Resources through the shared text source (Core.LocalizedTextSourceReader), whose
     /// one-string call switches the culture the resources are read in. LanguageManager,
     /// Localization.Strings, Strings.Current, LanguageResource and clientResx name the same thing
     /// and point here.
@@ -11,7 +11,7 @@ namespace ElneRex
     {
         public static dynamic Strings
         {
-            get { return Core.InstanceHolder058.Invoke(); }
+            get { return Core.LocalizedTextSourceReader.Invoke(); }
         }
 
         /// <summary>

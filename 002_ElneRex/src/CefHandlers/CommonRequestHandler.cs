@@ -58,7 +58,7 @@ namespace ElneRex.CefHandlers
             var headers = request.Headers;
 
             var language = Native.GetLauncherLanguage();
-            headers["NCL-Language"] = language == null ? Holder552.Text : language.Name;//Adds NCL-Language Header to resource requests
+            headers["NCL-Language"] = language == null ? NullTextHolder.Text : language.Name;//Adds NCL-Language Header to resource requests
 
             request.Headers = headers;
 

@@ -75,7 +75,7 @@ namespace ElneRex.CefHandlers
 
             // A separate size source address takes precedence; when none is given, the popup's own
             // address is searched for size hints.
-            var sizeUrl = Scrutiny.GetSizeSourceUrl(frameLoadEndArgs.Url);
+            var sizeUrl = SizeSourceUrlFinder.GetSizeSourceUrl(frameLoadEndArgs.Url);
             if (string.IsNullOrEmpty(sizeUrl))
             {
                 sizeUrl = frameLoadEndArgs.Url;

@@ -9,7 +9,7 @@ namespace Core
     /// <summary>
     /// Proxies App calls into the launcher service, the auto-run setting and App itself.
     /// </summary>
-    internal sealed class SingletonHolder03
+    internal sealed class AutoLauncherRunReader
     {
         internal static int Invoke()
         {
@@ -17,7 +17,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder0463
+    internal sealed class AutoLauncherRunWriter
     {
         internal static void Invoke(int value)
         {
@@ -25,7 +25,7 @@ namespace Core
         }
     }
 
-    internal sealed class Holder1103
+    internal sealed class LauncherServiceLocatorReader
     {
         internal static LauncherServiceLocator Invoke()
         {
@@ -33,7 +33,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder0282
+    internal sealed class ServiceNetworkReader
     {
         internal static ServiceNetworks Call(LauncherServiceLocator locator)
         {
@@ -41,7 +41,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder313
+    internal sealed class ServiceRegionReader
     {
         internal static ServiceRegion Call(LauncherServiceLocator locator)
         {

@@ -5,7 +5,7 @@ namespace Core
     /// <summary>
     /// Proxy of App's version string (apart from AppHolders: builds once App does).
     /// </summary>
-    internal sealed class InstanceHolder075
+    internal sealed class AppVersionReader
     {
         internal static string Invoke()
         {

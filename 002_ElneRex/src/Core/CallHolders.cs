@@ -8,7 +8,7 @@ namespace Core
     /// <summary>
     /// Call proxies for string, delegate, log and telemetry calls.
     /// </summary>
-    internal sealed class InstanceHolder0734
+    internal sealed class StringIsNullOrEmptyCaller
     {
         internal static bool Invoke(string value)
         {
@@ -16,7 +16,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder0374
+    internal sealed class ServiceCodeEqualsCaller
     {
         internal static bool Call(string first, string second)
         {
@@ -24,7 +24,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder098
+    internal sealed class LanguageCodeNotEqualsCaller
     {
         internal static bool Invoke(string first, string second)
         {
@@ -32,7 +32,7 @@ namespace Core
         }
     }
 
-    internal sealed class Holder1053
+    internal sealed class StringFormatCaller
     {
         internal static string Invoke(string format, object arg0, object arg1)
         {
@@ -40,7 +40,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder1073
+    internal sealed class StringConcatCaller
     {
         internal static string Invoke(string first, string second)
         {
@@ -48,7 +48,7 @@ namespace Core
         }
     }
 
-    internal sealed class StaticHolder095
+    internal sealed class DelegateRemoveCaller
     {
         internal static Delegate Invoke(Delegate source, Delegate value)
         {
@@ -56,7 +56,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder0985
+    internal sealed class DelegateCombineCaller
     {
         internal static Delegate Invoke(Delegate first, Delegate second)
         {
@@ -72,7 +72,7 @@ namespace Core
         }
     }
 
-    internal sealed class DuskyFerry
+    internal sealed class LoggerInstanceReader
     {
         internal static Logger Invoke()
         {
@@ -80,7 +80,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder129
+    internal sealed class LoggerInfoCaller
     {
         internal static void Call(Logger logger, string message)
         {
@@ -88,7 +88,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder0853
+    internal sealed class LoggerDebugCaller
     {
         internal static void Call(Logger logger, string message)
         {
@@ -96,7 +96,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder1242
+    internal sealed class DefaultLoggerInfoCaller
     {
         internal static void Invoke(string message)
         {
@@ -104,7 +104,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder36
+    internal sealed class AppInsightsSetPropertyCaller
     {
         internal static void Invoke(string name, string value)
         {
@@ -112,7 +112,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder0612
+    internal sealed class AppInsightsInitCaller
     {
         internal static void Invoke(string instrumentationKey, string appVersion, string userAgent)
         {
@@ -120,14 +120,14 @@ namespace Core
         }
     }
 
-    internal sealed class Holder972
+    internal sealed class AppInsightsTrackEventCaller
     {
         internal static void Invoke(string eventName)
         {
             AppInsights.TrackEvent(eventName);
         }
     }
-    internal sealed class InstanceHolder046
+    internal sealed class WorkNameEqualsCaller
     {
         internal static bool Invoke(string first, string second)
         {
@@ -135,7 +135,7 @@ namespace Core
         }
     }
 
-    internal sealed class Holder302
+    internal sealed class ListContainsCaller
     {
         internal static bool Call<T>(IList<T> list, T item)
         {
@@ -143,7 +143,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder1122
+    internal sealed class ListRemoveCaller
     {
         internal static bool Call<T>(IList<T> list, T item)
         {
@@ -151,7 +151,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder0742
+    internal sealed class ListInsertCaller
     {
         internal static void Call<T>(IList<T> list, int index, T item)
         {
@@ -159,14 +159,14 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder82
+    internal sealed class ListAddCaller
     {
         internal static void Call<T>(IList<T> list, T item)
         {
             list.Add(item);
         }
     }
-    internal sealed class InstanceHolder148
+    internal sealed class RegionSettingHolder
     {
         /// <summary>
         /// Never assigned, so it stays null until a region setting is stored.

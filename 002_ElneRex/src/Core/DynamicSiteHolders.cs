@@ -11,7 +11,7 @@ namespace Core
     /// <summary>
     /// Proxies of the C# dynamic-call machinery: binders, call sites and their targets.
     /// </summary>
-    internal sealed class SingletonHolder42
+    internal sealed class ConvertBinderFactory
     {
         internal static CallSiteBinder Invoke(CSharpBinderFlags flags, Type type, Type context)
         {
@@ -19,7 +19,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder0912
+    internal sealed class GetMemberBinderFactory
     {
         internal static CallSiteBinder Invoke(CSharpBinderFlags flags, string name, Type context, IEnumerable<CSharpArgumentInfo> argumentInfo)
         {
@@ -27,7 +27,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder41
+    internal sealed class InvokeMemberBinderFactory
     {
         internal static CallSiteBinder Invoke(CSharpBinderFlags flags, string name, IEnumerable<Type> typeArguments, Type context, IEnumerable<CSharpArgumentInfo> argumentInfo)
         {
@@ -35,7 +35,7 @@ namespace Core
         }
     }
 
-    internal sealed class CalmOrchard
+    internal sealed class StringResultSiteFactory
     {
         internal static CallSite<Func<CallSite, object, string>> Invoke(CallSiteBinder binder)
         {
@@ -43,7 +43,7 @@ namespace Core
         }
     }
 
-    internal sealed class StaticHolder1182
+    internal sealed class ObjectResultSiteFactory
     {
         internal static CallSite<Func<CallSite, object, object>> Invoke(CallSiteBinder binder)
         {
@@ -51,7 +51,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder142
+    internal sealed class StringActionSiteFactory
     {
         internal static CallSite<Action<CallSite, object, string>> Invoke(CallSiteBinder binder)
         {
@@ -59,7 +59,7 @@ namespace Core
         }
     }
 
-    internal sealed class SiteCacheFour
+    internal sealed class StringCallSiteCache
     {
         /// <summary>
         /// Built on first use and then reused.
@@ -67,7 +67,7 @@ namespace Core
         internal static CallSite<Action<CallSite, object, string>> SetStringSite;
     }
 
-    internal sealed class FrostyHarbor
+    internal sealed class ObjectResultSiteCaller
     {
         internal static object Call(Func<CallSite, object, object> target, CallSite site, object value)
         {
@@ -75,7 +75,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder0224
+    internal sealed class StringResultSiteCaller
     {
         internal static string Call(Func<CallSite, object, string> target, CallSite site, object value)
         {
@@ -83,7 +83,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder1077
+    internal sealed class StringActionSiteCaller
     {
         internal static void Call(Action<CallSite, object, string> target, CallSite site, object value, string argument)
         {
@@ -91,7 +91,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder1314
+    internal sealed class GetTypeFromHandleCaller
     {
         internal static Type Invoke(RuntimeTypeHandle handle)
         {
@@ -115,7 +115,7 @@ namespace Core
         }
     }
 
-    internal sealed class StaticHolder063
+    internal sealed class CSharpArgumentInfoFactory
     {
         internal static CSharpArgumentInfo Invoke(CSharpArgumentInfoFlags flags, string name)
         {
@@ -123,7 +123,7 @@ namespace Core
         }
     }
 
-    internal sealed class Holder552
+    internal sealed class NullTextHolder
     {
         /// <summary>
         /// Never assigned, so it stays null: the unnamed argument of a dynamic call.
@@ -131,7 +131,7 @@ namespace Core
         internal static string Text;
     }
 
-    internal sealed class InstanceHolder058
+    internal sealed class LocalizedTextSourceReader
     {
         private static readonly TextSource Source = new TextSource();
 

@@ -12,13 +12,13 @@ namespace Core
     /// Proxies of the checks a game start runs (MainWindowViewModel.PrepareGameAsync): roles, the
     /// game's install folder and executable, its versions and the error popup.
     /// </summary>
-    internal sealed class InstanceHolder1434 { internal static Task<bool> Invoke(Game game) { return RoleHelper.CheckRolesAsync(game); } }
-    internal sealed class IvoryQuarry { internal static string Call(Game game) { return game.InstallPath; } }
-    internal sealed class StaticHolder0622 { internal static string Call(Game game) { return game.ExeFileName; } }
-    internal sealed class SingletonHolder1404 { internal static string Call(string exeFileName) { return Path.GetFileName(exeFileName); } }
+    internal sealed class GameRoleCheckCaller { internal static Task<bool> Invoke(Game game) { return RoleHelper.CheckRolesAsync(game); } }
+    internal sealed class GameInstallFolderReader { internal static string Call(Game game) { return game.InstallPath; } }
+    internal sealed class GameExeFileNameReader { internal static string Call(Game game) { return game.ExeFileName; } }
+    internal sealed class GetPathFileNameCaller { internal static string Call(string exeFileName) { return Path.GetFileName(exeFileName); } }
 
     /// <summary>True when the executable lies in the install folder.</summary>
-    internal sealed class InstanceHolder823
+    internal sealed class GameExeExistsCheck
     {
         internal static bool Invoke(string installPath, string fileName)
         {
@@ -27,7 +27,7 @@ namespace Core
     }
 
     /// <summary>The file version the executable carries; empty when it carries none.</summary>
-    internal sealed class SingletonHolder1442
+    internal sealed class GameExeFileVersionReader
     {
         internal static string Invoke(string installPath, string fileName)
         {
@@ -35,12 +35,12 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder103 { internal static string Call(Game game) { return game.Updater?.CurrentVersion; } }
-    internal sealed class AmberYard { internal static string Call(Game game) { return game.FullDownloadVersion; } }
-    internal sealed class StaticHolder1052 { internal static bool Call(Game game) { return game.CheckBeforeRun; } }
+    internal sealed class UpdaterCurrentVersionReader { internal static string Call(Game game) { return game.Updater?.CurrentVersion; } }
+    internal sealed class FullDownloadVersionReader { internal static string Call(Game game) { return game.FullDownloadVersion; } }
+    internal sealed class CheckBeforeRunReader { internal static bool Call(Game game) { return game.CheckBeforeRun; } }
 
     /// <summary>Shows a launcher error: its code as the title over the detail text.</summary>
-    internal sealed class InstanceHolder1234
+    internal sealed class ShowLauncherErrorCaller
     {
         internal static Task Invoke(CysaNoError error, string extErrorMessage, bool needRestart, FrameworkElement parent)
         {

@@ -9,7 +9,7 @@ namespace Core
     /// Proxies GameWorkManager.AddGameWork uses to refuse an install into a folder that cannot
     /// hold it, and to find a work already queued.
     /// </summary>
-    internal sealed class GameNameClosure2
+    internal sealed class GameNameClosure
     {
         public GameWork TargetGame;
 
@@ -19,9 +19,9 @@ namespace Core
         }
     }
 
-    internal sealed class CachedDelegates
+    internal sealed class InstallStatusMatcher
     {
-        internal static readonly CachedDelegates Instance3 = new CachedDelegates();
+        internal static readonly InstallStatusMatcher Instance3 = new InstallStatusMatcher();
 
         internal bool IsStatusMatch(UpdaterStatus status)
         {
@@ -29,7 +29,7 @@ namespace Core
         }
     }
 
-    internal sealed class StaticHolder097
+    internal sealed class InstalledGameReader
     {
         internal static Game Call(GameWork work)
         {
@@ -37,7 +37,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder083
+    internal sealed class InstallPathReader
     {
         internal static string Call(Game game)
         {
@@ -45,7 +45,7 @@ namespace Core
         }
     }
 
-    internal sealed class HollowDune
+    internal sealed class PathRootReader
     {
         internal static string Call(string path)
         {
@@ -53,7 +53,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder382
+    internal sealed class MissingDriveChecker
     {
         /// <summary>True when the drive (root) is missing.</summary>
         internal static bool Invoke(string root)
@@ -62,7 +62,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder992
+    internal sealed class PathIsFileChecker
     {
         /// <summary>True when the install path names a file, not a folder.</summary>
         internal static bool Call(string path)

@@ -9,7 +9,7 @@ namespace Core
     /// <summary>
     /// Proxies of GameWorkManager's queue and of a game work's fields.
     /// </summary>
-    internal sealed class InstanceHolder89
+    internal sealed class GameWorkManagerReader
     {
         internal static GameWorkManager Invoke()
         {
@@ -17,7 +17,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder20
+    internal sealed class GameWorkListReader
     {
         internal static IList<GameWork> Invoke(GameWorkManager manager)
         {
@@ -25,7 +25,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder0094
+    internal sealed class CurrentGameWorkReader
     {
         internal static GameWork Invoke(GameWorkManager manager)
         {
@@ -33,7 +33,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder060
+    internal sealed class CurrentGameWorkWriter
     {
         internal static void Invoke(GameWorkManager manager, GameWork work)
         {
@@ -41,7 +41,7 @@ namespace Core
         }
     }
 
-    internal sealed class Holder81
+    internal sealed class RemoveGameWorkCaller
     {
         internal static void Invoke(GameWorkManager manager, string gameId)
         {
@@ -49,7 +49,7 @@ namespace Core
         }
     }
 
-    internal sealed class StaticHolder006
+    internal sealed class CancelGameWorkCaller
     {
         internal static Task Invoke(GameWorkManager manager, string gameId, bool forceCancel)
         {
@@ -57,7 +57,7 @@ namespace Core
         }
     }
 
-    internal sealed class StaticHolder0832
+    internal sealed class AddGameWorkCaller
     {
         internal static void Call(GameWorkManager manager, GameWork work, bool isConfirmed, bool forceRefresh)
         {
@@ -65,7 +65,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder147
+    internal sealed class ShowAvailableGameConfirmCaller
     {
         internal static Task<bool> Call(GameWorkManager manager)
         {
@@ -78,7 +78,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder097
+    internal sealed class ShowNoSelectedGameConfirmCaller
     {
         internal static Task<bool> Invoke(GameWorkManager manager)
         {

@@ -69,7 +69,7 @@ namespace Core
             // computed first and then offset from the WindowRect origin.
             windowInfo.X = WindowRect.X + WindowRect.Width / ResourceReader.ReadInt32(9004) - windowInfo.Width / ResourceReader.ReadInt32(9008);
             windowInfo.Y = WindowRect.Y + WindowRect.Height / ResourceReader.ReadInt32(9012) - windowInfo.Height / ResourceReader.ReadInt32(9016);
-            windowInfo.Style = NativeW.GetStyle(NativeW.WindowStyles.WS_OVERLAPPEDWINDOW);
+            windowInfo.Style = NativeWindowStyle.GetStyle(NativeWindowStyle.WindowStyles.WS_OVERLAPPEDWINDOW);
 
             // Patterns are matched against the resolved address, so an auto url is judged by where
             // it leads rather than by its own form.
@@ -83,7 +83,7 @@ namespace Core
             {
                 // Only non-auto urls are swapped for a reference url; auto urls are handed over as
                 // the original target, not the resolved one.
-                WindowOpener.OpenWindow(!AutoUrl(targetUrl) && Patch.TryGetReferenceUrl(resolvedUrl, out string url) ? url : targetUrl);
+                WindowOpener.OpenWindow(!AutoUrl(targetUrl) && ReturnUrlReader.TryGetReferenceUrl(resolvedUrl, out string url) ? url : targetUrl);
 
                 return ResourceReader.ReadInt32(9020) != 0;
             }

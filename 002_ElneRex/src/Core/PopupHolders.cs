@@ -9,7 +9,7 @@ namespace Core
     /// <summary>
     /// Proxies of PopupHelper's alert, confirm and dialog calls.
     /// </summary>
-    internal sealed class InstanceHolder352
+    internal sealed class OpenAlertWindowCaller
     {
         internal static Task<ConfirmWindowResult> Invoke(string message, string okButtonText, string hyperlinkText, string hyperlinkUri)
         {
@@ -17,7 +17,7 @@ namespace Core
         }
     }
 
-    internal sealed class Grader
+    internal sealed class OpenConfirmWindowCaller
     {
         internal static Task<ConfirmWindowResult> Invoke(string message, string ok, string cancel, bool isNotAskAnymore, bool allowDonAskAnymore, bool isCountdown)
         {
@@ -25,7 +25,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder1424
+    internal sealed class OpenDialogOnMainCaller
     {
         internal static Task<bool?> Invoke(Type type, object parameter, FrameworkElement windowDialog)
         {

@@ -7,7 +7,7 @@ namespace Core
     /// <summary>
     /// Window styles the popup handler gives new browser windows.
     /// </summary>
-    internal static class NativeW
+    internal static class NativeWindowStyle
     {
         public enum WindowStyles : uint
         {
@@ -34,7 +34,7 @@ namespace Core
     /// <summary>
     /// A popup address may name the page it refers to in its returnUrl parameter; that page is opened instead.
     /// </summary>
-    internal static class Patch
+    internal static class ReturnUrlReader
     {
         public static bool TryGetReferenceUrl(string url, out string referenceUrl)
         {

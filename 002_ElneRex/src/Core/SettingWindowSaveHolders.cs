@@ -13,7 +13,7 @@ namespace Core
     /// saved sign-in id, the streamer check, each game's auto update, and the steps that turn
     /// the installed games and their chosen languages into the saved GameSettings.
     /// </summary>
-    internal sealed class InstanceHolder22
+    internal sealed class LoginIdSettingWriter
     {
         internal static void Call(LauncherServiceLocator locator)
         {
@@ -21,7 +21,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder0246
+    internal sealed class NotInternetCafeReader
     {
         /// <summary>Broadcasting is not offered in internet-cafe mode.</summary>
         internal static bool Invoke()
@@ -30,7 +30,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder78
+    internal sealed class GameUpdaterAutoUpdateWriter
     {
         internal static void Call(IGameUpdater updater, bool isAutoUpdate)
         {
@@ -38,7 +38,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder0243
+    internal sealed class GameLanguagesFieldReader
     {
         internal static IList<CommonData> Invoke(SettingWindowViewModel vm)
         {
@@ -46,9 +46,9 @@ namespace Core
         }
     }
 
-    internal sealed class AsyncSteps
+    internal sealed class SettingSaveQuerySteps
     {
-        internal static readonly AsyncSteps Instance = new AsyncSteps();
+        internal static readonly SettingSaveQuerySteps Instance = new SettingSaveQuerySteps();
 
         internal string GetGameDisplayName(Game game)
         {

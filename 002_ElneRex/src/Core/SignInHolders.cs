@@ -11,7 +11,7 @@ namespace Core
     /// <summary>
     /// Proxies of the sign-in state kept by LauncherServiceLocator.
     /// </summary>
-    internal sealed class InstanceHolder912
+    internal sealed class LocatorLoginResultWriter
     {
         internal static void Invoke(LauncherServiceLocator locator, LoginResult loginResult)
         {
@@ -19,7 +19,7 @@ namespace Core
         }
     }
 
-    internal sealed class KeenIngot
+    internal sealed class LocatorLastErrorWriter
     {
         internal static void Invoke(LauncherServiceLocator locator, ErrorResult error)
         {
@@ -27,14 +27,14 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder34
+    internal sealed class ValidateTokenLoginCaller
     {
         internal static Task<ValidateResult> Get(AccountValidator validator, TokenResult authnToken, string providerCode, ApiGate apiGate)
         {
             return validator.ValidateTokenLoginAccount(authnToken.Token, providerCode, apiGate);
         }
     }
-    internal sealed class InstanceHolder1107
+    internal sealed class ContextGameReader
     {
         internal static Game Invoke(LauncherServiceLocator locator)
         {
@@ -42,7 +42,7 @@ namespace Core
         }
     }
 
-    internal sealed class EagerDune
+    internal sealed class GameAppIdReader
     {
         internal static string Get(Game game)
         {
@@ -50,7 +50,7 @@ namespace Core
         }
     }
 
-    internal sealed class IvoryCanvas
+    internal sealed class ApiGateReader
     {
         internal static ApiGate Invoke(LauncherServiceLocator locator)
         {
@@ -58,7 +58,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder1193
+    internal sealed class GetUserProfileCaller
     {
         internal static Task<GetUserProfileResult> Call(LauncherServiceLocator locator)
         {
@@ -66,7 +66,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder0944
+    internal sealed class GetGameGroupsCaller
     {
         internal static Task<IList<GameGroup>> Call(ILauncherServiceProvider provider, bool needRefresh, Predicate<Game> gameFilter)
         {
@@ -74,7 +74,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder0892
+    internal sealed class NullGameFilterHolder
     {
         /// <summary>
         /// Never assigned, so it stays null: no game filter.

@@ -13,7 +13,7 @@ namespace Core
     /// Proxies the start calls: the alert window, the launch arguments, service regions, the
     /// auto-run registry value and the setting lists' codes.
     /// </summary>
-    internal sealed class AmberBeacon
+    internal sealed class AlertWindowFactory
     {
         internal static AlertWindow Invoke()
         {
@@ -21,7 +21,7 @@ namespace Core
         }
     }
 
-    internal sealed class StaticHolder0182
+    internal sealed class AlertTitleWriter
     {
         internal static void Call(AlertWindow alert, string title)
         {
@@ -29,7 +29,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder091
+    internal sealed class AlertMessageWriter
     {
         internal static void Call(AlertWindow alert, string message)
         {
@@ -37,7 +37,7 @@ namespace Core
         }
     }
 
-    internal sealed class Holder116
+    internal sealed class AlertHyperlinkTextWriter
     {
         internal static void Call(AlertWindow alert, string hyperlinkText)
         {
@@ -45,7 +45,7 @@ namespace Core
         }
     }
 
-    internal sealed class Harvester
+    internal sealed class AlertHyperlinkUriWriter
     {
         internal static void Call(AlertWindow alert, string hyperlinkUri)
         {
@@ -53,7 +53,7 @@ namespace Core
         }
     }
 
-    internal sealed class SharedHolder108
+    internal sealed class AlertShowDialogCaller
     {
         internal static bool? Call(AlertWindow alert)
         {
@@ -61,7 +61,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder0174
+    internal sealed class AppArgsReader
     {
         internal static AppArgs Invoke()
         {
@@ -69,7 +69,7 @@ namespace Core
         }
     }
 
-    internal sealed class SingletonHolder0154
+    internal sealed class AppArgsGameIdReader
     {
         internal static string Invoke()
         {
@@ -77,7 +77,7 @@ namespace Core
         }
     }
 
-    internal sealed class FleetZenith
+    internal sealed class AppArgsServiceRegionReader
     {
         internal static string Call(AppArgs args)
         {
@@ -85,7 +85,7 @@ namespace Core
         }
     }
 
-    internal sealed class Scheduler
+    internal sealed class AppArgsServiceNetworkReader
     {
         internal static ServiceNetworks Call(AppArgs args)
         {
@@ -93,7 +93,7 @@ namespace Core
         }
     }
 
-    internal sealed class DefaultHolder078
+    internal sealed class ServiceRegionEqualsCaller
     {
         internal static bool Invoke(ServiceRegion first, ServiceRegion second)
         {
@@ -101,7 +101,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder1009
+    internal sealed class ProcessPathReader
     {
         internal static string Invoke()
         {
@@ -109,7 +109,7 @@ namespace Core
         }
     }
 
-    internal sealed class BriskHarbor2
+    internal sealed class AutoRunRegistryWriter
     {
         internal static void Invoke(string name, string value)
         {
@@ -120,7 +120,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder1004
+    internal sealed class AutoRunRegistryDeleteCaller
     {
         internal static void Invoke(string name)
         {
@@ -131,7 +131,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder1117
+    internal sealed class IntParseCaller
     {
         internal static int Invoke(string value)
         {
@@ -139,7 +139,7 @@ namespace Core
         }
     }
 
-    internal sealed class StaticHolder1062
+    internal sealed class CommonDataCodeReader
     {
         internal static string Call(CommonData data)
         {
@@ -147,7 +147,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder044
+    internal sealed class MicrophoneCodeReader
     {
         internal static string Call(CommonData data)
         {
@@ -155,7 +155,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder027
+    internal sealed class CommonDataNumericCodeReader
     {
         internal static int Call(CommonData data)
         {
@@ -163,7 +163,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder0684
+    internal sealed class CommonDataAtIndexReader
     {
         internal static CommonData Call(IList<CommonData> items, int index)
         {
@@ -171,5 +171,5 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder1302 { internal static bool Invoke(int value) { return value != 0; } }
+    internal sealed class NonZeroChecker { internal static bool Invoke(int value) { return value != 0; } }
 }

@@ -14,7 +14,7 @@ namespace Core
         internal static ErrorResult Error;
     }
 
-    internal sealed class InstanceHolder128
+    internal sealed class ValidationStatusReader
     {
         internal static ValidateResultStatus Get(ValidateResult result)
         {
@@ -22,7 +22,7 @@ namespace Core
         }
     }
 
-    internal sealed class Lanterner
+    internal sealed class ValidationErrorReader
     {
         internal static ErrorResult Get(ValidateResult result)
         {
@@ -30,7 +30,7 @@ namespace Core
         }
     }
 
-    internal sealed class Sluicer
+    internal sealed class ValidationLoginResultReader
     {
         internal static LoginResult Get(ValidateResult result)
         {

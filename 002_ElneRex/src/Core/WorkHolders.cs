@@ -7,7 +7,7 @@ namespace Core
     /// <summary>
     /// Proxies of a game work's fields.
     /// </summary>
-    internal sealed class SingletonHolder1142
+    internal sealed class InstalledGameIdReader
     {
         internal static string Call(GameWork work)
         {
@@ -15,7 +15,7 @@ namespace Core
         }
     }
 
-    internal sealed class InstanceHolder0897
+    internal sealed class GameWorkStatusesReader
     {
         internal static IEnumerable<UpdaterStatus> Call(GameWork work)
         {
@@ -23,7 +23,7 @@ namespace Core
         }
     }
 
-    internal sealed class DuskyHarbor2
+    internal sealed class GameWorkStatusesWriter
     {
         internal static void Call(GameWork work, UpdaterStatus[] statuses)
         {
@@ -31,7 +31,7 @@ namespace Core
         }
     }
 
-    internal sealed class Holder07
+    internal sealed class GameWorkFactory
     {
         internal static GameWork Invoke()
         {

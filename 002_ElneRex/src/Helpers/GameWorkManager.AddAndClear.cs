@@ -19,22 +19,22 @@ namespace ElneRex.Helpers
         /// </summary>
         public async void AddGameWork(GameWork game, bool isConfirmed, bool forceRefresh)
         {
-            var nameClosure = new GameNameClosure2 { TargetGame = game };
-            IEnumerable<UpdaterStatus> statuses = InstanceHolder0897.Call(nameClosure.TargetGame);
+            var nameClosure = new GameNameClosure { TargetGame = game };
+            IEnumerable<UpdaterStatus> statuses = GameWorkStatusesReader.Call(nameClosure.TargetGame);
             // When a matching updater status exists and either check holds, the user only sees a
             // message and the job is never queued.
-            if (statuses.Any(CachedDelegates.Instance3.IsStatusMatch)
-                && (InstanceHolder382.Invoke(HollowDune.Call(SingletonHolder083.Call(StaticHolder097.Call(nameClosure.TargetGame))))
-                    || InstanceHolder992.Call(SingletonHolder083.Call(StaticHolder097.Call(nameClosure.TargetGame)))))
+            if (statuses.Any(InstallStatusMatcher.Instance3.IsStatusMatch)
+                && (MissingDriveChecker.Invoke(PathRootReader.Call(InstallPathReader.Call(InstalledGameReader.Call(nameClosure.TargetGame))))
+                    || PathIsFileChecker.Call(InstallPathReader.Call(InstalledGameReader.Call(nameClosure.TargetGame)))))
             {
                 var messageSite = CallSite<Func<CallSite, object, object>>.Create(
                     Binder.GetMember(CSharpBinderFlags.None, EmbeddedStrings.ReadString(56268), typeof(GameWorkManager),
                         new[] { CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, null) }));
                 var textSite = CallSite<Func<CallSite, object, string>>.Create(
                     Binder.Convert(CSharpBinderFlags.None, typeof(string), typeof(GameWorkManager)));
-                string message = textSite.Target(textSite, messageSite.Target(messageSite, InstanceHolder058.Invoke()));
+                string message = textSite.Target(textSite, messageSite.Target(messageSite, LocalizedTextSourceReader.Invoke()));
 
-                await InstanceHolder352.Invoke(message, "", "", "");
+                await OpenAlertWindowCaller.Invoke(message, "", "", "");
                 return;
             }
 
@@ -47,35 +47,35 @@ namespace ElneRex.Helpers
             {
                 // Without confirmation, a job already in the queue is reported and not added a
                 // second time.
-                if (((IEnumerable<GameWork>)SingletonHolder20.Invoke(this)).Any(nameClosure.MatchesGame))
+                if (((IEnumerable<GameWork>)GameWorkListReader.Invoke(this)).Any(nameClosure.MatchesGame))
                 {
-                    InstanceHolder129.Call(DuskyFerry.Invoke(), EmbeddedStrings.ReadString(56329));
+                    LoggerInfoCaller.Call(LoggerInstanceReader.Invoke(), EmbeddedStrings.ReadString(56329));
                     return;
                 }
             }
             else
             {
-                Holder81.Invoke(this, SingletonHolder1142.Call(nameClosure.TargetGame));
+                RemoveGameWorkCaller.Invoke(this, InstalledGameIdReader.Call(nameClosure.TargetGame));
             }
 
             LogWorkState(null);
 
             if (forceRefresh)
             {
-                if (SingletonHolder0094.Invoke(this) == null || !IsWorking)
+                if (CurrentGameWorkReader.Invoke(this) == null || !IsWorking)
                 {
-                    if (Holder302.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame))
+                    if (ListContainsCaller.Call(GameWorkListReader.Invoke(this), nameClosure.TargetGame))
                     {
-                        bool removed = SingletonHolder1122.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame);
+                        bool removed = ListRemoveCaller.Call(GameWorkListReader.Invoke(this), nameClosure.TargetGame);
                     }
                     // Puts the job at the front, after removing any earlier copy, so that First()
                     // selects it as the current job.
-                    SingletonHolder0742.Call(SingletonHolder20.Invoke(this), 0, nameClosure.TargetGame);
-                    SingletonHolder060.Invoke(this, ((IEnumerable<GameWork>)SingletonHolder20.Invoke(this)).First());
+                    ListInsertCaller.Call(GameWorkListReader.Invoke(this), 0, nameClosure.TargetGame);
+                    CurrentGameWorkWriter.Invoke(this, ((IEnumerable<GameWork>)GameWorkListReader.Invoke(this)).First());
                     try
                     {
                         // Cancelling the started job is an expected outcome and is swallowed here.
-                        await StartGameWorkAsync(SingletonHolder0094.Invoke(this));
+                        await StartGameWorkAsync(CurrentGameWorkReader.Invoke(this));
                     }
                     catch (OperationCanceledException)
                     {
@@ -85,9 +85,9 @@ namespace ElneRex.Helpers
                 {
                     // A job still working gets this one appended only if it is absent,
                     // and then runs by the other path: it waits until the current job ends.
-                    if (!Holder302.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame))
+                    if (!ListContainsCaller.Call(GameWorkListReader.Invoke(this), nameClosure.TargetGame))
                     {
-                        InstanceHolder82.Call(SingletonHolder20.Invoke(this), nameClosure.TargetGame);
+                        ListAddCaller.Call(GameWorkListReader.Invoke(this), nameClosure.TargetGame);
                     }
                 }
             }
@@ -106,9 +106,9 @@ namespace ElneRex.Helpers
             bool hasUnfinished = false;
             // Iterates over a snapshot so that removing jobs inside the loop does not modify the
             // collection being enumerated.
-            foreach (GameWork work in ((IEnumerable<GameWork>)SingletonHolder20.Invoke(this)).ToList())
+            foreach (GameWork work in ((IEnumerable<GameWork>)GameWorkListReader.Invoke(this)).ToList())
             {
-                if (!InstanceHolder0734.Invoke(workName) && InstanceHolder046.Invoke(SingletonHolder1142.Call(work), workName))
+                if (!StringIsNullOrEmptyCaller.Invoke(workName) && WorkNameEqualsCaller.Invoke(InstalledGameIdReader.Call(work), workName))
                 {
                     // A kept job leaves the queue non-empty, so messaging must not be reset at the
                     // end.
@@ -116,11 +116,11 @@ namespace ElneRex.Helpers
                     continue;
                 }
 
-                InstanceHolder129.Call(DuskyFerry.Invoke(), InstanceHolder1073.Invoke(EmbeddedStrings.ReadString(56394), SingletonHolder1142.Call(work)));
-                await StaticHolder006.Invoke(this, SingletonHolder1142.Call(work), ResourceReader.ReadInt32(22900) != 0);
+                LoggerInfoCaller.Call(LoggerInstanceReader.Invoke(), StringConcatCaller.Invoke(EmbeddedStrings.ReadString(56394), InstalledGameIdReader.Call(work)));
+                await CancelGameWorkCaller.Invoke(this, InstalledGameIdReader.Call(work), ResourceReader.ReadInt32(22900) != 0);
                 // Removal comes only after the awaited cancel step, so each job is still queued
                 // while it is being cancelled.
-                Holder81.Invoke(this, SingletonHolder1142.Call(work));
+                RemoveGameWorkCaller.Invoke(this, InstalledGameIdReader.Call(work));
             }
 
             if (!hasUnfinished)

@@ -25,11 +25,11 @@ namespace ElneRex.Models
             MyProfile result = new MyProfile();
 
             // Nickname comes from the last login's ToString and is null when there is no login.
-            result.NickName = Core.LoginResultHolder055.LastLoginResult?.ToString();
+            result.NickName = Core.LoginResultHolder.LastLoginResult?.ToString();
 
             // Unlike the line above, this dereferences LastLoginResult directly, so a missing
             // login throws here.
-            VirtualCurrencyResult resultVirtualCurrency = await GlobalServices.NPVirtualCurrencyService.GetBalanceAsync(Core.LoginResultHolder055.LastLoginResult.SessionId, ServiceRegionProvider.IsTestMode);
+            VirtualCurrencyResult resultVirtualCurrency = await GlobalServices.NPVirtualCurrencyService.GetBalanceAsync(Core.LoginResultHolder.LastLoginResult.SessionId, ServiceRegionProvider.IsTestMode);
 
             // Totals of all balances are summed, e.g. 100 and 250 give "350"; no reply gives "0",
             // no Balances gives null.

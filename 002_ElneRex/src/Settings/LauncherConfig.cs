@@ -18,7 +18,7 @@ namespace ElneRex
         public static int UserAccountType => Convert.ToInt32(ConfigurationManager.AppSettings["UserAccountType"]);
 
         /// <summary>Empty before a sign-in: the session client then takes the session it holds.</summary>
-        public static string SessionId => LoginResultHolder055.LastLoginResult?.SessionId ?? string.Empty;
+        public static string SessionId => LoginResultHolder.LastLoginResult?.SessionId ?? string.Empty;
 
         /// <summary>The publisher the launcher is set up for; with region and game it picks a game's agreement.</summary>
         public static string Publisher => ConfigurationManager.AppSettings["Publisher"];
@@ -47,7 +47,7 @@ namespace ElneRex
 
         public GameSettingList GameSettings { get; } = new GameSettingList();
 
-        public string AccountId => LoginResultHolder055.LastLoginResult?.UserId;
+        public string AccountId => LoginResultHolder.LastLoginResult?.UserId;
 
         public bool IsTestMode => ServiceRegionProvider.IsTestMode;
 

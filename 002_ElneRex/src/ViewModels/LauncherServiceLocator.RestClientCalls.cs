@@ -50,7 +50,7 @@ namespace ElneRex.ViewModels
         private async Task<IList<Game>> GetMyGameList()
         {
             // Only installed games are kept, taken from every group and flattened in group order.
-            IList<GameGroup> gameGroups = await GetGameGroupAsync(false, SingletonHolder0892.Filter);
+            IList<GameGroup> gameGroups = await GetGameGroupAsync(false, NullGameFilterHolder.Filter);
             IList<Game> games = gameGroups
                 .SelectMany(gg => gg.Games)
                 .Select(g => new { game = g, installed = g.IsInstalled })

@@ -30,7 +30,7 @@ namespace ElneRex.ViewModels
 				}
 				// The locator loads the games and gives them their updaters; the region controller
 				// picks the groups of the region the account's roles may see.
-				await Holder1103.Invoke( ).GetGameGroupAsync( ResourceReader.ReadInt32( 13408 ) != 0, null );
+				await LauncherServiceLocatorReader.Invoke( ).GetGameGroupAsync( ResourceReader.ReadInt32( 13408 ) != 0, null );
 				GameGroups = await GetService<ElneRex.ServiceRegionControllers.IServiceRegionController>( ).ReloadGameGroupAsync( );
 				GameRunningManager.Instance.Init( GameGroups, gameActivitySubscriber.Logger );
 

@@ -14,7 +14,7 @@ namespace ElneRex.ViewModels
         {
             // ConfirmAndLoad is async void, so an exception thrown after an await is not returned
             // to the caller.
-            if (Core.InstanceHolder1215.Invoke() != Core.ResourceReader.ReadInt32(13092))
+            if (Core.TrayModeSettingReader.Invoke() != Core.ResourceReader.ReadInt32(13092))
             {
                 // When the first check differs from the stored value, loading starts without
                 // asking the user.
@@ -22,21 +22,21 @@ namespace ElneRex.ViewModels
                 return;
             }
 
-            if (Core.InstanceHolder1302.Invoke(Core.EagerGarden.Invoke()))
+            if (Core.NonZeroChecker.Invoke(Core.NotAskAnymoreSettingReader.Invoke()))
             {
                 InitializeTrayIcon();
                 return;
             }
 
-            string title = GetDynamicText(Core.InstanceHolder058.Invoke(), Core.EmbeddedStrings.ReadString(41084));
-            string message = GetDynamicText(Core.InstanceHolder058.Invoke(), Core.EmbeddedStrings.ReadString(44922));
-            string detail = GetDynamicText(Core.InstanceHolder058.Invoke(), Core.EmbeddedStrings.ReadString(40774));
+            string title = GetDynamicText(Core.LocalizedTextSourceReader.Invoke(), Core.EmbeddedStrings.ReadString(41084));
+            string message = GetDynamicText(Core.LocalizedTextSourceReader.Invoke(), Core.EmbeddedStrings.ReadString(44922));
+            string detail = GetDynamicText(Core.LocalizedTextSourceReader.Invoke(), Core.EmbeddedStrings.ReadString(40774));
 
-            Fenberia.Controls.ConfirmWindowResult result = await Core.Grader.Invoke(
+            Fenberia.Controls.ConfirmWindowResult result = await Core.OpenConfirmWindowCaller.Invoke(
                 title,
                 message,
                 detail,
-                Core.InstanceHolder1302.Invoke(Core.EagerGarden.Invoke()),
+                Core.NonZeroChecker.Invoke(Core.NotAskAnymoreSettingReader.Invoke()),
                 Core.ResourceReader.ReadInt32(13156) != 0,
                 Core.ResourceReader.ReadInt32(13160) != 0);
 
@@ -58,12 +58,12 @@ namespace ElneRex.ViewModels
         private async Task CheckAndCloseAsync(bool force)
         {
             // Either check returning true ends the routine with nothing closed.
-            if (await Core.InstanceHolder147.Invoke(Core.InstanceHolder89.Invoke()))
+            if (await Core.ShowAvailableGameConfirmCaller.Invoke(Core.GameWorkManagerReader.Invoke()))
             {
                 return;
             }
 
-            if (await Core.SingletonHolder097.Invoke(Core.InstanceHolder89.Invoke()))
+            if (await Core.ShowNoSelectedGameConfirmCaller.Invoke(Core.GameWorkManagerReader.Invoke()))
             {
                 return;
             }
@@ -71,7 +71,7 @@ namespace ElneRex.ViewModels
             // A forced call never reaches CloseAsync.
             if (force)
             {
-                Core.StaticHolder1002.Invoke(Core.Holder1103.Invoke());
+                Core.ExitAppCaller.Invoke(Core.LauncherServiceLocatorReader.Invoke());
                 return;
             }
 
@@ -87,7 +87,7 @@ namespace ElneRex.ViewModels
                     CSharpBinderFlags.None,
                     memberName,
                     typeof(MainWindowViewModel),
-                    new[] { CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, Core.Holder552.Text) }));
+                    new[] { CSharpArgumentInfo.Create(CSharpArgumentInfoFlags.None, Core.NullTextHolder.Text) }));
             // A second call site converts the fetched value to string under C# dynamic rules, so a
             // non-string value that cannot be converted throws rather than returning null.
             CallSite<Func<CallSite, object, string>> convert = CallSite<Func<CallSite, object, string>>.Create(

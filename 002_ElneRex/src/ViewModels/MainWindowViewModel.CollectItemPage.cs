@@ -41,10 +41,10 @@ namespace ElneRex.ViewModels {
             if (address == null)
                 return;
 
-            if (Holder1103.Invoke().GetServiceRegion().Equals(ServiceRegions.NCS))
+            if (LauncherServiceLocatorReader.Invoke().GetServiceRegion().Equals(ServiceRegions.NCS))
                 return;
 
-            var getUserProfileResult = await Holder1103.Invoke()
+            var getUserProfileResult = await LauncherServiceLocatorReader.Invoke()
                 .GetUserProfileAsync();
             if (!await HandleProfileAsync(getUserProfileResult))
                 return;

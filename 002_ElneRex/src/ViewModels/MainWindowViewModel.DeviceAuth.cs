@@ -65,7 +65,7 @@ namespace ElneRex.ViewModels
         internal async virtual Task<string> GetApiTokenAsync(Game currentGame, string sessionId)
         {
             var tokenResult = await
-                Holder1103.Invoke().GetTokenAsync(currentGame.AppId, sessionId);
+                LauncherServiceLocatorReader.Invoke().GetTokenAsync(currentGame.AppId, sessionId);
 
             // A null result yields an empty string rather than null.
             return tokenResult switch

@@ -26,14 +26,14 @@ namespace ElneRex.ViewModels
                 return ResourceReader.ReadInt32(15084) != 0;
             }
 
-            if (!await InstanceHolder1434.Invoke(game))
+            if (!await GameRoleCheckCaller.Invoke(game))
             {
                 return ResourceReader.ReadInt32(15096) != 0;
             }
 
             // This one result feeds the three profile steps that follow, so it is fetched once and
             // not re-read between them.
-            var profileResult = await SingletonHolder1193.Call(Holder1103.Invoke());
+            var profileResult = await GetUserProfileCaller.Call(LauncherServiceLocatorReader.Invoke());
 
             if (!await HandleProfileAsync(profileResult))
             {
@@ -60,18 +60,18 @@ namespace ElneRex.ViewModels
             // This is only the default; the folder checks below may replace it before it is used.
             bool showNotice = ResourceReader.ReadInt32(15156) != 0;
 
-            if (InstanceHolder823.Invoke(IvoryQuarry.Call(game), SingletonHolder1404.Call(StaticHolder0622.Call(game))))
+            if (GameExeExistsCheck.Invoke(GameInstallFolderReader.Call(game), GetPathFileNameCaller.Call(GameExeFileNameReader.Call(game))))
             {
                 // This case reports its own error and returns at once, skipping the shared notice
                 // below.
-                if (InstanceHolder0734.Invoke(SingletonHolder1442.Invoke(IvoryQuarry.Call(game), SingletonHolder1404.Call(StaticHolder0622.Call(game)))))
+                if (StringIsNullOrEmptyCaller.Invoke(GameExeFileVersionReader.Invoke(GameInstallFolderReader.Call(game), GetPathFileNameCaller.Call(GameExeFileNameReader.Call(game)))))
                 {
-                    InstanceHolder1172.Call(Holder1353.Invoke(), (StartGameResponseCodes)ResourceReader.ReadInt32(15160));
-                    await InstanceHolder1234.Invoke((CysaNoError)ResourceReader.ReadInt32(15164), "", ResourceReader.ReadInt32(15168) != 0, ViewHolder.CurrentView);
+                    StartGameResponseCodeWriter.Call(MPlayerAgentManagerReader.Invoke(), (StartGameResponseCodes)ResourceReader.ReadInt32(15160));
+                    await ShowLauncherErrorCaller.Invoke((CysaNoError)ResourceReader.ReadInt32(15164), "", ResourceReader.ReadInt32(15168) != 0, ViewHolder.CurrentView);
                     return ResourceReader.ReadInt32(15180) != 0;
                 }
 
-                if (InstanceHolder0734.Invoke(InstanceHolder103.Call(game)) && InstanceHolder0734.Invoke(AmberYard.Call(game)))
+                if (StringIsNullOrEmptyCaller.Invoke(UpdaterCurrentVersionReader.Call(game)) && StringIsNullOrEmptyCaller.Invoke(FullDownloadVersionReader.Call(game)))
                 {
                     showNotice = ResourceReader.ReadInt32(15184) != 0;
                 }
@@ -87,13 +87,13 @@ namespace ElneRex.ViewModels
             {
                 // The response code is recorded before the message is awaited, so it is set even
                 // while the user has the dialog open.
-                InstanceHolder1172.Call(Holder1353.Invoke(), (StartGameResponseCodes)ResourceReader.ReadInt32(15192));
+                StartGameResponseCodeWriter.Call(MPlayerAgentManagerReader.Invoke(), (StartGameResponseCodes)ResourceReader.ReadInt32(15192));
                 string message = GetDynamicText(ResourceReader.ReadInt32(15196), ResourceReader.ReadInt32(15200), EmbeddedStrings.ReadString(46540), ResourceReader.ReadInt32(15212));
-                await InstanceHolder352.Invoke(message, "", "", "");
+                await OpenAlertWindowCaller.Invoke(message, "", "", "");
                 return ResourceReader.ReadInt32(15224) != 0;
             }
 
-            if (await InstanceHolder147.Call(InstanceHolder89.Invoke()))
+            if (await ShowAvailableGameConfirmCaller.Call(GameWorkManagerReader.Invoke()))
             {
                 return ResourceReader.ReadInt32(15236) != 0;
             }
@@ -104,11 +104,11 @@ namespace ElneRex.ViewModels
 
             // Runs after the delete, so the file-change check sees the folder as it is after
             // removal.
-            if (StaticHolder1052.Call(game) && !HasFileChanges(game))
+            if (CheckBeforeRunReader.Call(game) && !HasFileChanges(game))
             {
-                InstanceHolder1172.Call(Holder1353.Invoke(), (StartGameResponseCodes)ResourceReader.ReadInt32(15244));
+                StartGameResponseCodeWriter.Call(MPlayerAgentManagerReader.Invoke(), (StartGameResponseCodes)ResourceReader.ReadInt32(15244));
                 string message = GetDynamicText(ResourceReader.ReadInt32(15248), ResourceReader.ReadInt32(15252), EmbeddedStrings.ReadString(47114), ResourceReader.ReadInt32(15264));
-                await InstanceHolder352.Invoke(message, "", "", "");
+                await OpenAlertWindowCaller.Invoke(message, "", "", "");
                 return ResourceReader.ReadInt32(15276) != 0;
             }
 
@@ -134,10 +134,10 @@ namespace ElneRex.ViewModels
                 Binder.Convert((CSharpBinderFlags)convertFlags, typeof(string), typeof(MainWindowViewModel)));
             var memberSite = CallSite<Func<CallSite, object, object>>.Create(
                 Binder.GetMember((CSharpBinderFlags)memberFlags, memberName, typeof(MainWindowViewModel),
-                    new[] { CSharpArgumentInfo.Create((CSharpArgumentInfoFlags)argumentFlags, Holder552.Text) }));
-            // The member is read from the object that InstanceHolder058.Invoke returns, and only
+                    new[] { CSharpArgumentInfo.Create((CSharpArgumentInfoFlags)argumentFlags, NullTextHolder.Text) }));
+            // The member is read from the object that LocalizedTextSourceReader.Invoke returns, and only
             // then converted to a string.
-            return convertSite.Target(convertSite, memberSite.Target(memberSite, InstanceHolder058.Invoke()));
+            return convertSite.Target(convertSite, memberSite.Target(memberSite, LocalizedTextSourceReader.Invoke()));
         }
     }
 }

@@ -89,13 +89,13 @@ namespace ElneRex.ViewModels
                     }
 
                     // Then check modem requirement
-                    if (Holder1103.Invoke().GetServiceRegion() != ServiceRegions.NCS && !System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
+                    if (LauncherServiceLocatorReader.Invoke().GetServiceRegion() != ServiceRegions.NCS && !System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
                     {
                         startGameResponse = await UpdateInternetCafeProc(Game);
                         if (!startGameResponse)
                         {
                             // Then check game role access
-                            var roles = await Holder1103.Invoke().GetMyRolesAsync();
+                            var roles = await LauncherServiceLocatorReader.Invoke().GetMyRolesAsync();
                             if (roles == null)
                             {
                                 CommandResultReceived(MPlayerAgentManager.Instance,

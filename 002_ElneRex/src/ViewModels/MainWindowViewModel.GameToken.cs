@@ -24,7 +24,7 @@ namespace ElneRex.ViewModels
     {
         private static async Task ReportInternetCafeChargeMode(int cafeId)
         {
-            var result = await Holder1103.Invoke().SetInternetCafeChargeAsync(cafeId);
+            var result = await LauncherServiceLocatorReader.Invoke().SetInternetCafeChargeAsync(cafeId);
 
             Logger.Instance.Info(string.Format("InternetCafeChargeModeDurationReport ({0}): {1}", cafeId, result));
         }
@@ -37,9 +37,9 @@ namespace ElneRex.ViewModels
         private async Task<string> GetGameToken(Game game)
         {
             var authToken = string.Empty;
-            var tokenResult = await Holder1103.Invoke().GetTokenAsync(game.AppId, "");
+            var tokenResult = await LauncherServiceLocatorReader.Invoke().GetTokenAsync(game.AppId, "");
 
-            if (Holder1103.Invoke().GetServiceRegion().Equals(ServiceRegions.NCS) && tokenResult?.SecondaryAuthKey != null)
+            if (LauncherServiceLocatorReader.Invoke().GetServiceRegion().Equals(ServiceRegions.NCS) && tokenResult?.SecondaryAuthKey != null)
             {
                 try
                 {
@@ -71,7 +71,7 @@ namespace ElneRex.ViewModels
                     return string.Empty;
                 }
 
-                var gameToken = (await Holder1103.Invoke().GetTokenAsync(game.AppId, tokenResult.SecondaryAuthKey))?.Code;
+                var gameToken = (await LauncherServiceLocatorReader.Invoke().GetTokenAsync(game.AppId, tokenResult.SecondaryAuthKey))?.Code;
                 if (string.IsNullOrEmpty(gameToken))
                 {
                     MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.LauncherServiceError;
@@ -88,7 +88,7 @@ namespace ElneRex.ViewModels
             {
                 // Reached when the token call returned null or carried no Code.
                 MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.AccountStatusUnknown;
-                var lastError = Holder1103.Invoke().LastError;
+                var lastError = LauncherServiceLocatorReader.Invoke().LastError;
                 await PopupHelper.ShowErrorPopup(NCLauncherError.NoPermission, lastError?.ErrorCode.ToString(), true, ViewHolder.CurrentView);
             }
 

@@ -25,12 +25,12 @@ namespace ElneRex.ViewModels
             // Launch goes ahead at once only when the account's café id equals
             // InternetCafeInfo.CafeId; in any other case the prepaid charge balance is looked up
             // before launching.
-            bool isMyCafe = (await Holder1103.Invoke().GetICafeAsync())?.InternetCafeId == InternetCafeInfo.CafeId;
+            bool isMyCafe = (await LauncherServiceLocatorReader.Invoke().GetICafeAsync())?.InternetCafeId == InternetCafeInfo.CafeId;
 
             if (!isMyCafe)
             {
                 var accountId = Properties.Settings.Default.LoggedInId;
-                var cafeBalanceResult = await Holder1103.Invoke().GetInternetCafeChargeAsync(game.GameId, accountId);
+                var cafeBalanceResult = await LauncherServiceLocatorReader.Invoke().GetInternetCafeChargeAsync(game.GameId, accountId);
 
                 // A failed balance lookup blocks the launch rather than letting it through; the
                 // log line is the only trace of the failure.

@@ -414,7 +414,7 @@ namespace ElneRex.ViewModels
                 }
                 // This loop polls every 500 ms with no timeout. Nothing below runs until sign-in
                 // has stored an auth token.
-                while (string.IsNullOrEmpty(Core.Holder1103.Invoke().LoginResult?.SessionId))
+                while (string.IsNullOrEmpty(Core.LauncherServiceLocatorReader.Invoke().LoginResult?.SessionId))
                 {
                     await System.Threading.Tasks.Task.Delay(500);
                 }
@@ -443,7 +443,7 @@ namespace ElneRex.ViewModels
                 else
                 {
                     // Without a signed-in user id the browser is refreshed instead of opening my page (the profile view).
-                    if (string.IsNullOrEmpty(Core.Holder1103.Invoke().LoginResult?.UserId))
+                    if (string.IsNullOrEmpty(Core.LauncherServiceLocatorReader.Invoke().LoginResult?.UserId))
                     {
                         this.RefreshBrowser();
                     }

@@ -25,7 +25,7 @@ namespace ElneRex.ViewModels
 			internal async Task LoadContent()
 			{
 				// Resolves the menu entry's URL through the web service before navigating.
-				string url = await Core.Holder1103.Invoke().TryMakeSSOUrlAsync(this.MenuItem.Url, true);
+				string url = await Core.LauncherServiceLocatorReader.Invoke().TryMakeSSOUrlAsync(this.MenuItem.Url, true);
 				await this.Owner.NavigateAsync(url);
 			}
 		}

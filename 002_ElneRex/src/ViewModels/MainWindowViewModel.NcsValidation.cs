@@ -16,7 +16,7 @@ namespace ElneRex.ViewModels
 		/// </summary>
 		private async Task<bool> DoValidatingForNCS()
 		{
-			if (Holder1103.Invoke().GetServiceRegion() != ServiceRegions.NCS)
+			if (LauncherServiceLocatorReader.Invoke().GetServiceRegion() != ServiceRegions.NCS)
 				return true;
 			string configValue;
 			// Passes only when the stored value reads and equals "2"; a missing entry falls
@@ -33,7 +33,7 @@ namespace ElneRex.ViewModels
 			}
 
 			// Still runs after a confirmed prompt, so one launch can show two prompts.
-			var refursh = await Holder1103.Invoke().GetTokenAsync(launcher.GameCode) != null;
+			var refursh = await LauncherServiceLocatorReader.Invoke().GetTokenAsync(launcher.GameCode) != null;
 			if (!refursh)
 			{
 				MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.SecondaryAuthDeviceUnRegistered;

@@ -20,7 +20,7 @@ namespace ElneRex.ViewModels
 		/// <returns>True if the game may be started; otherwise false.</returns>
 		private async Task<bool> CheckGamePlayAgreement(UserProfile profile)
 		{
-			if (Holder1103.Invoke().GetServiceRegion() == ServiceRegions.NCS)
+			if (LauncherServiceLocatorReader.Invoke().GetServiceRegion() == ServiceRegions.NCS)
 			{
 				return true;
 			}
@@ -32,16 +32,16 @@ namespace ElneRex.ViewModels
 
 			// Only reached when the region is not NCS and the profile's level is below 1; a null
 			// result means the call itself failed.
-			GamePlayAgreementResult result = await Holder1103.Invoke().GetGamePlayAgreement(launcher.GameCode);
+			GamePlayAgreementResult result = await LauncherServiceLocatorReader.Invoke().GetGamePlayAgreement(launcher.GameCode);
 
 			if (result == null)
 			{
 				MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.LauncherServiceError;
-				ErrorResult error = Holder1103.Invoke().LastError;
+				ErrorResult error = LauncherServiceLocatorReader.Invoke().LastError;
 				// With no error available the alert gets an empty message; otherwise title and
 				// content are joined with no separator.
 				string text = (error == null ? string.Empty : $"{error.ErrorTitle}{error.ErrorContent}");
-				await InstanceHolder1234.Invoke(CysaNoError.UnknownError, text, false, null);
+				await ShowLauncherErrorCaller.Invoke(CysaNoError.UnknownError, text, false, null);
 				return false;
 			}
 

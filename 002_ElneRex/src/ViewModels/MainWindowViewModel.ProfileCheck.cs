@@ -16,7 +16,7 @@ namespace ElneRex.ViewModels
         /// </summary>
         private async Task<bool> CheckUserProfileAsync()
         {
-            var npProfileResult = await Holder1103.Invoke().GetUserProfileAsync();
+            var npProfileResult = await LauncherServiceLocatorReader.Invoke().GetUserProfileAsync();
             if (!await HandleProfileAsync(npProfileResult))
             {
                 return false;
@@ -28,7 +28,7 @@ namespace ElneRex.ViewModels
         {
             // The NCS region skips the check, so a null result still reaches SyncProfileAsync
             // there.
-            if (Holder1103.Invoke().GetServiceRegion() == ServiceRegions.NCS)
+            if (LauncherServiceLocatorReader.Invoke().GetServiceRegion() == ServiceRegions.NCS)
             {
                 return true;
             }

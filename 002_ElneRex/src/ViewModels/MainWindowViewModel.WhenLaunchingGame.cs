@@ -16,43 +16,43 @@ namespace ElneRex.ViewModels
         /// </summary>
         public async void ExecuteWhenLaunchingGame()
         {
-            SingletonHolder0853.Call(DuskyFerry.Invoke(), EmbeddedStrings.ReadString(44592));
+            LoggerDebugCaller.Call(LoggerInstanceReader.Invoke(), EmbeddedStrings.ReadString(44592));
 
             // ゲーム情報を得る
-            Game game = InstanceHolder1067.Call(InstanceHolder972.Invoke(this));
+            Game game = SelectedGameReader.Call(MainWindowSelectedGroupReader.Invoke(this));
             // Each check is awaited in order, and the first failure stops before any dialog
             // appears.
-            if (!await SingletonHolder0214.Invoke(game))
+            if (!await CheckRolesCaller.Invoke(game))
             {
                 return;
             }
 
-            if (await InstanceHolder147.Call(InstanceHolder89.Invoke()))
+            if (await ShowAvailableGameConfirmCaller.Call(GameWorkManagerReader.Invoke()))
             {
                 return;
             }
 
             // The same lookup is repeated later to attach it to the work, so a null here must stop
             // the flow.
-            if (SharedHolder030.Call(game) == null)
+            if (GameUpdaterReader.Call(game) == null)
             {
                 return;
             }
 
-            if (await InstanceHolder792.Invoke(game))
+            if (await GameRunningChecker.Invoke(game))
             {
                 return;
             }
 
-            ServiceRegion region = InstanceHolder313.Call(Holder1103.Invoke());
-            string first = SingletonHolder0173.Call(Holder132.Invoke());
-            string second = IvoryQuarry.Call(InstanceHolder1067.Call(SingletonHolder0814.Call(Holder1103.Invoke())));
+            ServiceRegion region = ServiceRegionReader.Call(LauncherServiceLocatorReader.Invoke());
+            string first = TwoLetterLanguageNameReader.Call(LocaleSettingReader.Invoke());
+            string second = GameInstallFolderReader.Call(SelectedGameReader.Call(SelectedGameGroupReader.Call(LauncherServiceLocatorReader.Invoke())));
             // The first dialog is shown only when this condition holds; otherwise only the second
             // confirmation is asked.
-            if (SingletonHolder78.Invoke(GlossySaddle.Invoke(region, first, second)))
+            if (BoolPassThrough.Invoke(NewInstallChecker.Invoke(region, first, second)))
             {
-                SingletonHolder0853.Call(DuskyFerry.Invoke(), EmbeddedStrings.ReadString(44677));
-                bool? accepted = await InstanceHolder1424.Invoke(SingletonHolder1314.Invoke(FirstDialogFactory.Create()), null, ViewHolder.CurrentView);
+                LoggerDebugCaller.Call(LoggerInstanceReader.Invoke(), EmbeddedStrings.ReadString(44677));
+                bool? accepted = await OpenDialogOnMainCaller.Invoke(GetTypeFromHandleCaller.Invoke(InstallAgreementDialogFactory.Create()), null, ViewHolder.CurrentView);
                 // Closing or cancelling yields false or null, and both count as refusal.
                 if (accepted != true)
                 {
@@ -60,24 +60,24 @@ namespace ElneRex.ViewModels
                 }
             }
 
-            SingletonHolder0853.Call(DuskyFerry.Invoke(), EmbeddedStrings.ReadString(44762));
-            bool? confirmed = await InstanceHolder1424.Invoke(SingletonHolder1314.Invoke(SecondDialogFactory.Create()), null, ViewHolder.CurrentView);
+            LoggerDebugCaller.Call(LoggerInstanceReader.Invoke(), EmbeddedStrings.ReadString(44762));
+            bool? confirmed = await OpenDialogOnMainCaller.Invoke(GetTypeFromHandleCaller.Invoke(InstallOptionDialogFactory.Create()), null, ViewHolder.CurrentView);
             if (confirmed != true)
             {
                 return;
             }
 
-            GameWork work = Holder07.Invoke();
-            IvoryHarbor.Call(work, SharedHolder030.Call(game));
+            GameWork work = GameWorkFactory.Invoke();
+            GameWorkUpdaterWriter.Call(work, GameUpdaterReader.Call(game));
             // Both status slots are filled after creation, so the array length must cover both
             // indices.
             UpdaterStatus[] statuses = UpdaterStatusArrayFactory.CreateArray(ResourceReader.ReadInt32(13056));
             statuses[ResourceReader.ReadInt32(13060)] = (UpdaterStatus)ResourceReader.ReadInt32(13064);
             statuses[ResourceReader.ReadInt32(13068)] = (UpdaterStatus)ResourceReader.ReadInt32(13072);
-            DuskyHarbor2.Call(work, statuses);
+            GameWorkStatusesWriter.Call(work, statuses);
             // The work is queued only after its states are set.
-            StaticHolder0832.Call(InstanceHolder89.Invoke(), work, ResourceReader.ReadInt32(13076) != 0, ResourceReader.ReadInt32(13080) != 0);
-            SingletonHolder0853.Call(DuskyFerry.Invoke(), EmbeddedStrings.ReadString(44841));
+            AddGameWorkCaller.Call(GameWorkManagerReader.Invoke(), work, ResourceReader.ReadInt32(13076) != 0, ResourceReader.ReadInt32(13080) != 0);
+            LoggerDebugCaller.Call(LoggerInstanceReader.Invoke(), EmbeddedStrings.ReadString(44841));
         }
     }
 }

@@ -21,7 +21,7 @@ namespace ElneRex.ViewModels
         /// </summary>
         private async Task<bool> CheckAvailableWorldOccupation()
         {
-            if (Holder1103.Invoke().GetServiceRegion() == ServiceRegions.NCS)
+            if (LauncherServiceLocatorReader.Invoke().GetServiceRegion() == ServiceRegions.NCS)
             {
                 // One lookup per game code: worlds sharing a key are merged into one list, so a
                 // code listed twice is queried once.
@@ -35,7 +35,7 @@ namespace ElneRex.ViewModels
                 if (worldOccupationResult.Any(d => d == null))
                 {
                     MPlayerAgentManager.Instance.StartGameResponseCode = StartGameResponseCodes.LauncherServiceError;
-                    var result = Holder1103.Invoke().LastError;
+                    var result = LauncherServiceLocatorReader.Invoke().LastError;
                     var error = result != null ?
                         $"{result.ErrorCode}:{result.ErrorContent}" : string.Empty;
                     await PopupHelper.ShowErrorPopup(NCLauncherError.E_10412, error, true, ViewHolder.CurrentView);
@@ -100,7 +100,7 @@ namespace ElneRex.ViewModels
         /// </summary>
         private static async Task<WorldOccupation> GetWorldOccupationAsync(string gameCode, List<int> worldIds)
         {
-            var ban = await Holder1103.Invoke().GetBansAsync(int.TryParse(gameCode, out var appGroupId) ? appGroupId : 0);
+            var ban = await LauncherServiceLocatorReader.Invoke().GetBansAsync(int.TryParse(gameCode, out var appGroupId) ? appGroupId : 0);
             if (ban == null)
             {
                 return null;

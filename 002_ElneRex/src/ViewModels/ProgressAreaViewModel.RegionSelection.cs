@@ -29,7 +29,7 @@ namespace ElneRex.ViewModels
             IList<GameRegionSetting> regionSettings = AppSettings.GameRegionSettings;
             // With no display list, the held RegionSetting is used directly instead of a match.
             context.SelectedRegion = regionSettings == null
-                ? InstanceHolder148.RegionSetting
+                ? RegionSettingHolder.RegionSetting
                 : regionSettings.FirstOrDefault(context.MatchesRegionSetting);
 
             if (context.SelectedRegion != null)

@@ -81,7 +81,7 @@ namespace ElneRex.ViewModels
                 SelectedWebcam?.Code,
                 WebcamWidgetRect,
                 UseChromaKey,
-                (uint)(SelectedChromaKeyColor == null ? AppSettings.ChromaKeyColor : Core.InstanceHolder027.Call(SelectedChromaKeyColor)),
+                (uint)(SelectedChromaKeyColor == null ? AppSettings.ChromaKeyColor : Core.CommonDataNumericCodeReader.Call(SelectedChromaKeyColor)),
                 ChromaKeySimilarity,
                 SelectedQuality?.Code);
         }

@@ -165,7 +165,7 @@ namespace ElneRex.ViewModels
             IsLoading = false;
             await LoadData();
 
-            IList<GameGroup> groups = await InstanceHolder0944.Call(Holder1103.Invoke(), false, SingletonHolder0892.Filter);
+            IList<GameGroup> groups = await GetGameGroupsCaller.Call(LauncherServiceLocatorReader.Invoke(), false, NullGameFilterHolder.Filter);
             InstalledGames = groups.SelectMany(g => g.Games).Where(g => !string.IsNullOrEmpty(g.InstallPath)).ToList();
             GameLanguages = InstalledGames
                 .Select(g => new CommonData { Code = g.GameName, Value = AppSettings.LoadGameSetting(g.GameId)?.Language })

@@ -81,7 +81,7 @@ namespace ElneRex.ViewModels
         {
             // Reads through to UserContext on every get and never raises a change notification, so
             // bindings only see the region current when they first read it.
-            get { return InstanceHolder313.Call(Holder1103.Invoke()); }
+            get { return ServiceRegionReader.Call(LauncherServiceLocatorReader.Invoke()); }
         }
 
         public string Version
@@ -216,7 +216,7 @@ namespace ElneRex.ViewModels
         {
             // Falls back to an empty string when there is no login result or its Email is null, so
             // bound text never receives null.
-            get { return LoginResultHolder055.LastLoginResult?.Email ?? ""; }
+            get { return LoginResultHolder.LastLoginResult?.Email ?? ""; }
         }
 
         public bool IsSaveUserId

@@ -29,7 +29,7 @@ namespace ElneRex.ViewModels
             if (validateResult.SecondaryAuthType == SecondaryAuthType.None)
             {
                 // The sign-in the platform answered; CheckValidation below reads the locator's back from the holder.
-                Locator.LoginResult = Core.LoginResultHolder055.LastLoginResult = validateResult.LoginResult;
+                Locator.LoginResult = Core.LoginResultHolder.LastLoginResult = validateResult.LoginResult;
                 // The role lookups ask for the launcher's app with the session's token.
                 Fenberia.Data.Models.CommonData.SetSession(ElneRex.Settings.AppSettings.AppId, validateResult.LoginResult?.SessionId);
                 OnValidateResult(validateResult);

@@ -139,7 +139,7 @@ namespace ElneRex.ViewModels
             this.IpAuthCode = "";
             Messenger.Default.Send<VerifyIpAuthCodeMessage>(new VerifyIpAuthCodeMessage(VerifyIpAuthCodeMessage.VerifyIpAuthCodeEvent.FormInitialized));
 
-            var result = await Holder1103.Invoke().SendIpAuthCodeAsync();
+            var result = await LauncherServiceLocatorReader.Invoke().SendIpAuthCodeAsync();
             switch (result.Status)
             {
                 case ApiResultStatus.Failure:
@@ -194,7 +194,7 @@ namespace ElneRex.ViewModels
             }
 
             _isVerifyingIpAuthCode = true;
-            var result = await Holder1103.Invoke().VerifyIpAuthCodeAsync(this.IpAuthCode);
+            var result = await LauncherServiceLocatorReader.Invoke().VerifyIpAuthCodeAsync(this.IpAuthCode);
             if (result == null)
             {
                 return;
@@ -235,7 +235,7 @@ namespace ElneRex.ViewModels
                 default:
                     {
                         AppLogger.Log("OnVerifyIpAuthCode - Success");
-                        this.LoginResult = await Holder1103.Invoke().ValidateAsync();
+                        this.LoginResult = await LauncherServiceLocatorReader.Invoke().ValidateAsync();
 
                         NPResponse err = LoginResult.Error;
                         // The IP is saved only when the user opted in and the validate response's
@@ -259,7 +259,7 @@ namespace ElneRex.ViewModels
 
         private async Task SaveMyIpAsync()
         {
-            var result = await Holder1103.Invoke().SaveMyIpAsync();
+            var result = await LauncherServiceLocatorReader.Invoke().SaveMyIpAsync();
             if (result == null)
             {
                 return;

@@ -20,7 +20,7 @@ namespace Program.Tests.ElneRex
             StandInPlatform.AddAccount(account);
             Assert.Equal(NCPlatformErrorCodes.None, StandInPlatform.SignIn(account.LoginName, "pw", out PlatformSession session));
             // the launcher keeps its last sign-in in an internal holder
-            typeof(MyProfile).Assembly.GetType("Core.LoginResultHolder055").GetField("LastLoginResult", BindingFlags.NonPublic | BindingFlags.Static)
+            typeof(MyProfile).Assembly.GetType("Core.LoginResultHolder").GetField("LastLoginResult", BindingFlags.NonPublic | BindingFlags.Static)
                 .SetValue(null, new LoginResult { SessionId = session.Id, UserId = account.UserId, UserName = account.UserName });
             return session;
         }

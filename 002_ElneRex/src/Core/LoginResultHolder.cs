@@ -2,7 +2,7 @@ using Fenberia.Data.Models.NPData;
 
 namespace Core
 {
-    internal sealed class LoginResultHolder055
+    internal sealed class LoginResultHolder
     {
         /// <summary>
         /// Only the most recent result is kept; each assignment replaces the previous one.

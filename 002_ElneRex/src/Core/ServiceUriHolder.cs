@@ -2,7 +2,7 @@ using System;
 
 namespace Core
 {
-    internal sealed class UriHolder035
+    internal sealed class ServiceUriHolder
     {
         /// <summary>
         /// Static and unset until assigned; every reader sees the same instance.

@@ -6,7 +6,7 @@ namespace Core
     /// <summary>
     /// Reads the size hints a popup address carries in its query.
     /// </summary>
-    internal sealed class Scrutiny
+    internal sealed class SizeSourceUrlFinder
     {
         /// <summary>
         /// The first query value that is itself an absolute web address, or null.

@@ -2,7 +2,7 @@ using ElneRex.Views;
 
 namespace Core
 {
-    internal sealed class SplashWindowHolder108
+    internal sealed class SplashWindowHolder
     {
         /// <summary>
         /// Static reference stays null until set; WPF windows need their UI thread.

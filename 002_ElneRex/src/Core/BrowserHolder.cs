@@ -1,6 +1,6 @@
 namespace Core
 {
-    internal sealed class BrowserHolder2
+    internal sealed class BrowserHolder
     {
         /// <summary>
         /// Static field that stays null until a browser is assigned; WinForms controls belong to

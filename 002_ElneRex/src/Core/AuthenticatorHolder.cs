@@ -1,6 +1,6 @@
 namespace Core
 {
-    internal sealed class AuthenticatorHolder031
+    internal sealed class AuthenticatorHolder
     {
         /// <summary>
         /// Static field shared process-wide; null until assigned, so readers must check before use.
