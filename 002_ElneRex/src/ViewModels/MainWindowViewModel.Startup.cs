@@ -82,12 +82,12 @@ namespace ElneRex.ViewModels
                     // A missing key or value leaves value at "0"; otherwise the stored value is
                     // returned as text.
                     if (regKey != null) value = regKey.GetValue("ProductName")?.ToString() ?? value;
-                    return value.ToString();
+                    return value;
                 }
             }
             catch
             {
-                return value.ToString();
+                return value;
             }
         }
 
