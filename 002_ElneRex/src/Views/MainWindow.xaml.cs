@@ -399,8 +399,8 @@ namespace ElneRex.Views
                 // Under high DPI the 1280x800 window can exceed the monitor in device pixels, for
                 // example 1600x1000 at 125% on a 1366x768 screen. In that case it falls through to
                 // the smaller size.
-                var windowRectInDevice = GraphicsHelper.ScaleRect(new Rect(Left, Top, Width, Height));
-                if (!windowRectInDevice.IsEmpty && displayAreaRect.Contains(new Rect(Left, Top, Width, Height)))
+                var windowRect = new Rect(Left, Top, Width, Height);
+                if (!windowRect.IsEmpty && displayAreaRect.Contains(windowRect))
                 {
                     Logger.Instance.Info("window start position: high resolution");
                     return;
