@@ -370,7 +370,8 @@ namespace GameUpdateService.Updaters
 
 		/// <summary>
 		/// Polls every 2 seconds; completion wins over the stop flag, since the flag is checked
-		/// after the install check.
+		/// after the install check. A background thread, so a setup that never registers the game
+		/// does not keep the launcher's process alive.
 		/// </summary>
 		private void CheckGameInstallThreadFunc()
 		{
@@ -391,7 +392,7 @@ namespace GameUpdateService.Updaters
 
 					Thread.Sleep(2 * 1000);
 				}
-			});
+			}) { IsBackground = true };
 
 			_CheckGameInstallThread.Start();
 		}

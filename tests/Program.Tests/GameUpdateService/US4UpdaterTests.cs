@@ -1,11 +1,17 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Fenberia.Controls.Helpers;
+using Fenberia.Data;
 using Fenberia.Data.Models.Update;
 using GameUpdateService.Helpers;
+using GameUpdateService.Updaters.SetupFileDownloader;
 using Xunit;
 
 namespace Program.Tests.GameUpdateService
@@ -189,6 +195,38 @@ namespace Program.Tests.GameUpdateService
 
             Assert.Equal(File.ReadAllBytes(packed), File.ReadAllBytes(download));
             Assert.Equal(Version1["readme.txt"], File.ReadAllText(output));
+        }
+
+        [Fact]
+        public async Task SetupDownloadStoppedWhileItsSizeIsAskedStopsWithoutDownloading()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var folder = Path.Combine(Path.GetTempPath(), "setup-" + Guid.NewGuid().ToString("N"));
+            var downloader = SetupDownloaderFactory.Creator(new Game { FullDownloadType = (int)InstallerDownloadType.NCUpdate });
+            downloader.Init(new List<string> { $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/setup.exe" }, folder);
+            var ended = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            downloader.InstallStop += () => ended.TrySetResult("stop");
+            downloader.InstallComplete += () => ended.TrySetResult("complete");
+            downloader.InstallError += (code, message) => ended.TrySetResult("error");
+
+            downloader.Start();
+            var sizeRequest = await listener.AcceptTcpClientAsync().WaitAsync(TimeSpan.FromSeconds(30));
+            downloader.Stop();
+            _ = Task.Run(async () =>
+            {
+                for (var client = sizeRequest; client != null; client = await listener.AcceptTcpClientAsync())
+                    using (client)
+                    {
+                        var stream = client.GetStream();
+                        await stream.ReadAsync(new byte[4096]);
+                        await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 5\r\nConnection: close\r\n\r\nsetup"));
+                    }
+            });
+
+            Assert.Equal("stop", await ended.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+            Assert.False(File.Exists(Path.Combine(folder, "setup.exe")));
+            listener.Stop();
         }
     }
 }

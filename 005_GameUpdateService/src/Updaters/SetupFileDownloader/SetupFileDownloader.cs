@@ -19,6 +19,8 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
         {
             try
             {
+                // Made before the size query, so a Stop or Pause during it cancels this run.
+                _CancellationTokenSource = new CancellationTokenSource();
                 this.OnInstallStart();
                 if (!_FullDownloadUrlList.Any() || string.IsNullOrEmpty(_DownloadPath))
                 {
@@ -36,8 +38,6 @@ namespace GameUpdateService.Updaters.SetupFileDownloader
 
                 DownloadTotalSize = totalSizes.Values.Sum(x => x);
                 this.OnInstallPrepare(DownloadTotalSize);
-
-                _CancellationTokenSource = new CancellationTokenSource();
 
                 foreach (var url in _FullDownloadUrlList)
                 {
