@@ -26,8 +26,8 @@ namespace ElneRex
 
 
         /// <summary>
-        /// Handles a close request for the given host. The agent is closed before any prompt, so it
-        /// stays closed even if the user then cancels the exit.
+        /// Handles a close request for the given host. The agent is closed only when the app shuts
+        /// down, so a cancelled exit keeps the session.
         /// </summary>
         private async void ConfirmExit(HostType host)
         {
@@ -35,7 +35,6 @@ namespace ElneRex
             // Defaults to true, so None, Launcher and any host not listed in the switch always
             // shut down. Only the Game and Update hosts let the user cancel.
             bool shutdown = true;
-            MPlayerMessageBroker.CloseAgent(CurrentSession.ServerId, StartGameResponseCodes.Canceled);
 
             switch (host)
             {
@@ -62,6 +61,7 @@ namespace ElneRex
 
             if (shutdown)
             {
+                MPlayerMessageBroker.CloseAgent(CurrentSession.ServerId, StartGameResponseCodes.Canceled);
                 ViewModelLocator.Main.Shutdown();
             }
             else

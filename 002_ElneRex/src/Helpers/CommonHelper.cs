@@ -201,14 +201,14 @@ namespace ElneRex.Helpers
 			{
 				return flag;
 			}
-			// Total physical memory in GiB; only 64-bit systems with 4 to 10 GiB count as
-			// supported, e.g. 16 GiB returns false.
+			// Total physical memory in GiB; only 64-bit systems with at least 4 GiB count as
+			// supported.
 			double num = (double)(memoryStatusEx.ullTotalPhys / 1024.0 / 1024.0 / 1024.0);
 			if (!flag)
 			{
 				return flag;
 			}
-			return num >= 4.0 && num <= 10.0;
+			return num >= 4.0;
 		}
 
 		public static string GetAppSettingsDownloadPath()

@@ -32,6 +32,9 @@ namespace ElneRex.Helpers
 
         private IList<Game> runningGames;
 
+        /// <summary>Guards runningGames: the confirm thread adds to it while the monitor thread reads and removes.</summary>
+        private readonly object runningGamesLock = new object();
+
         /// <summary>
         /// Null when empty: ReleasePendingGame resets it to null once the last id is removed, and
         /// HasPendingGames treats null and empty alike.
@@ -133,7 +136,7 @@ namespace ElneRex.Helpers
             // The game leaves the pending list as it joins the running list, so the monitor's "no
             // pending games" check sees the hand-over complete.
             ReleasePendingGame(game.GetCode());
-            runningGames.Add(game);
+            lock (runningGamesLock) runningGames.Add(game);
             onRunningGamesChanged(runningGames);
         }
 
@@ -148,7 +151,7 @@ namespace ElneRex.Helpers
                 return;
             }
 
-            runningGames.Remove(game);
+            lock (runningGamesLock) runningGames.Remove(game);
             onRunningGamesChanged(runningGames);
         }
 
@@ -314,7 +317,8 @@ namespace ElneRex.Helpers
                     continue;
                 }
                 //1.running games whose process is gone
-                List<Game> stoppedGames = runningGames
+                List<Game> stoppedGames;
+                lock (runningGamesLock) stoppedGames = runningGames
                     .Select(d => new Tuple<Game, bool>(d, IsProcessRunning(d?.ProcessName ?? string.Empty)))
                     .Where(d => !d.Item2)
                     .Select(d => d.Item1).ToList();

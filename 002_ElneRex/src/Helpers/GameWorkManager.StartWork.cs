@@ -24,9 +24,8 @@ namespace ElneRex.Helpers
 
             LogWorkState("객체 리포트 시작");
 
-            // The handler is attached to the selected job's updater, which may not be the updater
-            // of gameWork.
-            var updater = CurrentGameWork.Updater;
+            // The handler is attached to the started job's updater.
+            var updater = gameWork.Updater;
             var handler = new EventHandler<StatusChangedArgs>(OnWorkStatusChanged);
             // Removing the handler before adding it keeps repeated starts from subscribing twice.
             // Delegates built from the same instance method compare equal, so the removal matches.

@@ -144,7 +144,7 @@ namespace ElneRex.Helpers
             {
                 m_window.Owner = dialogOwner;
             }
-            catch (InvalidOperationException ex)
+            catch (Exception ex) when (ex is ArgumentException || ex is InvalidOperationException)
             {
                 // A window cannot own itself, so a first-level dialog falls back to the
                 // application's main window; any other owner is retried as is.
@@ -214,9 +214,8 @@ namespace ElneRex.Helpers
                     // looked up at run time and a missing one throws when the window loads.
                     window.Loaded += (sender, e) => ((dynamic)window.DataContext).OnLoadedAsync();
 
-                    // The parameter is assigned only when the view model's Parameter is already
-                    // non-null.
-                    if (((dynamic)window.DataContext).Parameter != null)
+                    // The parameter is assigned only when the caller gives one.
+                    if (parameter != null)
                         ((dynamic)window.DataContext).Parameter = parameter;
                 }
 

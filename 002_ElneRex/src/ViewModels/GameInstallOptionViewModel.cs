@@ -347,16 +347,16 @@ namespace ElneRex.ViewModels
                 TaskCompletionSource<long> completionSource = new TaskCompletionSource<long>();
                 CancellationTokenSource cancellationSource = new CancellationTokenSource();
 
-                // Task.Run unwraps the async lambda, so the await yields the inner Task<long> from
-                // the completion source, not the summed value itself.
-                Task<long> sizeTask = await Task.Run<Task<long>>(async () =>
+                // Unwrap gives the completion source's task at once, so the timeout race below
+                // starts while the size request is still running.
+                Task<long> sizeTask = Task.Run<Task<long>>(async () =>
                 {
                     Dictionary<string, long> fileSizes = await GameFileSizeChecker.Instance.GetFileSizesAsync(SelectedGame.Updater.FullDownloadUrlList, cancellationSource.Token);
                     // The sum is written to totalSize as a side effect, and that variable is what
                     // the method returns. The awaited task's result is not read.
                     completionSource.TrySetResult(totalSize = fileSizes.Values.Sum(size => size));
                     return completionSource.Task;
-                }, cancellationSource.Token);
+                }, cancellationSource.Token).Unwrap();
 
                 // The delay and the size request share one token. This token is never cancelled
                 // here, so a late size result still runs after the timeout.

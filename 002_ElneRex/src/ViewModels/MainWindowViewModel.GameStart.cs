@@ -29,21 +29,21 @@ namespace ElneRex.ViewModels
     public partial class MainWindowViewModel : LauncherViewModelBase
     {
         /// <summary>
-        /// Async void handler: an exception rethrown at the end escapes to the caller's
-        /// synchronization context instead of a returned task, so there is no caller to observe it.
+        /// Async void handler: there is no caller to observe a failure, so it is reported and
+        /// logged here.
         /// </summary>
         private async void OnStartGame(Game Game)
         {
             // Declared outside both try blocks so the outer finally can see whether launch was
             // confirmed; it stays false on every early return and on any exception.
             bool confirmed = false;
+            // Set when the double-start guard refuses this click, whose finally must leave the
+            // running start's pending game alone.
+            bool rejected = false;
             try
             {
                 try
                 {
-                    // Runs before the double-start guard and the null check, so it receives a null
-                    // game id when no game is given.
-                    GameRunningManager.Instance.AddPendingGame(Game?.GameId);
                     hasSubMenu = false;
 
                     // The counter is incremented before the check and is always decremented in the
@@ -53,8 +53,13 @@ namespace ElneRex.ViewModels
                     {
                         Logger.Instance.Info(string.Format(EmbeddedStrings.ReadString(46316), downloadState));
                         CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.PendingStartGame);
+                        rejected = true;
                         return;
                     }
+
+                    // Runs after the double-start guard and before the null check, so it receives a
+                    // null game id when no game is given.
+                    GameRunningManager.Instance.AddPendingGame(Game?.GameId);
 
                     var updateCheckResult = await CheckForUpdatesAsync();
                     if (!updateCheckResult)
@@ -188,16 +193,17 @@ namespace ElneRex.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    // Wraps any failure, including ones raised by the awaited checks, and rethrows
-                    // after the finally below has run.
-                    throw new Exception(EmbeddedStrings.ReadString(46705), ex);
+                    // Any failure, including ones raised by the awaited checks, is reported to the
+                    // agent and logged; nothing awaits this async void method to catch it.
+                    CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.LauncherServiceError);
+                    Logger.Instance.Error(new Exception(EmbeddedStrings.ReadString(46705), ex));
                 }
             }
             finally
             {
-                // Any path that did not confirm a launch, including early returns and exceptions,
-                // triggers the stop call.
-                if (!confirmed)
+                // Any path past the guard that did not confirm a launch, including early returns and
+                // exceptions, triggers the stop call.
+                if (!confirmed && !rejected)
                 {
                     GameRunningManager.Instance.ReleasePendingGame(Game?.GameId);
                 }

@@ -28,7 +28,7 @@ namespace ElneRex.ViewModels
         }
 
         /// <summary>
-        /// async void, so exceptions rethrown from the catch cannot be awaited by the caller.
+        /// async void, so a failure is reported to the agent and logged here, not thrown.
         /// </summary>
         private async void FilterAndStartGame(string query)
         {
@@ -76,7 +76,7 @@ namespace ElneRex.ViewModels
             catch (Exception ex)
             {
                 CommandResultReceived(MPlayerAgentManager.Instance, StartGameResponseCodes.LauncherServiceError);
-                throw new Exception(ex.Message);
+                AldeNo.Logger.Instance.Error(ex);
             }
         }
 

@@ -65,6 +65,7 @@ namespace ElneRex.ViewModels
 
             if (game.Updater == null)
             {
+                this.IsBusy = false;
                 return;
             }
 

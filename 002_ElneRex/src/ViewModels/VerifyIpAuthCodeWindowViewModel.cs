@@ -145,7 +145,7 @@ namespace ElneRex.ViewModels
                 case ApiResultStatus.Failure:
                     AppLogger.Log(string.Format("OnSendIpAuthCode - Failure : {0}", result.Error?.Code));
                     var message = L("IP Auth Code 전송 에러.");
-                    this.NotificationMessage = string.Format("{0} : {1}", message, result.Error.Code);
+                    this.NotificationMessage = string.Format("{0} : {1}", message, result.Error?.Code);
                     break;
 
                 case ApiResultStatus.Exception:
@@ -222,7 +222,7 @@ namespace ElneRex.ViewModels
                                 break;
                         }
 
-                        this.NotificationMessage = string.Format("{0} : {1}", message, result.Error.Code);
+                        this.NotificationMessage = string.Format("{0} : {1}", message, result.Error?.Code);
                         Messenger.Default.Send<VerifyIpAuthCodeMessage>(new VerifyIpAuthCodeMessage(VerifyIpAuthCodeMessage.VerifyIpAuthCodeEvent.AuthCodeError));
                         break;
                     }

@@ -10,8 +10,8 @@ namespace ElneRex.ViewModels.SecondaryAuthentication
     public class FidoStatusViewModel : SecondaryAuthServiceStatusViewModelBase
     {
         private readonly IFidoService _fidoService;
-        private static string PageViewNameFidoRegistration;
-        private static string PageViewNameFidoUnregistration;
+        private static string PageViewNameFidoRegistration = "/2fa/enable-fido";
+        private static string PageViewNameFidoUnregistration = "/2fa/disable-fido";
 
         /// <summary>
         /// Initializes a new instance of the <see cref="FidoStatusViewModel"/> class.
