@@ -23,9 +23,9 @@ namespace GameUpdateService.Updaters.Lineage1.States
 
         protected override void TransitionWithResult(L1UpdateResult result)
         {
-            // A result with errors, or one that did not complete (canceled or halted), ends the run
-            // at Done. Otherwise downloading is followed by packing.
-            UpdateManager.UpdateState = result.HasErrors || result.State != L1ResultState.Completed ? (IL1UpdateState)new L1DoneState(UpdateManager, LastResult) : new L1PackingState(UpdateManager);
+            // A result that did not complete (canceled, halted, or with errors, which L1UpdateResult
+            // turns into Error) ends the run at Done. Otherwise downloading is followed by packing.
+            UpdateManager.UpdateState = result.State != L1ResultState.Completed ? (IL1UpdateState)new L1DoneState(UpdateManager, LastResult) : new L1PackingState(UpdateManager);
 
             // The new state is started at once, so states hand off to each other synchronously.
             UpdateManager.UpdateState.Start();
