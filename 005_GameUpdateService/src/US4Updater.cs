@@ -1036,6 +1036,16 @@ namespace GameUpdateService
                 if (_Socket == null) return false;
 
                 var length = _Socket.EndReceive(rAsyncResult);
+                // A reply can be longer than the buffer or come in several reads: its first two
+                // bytes give its whole length, so read on until all of it is here.
+                while (length > 0 && (length < 2 || length < BitConverter.ToUInt16(buffer, 0)))
+                {
+                    if (length >= 2 && buffer.Length < BitConverter.ToUInt16(buffer, 0))
+                        Array.Resize(ref buffer, BitConverter.ToUInt16(buffer, 0));
+                    var read = _Socket.Receive(buffer, length, buffer.Length - length, SocketFlags.None);
+                    if (read == 0) break;
+                    length += read;
+                }
 
                 // process received packet
                 PacketPack packet = Deserialize(buffer, length);

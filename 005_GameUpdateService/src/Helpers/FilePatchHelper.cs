@@ -100,9 +100,9 @@ namespace GameUpdateService.Helpers
             }
             catch (Exception e)
             {
-                // Every exception is only logged. A caller cannot tell whether the decompression
-                // succeeded.
+                // Logged and passed on, so the caller reports the failed decompression.
                 AldeNo.Logger.Instance.Error(e);
+                throw;
             }
         }
     }

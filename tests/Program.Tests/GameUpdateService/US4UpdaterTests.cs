@@ -152,6 +152,20 @@ namespace Program.Tests.GameUpdateService
         }
 
         [Fact]
+        public async Task TruncatedPackedFileIsADecompressError()
+        {
+            using var repo = new US4Repository();
+            repo.Publish(1, Version1);
+            var packed = Path.Combine(repo.RepositoryFolder, US4Repository.GameId, "1", "Patch", "data.pak.zip");
+            File.WriteAllBytes(packed, File.ReadAllBytes(packed).Take(20).ToArray());
+
+            var run = await repo.RunAsync(await repo.GetGameAsync());
+
+            Assert.Equal("error", run.Result);
+            Assert.Equal((int)UpdateErrorCode.LocalFileInfomationIOEixst, run.Errors[0].ErrorCode);
+        }
+
+        [Fact]
         public async Task UnreadableFileInfoMapIsAnEmptyFileError()
         {
             using var repo = new US4Repository();
@@ -176,6 +190,21 @@ namespace Program.Tests.GameUpdateService
             var games = await Task.WhenAll(first.GetGameAsync(), second.GetGameAsync());
 
             Assert.Equal(new[] { 1, 2 }, games.Select(g => g.GlobalVersion));
+        }
+
+        [Fact]
+        public async Task InfoReplyLongerThanOneReadIsReadWhole()
+        {
+            using var repo = new US4Repository();
+            repo.Publish(1, Version1);
+            var info = Path.Combine(repo.InfoFolder, US4Repository.GameId + ".info");
+            var longName = new string('n', 6000);
+            File.WriteAllLines(info, File.ReadAllLines(info).Select(line => line.StartsWith("GameName=") ? "GameName=" + longName : line));
+
+            var game = await repo.GetGameAsync();
+
+            Assert.Equal(1, game.GlobalVersion);
+            Assert.Equal(longName, game.GameName);
         }
 
         [Fact]
