@@ -41,8 +41,9 @@ namespace Program.Tests.ElneRex
 
             await m_gameInfo.Updater.RunGameWorkAsync(UpdaterStatus.Update).WaitAsync(Timeout);
 
-            // The run starts with Prepare and ends with Complete; each matches every rule it satisfies.
-            Assert.Equal(new[] { "Update:L1", "Terminate:L1", "Download:L1", "Install:L1", "Update:L1", "Uninstall:L1", "Malfunction Detected:L1", "Download:L1" }, Events());
+            // The run starts with Prepare and ends with Complete; each matches every rule it satisfies,
+            // and only the update's own rules, not another action's.
+            Assert.Equal(new[] { "Update:L1", "Download:L1", "Update:L1", "Malfunction Detected:L1", "Download:L1" }, Events());
         }
 
         [Fact]

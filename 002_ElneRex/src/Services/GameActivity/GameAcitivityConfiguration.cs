@@ -14,19 +14,19 @@ namespace ElneRex.Services.GameActivity {
         public GameAcitivityConfiguration() {
             Logger = new GameActivityLogger();
 
-            // Several names appear twice, so one action name can match through more than one
-            // condition. Some conditions test only the status, so a single status change can
-            // satisfy several rules at once. An action is the updater's status (uninstall has none
+            // Several names appear twice, for the start and the completion of the same action. A
+            // single status change can still satisfy several rules at once (an install's completion is
+            // also a download). An action is the updater's status (uninstall has none
             // of its own: None; launch: Start; terminate: End), started and completed are its
             // Prepare and Complete sub-statuses.
             var specifications = new List<GameActivitySpecification> {
                 new GameActivitySpecification("Install", d => d.Status == UpdaterStatus.Install && d.SubStatus == UpdaterSubStatus.Prepare),
-                new GameActivitySpecification("Install", d => d.SubStatus == UpdaterSubStatus.Complete),
+                new GameActivitySpecification("Install", d => d.Status == UpdaterStatus.Install && d.SubStatus == UpdaterSubStatus.Complete),
                 new GameActivitySpecification("Update", d => d.Status == UpdaterStatus.Update && d.SubStatus == UpdaterSubStatus.Prepare),
-                new GameActivitySpecification("Update", d => d.SubStatus == UpdaterSubStatus.Complete),
+                new GameActivitySpecification("Update", d => d.Status == UpdaterStatus.Update && d.SubStatus == UpdaterSubStatus.Complete),
                 new GameActivitySpecification("Uninstall", d => d.Status == UpdaterStatus.None && d.SubStatus == UpdaterSubStatus.Prepare),
-                new GameActivitySpecification("Uninstall", d => d.SubStatus == UpdaterSubStatus.Complete),
-                new GameActivitySpecification("Terminate", d => d.SubStatus == UpdaterSubStatus.Prepare),
+                new GameActivitySpecification("Uninstall", d => d.Status == UpdaterStatus.None && d.SubStatus == UpdaterSubStatus.Complete),
+                new GameActivitySpecification("Terminate", d => d.Status == UpdaterStatus.End && d.SubStatus == UpdaterSubStatus.Prepare),
                 new GameActivitySpecification("Malfunction Detected", d => d.SubStatus == UpdaterSubStatus.Complete && d.Status != UpdaterStatus.End),
                 new GameActivitySpecification("Launch", d => d.Status == UpdaterStatus.Start && (d.SubStatus == UpdaterSubStatus.Prepare || d.SubStatus == UpdaterSubStatus.Complete) && d.Status != UpdaterStatus.End),
                 new GameActivitySpecification("Download", d => (d.SubStatus == UpdaterSubStatus.Prepare || d.SubStatus == UpdaterSubStatus.Complete) && (d.Status == UpdaterStatus.Install || d.Status == UpdaterStatus.Update))

@@ -97,7 +97,7 @@ namespace ElneRex.Sevice.GameActivity
             {
                 if (specification.Condition(e))
                 {
-                    this.logger.ActivityLog(specification.ActivityType, e.NowStatus, e.GameName, e.GameServicePath);
+                    this.logger.Log(specification.ActionName, e.ActivityId, e.Game.GameId, e.Properties);
                 }
             }
         }
