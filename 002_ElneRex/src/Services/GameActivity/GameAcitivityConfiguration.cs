@@ -15,9 +15,9 @@ namespace ElneRex.Services.GameActivity {
             Logger = new GameActivityLogger();
 
             // Several names appear twice, for the start and the completion of the same action. A
-            // single status change can still satisfy several rules at once (an install's completion is
-            // also a download). An action is the updater's status (uninstall has none
-            // of its own: None; launch: Start; terminate: End), started and completed are its
+            // single status change can still satisfy several rules at once (an install's
+            // completion is also a download). An action is the updater's status (uninstall has
+            // none of its own: None; launch: Start; terminate: End), started and completed are its
             // Prepare and Complete sub-statuses.
             var specifications = new List<GameActivitySpecification> {
                 new GameActivitySpecification("Install", d => d.Status == UpdaterStatus.Install && d.SubStatus == UpdaterSubStatus.Prepare),
